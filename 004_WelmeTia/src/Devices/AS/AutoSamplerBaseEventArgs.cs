@@ -1,0 +1,59 @@
+using System;
+
+using WelmeTia.Devices.AS.Rack;
+
+namespace WelmeTia.Devices.AS
+{
+    public class AutoSamplerErrorEventArgs : BaseAutoSamplerEventArgs
+    {
+        public string ErrorCode { get; set; }
+        public string ErrorMessage { get; set; }
+    }
+    public class AutoSamplerSucceededEventArgs : BaseAutoSamplerEventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class AutoSamplerCollisionEventArgs : BaseAutoSamplerEventArgs
+    {
+        public string ErrorMessage { get; set; }
+    }
+
+    /// <summary>
+    /// Derives from EventArgs directly rather than BaseAutoSamplerEventArgs, so it cannot be passed
+    /// to the EventHandler properties typed on the base-derived classes.
+    /// </summary>
+    public class AutoSamplerSampleNumberErrorEventArgs : EventArgs
+    {
+        public SamplePosition SampleNumber { get; set; }
+    }
+
+    public class AutoSamplerRackTypeErrorEventArgs : EventArgs
+    {
+        public int RackIndex { get; set; }
+        public int RackWays { get; set; }
+    }
+
+    public class AutoSamplerRackNumberErrorEventArgs : EventArgs
+    {
+        public int RachNumber { get; set; }
+    }
+
+    public class AutoSamplerMatTypeErrorEventArgs : EventArgs
+    {
+        public Mat.AutoSamplerMatType MatType { get; set; }
+    }
+
+    public class AutoSamplerTimeOutEventArgs : BaseAutoSamplerEventArgs
+    {
+        public string ErrorMessage { get; set; }
+    }
+
+    /// <summary>
+    /// Common base for the handler payloads exposed by AutoSampler, letting them share one
+    /// ancestor.
+    /// </summary>
+    public class BaseAutoSamplerEventArgs : System.EventArgs
+    {
+    }
+}

@@ -1,0 +1,67 @@
+using WelmeTia.Data.DataProcess;
+using WelmeTia.Devices.EvteRia.Worksheet;
+using static WelmeTia.Devices.EvteRia.QC.Types;
+
+namespace WelmeTia.Devices.EvteRia.QC.Conditions;
+
+/// <summary>
+/// QC condition: MS sample recovery should be within the configured range (default 71% - 125%).
+/// </summary>
+public class QcConditionOfMsOfEpa1631_01_RecoveryRange : AbstractQcCondition
+{
+    /// <summary>
+    /// This has the same logic as the MSD recovery rule but targets MatrixSpike rows only.
+    /// </summary>
+    public override bool CheckIfPassedQcCondition(SyrelorWorksheet? syrelorWorksheet, SyrelorWorksheetItem? syrelorWorksheetItem)
+    {
+        if (!IsEnabled)
+        {
+            return true;
+        }
+
+        if (syrelorWorksheetItem is null)
+        {
+            return false;
+        }
+
+        if (!syrelorWorksheetItem.IsFinishedAndValid)
+        {
+            return true;
+        }
+
+        // Both bounds are inclusive, so 0.71 and 1.25 pass.
+        return IsWithinFloatingValueRange(syrelorWorksheetItem.Recovery);
+    }
+
+    public override string GetDescription()
+    {
+        return $"Check if the recovery of MS samples " +
+            $"falls within the specified range of {FloatingValueRange.Min:P2} to {FloatingValueRange.Max:P2}.";
+    }
+
+    public override void Initialize()
+    {
+        // The bounds are fractions: 0.71 shows as 71.00% and 1.25 as 125.00%.
+        FloatingValueRange = new DataPoint(0.71, 1.25); // 71% - 125%
+        IsFloatingValueRangeDisplayedAsPercentage = true;
+        IsIncludingHighBoundOfFloatingValueRange = true;
+        IsIncludingLowBoundOfFloatingValueRange = true;
+        Name = $"MS Recovery Range should be between {FloatingValueRange.Min:P2}   and   {FloatingValueRange.Max:P2} ";
+        QCTargetType = QC_Target_Type.SingleSampleRow;
+        QcConditionType = QC_Condition_Type.FloatingValueRange;
+        QcCheckpointTypes =
+        [
+            QC_Checkpoint_Type.CheckWhenFinishedAndCalculatedASampleRow,
+            QC_Checkpoint_Type.CheckWhenReCalculatedTheWorksheet
+        ];
+        QCTargetSampleTypes =
+        [
+            SampleTypeOf26002700.MatrixSpike
+        ];
+        Actions = new BaseQcActions(
+        [
+            new BaseQcAction(QC_Action_Type.Default, Name ?? ""),
+            new BaseQcAction(QC_Action_Type.Mark_SampleRow, Name ?? ""),
+        ]);
+    }
+}

@@ -1,0 +1,15 @@
+namespace WelmeTia.Devices.EvteRia.QC.Conditions
+{
+    /// <summary>
+    /// EPA 1630 matrix spike duplicate RPD check. It keeps the 1631 logic and replaces only the
+    /// limit.
+    /// </summary>
+    public class QcConditionOfMsdOfEpa1630_01_RPD : QcConditionOfMsdOfEpa1631_01_RPD
+    {
+        public QcConditionOfMsdOfEpa1630_01_RPD() : base()
+        {
+            // 0.35 is a fraction, so RPD values up to 35% are within the limit.
+            FloatingValue = 35.0e-2;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace WelmeTia.Devices;
+
+public class SequenceEndedEventArgs : BaseEventArgs
+{
+    public required bool IsFlushSequence { get; set; }
+
+    public SequenceEndedReason EndedReason { get; set; }
+
+    /// <summary>
+    /// Operator stop, end of file and a done command count as expected; any other reason is treated
+    /// as unexpected.
+    /// </summary>
+    public bool IsEndedAsExpected
+    {
+        get
+        {
+            return EndedReason == SequenceEndedReason.EndedByOperator || EndedReason == SequenceEndedReason.EndedByFileEnd || EndedReason == SequenceEndedReason.EndedByDoneCommand;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace EvteRia.Localization
+{
+    /// <summary>
+    /// The title is read anew on each access, so it follows a language switch.
+    /// </summary>
+    public class LocalizationChangelogView : BaseLocalization
+    {
+        public static string Title
+        {
+            get
+            {
+                return lang.ChangelogView_Title;
+            }
+        }
+    }
+}
