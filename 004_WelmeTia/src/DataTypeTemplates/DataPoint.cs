@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using WelmeTia.Data.DataParameterValidating;
 
 namespace WelmeTia.DataTypeTemplates;
 
@@ -21,4 +20,20 @@ public partial class DataPoint<TNumber>
     /// Reading returns Max, but writing sets YValue. The same asymmetry as MinForEdit applies.
     /// </summary>
     public TNumber MaxForEdit { get => this.Max; set => this.YValue = value; }
+
+    public DataPoint(TNumber xValue, TNumber yValue)
+    {
+        this.XValue = xValue;
+        this.YValue = yValue;
+    }
+
+    /// <summary>
+    /// The smaller and the larger of the two values, whichever order they were given in.
+    /// </summary>
+    public TNumber Min => TNumber.Min(this.XValue, this.YValue);
+    public TNumber Max => TNumber.Max(this.XValue, this.YValue);
+
+    public bool IsWithinRange(TNumber value, bool isIncludingLowBound = true, bool isIncludingHighBound = true)
+        => (isIncludingLowBound ? value >= this.Min : value > this.Min)
+           && (isIncludingHighBound ? value <= this.Max : value < this.Max);
 }

@@ -27,11 +27,11 @@ public class DateTimeRange
     /// Both ends are inclusive by default. Passing false makes that end strict, so a start of 08:00
     /// excludes 08:00 itself.
     /// </summary>
-    public virtual bool IsWithinRange(DateTimeOffset dateTime, bool isIncludingStartDateTime = true, bool isIncludingEndDateTime = true)
+    public virtual bool IsWithinRange(DateTimeOffset dateTimeForEvaluation, bool isIncludingLowBound = true, bool isIncludingHighBound = true)
     {
         bool
-            isInRange_FromPerspectiveOf_StartDateTime = (isIncludingStartDateTime ? dateTime >= this.StartDateTime : dateTime > this.StartDateTime),
-            isInRange_pFromPerspectiveOf_EndDateTime = (isIncludingEndDateTime ? dateTime <= this.EndDateTime : dateTime < this.EndDateTime);
+            isInRange_FromPerspectiveOf_StartDateTime = (isIncludingLowBound ? dateTimeForEvaluation >= this.StartDateTime : dateTimeForEvaluation > this.StartDateTime),
+            isInRange_pFromPerspectiveOf_EndDateTime = (isIncludingHighBound ? dateTimeForEvaluation <= this.EndDateTime : dateTimeForEvaluation < this.EndDateTime);
         return (isInRange_FromPerspectiveOf_StartDateTime && isInRange_pFromPerspectiveOf_EndDateTime);
     }
 }

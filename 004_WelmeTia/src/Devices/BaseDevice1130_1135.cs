@@ -2,7 +2,6 @@ using LiteDB;
 using System;
 using System.Runtime;
 using WelmeTia.Devices;
-using WelmeTia.Devices.DataFrame.ReadResults;
 using WelmeTia.Devices.DataFrame.StatusReturnResults;
 using WelmeTia.Devices.EventArgs;
 using WelmeTia.Utilities;

@@ -1,6 +1,5 @@
 using System.Runtime;
 using WelmeTia.Devices;
-using WelmeTia.Devices.DataFrame.ReadResults;
 using WelmeTia.Devices.DataFrame.StatusReturnResults;
 
 namespace WelmeTia.Devices

@@ -1,7 +1,6 @@
 using LiteDB;
 using System;
 using WelmeTia.Devices.DataFrame;
-using WelmeTia.Devices.DataFrame.ReadResults;
 using WelmeTia.Devices.DataFrame.StatusReturnResults;
 using WelmeTia.Devices.EventArgs;
 using WelmeTia.Utilities;
@@ -312,7 +311,7 @@ namespace WelmeTia.Devices
         /// Private, so derived classes must pass an instrument type through the protected
         /// constructor.
         /// </summary>
-        private BaseDevice26002700() : base() { }
+        protected BaseDevice26002700() : base() { }
 
         /// <summary>
         /// Constructs a device object of the given instrument type

@@ -26,7 +26,7 @@ public static class Definitions
     // Event table SequenceSelect: "Method Selection (Sequence Selection)" 
     public static IList<string>? GetSequenceCommandNames(DeviceTypeIdentity deviceTypeIdentity)
     {
-        if (deviceTypeIdentity is DeviceTypeIdentity.Instrument2600 or DeviceTypeIdentity.Instrument2600HMI)
+        if (deviceTypeIdentity is DeviceTypeIdentity.Instrument2600Legacy or DeviceTypeIdentity.Instrument2600HMI)
         {
             return Sequence2600CommandNames;
         }
@@ -58,8 +58,8 @@ public static class Definitions
     {
         get
         {
-            var currentCommandType = DeviceTypeIdentity.Instrument2600;
-            List<string> commandNames = [.. GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2600)];
+            var currentCommandType = DeviceTypeIdentity.Instrument2600Legacy;
+            List<string> commandNames = [.. Types.GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2600Legacy)];
 
             commandNames.Remove(CommandTools.GetCommandName_Command(currentCommandType, 11));
 
@@ -81,7 +81,7 @@ public static class Definitions
         get
         {
             var currentCommandType = DeviceTypeIdentity.Instrument2600HMI;
-            List<string> commandNames = [.. GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2600HMI)];
+            List<string> commandNames = [.. Types.GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2600HMI)];
 
             commandNames.Remove(CommandTools.GetCommandName_Command(currentCommandType, 11));
 
@@ -102,7 +102,7 @@ public static class Definitions
     {
         get
         {
-            List<string> commandNames = [.. GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2700Legacy)];
+            List<string> commandNames = [.. Types.GetSequenceOf2600_2700FriendlyCommandNameList(DeviceTypeIdentity.Instrument2700Legacy)];
 
             var currentCommandTypeID = DeviceTypeIdentity.Instrument2700Legacy;
 

@@ -82,7 +82,7 @@ namespace WelmeTia.Devices
         }
 
 
-        protected void PollingTimerTick(object sender, EventArgs e)
+        protected void PollingTimerTick(object sender, System.EventArgs e)
         {
             PollingWorkInThread();
         }
@@ -1377,7 +1377,7 @@ namespace WelmeTia.Devices
             {
                 // Original 2600 means a version from _Original up to, but not including,
                 // _2600H_UDM.
-                return IsInstrumentConnected() && IsDevice2600 && (InstrumentVersion >= (int)Types.Instrument2600Version._Original && InstrumentVersion < (int)Types.Instrument2600Version._2600H_UDM);
+                return IsInstrumentConnected() && IsDevice2600 && (InstrumentVersion >= (int)Types.Instrument2600Version.Version1 && InstrumentVersion < (int)Types.Instrument2600Version.Version2);
             }
         }
 
@@ -1393,7 +1393,7 @@ namespace WelmeTia.Devices
         {
             get
             {
-                return IsInstrumentConnected() && IsDevice2700 && (InstrumentVersion >= (int)Types.Instrument2700Version._Original && InstrumentVersion < (int)Types.Instrument2700Version._2700_EB_UDM);
+                return IsInstrumentConnected() && IsDevice2700 && (InstrumentVersion >= (int)Types.Instrument2700Version.Version1 && InstrumentVersion <= (int)Types.Instrument2700Version.EndFlag);
             }
         }
 
@@ -3016,7 +3016,7 @@ namespace WelmeTia.Devices
             if (vidpid?.Is2600HUSB() == true)
             {
                 ThreadingTools.TakeADelay(100);
-                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2600, (int)Types.Instrument2600Version._2600H_UDM);
+                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2600, (int)Types.Instrument2600Version.Version2);
                 this.GetStatusReturn2600_01_GeneralDevice(CurrentDevId, out StatusReturn2600_01_GeneralDevice object2600_01);
                 if (object2600_01 != null && object2600_01.IsValid() == true)
                 {
@@ -3028,7 +3028,7 @@ namespace WelmeTia.Devices
             else if (vidpid?.Is2700USB() == true)
             {
                 ThreadingTools.TakeADelay(100);
-                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2700, (int)Types.Instrument2700Version._Original);
+                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2700, (int)Types.Instrument2700Version.Version1);
                 this.GetStatusReturn2700_01_GeneralDevice(CurrentDevId, out StatusReturn2700_01_GeneralDevice object2700_01, true);
                 if (object2700_01 != null && object2700_01.IsValid() == true)
                 {
@@ -3040,7 +3040,7 @@ namespace WelmeTia.Devices
             else
             {
                 ThreadingTools.TakeADelay(100);
-                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2600, (int)Types.Instrument2600Version._Original);
+                PresetCurrentInstrumentType(Types.LegacyInstrumentTypeOf26002700.Instrument2600, (int)Types.Instrument2600Version.Version1);
                 this.GetStatusReturn2600_01_GeneralDevice(CurrentDevId, out StatusReturn2600_01_GeneralDevice object2600_01);
                 if (object2600_01 != null && object2600_01.IsValid() == true)
                 {

@@ -24,7 +24,7 @@ public class RawCommunication
     public byte[] CommunicationBody { get; private set; }
 }
 
-public class RawCommEventArgs : EventArgs
+public class RawCommEventArgs : System.EventArgs
 {
     public RawCommunication? rawCommunication { get; set; }
 }

@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using WelmeTia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices
 {

@@ -14,7 +14,7 @@ public class SequenceEndedEventArgs : BaseEventArgs
     {
         get
         {
-            return EndedReason == SequenceEndedReason.EndedByOperator || EndedReason == SequenceEndedReason.EndedByFileEnd || EndedReason == SequenceEndedReason.EndedByDoneCommand;
+            return EndedReason == SequenceEndedReason.EndedByOperator || EndedReason == SequenceEndedReason.EndedByReachedEndTime || EndedReason == SequenceEndedReason.EndedByDoneCommand;
         }
     }
 }

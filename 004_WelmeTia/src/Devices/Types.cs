@@ -2485,6 +2485,8 @@ public static class Types
         /// (Wt/Volume) = e^((Pair)A + (B/Temp) + C * Log(Temp) + D * (Temp^1.9) E + F / (Temps^2))
         /// </summary>
         Wagner_Equation,
+
+        New,
     };
     #endregion
     #region Types_Version

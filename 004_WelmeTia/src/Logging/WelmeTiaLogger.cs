@@ -3,7 +3,6 @@ using System.IO;
 using WelmeTia.Data;
 using WelmeTia.Data.DataOps;
 using WelmeTia.Utilities;
-using static WelmeTia.Utilities.GenericTools.GenericEnum;
 
 namespace WelmeTia.Logging
 {

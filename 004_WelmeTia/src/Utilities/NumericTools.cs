@@ -4,7 +4,7 @@ namespace WelmeTia.Utilities {
     public static class NumericTools {
         public const double DoubleCompareDifference = 0.000000000001;
 
-        public static bool DblEqual(double num1, double num2, double difference = DoubleCompareDifference) {
+        public static bool DblEqual(this double num1, double num2, double difference = DoubleCompareDifference) {
             if (Math.Abs(num1 - num2) < Math.Abs(difference)) {
                 return true;
             }

@@ -38,7 +38,7 @@ namespace WelmeTia.Utilities
         }
 
         public static bool TryParseDoubleWithOrWithoutCulture(
-             string input,
+             this string input,
              out double outValue)
         {
             bool returnBool = true;
@@ -153,7 +153,7 @@ namespace WelmeTia.Utilities
         /// Convert a string into a boolean.
         /// Null, "0" and "false" (case insensitive, trimmed) give false; everything else gives true.
         /// </summary>
-        public static bool StringToBoolean(string str)
+        public static bool StringToBoolean(this string str)
         {
             // Any other text, including "no", an empty string or whitespace, gives true.
             if (str == null || str.ToLowerInvariant().Trim() == "0" || str.ToLowerInvariant().Trim() == "false")

@@ -193,10 +193,10 @@ namespace WelmeTia.Data.DataProcess
         /// The range is taken from Min and Max, so X greater than Y works too. Example: range (5,
         /// 2), value 5, includingHighBound true gives true.
         /// </summary>
-        public bool IsWithinRange(double value, bool includingLowBound, bool includingHighBound)
+        public bool IsWithinRange(double value, bool isIncludingLowBound, bool isIncludingHighBound)
         {
-            if (IsLowerThanTheRange(value, includingLowBound)) return false;
-            if (IsHigherThanTheRange(value, includingHighBound)) return false;
+            if (IsLowerThanTheRange(value, isIncludingLowBound)) return false;
+            if (IsHigherThanTheRange(value, isIncludingHighBound)) return false;
             return true;
         }
 

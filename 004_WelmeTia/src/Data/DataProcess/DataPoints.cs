@@ -509,7 +509,7 @@ namespace WelmeTia.Data.DataProcess
                         // The customized ends are read straight from Points, with no range check.
                         Peaks[idx].ValueOfCustomizedPeakBeginning = Points[bp].Y;
                         Peaks[idx].ValueOfCustomizedPeakEnding = Points[ep].Y;
-                        var temp = CalculatePeak.Calc(this, bp, ep, Peaks[idx].StandardBaselineNoise, backStep: 10);
+                        var temp = CalculatePeak.Calc(this, bp, ep, Peaks[idx].StandardBaselineNoise, numberOfPointsPerSecond: 10);
                         if (temp != null)
                         {
                             Peaks[idx].TotalAccumulationCustomized = temp.TotalAccumulation;

@@ -1,17 +1,10 @@
-using AsyncAwaitBestPractices;
 using System.Globalization;
 using System.Security.Principal;
 using System.Text;
-using WelmeTia.Communication;
 using WelmeTia.Data;
 using WelmeTia.Data.DataProcess;
-using WelmeTia.DataProcessing;
-using WelmeTia.Experiments;
-using WelmeTia.Models.AutoSamplerMonitorModel_B;
-using WelmeTia.SensorMonitor;
 using WelmeTia.Utilities;
 using static WelmeTia.Devices.Types;
-using static WelmeTia.Experiments.AnalysisDataProcess;
 
 namespace WelmeTia.Devices.AS
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using WelmeTia.Devices.AS.Rack;
+using static WelmeTia.Devices.AS.Rack;
 
 namespace WelmeTia.Devices.AS
 {
@@ -274,11 +274,11 @@ namespace WelmeTia.Devices.AS
 
         public abstract void SetNeedleDownHeight(int regularHeight_BuiltIn, int irregularHeight_BuiltIn, int regularHeight_3X8_External, int regularHeight_4X6_External);
 
-        protected Rack.Rack WashStationRack = new Rack_WashStation_1_By_1();   // Default Wash Station Type
+        protected Rack WashStationRack = new Rack_WashStation_1_By_1();   // Default Wash Station Type
         protected List<AutoSamplerRackType> StandardsRackTypeSettings = new List<AutoSamplerRackType>();
-        protected List<Rack.Rack> StandardRacks = new List<Rack.Rack>();
+        protected List<Rack> StandardRacks = new List<Rack>();
         protected List<AutoSamplerRackType> SampleRackTypeSettings = new List<AutoSamplerRackType>();
-        protected List<Rack.Rack> SampleRacks = new List<Rack.Rack>();
+        protected List<Rack> SampleRacks = new List<Rack>();
 
         private AutoSampler()
         {
@@ -361,7 +361,7 @@ namespace WelmeTia.Devices.AS
         {
             return this.SetRackSettings(ref this.StandardsRackTypeSettings, ref this.StandardRacks, rackSettings);
         }
-        protected bool SetStandardRacks(IList<Rack.Rack> stdRacks)
+        protected bool SetStandardRacks(IList<Rack> stdRacks)
         {
             bool ret = false;
             // A null or empty list leaves the existing racks untouched and returns false.
@@ -377,7 +377,7 @@ namespace WelmeTia.Devices.AS
         {
             return this.SetRackSettings(ref this.SampleRackTypeSettings, ref this.SampleRacks, rackSettings);
         }
-        protected bool SetSampleRacks(IList<Rack.Rack> smpRacks)
+        protected bool SetSampleRacks(IList<Rack> smpRacks)
         {
             bool ret = false;
             if (smpRacks != null && smpRacks.Count > 0)
@@ -424,7 +424,7 @@ namespace WelmeTia.Devices.AS
         /// Both target lists are cleared before validation, so a rejected input still wipes the
         /// previous racks.
         /// </summary>
-        protected bool SetRackSettings(ref List<AutoSamplerRackType> targetSettings, ref List<Rack.Rack> targetPacks, IList<AutoSamplerRackType> rackSettings)
+        protected bool SetRackSettings(ref List<AutoSamplerRackType> targetSettings, ref List<Rack> targetPacks, IList<AutoSamplerRackType> rackSettings)
         {
             if (null != targetSettings)
                 targetSettings.Clear();
@@ -441,7 +441,7 @@ namespace WelmeTia.Devices.AS
             for (int i = 0; i < setupSize; ++i)
             {
                 targetSettings.Add((AutoSamplerRackType)rackSettings[i]);
-                targetPacks.Add(Rack.Rack.Create(rackSettings[i]));
+                targetPacks.Add(Rack.Create(rackSettings[i]));
             }
             return true;
         }

@@ -1,6 +1,6 @@
 using System;
 
-using WelmeTia.Devices.AS.Rack;
+using static WelmeTia.Devices.AS.Rack;
 
 namespace WelmeTia.Devices.AS
 {
@@ -23,23 +23,23 @@ namespace WelmeTia.Devices.AS
     /// Derives from EventArgs directly rather than BaseAutoSamplerEventArgs, so it cannot be passed
     /// to the EventHandler properties typed on the base-derived classes.
     /// </summary>
-    public class AutoSamplerSampleNumberErrorEventArgs : EventArgs
+    public class AutoSamplerSampleNumberErrorEventArgs : System.EventArgs
     {
         public SamplePosition SampleNumber { get; set; }
     }
 
-    public class AutoSamplerRackTypeErrorEventArgs : EventArgs
+    public class AutoSamplerRackTypeErrorEventArgs : System.EventArgs
     {
         public int RackIndex { get; set; }
         public int RackWays { get; set; }
     }
 
-    public class AutoSamplerRackNumberErrorEventArgs : EventArgs
+    public class AutoSamplerRackNumberErrorEventArgs : System.EventArgs
     {
         public int RachNumber { get; set; }
     }
 
-    public class AutoSamplerMatTypeErrorEventArgs : EventArgs
+    public class AutoSamplerMatTypeErrorEventArgs : System.EventArgs
     {
         public Mat.AutoSamplerMatType MatType { get; set; }
     }

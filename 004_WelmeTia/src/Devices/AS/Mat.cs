@@ -1,4 +1,4 @@
-using AutoSampler;
+using static WelmeTia.Devices.AS.AutoSampler;
 
 namespace WelmeTia.Devices.AS
 {

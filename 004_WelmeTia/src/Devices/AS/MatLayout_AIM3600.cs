@@ -1,4 +1,4 @@
-using AutoSampler;
+using static WelmeTia.Devices.AS.AutoSampler;
 using System.Drawing;
 
 namespace WelmeTia.Devices.AS

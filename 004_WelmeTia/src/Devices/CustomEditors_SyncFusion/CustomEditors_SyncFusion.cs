@@ -4,17 +4,13 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using static WelmeTia.Devices.Types;
-using AsyncAwaitBestPractices;
-using WelmeTia.Communication;
 using Syncfusion.Windows.PropertyGrid;
-using WelmeTia.SensorMonitor;
 using WelmeTia.Data;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Utilities;
-using Syncfusion.Licensing.DotNETFiles;
 using System.Windows.Controls;
 using WelmeTia.Data.DataProcess;
-using static WelmeTia.Devices.EuroVector.EuroVectorReader;
+using Peak = WelmeTia.Data.DataProcess.Peak;
 
 namespace WelmeTia.Devices.CustomEditors_SyncFusion
 {
@@ -40,7 +36,7 @@ namespace WelmeTia.Devices.CustomEditors_SyncFusion
                 // The enum value comes from matching the display text back to a CalibrationType;
                 // the cast assumes enum values run 0..n-1 in declaration order, so the value
                 // doubles as the combo box index.
-                int index = (int)FindCalibrationTypeByFriendlyName(FindThis_Type, propertyValue.ToString());
+                int index = (int)Types.FindCalibrationTypeByFriendlyName(FindThis_Type, propertyValue.ToString());
 
                 //binding
                 Binding bind = new Binding("Value")
@@ -72,7 +68,7 @@ namespace WelmeTia.Devices.CustomEditors_SyncFusion
                 // serve as the index.
                 foreach (var currentcalibrationType in Enum.GetValues<CalibrationType>())
                 {
-                    comboBox.Items.Add(GetFriendlyName_CalibrationType(currentcalibrationType));
+                    comboBox.Items.Add(Types.GetFriendlyName_CalibrationType(currentcalibrationType));
                 }
             }
 

@@ -1,4 +1,4 @@
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.DataFrame;
 

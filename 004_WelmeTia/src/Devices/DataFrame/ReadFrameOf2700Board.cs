@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 using System.Threading;
 
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace WelmeTia.Devices.DataFrame;

@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using System.IO.Ports;
 using System.Text;
 using WelmeTia.Devices.CustomEditors_SyncFusion;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.DataFrame
 {

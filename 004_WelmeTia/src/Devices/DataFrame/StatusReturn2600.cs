@@ -4,7 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.IO.Ports;
 using System.Linq;
 
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.DataFrame
 {

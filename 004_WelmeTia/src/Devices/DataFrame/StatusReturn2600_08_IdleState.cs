@@ -1,4 +1,3 @@
-using WelmeTia.Devices.Services;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
@@ -265,7 +264,7 @@ namespace WelmeTia.Devices.DataFrame
         /// </summary>
         public override string[] GetParameterValues()
         {
-            if (this.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600)
+            if (this.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600Legacy)
             {
                 return new List<string>()
                 {

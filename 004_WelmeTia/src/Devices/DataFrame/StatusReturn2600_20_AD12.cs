@@ -474,7 +474,7 @@ public class StatusReturn2600_20_AD12 : StatusReturn
 
         // Both the device type and the field count must agree. A 2600 reply with 11 fields, or a
         // 2600HMI reply with 8, falls to the final else and returns true with no value set.
-        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600 && ResponseParameters.Length == ResultLengthForLegacy2600)
+        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600Legacy && ResponseParameters.Length == ResultLengthForLegacy2600)
         {
             double v;
             // A field that fails to parse leaves that property at its previous value, so one bad
@@ -872,7 +872,7 @@ public class StatusReturn2600_20_AD12 : StatusReturn
         var sb = new StringBuilder();
 
         // Only the two known device types produce text. Any other type gives an empty string.
-        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600)
+        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600Legacy)
         {
             sb.Append($"        {MFC_ParameterName_2600Legacy}: {MFC_Speed_FlowString}");
             sb.Append($"        {LampTemperature_ParameterName_2600Legacy}: {Lamp_Temperature_CelsiusString}");
@@ -989,7 +989,7 @@ public class StatusReturn2600_20_AD12 : StatusReturn
 
         var sb = new StringBuilder();
 
-        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600) // Syrelor 2600
+        if (DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600Legacy) // Syrelor 2600
         {
             sb.Append($"        {MFC_ParameterName_2600Legacy}: {MFC_Speed_FlowString}");
             sb.Append($"        {PumpSpeed_ParameterName_2600Legacy}: {Pump_Speed_RpmString}");

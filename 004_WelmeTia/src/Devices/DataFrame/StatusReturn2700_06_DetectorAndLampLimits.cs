@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.IO.Ports;
 using WelmeTia.IO.Ports;
-using WelmeTia.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace WelmeTia.Devices.DataFrame

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using WelmeTia.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace WelmeTia.Devices.DataFrame

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
-using static WelmeTia.Devices.DataFrame.DataFrameBase;
+using static WelmeTia.Devices.DataFrame.BaseDataFrame;
 using static WelmeTia.Devices.Types;
 using static WelmeTia.Devices.DataFrame.StatusReturn2700_09_PressureSensorParameters;
 
-using static WelmeTia.Utilities.GeneralTools;
+using static WelmeTia.Utilities.StringTools;
 using static WelmeTia.Devices.DataFrame.StatusReturn;
 using static WelmeTia.Utilities.StringTools;
 
@@ -184,17 +184,17 @@ namespace WelmeTia.Devices.DataFrame
                     double doubleValue;
                     // The culture-tolerant parse lets the device's number text be read whatever
                     // decimal separator the local settings use.
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[0], out doubleValue)) { PressureSensor_01_Offset_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { PressureSensor_01_Gain_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[2], out doubleValue)) { PressureSensor_02_Offset_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[3], out doubleValue)) { PressureSensor_02_Gain_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[4], out doubleValue)) { PressureSensor_03_Offset_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[5], out doubleValue)) { PressureSensor_03_Gain_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[0], out doubleValue)) { PressureSensor_01_Offset_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { PressureSensor_01_Gain_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[2], out doubleValue)) { PressureSensor_02_Offset_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[3], out doubleValue)) { PressureSensor_02_Gain_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[4], out doubleValue)) { PressureSensor_03_Offset_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[5], out doubleValue)) { PressureSensor_03_Gain_DeviceActual = doubleValue; }
                     // Position 6 belongs to sensor 3 and position 8 to sensor 1, mirroring the
                     // reversed order in GetParameterValues.
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[6], out doubleValue)) { PressureSensor_03_SetPoint_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[7], out doubleValue)) { PressureSensor_02_SetPoint_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[8], out doubleValue)) { PressureSensor_01_SetPoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[6], out doubleValue)) { PressureSensor_03_SetPoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[7], out doubleValue)) { PressureSensor_02_SetPoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[8], out doubleValue)) { PressureSensor_01_SetPoint_DeviceActual = doubleValue; }
                     int intValue;
                     // Values read from the device are stored without the 1..11 clamp; the clamp
                     // applies only when the user edits the field.

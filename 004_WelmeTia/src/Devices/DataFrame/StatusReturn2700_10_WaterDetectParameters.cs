@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
-using static WelmeTia.Devices.DataFrame.DataFrameBase;
+using static WelmeTia.Devices.DataFrame.BaseDataFrame;
 using static WelmeTia.Devices.Types;
 using static WelmeTia.Devices.DataFrame.StatusReturn2700_10_WaterDetectParameters;
 
-using static WelmeTia.Utilities.GeneralTools;
+using static WelmeTia.Utilities.StringTools;
 using static WelmeTia.Devices.DataFrame.StatusReturn;
 using static WelmeTia.Utilities.StringTools;
 
@@ -92,7 +92,7 @@ namespace WelmeTia.Devices.DataFrame
                     // still updated.
                     if (Int32.TryParse(ResponseParameters[0], out intValue)) { WaterDetectMeasureInterval_DeviceActual = intValue; }
                     double doubleValue;
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { WaterDetectThreshhold_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { WaterDetectThreshhold_DeviceActual = doubleValue; }
                     if (Int32.TryParse(ResponseParameters[2], out intValue)) { WaterDetectMax_DeviceActual = intValue; }
                     if (Int32.TryParse(ResponseParameters[3], out intValue)) { WaterDetectWarmUpDelay_DeviceActual = intValue; }
                     return true;

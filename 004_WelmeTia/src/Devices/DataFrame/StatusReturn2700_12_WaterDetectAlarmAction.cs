@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
-using static WelmeTia.Devices.DataFrame.DataFrameBase;
+using static WelmeTia.Devices.DataFrame.BaseDataFrame;
 using static WelmeTia.Devices.Types;
 using static WelmeTia.Devices.DataFrame.StatusReturn2700_12_WaterDetectAlarmAction;
 
-using static WelmeTia.Utilities.GeneralTools;
+using static WelmeTia.Utilities.StringTools;
 using static WelmeTia.Devices.DataFrame.StatusReturn;
 using static WelmeTia.Utilities.StringTools;
 
@@ -135,10 +135,10 @@ namespace WelmeTia.Devices.DataFrame
                 {
                     double doubleValue;
                     // A set point whose text does not parse keeps its earlier value.
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[0], out doubleValue)) { TrapHeaterSetpoint_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { GCOvenHeaterSetpoint_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[2], out doubleValue)) { PyroHeaterSetpoint_DeviceActual = doubleValue; }
-                    if (TryParseDoubleWithOrWithoutCulture(ResponseParameters[3], out doubleValue)) { HotPlateHeaterSetpoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[0], out doubleValue)) { TrapHeaterSetpoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[1], out doubleValue)) { GCOvenHeaterSetpoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[2], out doubleValue)) { PyroHeaterSetpoint_DeviceActual = doubleValue; }
+                    if (Utilities.StringTools.TryParseDoubleWithOrWithoutCulture(ResponseParameters[3], out doubleValue)) { HotPlateHeaterSetpoint_DeviceActual = doubleValue; }
                     // Surrounding spaces are trimmed and only the exact text "1" means on; any
                     // other value, including "2" or "on", is read as off.
                     Vavle_01_IdleState = ResponseParameters[4].Trim().Equals("1");

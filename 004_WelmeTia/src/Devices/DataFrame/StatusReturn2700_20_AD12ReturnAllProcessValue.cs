@@ -1,6 +1,6 @@
 using LiteDB;
 using System.Text;
-using WelmeTia.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace WelmeTia.Devices.DataFrame

@@ -179,14 +179,14 @@ namespace WelmeTia.Devices.DataFrame
             {
                 // The older dual ADS1232 board uses a different count scale from every other board
                 // type, so each direction has to use the matching pair of conversions.
-                if (BoardADCType == Devices.Types.BoardADCType.ADS1232_ADS1232)
+                if (BoardADCType == Devices.Types.BoardADCType.Old)
                     return ReadFrameOf2700Board.LampTemperatureIntToDouble_Old(SetLampTemperatureUInteger);
                 else
                     return ReadFrameOf2700Board.LampTemperatureIntToDouble_UDM(SetLampTemperatureUInteger);
             }
             set
             {
-                if (BoardADCType == Devices.Types.BoardADCType.ADS1232_ADS1232)
+                if (BoardADCType == Devices.Types.BoardADCType.Old)
                     SetLampTemperatureUInteger = ReadFrameOf2700Board.LampTemperatureDoubleToInt_old(value);
                 else
                     SetLampTemperatureUInteger = ReadFrameOf2700Board.LampTemperatureDoubleToInt_UDM(value);

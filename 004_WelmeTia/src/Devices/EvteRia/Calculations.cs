@@ -4,7 +4,7 @@ using System.Linq;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using WelmeTia.Utilities;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia
 {
@@ -24,7 +24,7 @@ namespace WelmeTia.Devices.EvteRia
 
         public static double Default_SampleVolumeInMLFor_Aqueous_2600Sample => 25;
         public static double Default_SampleVolumeInMLFor_Aqueous_2700Sample => 30;
-        public static double DefaultSampleVolumeInMLFor_Aqueous(MethodType methodType) => Is2600Method(methodType) ? Default_SampleVolumeInMLFor_Aqueous_2600Sample : Default_SampleVolumeInMLFor_Aqueous_2700Sample;
+        public static double DefaultSampleVolumeInMLFor_Aqueous(MethodType methodType) => Types.Is2600Method(methodType) ? Default_SampleVolumeInMLFor_Aqueous_2600Sample : Default_SampleVolumeInMLFor_Aqueous_2700Sample;
         public static double DefaultSourceTemperature => 20;
         public static double DefaultSyringeTemperature => 20;
 
@@ -53,13 +53,13 @@ namespace WelmeTia.Devices.EvteRia
             var converted = false;
             convertedLabeledValue = rawLabeledValue;
 
-            if (IsAqueousMethod(methodType))
+            if (Types.IsAqueousMethod(methodType))
             {
-                if (IsAqueousUnit(sourceSampleUnit))
+                if (Types.IsAqueousUnit(sourceSampleUnit))
                 {
-                    if(IsWeightUnit(sourceSampleUnit))//To nanogram
+                    if(Types.IsWeightUnit(sourceSampleUnit))//To nanogram
                     {
-                        if (TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
+                        if (Types.TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
                         {
                             // A mass in the labelled unit is scaled to nanograms and then divided
                             // by the analysis volume, e.g. 2 ng in 25 mL gives 80 ng/L.
@@ -67,17 +67,17 @@ namespace WelmeTia.Devices.EvteRia
                             converted = true;
                         }
                     }
-                    else if (IsLiquidConcentrationUnit(sourceSampleUnit))//To ng/L
+                    else if (Types.IsLiquidConcentrationUnit(sourceSampleUnit))//To ng/L
                     {
-                        if (TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
+                        if (Types.TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
                         {
                             convertedLabeledValue = rawLabeledValue * convertingCoef;
                             converted = true;
                         }
                     }
-                    else if (IsSolidConcentrationUnit(sourceSampleUnit))//To ng/L
+                    else if (Types.IsSolidConcentrationUnit(sourceSampleUnit))//To ng/L
                     {
-                        if (TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
+                        if (Types.TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
                         {
                             // Solid concentration times sample mass over the digest volume in
                             // litres gives nanograms per litre of digest; times the analysis
@@ -93,11 +93,11 @@ namespace WelmeTia.Devices.EvteRia
                 return converted;
             }
 
-            if(IsGaseousMethod(methodType))
+            if(Types.IsGaseousMethod(methodType))
             {
-                if (IsVolumeUnit(sourceSampleUnit))
+                if (Types.IsVolumeUnit(sourceSampleUnit))
                 {
-                    if (TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
+                    if (Types.TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
                     {
                         // Microlitres of saturated vapour become a mass at the source temperature,
                         // which is then divided by the sample volume in litres.
@@ -105,9 +105,9 @@ namespace WelmeTia.Devices.EvteRia
                         converted = true;
                     }
                 }
-                else if(IsWeightUnit(sourceSampleUnit))
+                else if(Types.IsWeightUnit(sourceSampleUnit))
                 {
-                    if (TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
+                    if (Types.TryGetConvertingCoefficient(sourceSampleUnit, out var convertingCoef))
                     {
                         convertedLabeledValue = MassToCorrectedMass_Gaseous(rawLabeledValue * convertingCoef, sourceTemp_Gaseous, syringeTemp_Gaseous) / sampleVolumeInLiter_Gaseous;
                         converted = true;
@@ -217,7 +217,7 @@ namespace WelmeTia.Devices.EvteRia
         {
             // The mean and SD of the calibration blank peaks stand in for the blank average and
             // the system blank SD of the overload above.
-            return inputOfStandards.CalcCalibrationResult(addingZeroZeroPoint, calBlankPeaks.CalcMeanValue(), calBlankPeaks.StandardDeviation(), methodType);
+            return inputOfStandards.CalcCalibrationResult(addingZeroZeroPoint, MathTools.CalcMeanValue(calBlankPeaks), MathTools.StandardDeviation(calBlankPeaks), methodType);
         }
 
         #region Calculations
@@ -242,7 +242,7 @@ namespace WelmeTia.Devices.EvteRia
         {
             // Aqueous standards are labelled in a unit 1000 times larger than the final unit, so X
             // is scaled by 0.001 before fitting; gaseous values are used unchanged.
-            var coef = IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
+            var coef = Types.IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
             foreach (var item in inputOfStandards.Points)
             {
                 // Multiplies each point's X in place, so the caller's DataPoints are changed; a
@@ -395,7 +395,7 @@ namespace WelmeTia.Devices.EvteRia
 
         public static List<double> CalcStandard_CalibrationFactor(this DataPoints inputOfStandards, double meanCalibrationBlanks, MethodType methodType)
         {
-            var coef = IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
+            var coef = Types.IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
 
             var calFactors = new List<double>();
             for (int i = 0; i < inputOfStandards.Count; i++)
@@ -410,7 +410,7 @@ namespace WelmeTia.Devices.EvteRia
 
         public static double CalcStandard_SD_CalibrationFactor(this DataPoints inputOfStandards, double meanCalibrationBlanks, MethodType methodType)
         {
-            return inputOfStandards.CalcStandard_CalibrationFactor(meanCalibrationBlanks, methodType).StandardDeviation();
+            return MathTools.StandardDeviation(inputOfStandards.CalcStandard_CalibrationFactor(meanCalibrationBlanks, methodType));
         }
         public static double CalcStandard_SD_CalibrationFactor(double stdDevOfCalibrationFactors, double meanCalibrationBlanks)
         {
@@ -487,7 +487,7 @@ namespace WelmeTia.Devices.EvteRia
 
         private static double CalcIPR_OPR_Recovery(double peakArea, double labeledTrueConcentration, CalibrationResult calibrationResult, CalibrationType calibrationType, MethodType methodType)
         {
-            var coef = IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
+            var coef = Types.IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
             // Scaled before the null check, so the labelled unit matches the final unit; the
             // result is a fraction, e.g. 0.95 means 95 %.
             labeledTrueConcentration *= coef;
@@ -527,11 +527,11 @@ namespace WelmeTia.Devices.EvteRia
             var rPD = Default_Recovery;
             if (regularSample != null && matrixDuplicate != null)
             {
-                if (IsAqueousMethod(methodType))
+                if (Types.IsAqueousMethod(methodType))
                 {
                     rPD = CalcMD_RPD_Aqueous(regularSample.FinalResult_Aqueous, matrixDuplicate.FinalResult_Aqueous);
                 }
-                else if (IsGaseousMethod(methodType))
+                else if (Types.IsGaseousMethod(methodType))
                 {
                     // Gaseous duplicates are compared on gross concentration because the gaseous
                     // path has no separate final result.
@@ -557,13 +557,13 @@ namespace WelmeTia.Devices.EvteRia
             var recovery = Default_Recovery;
             if (regularSample != null && matrixSpike != null)
             {
-                if (IsAqueousMethod(methodType))
+                if (Types.IsAqueousMethod(methodType))
                 {
                     // The labelled spike value is scaled by 0.001 so it is in the same unit as the
                     // final results.
                     recovery = (matrixSpike.FinalResult_Aqueous - regularSample.FinalResult_Aqueous) / (matrixSpike.FinalResultOfLiquidLabeledValueForCalculatingRecovery_ng_per_ml * Coefficient_LabeledUnit_To_FinalUnit_Aqueous);
                 }
-                else if (IsGaseousMethod(methodType))
+                else if (Types.IsGaseousMethod(methodType))
                 {
                     if (matrixDuplicate != null)
                     {
@@ -605,14 +605,14 @@ namespace WelmeTia.Devices.EvteRia
             var recovery = Default_Recovery;
             if (regularSample != null && matrixSpikeDuplicate != null && matrixSpike != null)
             {
-                if (IsAqueousMethod(methodType))
+                if (Types.IsAqueousMethod(methodType))
                 {
                     // The labelled value is taken from matrixSpike, not from the duplicate, so
                     // both recoveries share the same denominator.
                     recovery = (matrixSpikeDuplicate.FinalResult_Aqueous - regularSample.FinalResult_Aqueous) / (matrixSpike.FinalResultOfLiquidLabeledValueForCalculatingRecovery_ng_per_ml * Coefficient_LabeledUnit_To_FinalUnit_Aqueous);
 
                 }
-                else if (IsGaseousMethod(methodType))
+                else if (Types.IsGaseousMethod(methodType))
                 {
                     if (matrixDuplicate != null)
                     {
@@ -629,11 +629,11 @@ namespace WelmeTia.Devices.EvteRia
             var rPD = Default_RPD;
             if (matrixSpike != null && matrixSpikeDuplicate != null)
             {
-                if (IsAqueousMethod(methodType))
+                if (Types.IsAqueousMethod(methodType))
                 {
                     rPD = CalcMSD_RPD_Aqueous(matrixSpike.FinalResult_Aqueous, matrixSpikeDuplicate.FinalResult_Aqueous);
                 }
-                else if (IsGaseousMethod(methodType))
+                else if (Types.IsGaseousMethod(methodType))
                 {
                     if (matrixDuplicate != null && regularSample != null)
                     {

@@ -5,7 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using WelmeTia.Devices.CustomEditors_SyncFusion;
 using WelmeTia.Devices.EvteRia.Repository;
 using static WelmeTia.Devices.EvteRia.CalibrationSettings;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia
 {
@@ -56,10 +56,10 @@ namespace WelmeTia.Devices.EvteRia
 		[BsonIgnore]
 		public string CalibrationTypeEditing
 		{
-			get => GetFriendlyName_CalibrationType(CalibrationType);
+			get => Types.GetFriendlyName_CalibrationType(CalibrationType);
 			// The current type is passed along, most likely so an unknown friendly name can fall
 			// back to it.
-			set => CalibrationType = FindCalibrationTypeByFriendlyName(CalibrationType, value);
+			set => CalibrationType = Types.FindCalibrationTypeByFriendlyName(CalibrationType, value);
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace WelmeTia.Devices.EvteRia
 			// 2600 methods get the 2600 sample volume and every other type gets the 2700 volume.
 			CalibrationSettings calibrationSettings = new()
 			{
-				DefaultAutoFillVolume_Aqueous = Is2600Method(methodType) ? Calculations.Default_SampleVolumeInMLFor_Aqueous_2600Sample : Calculations.Default_SampleVolumeInMLFor_Aqueous_2700Sample,
+				DefaultAutoFillVolume_Aqueous = Types.Is2600Method(methodType) ? Calculations.Default_SampleVolumeInMLFor_Aqueous_2600Sample : Calculations.Default_SampleVolumeInMLFor_Aqueous_2700Sample,
 				CalibrationType = methodType switch
 				{
 					// AFS methods
@@ -155,7 +155,7 @@ namespace WelmeTia.Devices.EvteRia
 				}
 			};
 			// PRIMARY SPECIE PEAK INDEX
-			calibrationSettings.PeakIndexOfPrimarySpecie = GetDefaultPrimarySpeciesPeakIndex(methodType);
+			calibrationSettings.PeakIndexOfPrimarySpecie = Types.GetDefaultPrimarySpeciesPeakIndex(methodType);
 			// Setting the peak index after construction routes it through the clamping setter, so
 			// a negative default becomes 0.
 			return calibrationSettings;

@@ -6,7 +6,7 @@ using System.Resources;
 using System.Threading.Tasks;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Properties;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia
 {
@@ -49,7 +49,7 @@ namespace WelmeTia.Devices.EvteRia
 		{
 			// Any name that is not a built-in file for this method type is treated as custom and
 			// read from the database, even if it does not exist there.
-			if (!IsOriginal_EFT_ETFX_File(methodType, filename))
+			if (!Types.IsOriginal_EFT_ETFX_File(methodType, filename))
 			{
 				// The error text is thrown away, so a failed lookup shows up only as an empty
 				// string or the default regular sample text.
@@ -121,7 +121,7 @@ namespace WelmeTia.Devices.EvteRia
 			List<string> list = [];
 
 			// LIST OF RESOURCE
-			IList<string> originalETF_ETFXFilenames = GetOriginal_ETF_ETFX_FileList(methodType);
+			IList<string> originalETF_ETFXFilenames = Types.GetOriginal_ETF_ETFX_FileList(methodType);
 
 			// ADD RESOURCE
 			if (originalETF_ETFXFilenames is not null)
@@ -234,7 +234,7 @@ namespace WelmeTia.Devices.EvteRia
 		/// <returns></returns>
 		public string GetDefaultTextOfFlush_ETF_ETFX(MethodType methodType)
 		{
-			return GetOriginalTextOf_ETF_ETFX(methodType, GetDefault_Flush_Filename(methodType));
+			return GetOriginalTextOf_ETF_ETFX(methodType, Types.GetDefault_Flush_Filename(methodType));
 		}
 
 		/// <summary>
@@ -245,7 +245,7 @@ namespace WelmeTia.Devices.EvteRia
 		/// <returns></returns>
 		public string GetDefaultTextOfSample_ETF_ETFX(MethodType methodType, SampleTypeOf26002700 sampleType)
 		{
-			return GetOriginalTextOf_ETF_ETFX(methodType, GetDefault_ETF_ETFX_FileName_ForSampleRow(methodType, sampleType));
+			return GetOriginalTextOf_ETF_ETFX(methodType, Types.GetDefault_ETF_ETFX_FileName_ForSampleRow(methodType, sampleType));
 		}
 
 		/// <summary>
@@ -269,7 +269,7 @@ namespace WelmeTia.Devices.EvteRia
 		{
 			// The key is the method name, a backslash and the trimmed filename with no extension,
 			// for example a file named Flush under its method name.
-			return GetMethodName(methodType) + "\\" + filename.Trim();
+			return Types.GetMethodName(methodType) + "\\" + filename.Trim();
 		}
 
 		/// <summary>

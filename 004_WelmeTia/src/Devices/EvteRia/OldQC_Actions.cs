@@ -1,15 +1,6 @@
 using System.Text;
-using ExtendedXmlSerializer.ExtensionModel.Xml;
-using WelmeTia.Classes.EvteRia;
 using WelmeTia.Properties;
-using WelmeTia.Syncfusion;
 using System.Xml.Serialization;
-using LINQtoCSV;
-using NuGet.Packaging;
-using NuGet.Protocol;
-using Syncfusion.CalcEngine;
-using WelmeTia.CustomAttributes;
-using WelmeTia.UI.Windows.EvteRia;
 
 namespace WelmeTia.Devices.EvteRia;
 

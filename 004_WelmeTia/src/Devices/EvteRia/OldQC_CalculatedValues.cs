@@ -1,9 +1,5 @@
 using System.Reflection.PortableExecutable;
-using ExtendedXmlSerializer.ExtensionModel.Xml;
-using WelmeTia.Classes.EvteRia;
 using WelmeTia.Properties;
-using WelmeTia.Syncfusion;
-using WelmeTia.UI.Windows.EvteRia;
 
 namespace WelmeTia.Devices.EvteRia;
 

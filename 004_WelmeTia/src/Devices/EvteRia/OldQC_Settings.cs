@@ -6,7 +6,6 @@ using LiteDB;
 using WelmeTia.Data.DataProcess;
 
 
-using WelmeTia.Operation;
 
 namespace WelmeTia.Devices.EvteRia;
 

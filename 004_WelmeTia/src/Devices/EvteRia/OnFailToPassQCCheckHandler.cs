@@ -4,7 +4,7 @@ namespace WelmeTia.Devices.EvteRia;
 /// Carries no data; only the raising of the event signals that a worksheet item failed its QC
 /// check.
 /// </summary>
-public class OnFailedToPassQCCheckEventArgs_SyrelorWorksheetItem : EventArgs
+public class OnFailedToPassQCCheckEventArgs_SyrelorWorksheetItem : System.EventArgs
 {
     public OnFailedToPassQCCheckEventArgs_SyrelorWorksheetItem()
     {
@@ -14,7 +14,7 @@ public class OnFailedToPassQCCheckEventArgs_SyrelorWorksheetItem : EventArgs
 /// <summary>
 /// Carries no data; it only signals that a worksheet item started running.
 /// </summary>
-public class OnStartedRunningEventArgs_SyrelorWorksheetItem : EventArgs
+public class OnStartedRunningEventArgs_SyrelorWorksheetItem : System.EventArgs
 {
     public OnStartedRunningEventArgs_SyrelorWorksheetItem()
     {
@@ -25,7 +25,7 @@ public class OnStartedRunningEventArgs_SyrelorWorksheetItem : EventArgs
 /// <summary>
 /// Carries no data; it only signals that a worksheet item stopped running.
 /// </summary>
-public class OnStoppedRunningEventArgs_SyrelorWorksheetItem : EventArgs
+public class OnStoppedRunningEventArgs_SyrelorWorksheetItem : System.EventArgs
 {
     public OnStoppedRunningEventArgs_SyrelorWorksheetItem()
     {

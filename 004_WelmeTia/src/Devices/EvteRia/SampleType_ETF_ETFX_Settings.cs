@@ -1,16 +1,8 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using ExtendedXmlSerializer;
 using LiteDB;
 using Syncfusion.Windows.Tools.Controls;
-using WelmeTia.Classes;
-using WelmeTia.Classes.EvteRia;
-using WelmeTia.Classes.EvteRia.Devices;
-using WelmeTia.Classes.EvteRia.Devices.Queues;
-using WelmeTia.Classes.EvteRia.ET_Devices.Queues;
 using WelmeTia.Properties;
-using WelmeTia.UI.Windows.EvteRia;
-using WelmeTia.Windows.EvteRia;
 
 namespace WelmeTia.Devices.EvteRia;
 

@@ -1,12 +1,7 @@
 using System.ComponentModel;
 using System.IO;
-using ExtendedXmlSerializer.ExtensionModel.Xml;
 using Syncfusion.Windows.Tools;
-using WelmeTia.Classes;
-using WelmeTia.Classes.EvteRia;
 using WelmeTia.Properties;
-using WelmeTia.Syncfusion;
-using WelmeTia.UI.Windows.EvteRia;
 using WelmeTia.Utilities;
 
 namespace WelmeTia.Devices.EvteRia;

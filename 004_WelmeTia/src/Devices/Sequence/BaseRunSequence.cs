@@ -1,5 +1,5 @@
 using System.Collections;
-using WelmeTia.Utilities.Json;
+using System.Text.Json.Serialization;
 
 namespace WelmeTia.Devices.Sequence
 {
@@ -39,9 +39,9 @@ namespace WelmeTia.Devices.Sequence
                     {
                         // An auto-run command on any of these instruments ends the scan: its start
                         // time is returned and later commands are ignored.
-                        if (item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600 && item.SequenceCommandType == Types.SequenceCommandType.GC_AutoRun ||
-                            item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600HMI && item.SequenceCommandType == Types.SequenceCommandType.GC_AutoRun ||
-                            item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2700Legacy && item.SequenceCommandType == Types.SequenceCommandType.GC_AutoRun)
+                        if (item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600Legacy && item.SequenceCommandType == (int)Types.Sequence2600CommandType.Done ||
+                            item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600HMI && item.SequenceCommandType == (int)Types.Sequence2600CommandType.Done ||
+                            item.DeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2700Legacy && item.SequenceCommandType == (int)Types.Sequence2700CommandType.Done)
                         {
                             // Only commands before the auto-run affect the result; an earlier
                             // command with a larger end time is dropped once an auto-run is found.

@@ -54,7 +54,7 @@ namespace WelmeTia.Devices.Sequence
                 // ones, is read with the 2700 set.
                 switch (DeviceTypeIdentity)
                 {
-                    case DeviceTypeIdentity.None:
+                    case DeviceTypeIdentity.Instrument2600Legacy:
                     case DeviceTypeIdentity.Instrument2600HMI:
                         return Types.IsAutoSamplerCommand((Sequence2600CommandType)SequenceCommandType);
 
@@ -146,7 +146,7 @@ namespace WelmeTia.Devices.Sequence
             {
                 // A 2600HMI buzzer step is raised to MinBuzzerCommandDuration (2 s) before
                 // rounding; every other step only gets the general minimum below.
-                if (DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI && SequenceCommandType == (int)Sequence2600CommandType.Buzzer && value < MinBuzzerCommandDuration)
+                if (DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI && SequenceCommandType == (int)Sequence2600CommandType.Buzz && value < MinBuzzerCommandDuration)
                 {
                     value = MinBuzzerCommandDuration;
                 }
@@ -263,13 +263,13 @@ namespace WelmeTia.Devices.Sequence
             bool result = false;
             switch (DeviceTypeIdentity)
             {
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
-                    result = ((int)Sequence2600CommandType.UserMsg == commandType);
+                    result = ((int)Sequence2600CommandType.ScreenStringOut == commandType);
                     break;
 
                 case DeviceTypeIdentity.Instrument2700Legacy:
-                    result = ((int)Sequence2700CommandType.UserMsg == commandType);
+                    result = ((int)Sequence2700CommandType.ScreenStringOut == commandType);
                     break;
 
                 default:
@@ -328,9 +328,9 @@ namespace WelmeTia.Devices.Sequence
             {
                 return 1;
             }
-            bool specCaseControl1 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.None) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.MethodBegin);
-            bool specCaseControl2 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.MethodBegin);
-            bool specCaseControl3 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) && (cmd.SequenceCommandType == (int)Sequence2700CommandType.MethodBegin);
+            bool specCaseControl1 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
+            bool specCaseControl2 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
+            bool specCaseControl3 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) && (cmd.SequenceCommandType == (int)Sequence2700CommandType.Done);
             if (specCaseControl1 || specCaseControl2 || specCaseControl3)
             {
                 return -1;
@@ -435,8 +435,8 @@ namespace WelmeTia.Devices.Sequence
         {
             // A default step gets an auxiliary-open command chosen by device family; None uses the
             // 2600 set.
-            int typeId = ((deviceTypeIdentity == DeviceTypeIdentity.None) || (deviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)) ?
-                (int)Sequence2600CommandType.OpenAux2 : (int)Sequence2700CommandType.OpenAux3;
+            int typeId = ((deviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) || (deviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)) ?
+                (int)Sequence2600CommandType.InsertCommand : (int)Sequence2700CommandType.InsertCommand;
 
             return new Command()
             {
@@ -448,8 +448,8 @@ namespace WelmeTia.Devices.Sequence
         public static Command CreateAD12Command(DeviceTypeIdentity deviceTypeIdentity, string commandETFValue, string commandNote, double commandStartTime, double commandEndTime)
         {
             // The command type is picked by device family, None again counting as the 2600 set.
-            int typeId = ((deviceTypeIdentity == DeviceTypeIdentity.None) || (deviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)) ?
-                            (int)Sequence2600CommandType.SetCooling : (int)Sequence2700CommandType.EchoOn;
+            int typeId = ((deviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) || (deviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)) ?
+                            (int)Sequence2600CommandType.AD12_ProcessValueScan : (int)Sequence2700CommandType.AD12_ProcessValueScan;
             return Create(deviceTypeIdentity, typeId, commandETFValue, commandNote, commandStartTime, commandEndTime);
         }
 

@@ -18,7 +18,7 @@ namespace WelmeTia.Devices.Sequence
 
             switch (deviceTypeIdentity)
             {
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     ret = Sequence2600GetCommandNameByCommandType((Sequence2600CommandType)cmdType);
                     if (deviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
@@ -54,7 +54,7 @@ namespace WelmeTia.Devices.Sequence
             int ret = -1;
             switch (deviceTypeIdentity)
             {
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     ret = (int)Sequence2600GetCommandTypeByFriendlyName(friendlyName);
                     break;
@@ -75,7 +75,7 @@ namespace WelmeTia.Devices.Sequence
 
             switch (deviceTypeIdentity)
             {
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     // Script names are the enum member names; a number with no member returns its
                     // digits.
@@ -104,7 +104,7 @@ namespace WelmeTia.Devices.Sequence
             scriptName = scriptName.Trim();
             switch (deviceTypeIdentity)
             {
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     {
                         string[] scripts = Enum.GetNames(typeof(Sequence2600CommandType));
@@ -161,7 +161,7 @@ namespace WelmeTia.Devices.Sequence
             // The type number is compared against both command sets without checking the device,
             // so a numeric overlap with either AlphaMoveAdvanced value also adds the move behavior
             // text.
-            if ((cmdType == (int)Sequence2600CommandType.AlphaMoveAdvanced) || (cmdType == (int)Sequence2700CommandType.AlphaMoveAdvanced))
+            if ((cmdType == (int)Sequence2600CommandType.AS_Move) || (cmdType == (int)Sequence2700CommandType.AutoSamplerMove))
             {
                 retDescription = $"{GetCommandName_Command(deviceTypeIdentity, cmdType)} {AutoSampleMoveBehaviorStr(moveBehavior)} {" - ("}";
             }
@@ -178,37 +178,37 @@ namespace WelmeTia.Devices.Sequence
             switch (deviceTypeIdentity)
             {
                 #region For Instrument_2600_Legacy
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     switch (cmdType)
                     {
-                        case (int)Sequence2600CommandType.ClearRed:
-                        case (int)Sequence2600CommandType.SetCooling:
-                        case (int)Sequence2600CommandType.MethodBegin:
+                        case (int)Sequence2600CommandType.Reset:
+                        case (int)Sequence2600CommandType.AD12_ProcessValueScan:
+                        case (int)Sequence2600CommandType.Done:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.Pause:
+                        case (int)Sequence2600CommandType.AD24Start:
                             retDescription += "from " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.FireRed:
-                        case (int)Sequence2600CommandType.GreenSolenoids:
-                        case (int)Sequence2600CommandType.RedSolenoids:
-                        case (int)Sequence2600CommandType.IrFlow:
-                        case (int)Sequence2600CommandType.O2MFCFlow:
-                        case (int)Sequence2600CommandType.O2SensLow:
-                        case (int)Sequence2600CommandType.O2SensMid:
-                        case (int)Sequence2600CommandType.O2SensHigh:
-                        case (int)Sequence2600CommandType.Buzzer:
+                        case (int)Sequence2600CommandType.FanA:
+                        case (int)Sequence2600CommandType.FanB:
+                        case (int)Sequence2600CommandType.V1Vent:
+                        case (int)Sequence2600CommandType.V2LoadA:
+                        case (int)Sequence2600CommandType.V3Gas:
+                        case (int)Sequence2600CommandType.V4WashPmp:
+                        case (int)Sequence2600CommandType.Opt1Aux:
+                        case (int)Sequence2600CommandType.Opt2Beep:
+                        case (int)Sequence2600CommandType.Buzz:
                             // Only the exact string "1" reads as ON; any other value, including
                             // "1.0", shows OFF.
                             friendlyValueOutput = (cmdETFValue == "1") ? "ON" : "OFF";
                             retDescription += (friendlyValueOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.");
                             break;
 
-                        case (int)Sequence2600CommandType.FurnaceTemp:
-                        case (int)Sequence2600CommandType.MFLTemp:
+                        case (int)Sequence2600CommandType.HeaterA:
+                        case (int)Sequence2600CommandType.HeaterB:
                             // Values that round to zero or below are shown unconverted. The device
                             // scale 0..254 maps to 0..100 %, so 127 shows 50.0%.
                             if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
@@ -220,7 +220,7 @@ namespace WelmeTia.Devices.Sequence
                             retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.MflFlow:
+                        case (int)Sequence2600CommandType.MFC:
                             if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
                             {
                                 // Flow is converted only when positive; otherwise the raw value is
@@ -231,7 +231,7 @@ namespace WelmeTia.Devices.Sequence
                             retDescription += "at " + friendlyValueOutput + " " + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.FurnacePower:
+                        case (int)Sequence2600CommandType.Pump:
                             if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
                             {
                                 // The device scale 0..4095 maps to 0..100 %, so 2048 shows 50.0%.
@@ -241,18 +241,18 @@ namespace WelmeTia.Devices.Sequence
                             retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.DelayTime:
+                        case (int)Sequence2600CommandType.AD24Stop:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.AlphaMoveSimple:
-                        case (int)Sequence2600CommandType.AlphaMovePlus:
-                        case (int)Sequence2600CommandType.AlphaMoveMinus:
-                        case (int)Sequence2600CommandType.AlphaMoveAdvanced:
+                        case (int)Sequence2600CommandType.AS_UP:
+                        case (int)Sequence2600CommandType.AS_Reset:
+                        case (int)Sequence2600CommandType.AS_Down:
+                        case (int)Sequence2600CommandType.AS_Move:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2600CommandType.UserMsg:
+                        case (int)Sequence2600CommandType.ScreenStringOut:
                             // This case starts with a space, so the text has a double space after
                             // the opening parenthesis.
                             retDescription += " at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
@@ -268,52 +268,52 @@ namespace WelmeTia.Devices.Sequence
                 case DeviceTypeIdentity.Instrument2700Legacy:
                     switch (cmdType)
                     {
-                        case (int)Sequence2700CommandType.Buzzer:
+                        case (int)Sequence2700CommandType.AD24Start:
                             retDescription += "from " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.UserMsg:
+                        case (int)Sequence2700CommandType.ScreenStringOut:
                             retDescription += " at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.MethodEnd:
+                        case (int)Sequence2700CommandType.SystemReset:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.VidSpeed:
+                        case (int)Sequence2700CommandType.Input4:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.Opt3BaseSpeed:
+                        case (int)Sequence2700CommandType.Input5:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.AlphaMoveSimple:
-                        case (int)Sequence2700CommandType.AlphaMovePlus:
-                        case (int)Sequence2700CommandType.AlphaMoveMinus:
-                        case (int)Sequence2700CommandType.AlphaMoveAdvanced:
+                        case (int)Sequence2700CommandType.AutoSamplerUp:
+                        case (int)Sequence2700CommandType.AutoSamplerDown:
+                        case (int)Sequence2700CommandType.AutoSamplerWashPump:
+                        case (int)Sequence2700CommandType.AutoSamplerMove:
                             retDescription += "at " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.OpenAux1:
+                        case (int)Sequence2700CommandType.AD24Stop:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.Pause:
+                        case (int)Sequence2700CommandType.DDECapture:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.MethodBegin:
-                        case (int)Sequence2700CommandType.EchoOn:
-                        case (int)Sequence2700CommandType.DelayTime:
-                        case (int)Sequence2700CommandType.SetCooling:
+                        case (int)Sequence2700CommandType.Done:
+                        case (int)Sequence2700CommandType.AD12_ProcessValueScan:
+                        case (int)Sequence2700CommandType.ValveStateScan:
+                        case (int)Sequence2700CommandType.StatusBits:
                             retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.Opt1Aux:
-                        case (int)Sequence2700CommandType.Opt2Beep:
-                        case (int)Sequence2700CommandType.DpmHeater:
-                        case (int)Sequence2700CommandType.VidBright:
+                        case (int)Sequence2700CommandType.TrapOvenTemp:
+                        case (int)Sequence2700CommandType.GCOvenTemp:
+                        case (int)Sequence2700CommandType.PyroTemp:
+                        case (int)Sequence2700CommandType.HotPlateHeater:
                             // These values are shown as stored, with one decimal and the unit °C;
                             // no scaling is applied.
                             friendlyValueOutput = tempD.ToString("F1");
@@ -321,23 +321,23 @@ namespace WelmeTia.Devices.Sequence
                             retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
-                        case (int)Sequence2700CommandType.Solenoid1:
-                        case (int)Sequence2700CommandType.Solenoid2:
-                        case (int)Sequence2700CommandType.Solenoid3:
-                        case (int)Sequence2700CommandType.Solenoid4:
-                        case (int)Sequence2700CommandType.Solenoid5:
-                        case (int)Sequence2700CommandType.Solenoid6:
-                        case (int)Sequence2700CommandType.DpmFan:
-                        case (int)Sequence2700CommandType.O2SensLow:
-                        case (int)Sequence2700CommandType.O2SensMid:
-                        case (int)Sequence2700CommandType.O2SensHigh:
-                        case (int)Sequence2700CommandType.Pneu1:
-                        case (int)Sequence2700CommandType.Pneu2:
-                        case (int)Sequence2700CommandType.Pneu3:
-                        case (int)Sequence2700CommandType.Pneu4:
-                        case (int)Sequence2700CommandType.SamplePump:
-                        case (int)Sequence2700CommandType.ZeroAir:
-                        case (int)Sequence2700CommandType.AirHeater:
+                        case (int)Sequence2700CommandType.V01:
+                        case (int)Sequence2700CommandType.V02:
+                        case (int)Sequence2700CommandType.V03:
+                        case (int)Sequence2700CommandType.V04:
+                        case (int)Sequence2700CommandType.V05:
+                        case (int)Sequence2700CommandType.V06:
+                        case (int)Sequence2700CommandType.V07:
+                        case (int)Sequence2700CommandType.V08:
+                        case (int)Sequence2700CommandType.V09:
+                        case (int)Sequence2700CommandType.V10:
+                        case (int)Sequence2700CommandType.V11:
+                        case (int)Sequence2700CommandType.UserOut0:
+                        case (int)Sequence2700CommandType.UserOut1:
+                        case (int)Sequence2700CommandType.UserOut2:
+                        case (int)Sequence2700CommandType.UserOut3:
+                        case (int)Sequence2700CommandType.UserOut4:
+                        case (int)Sequence2700CommandType.UserOut5:
                             friendlyValueOutput = (cmdETFValue == "1") ? "ON" : "OFF"; retDescription += friendlyValueOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
                             break;
 
@@ -380,45 +380,45 @@ namespace WelmeTia.Devices.Sequence
             switch (deviceTypeIdentity)
             {
                 #region For Sequence_2600
-                case DeviceTypeIdentity.None:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                 case DeviceTypeIdentity.Instrument2600HMI:
                     // Negative input is clamped to 0 for every 2600 command before type-specific
                     // limits.
                     if (tempD < 0) { tempD = 0; }
                     switch (commandType)
                     {
-                        case (int)Sequence2600CommandType.FurnaceTemp:
-                        case (int)Sequence2600CommandType.MFLTemp:
+                        case (int)Sequence2600CommandType.HeaterA:
+                        case (int)Sequence2600CommandType.HeaterB:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..254 with half-up rounding, so 50 becomes 127.
                             retVal = (Math.Floor((double)(tempD / 100) * 254 + 0.5)).ToString();
                             break;
 
-                        case (int)Sequence2600CommandType.FurnacePower:
+                        case (int)Sequence2600CommandType.Pump:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..4095, so 50 becomes 2048 (2047.5 rounded up).
                             retVal = (Math.Floor((double)(tempD / 100) * 4095 + 0.5)).ToString();
                             break;
 
-                        case (int)Sequence2600CommandType.MflFlow:
+                        case (int)Sequence2600CommandType.MFC:
                             retVal = DeviceTools.FriendlyValue_To_ETF_MFC_Value(tempD).ToString();
                             break;
 
-                        case (int)Sequence2600CommandType.FireRed:
-                        case (int)Sequence2600CommandType.GreenSolenoids:
-                        case (int)Sequence2600CommandType.RedSolenoids:
-                        case (int)Sequence2600CommandType.IrFlow:
-                        case (int)Sequence2600CommandType.O2MFCFlow:
-                        case (int)Sequence2600CommandType.O2SensHigh:
-                        case (int)Sequence2600CommandType.O2SensMid:
-                        case (int)Sequence2600CommandType.O2SensLow:
-                        case (int)Sequence2600CommandType.Buzzer:
+                        case (int)Sequence2600CommandType.FanA:
+                        case (int)Sequence2600CommandType.FanB:
+                        case (int)Sequence2600CommandType.V1Vent:
+                        case (int)Sequence2600CommandType.V2LoadA:
+                        case (int)Sequence2600CommandType.V3Gas:
+                        case (int)Sequence2600CommandType.Opt2Beep:
+                        case (int)Sequence2600CommandType.Opt1Aux:
+                        case (int)Sequence2600CommandType.V4WashPmp:
+                        case (int)Sequence2600CommandType.Buzz:
                             // "F0" rounds to a whole number, so 0.6 becomes "1" and is then shown
                             // as ON.
                             retVal = tempD.ToString("F0");
                             break;
 
-                        case (int)Sequence2600CommandType.UserMsg:
+                        case (int)Sequence2600CommandType.ScreenStringOut:
                             // User message steps store "-" as their value.
                             retVal = "-";
                             break;
@@ -437,47 +437,47 @@ namespace WelmeTia.Devices.Sequence
                     if (tempD < 0) { tempD = 0; }
                     switch (commandType)
                     {
-                        case (int)Sequence2700CommandType.Opt1Aux:
+                        case (int)Sequence2700CommandType.TrapOvenTemp:
                             if (tempD > 250) { tempD = 250; }
                             retVal = tempD.ToString("F1");
                             break;
 
-                        case (int)Sequence2700CommandType.Opt2Beep:
+                        case (int)Sequence2700CommandType.GCOvenTemp:
                             if (tempD > 300) { tempD = 300; }
                             retVal = tempD.ToString("F1");
                             break;
 
-                        case (int)Sequence2700CommandType.DpmHeater:
+                        case (int)Sequence2700CommandType.PyroTemp:
                             if (tempD > 990) { tempD = 990; }
                             retVal = tempD.ToString("F1");
                             break;
 
-                        case (int)Sequence2700CommandType.VidBright:
+                        case (int)Sequence2700CommandType.HotPlateHeater:
                             if (tempD > 60) { tempD = 60; }
                             retVal = tempD.ToString("F1");
                             break;
 
-                        case (int)Sequence2700CommandType.Solenoid1:
-                        case (int)Sequence2700CommandType.Solenoid2:
-                        case (int)Sequence2700CommandType.Solenoid3:
-                        case (int)Sequence2700CommandType.Solenoid4:
-                        case (int)Sequence2700CommandType.Solenoid5:
-                        case (int)Sequence2700CommandType.Solenoid6:
-                        case (int)Sequence2700CommandType.DpmFan:
-                        case (int)Sequence2700CommandType.O2SensLow:
-                        case (int)Sequence2700CommandType.O2SensMid:
-                        case (int)Sequence2700CommandType.O2SensHigh:
-                        case (int)Sequence2700CommandType.Pneu1:
-                        case (int)Sequence2700CommandType.Pneu2:
-                        case (int)Sequence2700CommandType.Pneu3:
-                        case (int)Sequence2700CommandType.Pneu4:
-                        case (int)Sequence2700CommandType.SamplePump:
-                        case (int)Sequence2700CommandType.ZeroAir:
-                        case (int)Sequence2700CommandType.AirHeater:
+                        case (int)Sequence2700CommandType.V01:
+                        case (int)Sequence2700CommandType.V02:
+                        case (int)Sequence2700CommandType.V03:
+                        case (int)Sequence2700CommandType.V04:
+                        case (int)Sequence2700CommandType.V05:
+                        case (int)Sequence2700CommandType.V06:
+                        case (int)Sequence2700CommandType.V07:
+                        case (int)Sequence2700CommandType.V08:
+                        case (int)Sequence2700CommandType.V09:
+                        case (int)Sequence2700CommandType.V10:
+                        case (int)Sequence2700CommandType.V11:
+                        case (int)Sequence2700CommandType.UserOut0:
+                        case (int)Sequence2700CommandType.UserOut1:
+                        case (int)Sequence2700CommandType.UserOut2:
+                        case (int)Sequence2700CommandType.UserOut3:
+                        case (int)Sequence2700CommandType.UserOut4:
+                        case (int)Sequence2700CommandType.UserOut5:
                             retVal = tempD.ToString("F0");
                             break;
 
-                        case (int)Sequence2700CommandType.UserMsg:
+                        case (int)Sequence2700CommandType.ScreenStringOut:
                             retVal = "-";
                             break;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Timers;
-using Types = WelmeTia.Utilities.Types;
+using Types = WelmeTia.Devices.Types;
 using LiteDB;
 using System.Threading;
 using WelmeTia.Utilities;
@@ -852,7 +852,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                                 // Whether Move goes to the sample vial or to the
                                                 // wash station depends on this command's index in
                                                 // the list.
-                                                targetSamplePosition = Types.GetAutoSampleMoveBehavior(this, cmdZeroBasedIndex) == Types.AutoSampleMoveBehavior.GotoVial ? SequenceSamplePosition : WashStationPosition;
+                                                targetSamplePosition = Types.GetAutoSampleMoveBehavior(this, cmdZeroBasedIndex) == Types.AutoSampleMoveBehavior.ToSample ? SequenceSamplePosition : WashStationPosition;
                                                 // The needle is raised before moving. If the raise
                                                 // fails, no move is sent.
                                                 if (Current26002700Device.SendASUpCommand(out string? responseString)) // first go up
@@ -1023,7 +1023,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                                 AutoSamplerDevice != null)
                                             {
                                                 SamplePosition? targetSamplePosition = null;
-                                                targetSamplePosition = Types.GetAutoSampleMoveBehavior(this, cmdZeroBasedIndex) == Types.AutoSampleMoveBehavior.GotoVial ? SequenceSamplePosition : WashStationPosition;
+                                                targetSamplePosition = Types.GetAutoSampleMoveBehavior(this, cmdZeroBasedIndex) == Types.AutoSampleMoveBehavior.ToSample ? SequenceSamplePosition : WashStationPosition;
                                                 if (Current26002700Device.SendASUpCommand(out string? responseString)) // first go up
                                                 {
                                                     if (Current26002700Device.SendASMoveSampleCommand(targetSamplePosition, out responseString))

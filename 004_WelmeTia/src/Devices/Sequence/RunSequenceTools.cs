@@ -135,7 +135,7 @@ public static class RunSequenceTools
         {
             var SequenceCommandTypeInt = Convert.ToInt32(cmd.SequenceCommandType);
 
-            if (cmd.DeviceTypeIdentity == WelmeTia.Devices.Types.DeviceTypeIdentity.Generic)
+            if (cmd.DeviceTypeIdentity == WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument2600Legacy)
             {
                 if (SequenceCommandTypeInt > 0
                     && SequenceCommandTypeInt < 33)

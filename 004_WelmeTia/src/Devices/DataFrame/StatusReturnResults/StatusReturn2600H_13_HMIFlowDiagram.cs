@@ -1,6 +1,6 @@
 using LiteDB;
 using System.ComponentModel.DataAnnotations;
-using WelmeTia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.DataFrame.StatusReturnResults
 {

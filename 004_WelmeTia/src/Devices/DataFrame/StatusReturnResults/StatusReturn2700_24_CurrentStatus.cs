@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using LiteDB;
-using WelmeTia.Devices.DataFrame.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.DataFrame.StatusReturnResults;
 

@@ -190,7 +190,7 @@ namespace WelmeTia.Devices.EvteRia.QC
                 var actionsFriendlyNames = new List<string>();
                 // Goes through the property setter, which also clears Actions and adds the listed
                 // actions again, so each action comes back with empty AdditionalInformation.
-                foreach (var action in this.Actions.ActionList) { actionsFriendlyNames.Add(WelmeTia.Devices.EvteRia.QC.Types.GetFriendlyName_QC_Action(action.QCActionType)); }
+                foreach (var action in this.Actions.ActionList) { actionsFriendlyNames.Add(WelmeTia.Devices.Types.GetFriendlyName_QC_Action(action.QCActionType)); }
                 var temp = new ObservableCollection<object>();
                 foreach (var item in actionsFriendlyNames)
                 {
@@ -209,7 +209,7 @@ namespace WelmeTia.Devices.EvteRia.QC
                 if (this.selectedActionFriendlyNameList == null)
                 {
                     var actionsFriendlyNames = new List<string>();
-                    foreach (var action in this.Actions.ActionList) { actionsFriendlyNames.Add(WelmeTia.Devices.EvteRia.QC.Types.GetFriendlyName_QC_Action(action.QCActionType)); }
+                    foreach (var action in this.Actions.ActionList) { actionsFriendlyNames.Add(WelmeTia.Devices.Types.GetFriendlyName_QC_Action(action.QCActionType)); }
                     var temp = new ObservableCollection<object>();
                     foreach (var item in actionsFriendlyNames)
                     {
@@ -233,7 +233,7 @@ namespace WelmeTia.Devices.EvteRia.QC
                         // Items that are not strings are skipped without error.
                         if (item is string name)
                         {
-                            var actionType = WelmeTia.Devices.EvteRia.QC.Types.FindQC_Action_TypeByFriendlyName(name);
+                            var actionType = WelmeTia.Devices.Types.FindQC_Action_TypeByFriendlyName(name);
                             this.Actions.AddAction(BaseQcAction.Create(actionType, string.Empty));
                         }
                     }

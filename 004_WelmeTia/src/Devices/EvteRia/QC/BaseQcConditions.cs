@@ -11,14 +11,14 @@ namespace WelmeTia.Devices.EvteRia.QC
     {
         public virtual void AddCondition(
             IQcCondition condition,
-            bool isCloning = true)
+            bool isAdded2FirstPriority = true)
         {
             if (condition == null)
                 return;
 
             // Cloning by default keeps callers from sharing one mutable condition object between
             // several condition sets.
-            if (isCloning)
+            if (isAdded2FirstPriority)
             {
                 Conditions.Add((IQcCondition)condition.Clone());
                 return;
@@ -235,7 +235,7 @@ namespace WelmeTia.Devices.EvteRia.QC
             {
                 conditions.AddCondition(
                     condition,
-                    isCloning: true);
+                    isAdded2FirstPriority: true);
             }
 
             return conditions;

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.DataTypeTemplates;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Utilities.Misc;
 
 namespace WelmeTia.Devices.EvteRia.QC;
 

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Utilities.Misc;
 
 namespace WelmeTia.Devices.EvteRia.QC;
 

@@ -1,7 +1,6 @@
 using LiteDB;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Methods.SamplePatterns;
 
 namespace WelmeTia.Devices.EvteRia.Repository;
 

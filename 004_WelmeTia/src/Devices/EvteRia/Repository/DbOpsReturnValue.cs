@@ -1,5 +1,4 @@
 using WelmeTia.Devices.EvteRia.QC;
-using WelmeTia.Devices.EvteRia.Calibration;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using LiteDB;
 using System.Windows;

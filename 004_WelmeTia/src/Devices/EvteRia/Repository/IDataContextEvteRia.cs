@@ -3,11 +3,6 @@ using System.Runtime.Versioning;
 using WelmeTia.Data.DataOps;
 using WelmeTia.Devices.AS;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Devices.SyrelorDevice;
-using WelmeTia.Logging.Controller;
-using WelmeTia.Logging.Model;
-using WelmeTia.Logging.Repository;
-using WelmeTia.Utilities.Misc;
 
 namespace WelmeTia.Devices.EvteRia.Repository;
 

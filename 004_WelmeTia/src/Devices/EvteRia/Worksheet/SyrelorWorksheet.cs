@@ -1,4 +1,4 @@
-using WelmeTia.ChartsDefinitions.ForInstrumentsTester;
+using static WelmeTia.ChartsDefinitions.ForInstrumentsTester;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Data.DataProcess.Filters;
 using WelmeTia.Data.DataProcess.Peak;
@@ -8,9 +8,8 @@ using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Utilities;
 using System.Collections.ObjectModel;
 using System.Text;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 using static WelmeTia.Devices.EvteRia.Calculations;
-using static WelmeTia.Devices.EvteRia.GaseousColumnPathwayDataProcessing;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -58,7 +57,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         /// <summary>
         /// The default name is a timestamp string taken when the object is constructed.
         /// </summary>
-        public string SyrelorWorksheetName { get; set; } = WelmeTia.Utilities.SystemTools.LogDateTimeDTS(true);
+        public string SyrelorWorksheetName { get; set; } = WelmeTia.Utilities.SystemTools.LogDateTimeDTS(DateTimeOffset.Now, true);
 
         public string Description { get; set; } = string.Empty;
 
@@ -85,7 +84,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             {
                 if (string.IsNullOrWhiteSpace(_MethodName))
                 {
-                    _MethodName = GetMethodName(MethodType);
+                    _MethodName = Types.GetMethodName(MethodType);
                 }
 
                 return _MethodName;
@@ -97,7 +96,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 // default name.
                 if (string.IsNullOrWhiteSpace((string?)value))
                 {
-                    _MethodName = GetMethodName(MethodType);
+                    _MethodName = Types.GetMethodName(MethodType);
                 }
                 else
                 {
@@ -197,7 +196,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         {
             if (this.IsFlushTriggerEnabled &&
                 this.SystemFlushSettings != null &&
-                WelmeTia.Devices.EvteRia.Types.IsAqueousMethod(this.MethodType) &&
+                WelmeTia.Devices.Types.IsAqueousMethod(this.MethodType) &&
                 item.PeakAreaForPrimarySpeciesVolt > (this.SystemFlushSettings.TriggeredThresholdOfPeakArea / 1000d))
             {
                 return true;
@@ -2426,7 +2425,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         {
             // The peak detection routine follows the method family: 2600 methods use the 2600
             // routine, and all others use the 2700 routine.
-            return CalculateFinishedItem(wsItem, Is2600Method ? LegacyInstrumentTypeOf26002700.AD24_2600 : LegacyInstrumentTypeOf26002700.AD24_2700);
+            return CalculateFinishedItem(wsItem, Is2600Method ? LegacyInstrumentTypeOf26002700.Instrument2600 : LegacyInstrumentTypeOf26002700.Instrument2700);
         }
 
         public bool CalculateRunningItem(SyrelorWorksheetItem? wsItem, LegacyInstrumentTypeOf26002700 chosenPeakDetectingMethod)
@@ -2443,7 +2442,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         public bool CalculateRunningItemWithDefaultPeakDetectingMethod(SyrelorWorksheetItem? wsItem)
         {
-            return CalculateRunningItem(wsItem, Is2600Method ? LegacyInstrumentTypeOf26002700.AD24_2600 : LegacyInstrumentTypeOf26002700.AD24_2700);
+            return CalculateRunningItem(wsItem, Is2600Method ? LegacyInstrumentTypeOf26002700.Instrument2600 : LegacyInstrumentTypeOf26002700.Instrument2700);
         }
 
         private bool CalculateAnItem(SyrelorWorksheetItem? wsItem, LegacyInstrumentTypeOf26002700 chosenPeakDetectingMethod)
@@ -2509,7 +2508,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         public bool CalculateAllFinishedItems(bool isChoosing2600PeakDetectMethod)
         {
-            return CalculateAllFinishedItems(isChoosing2600PeakDetectMethod ? LegacyInstrumentTypeOf26002700.AD24_2600 : LegacyInstrumentTypeOf26002700.AD24_2700);
+            return CalculateAllFinishedItems(isChoosing2600PeakDetectMethod ? LegacyInstrumentTypeOf26002700.Instrument2600 : LegacyInstrumentTypeOf26002700.Instrument2700);
         }
 
         public bool CalculateAllFinishedItems(LegacyInstrumentTypeOf26002700 chosenPeakDetectingMethod)
@@ -2532,7 +2531,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         public bool CalculateAllFinishedItemsWithDefaultPeakDetectingMethod()
         {
-            return CalculateAllFinishedItems(Is2600Method ? LegacyInstrumentTypeOf26002700.AD24_2600 : LegacyInstrumentTypeOf26002700.AD24_2700);
+            return CalculateAllFinishedItems(Is2600Method ? LegacyInstrumentTypeOf26002700.Instrument2600 : LegacyInstrumentTypeOf26002700.Instrument2700);
         }
 
         /// <summary>
@@ -2584,7 +2583,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
             // Detection results are written into the processed readings by the detection call. The
             // returned series here is only checked for null.
-            if (chosenPeakDetectingMethod == LegacyInstrumentTypeOf26002700.AD24_2600)
+            if (chosenPeakDetectingMethod == LegacyInstrumentTypeOf26002700.Instrument2600)
             {
                 processedReadings = DetectPeak.Delta(
                     wsItem.ProcessedReadings, 
@@ -2808,7 +2807,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                     }
 
 
-                case SampleTypeOf26002700.Irregular:
+                case SampleTypeOf26002700.IPR:
                     {
                         RetVal = this.MethodType switch
                         {
@@ -2845,7 +2844,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
 
             
-                case SampleTypeOf26002700.RegularSample:
+                case SampleTypeOf26002700.OPR:
                     {
                         RetVal = this.MethodType switch
                         {
@@ -3003,7 +3002,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
 
             
-                case SampleTypeOf26002700.Blank_Spike:
+                case SampleTypeOf26002700.CRM_LCS:
                     {
                         RetVal = this.MethodType switch
                         {
@@ -3038,7 +3037,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                         break;
                     }
 
-                case SampleTypeOf26002700.Unknown:
+                case SampleTypeOf26002700.RegularSample:
                     {
                         RetVal = this.MethodType switch
                         {
@@ -3255,23 +3254,23 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         /// </summary>
         private static List<string> _ColumnListForWorksheetAudit { get; set; } = new List<string>()
         {
-            SampleName,
-            SamplePosition,
-            SampleGroup,
-            SampleType,
-            BrClLevel,
-            Aliquot,
-            AnalysisVolume,
-            ExternalDilutionFactor,
-            DigestVolume,
-            SampleMass,
-            DefaultLabeledValue,
-            LabeledValue,
-            ForceBaseline,
-            ForcedBaselineValue,
-            SourceTemperature,
-            SyringeTemperature,
-            SampleVolume,
+            "SampleName",
+            "SamplePosition",
+            "SampleGroup",
+            "SampleType",
+            "BrClLevel",
+            "Aliquot",
+            "AnalysisVolume",
+            "ExternalDilutionFactor",
+            "DigestVolume",
+            "SampleMass",
+            "DefaultLabeledValue",
+            "LabeledValue",
+            "ForceBaseline",
+            "ForcedBaselineValue",
+            "SourceTemperature",
+            "SyringeTemperature",
+            "SampleVolume",
         };
 
         public ReadOnlyCollection<string> ColumnListForWorksheetAudit => _ColumnListForWorksheetAudit.AsReadOnly();
@@ -4049,7 +4048,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
                             if (isExportingRowHeader)
                             {
-                                var headerRow = GenerateRowFromStringListWithCustomHeight(this.ExportHeaders, 2.0d);
+                                var headerRow = GenerateRowFromStringListWithCustomHeight(this.ExportHeaders, 2.0d, true);
 
                                 if (headerRow is not null)
                                 {

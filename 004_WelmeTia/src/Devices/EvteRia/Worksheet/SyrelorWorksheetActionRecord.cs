@@ -1,5 +1,5 @@
 using static WelmeTia.Utilities.SystemTools;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia.Worksheet
 {

@@ -1026,7 +1026,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             // uses the EPA_1631 default because MethodType is not yet set while fields initialise.
             set => this._analysisVolume_aqueous = value < 0.0d ? Calculations.DefaultSampleVolumeInMLFor_Aqueous(this.MethodType) : value;
         }
-        protected double _analysisVolume_aqueous = Calculations.DefaultSampleVolumeInMLFor_Aqueous(WelmeTia.Devices.EvteRia.Types.MethodType.EPA_1631);
+        protected double _analysisVolume_aqueous = Calculations.DefaultSampleVolumeInMLFor_Aqueous(WelmeTia.Devices.Types.MethodType.EPA_1631);
 
         [BsonIgnore]
         public double Aliquot_Aqueous
@@ -1089,7 +1089,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 bool isSystemBlank_MinimumLevel = this.SampleType != Types.SampleTypeOf26002700.Blank_Calibration;
                 //2024.10.19 Weird Bug that if put all calibrated values into Calculations.CalcRawResult the value will not be correct, so pass the splitted one Peak Area Volt and it is working.
 
-                return Calculations.CalcRawResult_Aqueous(this.PeakAreaForPrimarySpeciesVolt, this.CalibrationType, this.PrimarySpeciesCalibrationResult, isUserBlank: isSystemBlank_MinimumLevel);
+                return Calculations.CalcRawResult_Aqueous(this.PeakAreaForPrimarySpeciesVolt, this.CalibrationType, this.PrimarySpeciesCalibrationResult, subtractMeanSystemBlank: isSystemBlank_MinimumLevel);
             }
         }
 
@@ -1202,7 +1202,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 bool isSystemBlank_MinimumLevel = this.SampleType != Types.SampleTypeOf26002700.Blank_Calibration;
                 //2024.10.19 Weird Bug that if put all calibrated values into Calculations.CalcRawResult the value will not be correct, so pass the splitted one Peak Area Volt and it is working.
 
-                return Calculations.CalcRawResult_Gaseous(this.PeakAreaForPrimarySpeciesVolt, this.CalibrationType, this.PrimarySpeciesCalibrationResult, isUserBlank: isSystemBlank_MinimumLevel);
+                return Calculations.CalcRawResult_Gaseous(this.PeakAreaForPrimarySpeciesVolt, this.CalibrationType, this.PrimarySpeciesCalibrationResult, subtractMeanSystemBlank: isSystemBlank_MinimumLevel);
             }
         }
 

@@ -1,5 +1,4 @@
 using WelmeTia.Data.DataProcess;
-using WelmeTia.Methods.SamplePatterns;
 
 namespace WelmeTia.Devices.EvteRia.Worksheet;
 

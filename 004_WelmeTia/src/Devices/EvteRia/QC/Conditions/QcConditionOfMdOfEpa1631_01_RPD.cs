@@ -1,5 +1,5 @@
 using WelmeTia.Devices.EvteRia.Worksheet;
-using static WelmeTia.Devices.EvteRia.QC.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions;
 

@@ -1,6 +1,6 @@
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using static WelmeTia.Devices.EvteRia.QC.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions;
 

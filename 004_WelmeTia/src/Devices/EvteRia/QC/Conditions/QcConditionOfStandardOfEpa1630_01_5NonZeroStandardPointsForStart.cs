@@ -1,5 +1,4 @@
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Helpers;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions
 {

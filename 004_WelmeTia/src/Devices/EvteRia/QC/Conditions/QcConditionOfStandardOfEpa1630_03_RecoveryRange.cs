@@ -1,6 +1,5 @@
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Helpers;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions
 {

@@ -1,3 +1,4 @@
+using static WelmeTia.Devices.Types;
 using System;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions

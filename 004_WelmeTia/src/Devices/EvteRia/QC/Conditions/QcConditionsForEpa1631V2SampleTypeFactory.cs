@@ -1,3 +1,4 @@
+using static WelmeTia.Devices.Types;
 namespace WelmeTia.Devices.EvteRia.QC.Conditions
 {
     /// <summary>

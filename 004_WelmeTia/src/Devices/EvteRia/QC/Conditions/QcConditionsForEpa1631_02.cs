@@ -237,7 +237,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
             QcConditionType = Types.QC_Condition_Type.TimeSpanRange;
             QcCheckpointTypes = [Types.QC_Checkpoint_Type.CheckWhenFinishedAndCalculatedASampleRow];
             QCTargetSampleTypes = [Types.SampleTypeOf26002700.OPR];
-            Actions = new([new BaseQcAction(Types.QC_Action_Type.Default, Name ?? "")]);
+            Actions = new BaseQcActions([new BaseQcAction(Types.QC_Action_Type.Default, Name ?? "")]);
         }
     }
 

@@ -1,4 +1,4 @@
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions
 {

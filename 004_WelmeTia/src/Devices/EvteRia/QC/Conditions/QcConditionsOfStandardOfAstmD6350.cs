@@ -1,8 +1,6 @@
 using WelmeTia.Data.DataProcess;
-using WelmeTia.Devices.EvteRia.QC.Actions;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Extensions;
-using static WelmeTia.Devices.EvteRia.Types;
+using static WelmeTia.Devices.Types;
 
 namespace WelmeTia.Devices.EvteRia.QC.Conditions
 {
