@@ -2,6 +2,7 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Syncfusion.Windows.Shared;
 
@@ -34,4 +35,104 @@ public class DoubleTextBox : TextBox
 
         ShowValue();
     }
+}
+
+/// <summary>A text box editing a whole number: text typed in becomes Value when focus leaves.</summary>
+public class IntegerTextBox : TextBox
+{
+    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(long?), typeof(IntegerTextBox),
+        new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = e.NewValue?.ToString()));
+
+    public long? Value { get => (long?)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+
+    protected override void OnTextChanged(TextChangedEventArgs e)
+    {
+        base.OnTextChanged(e);
+        if (long.TryParse(Text, NumberStyles.Integer, CultureInfo.CurrentCulture, out var value))
+        {
+            SetCurrentValue(ValueProperty, value);
+        }
+        else if (string.IsNullOrWhiteSpace(Text))
+        {
+            SetCurrentValue(ValueProperty, null);
+        }
+    }
+}
+
+/// <summary>A text box editing a number that the Up and Down keys step by one.</summary>
+public class UpDown : TextBox
+{
+    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(double?), typeof(UpDown),
+        new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = ((double?)e.NewValue)?.ToString(CultureInfo.CurrentCulture)));
+
+    public double? Value { get => (double?)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+
+    protected override void OnTextChanged(TextChangedEventArgs e)
+    {
+        base.OnTextChanged(e);
+        if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out var value))
+        {
+            SetCurrentValue(ValueProperty, value);
+        }
+        else if (string.IsNullOrWhiteSpace(Text))
+        {
+            SetCurrentValue(ValueProperty, null);
+        }
+    }
+
+    protected override void OnPreviewKeyDown(KeyEventArgs e)
+    {
+        if (e.Key is Key.Up or Key.Down)
+        {
+            Value = (Value ?? 0) + (e.Key == Key.Up ? 1 : -1);
+            e.Handled = true;
+        }
+
+        base.OnPreviewKeyDown(e);
+    }
+}
+
+public enum DateTimePattern
+{
+    ShortDate,
+    LongDate
+}
+
+/// <summary>A date picker whose DateTime follows the picked date.</summary>
+public class DateTimeEdit : DatePicker
+{
+    public static readonly DependencyProperty DateTimeProperty = DependencyProperty.Register(nameof(DateTime), typeof(DateTime?), typeof(DateTimeEdit),
+        new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DatePicker)d).SelectedDate = (DateTime?)e.NewValue));
+
+    public DateTime? DateTime { get => (DateTime?)GetValue(DateTimeProperty); set => SetValue(DateTimeProperty, value); }
+
+    public DateTimePattern Pattern
+    {
+        get => SelectedDateFormat == DatePickerFormat.Long ? DateTimePattern.LongDate : DateTimePattern.ShortDate;
+        set => SelectedDateFormat = value == DateTimePattern.LongDate ? DatePickerFormat.Long : DatePickerFormat.Short;
+    }
+
+    protected override void OnSelectedDateChanged(SelectionChangedEventArgs e)
+    {
+        base.OnSelectedDateChanged(e);
+        SetCurrentValue(DateTimeProperty, SelectedDate);
+    }
+}
+
+/// <summary>A command that runs the given action with its parameter.</summary>
+public class DelegateCommand<T> : ICommand
+{
+    private readonly Action<T> execute;
+
+    public DelegateCommand(Action<T> execute) => this.execute = execute;
+
+    public event EventHandler CanExecuteChanged
+    {
+        add => CommandManager.RequerySuggested += value;
+        remove => CommandManager.RequerySuggested -= value;
+    }
+
+    public bool CanExecute(object parameter) => true;
+
+    public void Execute(object parameter) => execute(parameter is T value ? value : default);
 }
