@@ -46,7 +46,7 @@ public class SfDataPager : ContentControl
     {
         var pager = (SfDataPager)d;
         pager.ShowPage();
-        pager.PageIndexChanged?.Invoke(pager, new PageIndexChangedEventArgs((int)e.OldValue, (int)e.NewValue));
+        pager.PageIndexChanged?.Invoke(pager, new PageIndexChangedEventArgs((int)e.NewValue));
     }
 
     private void ShowPage()
@@ -59,12 +59,7 @@ public class SfDataPager : ContentControl
 
 public class PageIndexChangedEventArgs : EventArgs
 {
-    public PageIndexChangedEventArgs(int oldPageIndex, int newPageIndex)
-    {
-        OldPageIndex = oldPageIndex;
-        NewPageIndex = newPageIndex;
-    }
+    public PageIndexChangedEventArgs(int newPageIndex) => NewPageIndex = newPageIndex;
 
-    public int OldPageIndex { get; }
     public int NewPageIndex { get; }
 }

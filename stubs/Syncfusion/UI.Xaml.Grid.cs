@@ -315,6 +315,7 @@ public class GridColumn : DataGridBoundColumn
     public string HeaderText { get => (string)GetValue(HeaderTextProperty); set => SetValue(HeaderTextProperty, value); }
     public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
     public bool IsHidden { get => (bool)GetValue(IsHiddenProperty); set => SetValue(IsHiddenProperty, value); }
+    public BindingBase ValueBinding { get => Binding; set => Binding = value; }
     public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Center;
     public HorizontalAlignment HorizontalHeaderContentAlignment { get; set; } = HorizontalAlignment.Left;
 
