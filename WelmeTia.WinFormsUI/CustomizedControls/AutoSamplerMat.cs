@@ -172,14 +172,14 @@ namespace WelmeTia.WinFormsUI.CustomizedControls
 
         /// <summary>
         /// Lays out one rack as a grid of round positions, numbered row by row from
-        /// firstSampleIndex, centred in the given bounds.
+        /// firstSampleIndex, centred in the given bounds. The positions are kept even while the
+        /// control has no size yet, so they can be picked before it is shown.
         /// </summary>
         private void AddRack(RectangleF bounds, int rows, int columns, int rackIndex, int firstSampleIndex)
         {
             if (rows < 1 || columns < 1) return;
             bounds.Inflate(-3, -3);
-            float cell = Math.Min(bounds.Width / columns, bounds.Height / rows);
-            if (cell <= 0) return;
+            float cell = Math.Max(0, Math.Min(bounds.Width / columns, bounds.Height / rows));
 
             float left = bounds.X + (bounds.Width - cell * columns) / 2;
             float top = bounds.Y + (bounds.Height - cell * rows) / 2;
