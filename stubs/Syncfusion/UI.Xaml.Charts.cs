@@ -8,6 +8,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -15,8 +16,9 @@ namespace Syncfusion.UI.Xaml.Charts;
 
 /// <summary>
 /// Holds its header, axes, series, legend and annotations as logical children, so that bindings set
-/// on them in XAML see the chart's data context.
+/// on them in XAML see the chart's data context. Series written as its content join Series.
 /// </summary>
+[ContentProperty(nameof(Series))]
 public class SfChart : Control, ICloneable
 {
     public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(nameof(Header), typeof(object), typeof(SfChart), new PropertyMetadata(null, OnPartChanged));
