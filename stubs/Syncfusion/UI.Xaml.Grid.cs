@@ -35,6 +35,8 @@ public class SfDataGrid : DataGrid, IDisposable
 
     public static readonly DependencyProperty RecordContextMenuProperty = DependencyProperty.Register(nameof(RecordContextMenu), typeof(ContextMenu), typeof(SfDataGrid), new PropertyMetadata(null));
 
+    public static readonly DependencyProperty HeaderContextMenuProperty = DependencyProperty.Register(nameof(HeaderContextMenu), typeof(ContextMenu), typeof(SfDataGrid), new PropertyMetadata(null));
+
     private bool syncingColumns;
     private CollectionViewAdv view;
 
@@ -72,6 +74,7 @@ public class SfDataGrid : DataGrid, IDisposable
     public bool AllowResizingColumns { get => (bool)GetValue(AllowResizingColumnsProperty); set => SetValue(AllowResizingColumnsProperty, value); }
     public GridLengthUnitType ColumnSizer { get => (GridLengthUnitType)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
     public ContextMenu RecordContextMenu { get => (ContextMenu)GetValue(RecordContextMenuProperty); set => SetValue(RecordContextMenuProperty, value); }
+    public ContextMenu HeaderContextMenu { get => (ContextMenu)GetValue(HeaderContextMenuProperty); set => SetValue(HeaderContextMenuProperty, value); }
 
     public GridSelectionController SelectionController { get; set; }
     public GridColumnSizer GridColumnSizer { get; }
@@ -360,10 +363,11 @@ public class GridNumericColumn : GridColumn
 public class GridTemplateColumn : GridColumn
 {
     public DataTemplate CellTemplate { get; set; }
+    public DataTemplate EditTemplate { get; set; }
 
     protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem) => new ContentPresenter { Content = dataItem, ContentTemplate = CellTemplate };
 
-    protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem) => GenerateElement(cell, dataItem);
+    protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem) => new ContentPresenter { Content = dataItem, ContentTemplate = EditTemplate ?? CellTemplate };
 }
 
 /// <summary>Handles the grid's keys: Delete removes the selected records when the grid allows it.</summary>
