@@ -215,20 +215,25 @@ public class TabControlExt : TabControl
 /// <summary>A tab item; when AllowPin, its context menu pins and unpins it (IsPinned).</summary>
 public class TabItemExt : TabItem
 {
-    public bool IsPinned { get; set; }
+    private readonly ContextMenu pinMenu;
+
+    public TabItemExt()
+    {
+        var pin = new MenuItem { Header = "Pin", IsCheckable = true };
+        pin.SetBinding(MenuItem.IsCheckedProperty, new Binding(nameof(IsPinned)) { Source = this, Mode = BindingMode.TwoWay });
+        pinMenu = new ContextMenu { Items = { pin } };
+    }
+
+    public static readonly DependencyProperty IsPinnedProperty = DependencyProperty.Register(nameof(IsPinned), typeof(bool), typeof(TabItemExt), new PropertyMetadata(false));
+
+    public bool IsPinned { get => (bool)GetValue(IsPinnedProperty); set => SetValue(IsPinnedProperty, value); }
     public bool ShowPin { get; set; }
     public object ItemToolTip { get => ToolTip; set => ToolTip = value; }
 
     public bool AllowPin
     {
-        get => ContextMenu is not null;
-        set
-        {
-            var pin = new MenuItem { Header = "Pin", IsCheckable = true };
-            pin.Click += (_, _) => IsPinned = pin.IsChecked;
-            ContextMenu = value ? new ContextMenu { Items = { pin } } : null;
-            ContextMenuOpening += (_, _) => pin.IsChecked = IsPinned;
-        }
+        get => ContextMenu == pinMenu;
+        set => ContextMenu = value ? pinMenu : null;
     }
 }
 
