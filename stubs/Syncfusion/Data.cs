@@ -33,8 +33,6 @@ public class RecordsList : IEnumerable<RecordEntry>
 
     internal RecordsList(ItemCollection items) => this.items = items;
 
-    public int Count => items.Count;
-
     public RecordEntry this[int index] => new RecordEntry(items[index]);
 
     public object GetItemAt(int index) => items.GetItemAt(index);
