@@ -311,7 +311,7 @@ namespace WelmeTia.Devices
         /// Private, so derived classes must pass an instrument type through the protected
         /// constructor.
         /// </summary>
-        protected BaseDevice26002700() : base() { }
+        private BaseDevice26002700() : base() { }
 
         /// <summary>
         /// Constructs a device object of the given instrument type

@@ -37,6 +37,60 @@ namespace WelmeTia.Devices
         public Types.BoardADCType CurrentBoardADCType { get; set; }
         public Types.MFCType CurrentMFCType { get; set; }
 
+        /// <summary>
+        /// Request: prefix, device id, ',' command code [arguments] CR. Reply: prefix, device id, ',' Exx ',' body CR LF, E00 meaning OK.
+        /// </summary>
+        /// <param name="isForEvteRia">EvteRia reads the AD12 status through its sequences, so AD24 polling then sends no status request of its own.</param>
+        public Device26002700(bool isForEvteRia = true) : base(Types.LegacyInstrumentTypeOf26002700.Instrument2600)
+        {
+            IsForEvteRia = isForEvteRia;
+            // The MFC that RunSequence.StartSequence assumes when given none.
+            CurrentMFCType = Types.MFCType.MFC500;
+
+            PollingTimer = new System.Timers.Timer() { Enabled = false };
+            PollingTimer.Elapsed += PollingTimerTick;
+            PollingCycleOfSequence26002700 = Sequence.RunSequence.SequenceCycleOfSequence26002700;
+
+            // The 2600's AD24 reads 0 to 5.0 at full scale (BaseLineConversion).
+            MaxOutputOf2600 = 5.0;
+            MinOutputOf2600 = 0.0;
+
+            ComaByte = StringTools.StringToAscByte(",");
+            ComaByteArray = new List<byte> { ComaByte };
+            ComaString = ",";
+            CR = new List<byte> { 13 };
+            LF = new List<byte> { 10 };
+            CRLF = new List<byte> { 13, 10 };
+            // Get26002700ResponseBody drops the two bytes that end a reply.
+            AcknowledgeFrameEndFlag = CRLF.ToArray();
+
+            CommandResponseCode = StringTools.StringToAscByte("E");
+            OkResponseCode = new List<byte>(StringTools.StringToAscBytes("E00"));
+            E01ErrorCode = new List<byte>(StringTools.StringToAscBytes("E01"));
+            E72ErrorCode = new List<byte>(StringTools.StringToAscBytes("E72"));
+            E51ErrorCode = new List<byte>(StringTools.StringToAscBytes("E51"));
+            E54ErrorCode = new List<byte>(StringTools.StringToAscBytes("E54"));
+
+            StatusReturnCommandCode = new List<byte>(StringTools.StringToAscBytes("!"));
+            ParameterSetCommandCode = new List<byte>(StringTools.StringToAscBytes("P"));
+            ActivateCommandCode = new List<byte>(StringTools.StringToAscBytes("A"));
+            DoneCommandCode = new List<byte>(StringTools.StringToAscBytes("D"));
+            GoCommandCode = new List<byte>(StringTools.StringToAscBytes("G"));
+            ReadADDataCommandCode = new List<byte>(StringTools.StringToAscBytes("R"));
+            ResetSyrelorInstrumentCommandCode = new List<byte>(StringTools.StringToAscBytes("Z"));
+
+            AutoSamplerOKResponse = new List<byte>(StringTools.StringToAscBytes(AutoSamplerSuccessfulResponseOK));
+            AutoSamplerErrorResponse = new List<byte>(StringTools.StringToAscBytes("ERR"));
+
+            InstrumentCOMPortAccessMutex = new Mutex();
+            ExternalAutoSamplerCOMPortAccessMutex = new Mutex();
+            AutoSamplerAccessMutex = new Mutex();
+            // Long enough for a command queued behind a reset, which may wait 25 s for its reply.
+            AutoSamplerAccessMutexWaitTimeOut = 30_000;
+
+            ReadingsOf2700BoardQueue = new ConcurrentQueue<byte>();
+        }
+
 
         internal AutoSampler AutoSamplerDevice_BuiltInAS { get; private set; }
         internal AutoSampler AutoSamplerDevice_ExternalAS { get; private set; }
@@ -251,7 +305,11 @@ namespace WelmeTia.Devices
                                                 int dDataReceivedThreshold = 10)
         {
             if (InstrumentAndBuiltInASCOMPort == null)
+            {
                 InstrumentAndBuiltInASCOMPort = new SerialPort();
+                InstrumentAndBuiltInASCOMPort.OnCOMPortGeneralError += COMPortGeneralErrorHandler;
+                InstrumentAndBuiltInASCOMPort.OnCOMPortCommunicating += Port_OnCOMPortCommunicating;
+            }
 
             try
             {
@@ -279,7 +337,11 @@ namespace WelmeTia.Devices
         {
 
             if (ExternalAutoSamplerCOMPort == null)
+            {
                 ExternalAutoSamplerCOMPort = new SerialPort();
+                ExternalAutoSamplerCOMPort.OnCOMPortGeneralError += COMPortGeneralErrorHandler;
+                ExternalAutoSamplerCOMPort.OnCOMPortCommunicating += Port_OnCOMPortCommunicating;
+            }
 
             try
             {

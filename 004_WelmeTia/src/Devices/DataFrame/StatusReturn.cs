@@ -151,7 +151,7 @@ namespace WelmeTia.Devices.DataFrame
             if (numberOfDecimalDigits < 0)
                 numberOfDecimalDigits = 0;
             // Gives "F2" for two digits. A negative digit count is treated as zero.
-            return input.ToString(DoubleToStringFormatChar + numberOfDecimalDigits);
+            return input.ToString(DoubleToStringFormatChar + numberOfDecimalDigits, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         protected static string BoolToIntString(bool input)

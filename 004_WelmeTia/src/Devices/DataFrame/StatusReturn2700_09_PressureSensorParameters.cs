@@ -7,7 +7,6 @@ using static WelmeTia.Devices.DataFrame.BaseDataFrame;
 using static WelmeTia.Devices.Types;
 using static WelmeTia.Devices.DataFrame.StatusReturn2700_09_PressureSensorParameters;
 
-using static WelmeTia.Utilities.StringTools;
 using static WelmeTia.Devices.DataFrame.StatusReturn;
 using static WelmeTia.Utilities.StringTools;
 

@@ -439,22 +439,22 @@ namespace WelmeTia.Devices.Sequence
                     {
                         case (int)Sequence2700CommandType.TrapOvenTemp:
                             if (tempD > 250) { tempD = 250; }
-                            retVal = tempD.ToString("F1");
+                            retVal = tempD.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
                             break;
 
                         case (int)Sequence2700CommandType.GCOvenTemp:
                             if (tempD > 300) { tempD = 300; }
-                            retVal = tempD.ToString("F1");
+                            retVal = tempD.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
                             break;
 
                         case (int)Sequence2700CommandType.PyroTemp:
                             if (tempD > 990) { tempD = 990; }
-                            retVal = tempD.ToString("F1");
+                            retVal = tempD.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
                             break;
 
                         case (int)Sequence2700CommandType.HotPlateHeater:
                             if (tempD > 60) { tempD = 60; }
-                            retVal = tempD.ToString("F1");
+                            retVal = tempD.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
                             break;
 
                         case (int)Sequence2700CommandType.V01:

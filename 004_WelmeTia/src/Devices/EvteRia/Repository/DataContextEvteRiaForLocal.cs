@@ -1264,7 +1264,7 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
 
     private void ClearAllTempFiles()
     {
-        Directory.Delete(GetPathOfTemporary(), true);
+        if (Directory.Exists(GetPathOfTemporary())) Directory.Delete(GetPathOfTemporary(), true);
     }
 
     public DbOpsReturnValue Copy_CustomETF_ETFX_Files_BetweenMethods(string sourceMethodName, string targetMethodName)
@@ -1802,8 +1802,7 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
             if (disposing)
             {
                 ForceCloseAllDatabases();
-                // Directory.Delete throws if the temporary folder is missing. Here that exception
-                // propagates out of Dispose.
+                // A temporary folder that was never created is skipped.
                 ClearAllTempFiles();
             }
 

@@ -33,14 +33,14 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
                 return true;
 
             // Aqueous methods compare the result in ng/L; other methods compare the gross
-            // concentration.
+            // concentration (ng/m3) against the labeled value (ng/L) scaled to ng/m3.
             double finalResult = syrelorWorksheetItem.IsAqueousMethod
                 ? syrelorWorksheetItem.FinalResult_AqueousDefaultNanoGramPerLiter
                 : syrelorWorksheetItem.GrossConcentration;
 
 
 
-            double labelValue = (double)syrelorWorksheetItem.LabeledValue;
+            double labelValue = (double)syrelorWorksheetItem.LabeledValue * (syrelorWorksheetItem.IsAqueousMethod ? 1d : Calculations.Coefficient_LabeledUnit_To_FinalUnit_Gaseous);
             double shift = (double)(finalResult / labelValue);
 
             bool result = IsWithinFloatingValueRange(shift);

@@ -84,7 +84,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
 
 
 
-            double labelValue = (double)syrelorWorksheetItem.LabeledValue;
+            double labelValue = (double)syrelorWorksheetItem.LabeledValue * (syrelorWorksheetItem.IsAqueousMethod ? 1d : Calculations.Coefficient_LabeledUnit_To_FinalUnit_Gaseous);
             double shift = (double)(finalResult / labelValue);
 
             bool result = IsWithinFloatingValueRange(shift);

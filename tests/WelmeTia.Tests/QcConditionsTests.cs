@@ -1,0 +1,48 @@
+using WelmeTia.Devices;
+using WelmeTia.Devices.EvteRia.QC;
+using WelmeTia.Devices.EvteRia.Worksheet;
+using Xunit;
+using static WelmeTia.Devices.Types;
+
+namespace WelmeTia.Tests;
+
+[Collection(nameof(EvteRiaStore))]
+public class QcConditionsTests
+{
+    /// <summary>
+    /// Each method family's conditions, as its factory builds them, checked on two IPR rows of a
+    /// calibrated worksheet: one read on the curve, one read half again above it.
+    /// </summary>
+    [Theory]
+    [InlineData(MethodType.EPA_1631, "ng/L", 300, 600, "QcConditionOfIprOfEpa1631_01_RecoveryRange")]
+    [InlineData(MethodType.EPA_1630, "ng/L", 800, 2400, "QcConditionOfIprOfEpa1630_01_RecoveryRange")]
+    [InlineData(MethodType.ASTM_D6350_NaturalGas, "μL", 300, 600, "QcConditionOfIprOfAstmD6350_01_FinalResultShiftFromLabeledValue")]
+    public async Task IprOnTheCurvePassesAndIprHalfAgainAboveFails(MethodType methodType, string unit, int peakAt, int count, string failingCondition)
+    {
+        using var store = new EvteRiaStore();
+        var ws = (await store.CreateWorksheetAsync(methodType.GetMethodName(), "qc")).Worksheet!;
+        SyrelorWorksheetItem Row(string name, double height) => EvteRiaStore.AddRow(ws, name, height, peakAt, count);
+        foreach (double height in new[] { 0.0010, 0.0012, 0.0011 }) Row("Calblk", height);
+        foreach (var (labeled, height) in new[] { ("0.5", 0.1), ("1", 0.2), ("5", 1.0), ("25", 5.0), ("100", 20.0) }) Row($"Std_{labeled}{unit}", height);
+        var onCurve = Row($"IPR_5{unit}", 1.0);
+        var above = Row($"IPR_5{unit}", 1.5);
+        ws.ReCalculateAll(out _, out var failedInWorksheet, out bool passed);
+
+        var conditions = BaseQcConditions.Create(methodType);
+        bool Check(SyrelorWorksheetItem item, out IQcConditions failed)
+            => conditions.CheckIfPassedQcConditions(
+                   [QC_Target_Type.SingleSampleRow, QC_Target_Type.MultipleSampleRowsOrTheWholeWorksheet],
+                   [QC_Checkpoint_Type.CheckWhenReCalculatedTheWorksheet],
+                   [onCurve.SampleType], ws, item, out _, out failed);
+
+        Assert.Equal(SampleTypeOf26002700.IPR, onCurve.SampleType);
+        Assert.True(Check(onCurve, out var failedOnCurve), string.Join("; ", failedOnCurve.GetDescriptions(true)));
+        Assert.False(Check(above, out var failedAbove));
+        Assert.Equal(failingCondition, Assert.Single(failedAbove.Conditions).GetType().Name);
+
+        // The method read back from its store carries the same conditions into the worksheet's
+        // recalculation, where the blanks and standards pass theirs and only that IPR fails.
+        Assert.False(passed);
+        Assert.Equal(failingCondition, Assert.Single(failedInWorksheet.Conditions).GetType().Name);
+    }
+}
