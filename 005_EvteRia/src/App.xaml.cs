@@ -12,10 +12,7 @@ using System.Windows.Threading;
 using WelmeTia.Logging;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.JP213HAff;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Uploading;
-using EvteRia.ImportExport;
 using WelmeTia.Utilities;
 
 namespace EvteRia

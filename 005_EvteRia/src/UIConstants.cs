@@ -1,5 +1,6 @@
 using System.Windows.Media;
 using WelmeTia.Utilities;
+using EvteRia.Utilities;
 
 namespace EvteRia
 {
@@ -15,6 +16,12 @@ namespace EvteRia
         #endregion
         public static int MaxWidth { get; } = 1000000;
         public static int MaxHeight { get; } = 1000000;
+
+        /// <summary>
+        /// English is the culture the program starts in (AppTools.FirstTimeCulture).
+        /// </summary>
+        public static string CultureCode_English => AppTools.FirstTimeCulture;
+        public static string CultureCode_Chinese => "zh-CN";
         
         /// <summary>
         /// These are frozen shared brushes from Brushes, so each read returns the same instance.

@@ -227,6 +227,14 @@ public class SfRangeSlider : Slider
     }
 }
 
+/// <summary>A custom tick label of a range slider: the text shown at a value.</summary>
+public class Items
+{
+    public string label { get; set; }
+
+    public double value { get; set; }
+}
+
 public class RangeChangedEventArgs : EventArgs
 {
     public RangeChangedEventArgs(object newStartValue, object newEndValue)

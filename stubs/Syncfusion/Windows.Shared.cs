@@ -92,6 +92,34 @@ public class UpDown : TextBox
     }
 }
 
+/// <summary>
+/// A window that draws the system frame (UseNativeChrome) and shows or hides the minimize button: with the button hidden a
+/// CanMinimize window becomes NoResize, and shown again it becomes CanMinimize.
+/// </summary>
+public class ChromelessWindow : Window
+{
+    public static readonly DependencyProperty UseNativeChromeProperty = DependencyProperty.Register(nameof(UseNativeChrome), typeof(bool), typeof(ChromelessWindow), new PropertyMetadata(false));
+
+    public static readonly DependencyProperty ShowMinimizeButtonProperty = DependencyProperty.Register(nameof(ShowMinimizeButton), typeof(bool), typeof(ChromelessWindow),
+        new PropertyMetadata(true, (d, e) => ((ChromelessWindow)d).ShowMinimize((bool)e.NewValue)));
+
+    public bool UseNativeChrome { get => (bool)GetValue(UseNativeChromeProperty); set => SetValue(UseNativeChromeProperty, value); }
+
+    public bool ShowMinimizeButton { get => (bool)GetValue(ShowMinimizeButtonProperty); set => SetValue(ShowMinimizeButtonProperty, value); }
+
+    private void ShowMinimize(bool show)
+    {
+        if (!show && ResizeMode == ResizeMode.CanMinimize)
+        {
+            ResizeMode = ResizeMode.NoResize;
+        }
+        else if (show && ResizeMode == ResizeMode.NoResize)
+        {
+            ResizeMode = ResizeMode.CanMinimize;
+        }
+    }
+}
+
 public enum DateTimePattern
 {
     ShortDate,

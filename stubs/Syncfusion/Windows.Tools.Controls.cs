@@ -1,9 +1,11 @@
 // Stand-in for Syncfusion's WPF tools controls (no registry serves them): WPF controls with only the members this project uses.
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Syncfusion.Windows.Tools.Controls;
@@ -33,13 +35,15 @@ public class ButtonAdv : Button
     public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(nameof(IsChecked), typeof(bool), typeof(ButtonAdv),
         new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
+    public static readonly DependencyProperty SizeModeProperty = DependencyProperty.Register(nameof(SizeMode), typeof(SizeMode), typeof(ButtonAdv), new PropertyMetadata(SizeMode.Normal));
+
     public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
     public ImageSource SmallIcon { get => (ImageSource)GetValue(SmallIconProperty); set => SetValue(SmallIconProperty, value); }
     public double IconWidth { get => (double)GetValue(IconWidthProperty); set => SetValue(IconWidthProperty, value); }
     public double IconHeight { get => (double)GetValue(IconHeightProperty); set => SetValue(IconHeightProperty, value); }
     public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
     public bool IsCheckable { get; set; }
-    public SizeMode SizeMode { get; set; }
+    public SizeMode SizeMode { get => (SizeMode)GetValue(SizeModeProperty); set => SetValue(SizeModeProperty, value); }
     public CornerRadius CornerRadius { get; set; }
 
     private void ShowLabel()
@@ -88,6 +92,8 @@ public class DropDownButtonAdv : ToggleButton
 
     public string Label { get; set; }
     public SizeMode SizeMode { get; set; }
+    public double IconWidth { get; set; } = 16;
+    public double IconHeight { get; set; } = 16;
 
     protected override void OnContentChanged(object oldContent, object newContent)
     {
@@ -163,24 +169,26 @@ public enum CloseButtonType
 }
 
 /// <summary>
-/// A tab control whose context menu offers New (raising NewButtonClick, when IsNewButtonEnabled) and
-/// Close (raising OnCloseButtonClick for the selected tab and removing it unless cancelled).
+/// A tab control. With IsNewButtonEnabled its first tab is a "+" tab that raises NewButtonClick when clicked (and is
+/// never selected); its context menu's Close (and TabControlCommands.CloseCurrentTabItem) raises OnCloseButtonClick for
+/// the tab and, unless cancelled, hides it: a closed tab stays in Items, collapsed, until it is shown again.
 /// </summary>
 public class TabControlExt : TabControl
 {
-    private readonly MenuItem newItem = new() { Header = "New" };
+    private readonly TabItemExt newTab = new() { Header = "+" };
     private readonly MenuItem closeItem = new() { Header = "Close" };
 
     public TabControlExt()
     {
-        newItem.Click += (_, _) => NewButtonClick?.Invoke(this, EventArgs.Empty);
-        closeItem.Click += (_, _) => CloseSelectedTab();
-        ContextMenu = new ContextMenu { Items = { newItem, closeItem } };
-        ContextMenuOpening += (_, _) =>
+        newTab.PreviewMouseLeftButtonDown += (_, e) =>
         {
-            newItem.Visibility = IsNewButtonEnabled ? Visibility.Visible : Visibility.Collapsed;
-            closeItem.Visibility = CloseButtonType != CloseButtonType.Hide && SelectedItem is TabItem ? Visibility.Visible : Visibility.Collapsed;
+            e.Handled = true;
+            NewButtonClick?.Invoke(this, EventArgs.Empty);
         };
+        closeItem.Click += (_, _) => CloseTab(SelectedItem as TabItem);
+        CommandBindings.Add(new CommandBinding(TabControlCommands.CloseCurrentTabItem, (_, e) => CloseTab(e.Parameter as TabItem ?? SelectedItem as TabItem)));
+        ContextMenu = new ContextMenu { Items = { closeItem } };
+        ContextMenuOpening += (_, e) => e.Handled = CloseButtonType == CloseButtonType.Hide || SelectedItem is not TabItem || SelectedItem == newTab;
     }
 
     public event EventHandler NewButtonClick;
@@ -189,23 +197,48 @@ public class TabControlExt : TabControl
 
     public CloseButtonType CloseButtonType { get; set; }
     public bool EnableLabelEdit { get; set; }
-    public bool IsNewButtonEnabled { get; set; }
 
-    private void CloseSelectedTab()
+    public bool IsNewButtonEnabled
     {
-        if (SelectedItem is TabItem tab)
+        get => Items.Contains(newTab);
+        set
+        {
+            if (value && !Items.Contains(newTab))
+            {
+                Items.Insert(0, newTab);
+            }
+            else if (!value)
+            {
+                Items.Remove(newTab);
+            }
+        }
+    }
+
+    private void CloseTab(TabItem tab)
+    {
+        if (tab is not null && tab != newTab && Items.Contains(tab))
         {
             var args = new CloseTabEventArgs(tab as TabItemExt);
             OnCloseButtonClick?.Invoke(this, args);
             if (!args.Cancel)
             {
-                Items.Remove(tab);
+                tab.Visibility = Visibility.Collapsed;
+                if (SelectedItem == tab)
+                {
+                    SelectedItem = Items.OfType<TabItem>().LastOrDefault(t => t != newTab && t.Visibility == Visibility.Visible);
+                }
             }
         }
     }
 
     protected override void OnSelectionChanged(SelectionChangedEventArgs e)
     {
+        if (SelectedItem == newTab)
+        {
+            SelectedItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
+            return;
+        }
+
         int oldIndex = e.RemovedItems.Count > 0 ? Items.IndexOf(e.RemovedItems[0]) : -1;
         base.OnSelectionChanged(e);
         SelectedIndexChanged?.Invoke(this, new DependencyPropertyChangedEventArgs(SelectedIndexProperty, oldIndex, SelectedIndex));
@@ -234,6 +267,27 @@ public class TabItemExt : TabItem
     {
         get => ContextMenu == pinMenu;
         set => ContextMenu = value ? pinMenu : null;
+    }
+}
+
+/// <summary>Commands a TabControlExt carries out: CloseCurrentTabItem closes the tab given as parameter (else the selected one).</summary>
+public static class TabControlCommands
+{
+    public static RoutedCommand CloseCurrentTabItem { get; } = new RoutedCommand(nameof(CloseCurrentTabItem), typeof(TabControlCommands));
+}
+
+/// <summary>Holds the assembly and namespace whose resources localize the tools controls.</summary>
+public class ToolsLocalizationResourceAccessor
+{
+    public static ToolsLocalizationResourceAccessor Instance { get; } = new ToolsLocalizationResourceAccessor();
+
+    private Assembly resourceAssembly;
+    private string resourceNamespace;
+
+    public void SetResources(Assembly assembly, string namespaceName)
+    {
+        resourceAssembly = assembly;
+        resourceNamespace = namespaceName;
     }
 }
 

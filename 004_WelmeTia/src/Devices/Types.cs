@@ -2515,6 +2515,8 @@ public static class Types
         Instrument2600HMI, //2600H ... newVal 1632: HMI UI
         Instrument2700Legacy,
         EndFlag = Instrument2700Legacy,
+        /// <summary>No instrument: outside BeginFlag..EndFlag.</summary>
+        Unknown = -1,
     }
 
     /// <summary>

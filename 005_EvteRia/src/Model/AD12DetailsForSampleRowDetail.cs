@@ -1,6 +1,6 @@
 using WelmeTia.Devices.DataFrame;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 
 namespace EvteRia.Model
 {

@@ -1,7 +1,6 @@
 using System.Text.Json;
 
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Model;
 using WelmeTia.Utilities;
 
 namespace EvteRia.Model

@@ -1,5 +1,4 @@
 using LiteDB;
-using WelmeTia.Algorithms.Peaks.PeakCore;
 using WelmeTia.Data.DataProcess;
 
 namespace EvteRia.Model

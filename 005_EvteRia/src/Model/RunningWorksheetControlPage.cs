@@ -26,7 +26,7 @@ using WelmeTia.Devices.EvteRia.QC;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using static WelmeTia.Devices.Types;
-using WelmeTia.IO.Ports.SerialPort;
+using static WelmeTia.IO.Ports.SerialPort;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
 
@@ -666,7 +666,7 @@ namespace EvteRia.Model
                             return false;
                         }
 
-                        if (workSheetItem.SampleType == SampleTypeOf26002700.MatrixDuplicate)
+                        if (workSheetItem.SampleType == SampleTypeOf26002700.MatrixDuplicates)
                         {
                             // A failed matrix check does not stop the run. The row gets a prefix
                             // added to its name and a warning is sent, and then it still runs.
@@ -685,7 +685,7 @@ namespace EvteRia.Model
                         if (workSheetItem.SampleType == SampleTypeOf26002700.MatrixSpike)
                         {
                             string notificationMessageOfMatrixSpike = null;
-                            if (!RunningWorksheet.ValidateMatrixSpike(workSheetItem, true, ref notificationMessageOfMatrixSpike))
+                            if (!RunningWorksheet.ValidateMatrixSpike(workSheetItem, true, out notificationMessageOfMatrixSpike))
                             {
                                 //
                                 // 执行到此表明当前的 MatrixSpike 有问题，应提供警告；
@@ -697,10 +697,10 @@ namespace EvteRia.Model
                             }
                         }
 
-                        if (workSheetItem.SampleType == SampleTypeOf26002700.MatrixSpikeDuplicate)
+                        if (workSheetItem.SampleType == SampleTypeOf26002700.MatrixSpikeDuplicates)
                         {
                             string notificationMessageOfMatrixSpikeDup = null;
-                            if (!RunningWorksheet.ValidateMatrixSpikeDuplicates(workSheetItem, true, ref notificationMessageOfMatrixSpikeDup))
+                            if (!RunningWorksheet.ValidateMatrixSpikeDuplicates(workSheetItem, true, out notificationMessageOfMatrixSpikeDup))
                             {
                                 //
                                 // 执行到此表明当前的 MatrixSpikeDup 有问题，应提供警告；
@@ -760,19 +760,19 @@ namespace EvteRia.Model
                             // 运行序列
                             //
 
-                            bool result = this.RunningSequence.StartSequence(out errorInfo, isNeedToWaitUntilRunSequenceFinished: true, ignoreAutoSampler: ignoreAutoSampler, methodType: methodTypeOfSequence, cancellationToken: this.SequenceCancellationTokenSource.Token);
+                            bool result = this.RunningSequence.StartSequence(out errorInfo, isIgnoredDoneCommand: false, ignoreAutoSampler: ignoreAutoSampler, methodTypeOfSequence: methodTypeOfSequence, cancellationToken: this.SequenceCancellationTokenSource.Token);
                             if (result == false)
                             {
                                 Logger?.ERROR(errorInfo);
                                 // 设置为非运行状态
-                                workSheetItem.SetRunningStatus(isRunning: false);
+                                workSheetItem.SetRunningStatus(running: false);
                                 // 发送停止序列运行请求
                                 StopImmediately();
                             }
                             else
                             {
                                 // 设置为运行状态
-                                workSheetItem.SetRunningStatus(isRunning: true);
+                                workSheetItem.SetRunningStatus(running: true);
                                 string runningInfoForLog = $"Start running sample Row '{RunningWorksheetTabPage?.Header} - " + $"{RunningWorksheetItemZeroBasedIndex + 1}: {RunningWorksheetItem?.SampleName}' ....";
                                 Logger?.INFO(runningInfoForLog);
                             }
@@ -922,14 +922,14 @@ namespace EvteRia.Model
                                     //
                                     // 显示窗体并执行 Flush 过程
                                     //
-                                    if (App.GetService<FlushProcessView>().ShowAndStartFlushProcess(theme: BaseViewModel.StaticCurrentTheme,
-                                                                                                   runningWorksheetControlPage: this,
+                                    if (App.GetService<FlushProcessView>().ShowAndStartFlushProcess(currentTheme: BaseViewModel.StaticCurrentTheme,
+                                                                                                   controlPage: this,
                                                                                                    isResumingSequenceAfterFlush: isResumingSequenceAfterFlush,
                                                                                                    relatedSampleName: relatedSampleName,
                                                                                                    relatedPeakAreaString: relatedPeakAreaString,
                                                                                                    methodTypeOfSequence: this.CurrentMethodTypeOfSequence,
-                                                                                                   extraInfo: out string extraInfo,
-                                                                                                   cancel: this.SequenceCancellationTokenSource.Token) == true)
+                                                                                                   message: out string extraInfo,
+                                                                                                   cancellationToken: this.SequenceCancellationTokenSource.Token) == true)
                                     {
                                         if (string.IsNullOrWhiteSpace(extraInfo))
                                         {
@@ -1068,9 +1068,9 @@ namespace EvteRia.Model
                 this.SetRunningSequence(RunSequence.Create(device: CurrentDevice,
                                                            deviceTypeIdentity: CurrentViewModel.CurrentDeviceTypeIdentity,
                                                            ignoreAutoSampler: CurrentViewModel.IgnoreAutoSampler,
-                                                           as1000Device: CurrentDevice.AutoSamplerDevice,
-                                                           current_AS_SampleTablePosition: null,
-                                                           current_DevCon_SampleTablePosition: null
+                                                           autoSampler: CurrentDevice.AutoSamplerDevice,
+                                                           samplePosition: null,
+                                                           washStationPosition: null
                                                            ));
 
                 // Initialize IgnoreAutoSamplerForCurrentRun
@@ -1203,14 +1203,14 @@ namespace EvteRia.Model
                     //
                     switch (e.EndedReason)
                     {
-                        case SequenceEndedReason.StoppedByOperatorOrInstrumentError:
+                        case SequenceEndedReason.EndedByOperator:
                             string message = $"Worksheet '{this.RunningWorksheetTabPage.Header}' has been stopped by operator or instrument error.";
                             Logger?.INFO(message);
                             MessageBox.Show(mainWindow, message, $"Worksheet Stopped", MessageBoxButton.OK, MessageBoxImage.Information);
                             break;
 
-                        case SequenceEndedReason.InsufficientOperation:
-                        case SequenceEndedReason.InstrumentError:
+                        case SequenceEndedReason.EndedBySequenceError:
+                        case SequenceEndedReason.EndedByDeviceError:
                             break;
 
                         default:
@@ -1227,9 +1227,9 @@ namespace EvteRia.Model
                             {
                                 // The timeout is 3,600,000 ms, which is one hour, so a slow save
                                 // of a large worksheet is not cut short.
-                                var operationResult_dataContext_SaveRunningWorksheet = await dataContextEvteRia.UpdateWorksheetAsync(filePath: this.FilePathOfRunningWorksheet,
+                                var operationResult_dataContext_SaveRunningWorksheet = await dataContextEvteRia.UpdateWorksheetAsync(dbUriPath: this.FilePathOfRunningWorksheet,
                                                                                                                                    worksheet: this.RunningWorksheet,
-                                                                                                                                   timeout: 3600_000);
+                                                                                                                                   timeoutMilliseconds: 3600_000);
 
                                 if (operationResult_dataContext_SaveRunningWorksheet.IsSuccess)
                                 {
@@ -1297,19 +1297,19 @@ namespace EvteRia.Model
                                 IQcConditions qcResults = null;
                                 // Only the Row and Worksheet targets are checked, and only at the
                                 // AfterRun checkpoint, for this row's sample type. qcActions and
-                                // qcResults are filled through the ref arguments.
-                                bool isPassedQcConditions = qcConditions.CheckIfPassedQcConditions([QC_Target_Type.Row, QC_Target_Type.Worksheet],
-                                                                                                   [QC_Checkpoint_Type.AfterRun],
+                                // qcResults are filled through the out arguments.
+                                bool isPassedQcConditions = qcConditions.CheckIfPassedQcConditions([QC_Target_Type.SingleSampleRow, QC_Target_Type.MultipleSampleRowsOrTheWholeWorksheet],
+                                                                                                   [QC_Checkpoint_Type.CheckWhenFinishedAndCalculatedASampleRow],
                                                                                                    new List<SampleTypeOf26002700>(1) { runningWorksheetItem.SampleType },
                                                                                                    this.RunningWorksheet,
                                                                                                    runningWorksheetItem,
-                                                                                                   ref qcActions,
-                                                                                                   ref qcResults);
+                                                                                                   out qcActions,
+                                                                                                   out qcResults);
 
                                 //
                                 // Attach action results to the QC (sub-)results.
                                 //
-                                runningWorksheetItem.ApplyQcActions(actions: qcActions, onlyRelatedToOperator: true);
+                                runningWorksheetItem.ApplyQcActions(qcActions: qcActions, changeInvalidateStatus: true);
 
                                 // This relies on CheckIfPassedQcConditions always setting
                                 // qcActions. A null here would throw inside this async handler.
@@ -1323,7 +1323,7 @@ namespace EvteRia.Model
                                     // qcResults is only read when the check has failed. Successful
                                     // descriptions are skipped, so only the failures are logged
                                     // and shown.
-                                    var descriptions = qcResults.GetDescriptions(skipSuccessDescriptions: true);
+                                    var descriptions = qcResults.GetDescriptions(distinct: true);
 
                                     string messageForLogFFFF = $"QC Check Failed:";
                                     Logger?.WARN(messageForLogFFFF);
@@ -1350,12 +1350,12 @@ namespace EvteRia.Model
                                     if (qcActions.NeedsToShowWarningInPopupWindow || needsSuspendRunDueToQCResult)
                                     {
                                         App.GetService<EvteRia.Views.ShowQcWarningWithPopupWindowView>()
-                                           .ShowQcWarningWithPopupWindow(theme: BaseViewModel.StaticCurrentTheme,
-                                                                         title: "",
-                                                                         warningLines: qcResults.GetDescriptions(skipSuccessDescriptions: true),
-                                                                         forceToShow: needsSuspendRunDueToQCResult,
-                                                                         caseOfModal: true,
-                                                                         checkedByOperator: out isContinuePopupPromptingDueToNotCheckedByOperator);
+                                           .ShowQcWarningWithPopupWindow(currentTheme: BaseViewModel.StaticCurrentTheme,
+                                                                         qcWarningWithPopupWindow: "",
+                                                                         warningMessageList: qcResults.GetDescriptions(distinct: true),
+                                                                         isRequiredToSuspendRunningSequence: needsSuspendRunDueToQCResult,
+                                                                         showModalDialog: true,
+                                                                         canceledSuspendRunningSequence: out isContinuePopupPromptingDueToNotCheckedByOperator);
                                     }
 
                                     // A suspend is skipped only when the popup returns
@@ -1447,7 +1447,7 @@ namespace EvteRia.Model
                     switch (e.EndedReason)
                     {
                         // 由序列错误引发的序列异常终止
-                        case SequenceEndedReason.InsufficientOperation:
+                        case SequenceEndedReason.EndedBySequenceError:
                             string message = $"Worksheet '{this.RunningWorksheetTabPage?.Header}' " +
                                              $"running has been interrupted by Sequence error. " +
                                              $"Please check running logs to get more details.";
@@ -1455,7 +1455,7 @@ namespace EvteRia.Model
                             MessageBox.Show(mainWindow, message, $"Sequence Error", MessageBoxButton.OK, MessageBoxImage.Error);
                             break;
                         // 由仪器错误引发的序列异常终止
-                        case SequenceEndedReason.InstrumentError:
+                        case SequenceEndedReason.EndedByDeviceError:
                             message = $"Worksheet '{this.RunningWorksheetTabPage?.Header}' " +
                                       $"running has been interrupted by instrument error. " +
                                       $"Please check running logs to get more details.";
@@ -1472,8 +1472,8 @@ namespace EvteRia.Model
                 // that ended never stays marked as running or paused.
                 if (runningWorksheetItem is not null)
                 {
-                    runningWorksheetItem.SetRunningStatus(isRunning: false);
-                    runningWorksheetItem.SetPausedStatus(isPaused: false);
+                    runningWorksheetItem.SetRunningStatus(running: false);
+                    runningWorksheetItem.SetPausedStatus(paused: false);
                 }
                 RefreshWorksheetEditorAndMainUI();
             }
@@ -1495,8 +1495,8 @@ namespace EvteRia.Model
             {
                 foreach (var wkItem in RunningWorksheet.Items)
                 {
-                    wkItem.SetRunningStatus(isRunning: false);
-                    wkItem.SetPausedStatus(isPaused: false);
+                    wkItem.SetRunningStatus(running: false);
+                    wkItem.SetPausedStatus(paused: false);
                 }
 
             }

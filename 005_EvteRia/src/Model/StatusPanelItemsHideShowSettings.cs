@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using WelmeTia.Devices.DataFrame;
 using WelmeTia.Devices.DataFrame.StatusReturnResults;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 
 
 namespace EvteRia.Model
@@ -1411,7 +1411,7 @@ namespace EvteRia.Model
 
             switch (deviceTypeIdentity)
             {
-                case DeviceTypeIdentity.Device2600H:
+                case DeviceTypeIdentity.Instrument2600HMI:
                     {
                         foreach (string hideShowName in HideShowSettingsNameList_2600H.Where(equals => !GetHideShowSetting_2600H_ByItemName(equals) && !string.IsNullOrWhiteSpace(equals)))
                         {
@@ -1436,7 +1436,7 @@ namespace EvteRia.Model
                         }
                         break;
                     }
-                case DeviceTypeIdentity.Device2700:
+                case DeviceTypeIdentity.Instrument2700Legacy:
                     {
                         // Current Status and Detector State are skipped here because they are not
                         // numeric curves. Valves are never considered, since only the list without

@@ -10,6 +10,7 @@ namespace EvteRia.Model
         /// </summary>
         public string LanguageFriendlyName { get; set; } = string.Empty;
         public string CultureName { get; set; } = string.Empty;
+        public int FontSizeInPt { get; set; }
     }
 
     public class UITheme

@@ -11,8 +11,8 @@ using Microsoft.Win32;
 using EvteRia.Model;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.AS.AutoSampler;
-using WelmeTia.Devices.AS.Rack;
+using static WelmeTia.Devices.AS.AutoSampler;
+using static WelmeTia.Devices.AS.Rack;
 using WelmeTia.Devices.EvteRia.Repository;
 using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
@@ -454,8 +454,8 @@ namespace EvteRia.Utilities
         {
             var key = autoSamplerModel switch
             {
-                AutoSamplerModel.BuiltInAIMAutosampler => LastRacksSettingsForAIMAutosamplerRegKey,
-                AutoSamplerModel.ExternalIEHAutosampler => LastRacksSettingsForIEHAutosamplerRegKey,
+                AutoSamplerModel.AIM3200 or AutoSamplerModel.AIM3300 or AutoSamplerModel.AIM3600 => LastRacksSettingsForAIMAutosamplerRegKey,
+                AutoSamplerModel.IEH01 => LastRacksSettingsForIEHAutosamplerRegKey,
                 _ => LastRacksSettingsForAIMAutosamplerRegKey
             };
 
@@ -478,8 +478,8 @@ namespace EvteRia.Utilities
         {
             var key = autoSamplerModel switch
             {
-                AutoSamplerModel.BuiltInAIMAutosampler => LastRacksSettingsForAIMAutosamplerRegKey,
-                AutoSamplerModel.ExternalIEHAutosampler => LastRacksSettingsForIEHAutosamplerRegKey,
+                AutoSamplerModel.AIM3200 or AutoSamplerModel.AIM3300 or AutoSamplerModel.AIM3600 => LastRacksSettingsForAIMAutosamplerRegKey,
+                AutoSamplerModel.IEH01 => LastRacksSettingsForIEHAutosamplerRegKey,
                 _ => LastRacksSettingsForAIMAutosamplerRegKey
             };
 
@@ -526,7 +526,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(UIRegSubkey, LanguageRegKey, language);
 
         public static string ChoosingMethodRegKey => "ChoosingMethodFriendlyName";
-        public static string FirstChoosingMethod => Types.GetFriendlyName_MethodType(MethodType.Unspecified);
+        public static string FirstChoosingMethod => Types.GetFriendlyName_MethodType(MethodType.EPA_1631);
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not uses default settings
@@ -553,7 +553,7 @@ namespace EvteRia.Utilities
         public static string ChoosingMethodComboxListNameRegKey => "ChoosingMethodComboxListName";
 
         public static string FirstChoosingMethodComboxListName =>
-            GetMethodComboBoxListName(Types.GetMethodName(MethodType.Unspecified), Types.GetFriendlyName_MethodType(MethodType.Unspecified));
+            GetMethodComboBoxListName(Types.GetMethodName(MethodType.EPA_1631), Types.GetFriendlyName_MethodType(MethodType.EPA_1631));
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not uses default settings
@@ -584,7 +584,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string ChoosingDeviceTypeIndentityForCreatingWorksheetRegKey => "ChoosingDeviceIdentityForCreatingWorksheet";
 
-        public static DeviceTypeIdentity DefaultChoosingDeviceTypeIdentity => DeviceTypeIdentity.Unspecified;
+        public static DeviceTypeIdentity DefaultChoosingDeviceTypeIdentity => DeviceTypeIdentity.BeginFlag;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not uses default settings
@@ -608,7 +608,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string ChoosingMethodUniqueNameForCreatingWorksheetRegKey => "ChoosingMethodUniqueNameForCreatingWorksheet";
 
-        public static string FirstChoosingMethodUniqueNameForCreatingWorksheet => Types.GetMethodName(MethodType.Unspecified);
+        public static string FirstChoosingMethodUniqueNameForCreatingWorksheet => Types.GetMethodName(MethodType.EPA_1631);
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not uses default settings
@@ -1275,7 +1275,7 @@ namespace EvteRia.Utilities
             out string serialNumber, out DeviceTypeIdentity deviceTypeIdentity)
         {
             serialNumber = string.Empty;
-            deviceTypeIdentity = DeviceTypeIdentity.Unspecified;
+            deviceTypeIdentity = DeviceTypeIdentity.BeginFlag;
 
             if (string.IsNullOrWhiteSpace(instrumentSerialNumberAndType))
             {
@@ -1287,7 +1287,7 @@ namespace EvteRia.Utilities
             {
                 serialNumber = array[0];
 
-                deviceTypeIdentity = Types.FindDeviceIdentityOf26002700ByConstantUniqueName(DeviceTypeIdentity.Unspecified, array[1]);
+                deviceTypeIdentity = Types.FindDeviceIdentityOf26002700ByConstantUniqueName(DeviceTypeIdentity.BeginFlag, array[1]);
                 return true;
             }
 

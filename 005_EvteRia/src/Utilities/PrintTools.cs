@@ -13,11 +13,9 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
-using MvvmCross.Base;
 using Syncfusion.UI.Xaml.Charts;
-using static MvvmCross.Base.MvxObjectExtensions;
 
 namespace EvteRia.Utilities {
 	public static class PrintTools {
@@ -179,14 +177,14 @@ namespace EvteRia.Utilities {
 						// The selected calibration type gets the selected dash pattern: Internal
 						// marks the regression line, External marks the calibration-factor line,
 						// and the other line takes the non-selected pattern.
-						if(currentCalibrationType == CalibrationType.Internal) {
+						if(currentCalibrationType == CalibrationType.LinearLeastSquare_Without_YIntercept) {
 							linearRegressionSeries.StrokeDashArray = strokeDashArrayForSelectedCalibrationType;
 						} else {
 							linearRegressionSeries.StrokeDashArray = strokeDashArrayForNonSelectedCalibrationType;
 						}
 
 						calibrationFactorSeries.Interior = PrintTools.CalibrationFactorStandardColorBrush;
-						if(currentCalibrationType == CalibrationType.External) {
+						if(currentCalibrationType == CalibrationType.Calibration_Factor) {
 							calibrationFactorSeries.StrokeDashArray = strokeDashArrayForSelectedCalibrationType;
 						} else {
 							calibrationFactorSeries.StrokeDashArray = strokeDashArrayForNonSelectedCalibrationType;
@@ -525,7 +523,7 @@ namespace EvteRia.Utilities {
 		public static TableCell GenerateItemsTableHeaderCell(string content, double fontSize, FontFamily fontFamily, Brush borderBrush, Thickness borderThickness)
 			=> GenerateItemsTableCell(content, fontSize, fontFamily, borderBrush, borderThickness, FontWeights.Bold, TextAlignment.Center);
 
-		public static TableCell GenerateItemsTableContentCell(string content, double fontSize, FontFamily fontFamily, Brush borderBrush, Thickness borderThickness, TextAlignment textAlignment)
+		public static TableCell GenerateItemsTableContentCell(string content, double fontSize, FontFamily fontFamily, Brush borderBrush, Thickness borderThickness, TextAlignment textAlignment = TextAlignment.Center)
 			=> GenerateItemsTableCell(content, fontSize, fontFamily, borderBrush, borderThickness, FontWeights.Normal, textAlignment);
 
 		/// <summary>

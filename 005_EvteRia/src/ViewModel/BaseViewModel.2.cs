@@ -1,4 +1,3 @@
-global using UnlockRegistrationSoftware = WelmeTia.ActivationManager<EvteRia.Model.SystemSettings, WelmeTia.Devices.BaseDevice26002700>;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LiteDB;
@@ -15,12 +14,9 @@ using EvteRia.Utilities;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
 using WelmeTia.Devices.DataFrame;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 using WelmeTia.WinFormsUI;
-using WelmeTia.WPFUI.Commons;
-using WelmeTia.WPFUI.View;
-using WelmeTia.WPFUI.ViewModel;
 
 
 namespace EvteRia.ViewModel
@@ -68,28 +64,28 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy2600 || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Aim2600;
+                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI;
             }
         }
         public bool IsCurrentInstrumentLegacy2600
         {
             get
             {
-                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy2600;
+                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy;
             }
         }
         public bool IsCurrentInstrument2600HMI
         {
             get
             {
-                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Aim2600;
+                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI;
             }
         }
         public bool IsCurrentInstrument2700
         {
             get
             {
-                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Aim2700;
+                return CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy;
             }
         }
         #endregion // DeviceStatus
@@ -530,8 +526,8 @@ namespace EvteRia.ViewModel
         // UI language
         public static List<UILanguage> UILanguageList { get; } = new List<UILanguage>()
         {
-            new UILanguage(){ LanguageName = Resources.SimpliedChinese, CultureCode = UIConstants.CultureCode_Chinese, FontSizeInPt= 14},
-            new UILanguage(){ LanguageName = Resources.English, CultureCode = UIConstants.CultureCode_English, FontSizeInPt= 14},
+            new UILanguage(){ LanguageFriendlyName = Resources.SimpliedChinese, CultureName = UIConstants.CultureCode_Chinese, FontSizeInPt= 14},
+            new UILanguage(){ LanguageFriendlyName = Resources.English, CultureName = UIConstants.CultureCode_English, FontSizeInPt= 14},
         };
 
         /// <summary>
@@ -953,7 +949,7 @@ namespace EvteRia.ViewModel
             get 
             {
                 string theSavedCustomNameInRegistry = AppTools.GetCustomNameTagForWorkstationFromRegistry().Trim();
-                theSavedCustomNameInRegistry = WelmeTia.Utilities.SystemTools.ReplaceInvalidCharsForPathAndFilename(theSavedCustomNameInRegistry);
+                theSavedCustomNameInRegistry = WelmeTia.Utilities.SystemTools.ReplaceInvalidCharsForPathAndFilename(theSavedCustomNameInRegistry, '_');
                 if (!string.IsNullOrWhiteSpace(theSavedCustomNameInRegistry))
                 {
                     return theSavedCustomNameInRegistry.Trim();
@@ -973,7 +969,7 @@ namespace EvteRia.ViewModel
                     theEditedValue = WelmeTia.Utilities.SystemTools.GetComputerName();
                 }
 
-                theEditedValue = WelmeTia.Utilities.SystemTools.ReplaceInvalidCharsForPathAndFilename(theEditedValue);
+                theEditedValue = WelmeTia.Utilities.SystemTools.ReplaceInvalidCharsForPathAndFilename(theEditedValue, '_');
 
                 AppTools.SaveCustomNameTagForWorkstationToRegistry(theEditedValue); 
             }

@@ -6,30 +6,20 @@ using Syncfusion.Windows.Tools.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Syncfusion.Windows.Shared;
-using EvteRia.Converters.Wpf;
 using EvteRia.CustomEventArgs;
-using EvteRia.EventMessenger;
 using EvteRia.Localization;
 using EvteRia.Model;
-using EvteRia.UserDefinedMethods;
 using EvteRia.Utilities;
 using EvteRia.Views;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.Sync;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.Maintenance;
-using WelmeTia.Devices.EvteRia.Method;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.EvteRia.Status;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Devices.EvteRia.Acquisition;
-using WelmeTia.Devices.Types;
-using WelmeTia.Drivers;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
 using MessageDialog = System.Windows.MessageBox;
-using WelmeTia.Settings;
 using Microsoft.Win32;
 
 namespace EvteRia.ViewModel;
@@ -63,7 +53,7 @@ public partial class BaseViewModel : ObservableObject
                         {
                             if (tabItem.Tag is string filePath)
                             {
-                                Task<DbOpsReturnValue> waiterUpdate = dbContext.UpdateWorksheetAsync(filePath, worksheet);
+                                Task<DbOpsReturnValue> waiterUpdate = dbContext.UpdateWorksheetAsync(filePath, worksheet, DatabaseAccessTimeout);
                                 await waiterUpdate;
 
                                 if (waiterUpdate.Result.IsSuccess)
@@ -388,7 +378,7 @@ public partial class BaseViewModel : ObservableObject
             // Instrument commands block, so they run on a worker thread to keep the UI responsive.
             await Task.Run(() =>
             {
-                ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_Reset, null, out var t);
+                ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_ResetCommand, null, out var t);
             });
         }
     }
@@ -404,7 +394,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_MoveToWashStation, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_WashStationCommand, null, out var t);
         });
     }
 
@@ -419,7 +409,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_Down, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_DownCommand, null, out var t);
         });
     }
 
@@ -434,7 +424,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_Up, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_UpCommand, null, out var t);
         });
     }
 

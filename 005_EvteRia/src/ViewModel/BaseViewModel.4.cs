@@ -10,25 +10,15 @@ using System.Windows.Forms;
 using WelmeTia;
 using WelmeTia.Devices;
 using WelmeTia.Devices.DataFrame;
-using WelmeTia.Devices.Tasks;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.Types;
-using WelmeTia.Extensions.Calculation;
-using WelmeTia.Extensions.Collection;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 using WelmeTia.WinFormsUI.CustomizedControls;
-using WelmeTia.WinFormsUI.Properties;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using MvvmCross.Platforms.Wpf.Views;
-using EvteRia.Help;
-using EvteRia.Models;
-using EvteRia.Properties;
-using EvteRia.Services;
 using EvteRia.Utilities;
 using EvteRia.Views;
-using EvteRia.Windows;
 
 namespace EvteRia.ViewModel
 {
@@ -85,16 +75,16 @@ namespace EvteRia.ViewModel
         public IDataContextEvteRia CurrentEvteRiaDataContext {
             get 
                 { 
-                    if (ka == null) {
+                    if (_CurrentEvteRiaDataContext == null) {
                         return App.GetService<IDataContextEvteRia>();
                     }
                     else {
-                        return ka;
+                        return _CurrentEvteRiaDataContext;
                     }
                 }
             private set
                 {
-                    ka = value;
+                    _CurrentEvteRiaDataContext = value;
                 }
         }
         #endregion . Data Context .
@@ -182,7 +172,7 @@ namespace EvteRia.ViewModel
             {
                 if (CurrentEvteRiaDataContext != null)
                 {
-                    foreach (KeyValuePair<string, EPA_Method> kvp in CurrentEvteRiaDataContext.GetAllMethods().Where(x => x.Value != null && x.Value.MethodTypeX == methodType))
+                    foreach (KeyValuePair<string, EPA_Method> kvp in CurrentEvteRiaDataContext.GetAllMethods().Where(x => x.Value != null && x.Value.MethodType == methodType))
                     {
                         ret.Add(kvp.Value);
                     }
@@ -207,10 +197,10 @@ namespace EvteRia.ViewModel
             bool ret = false;
             // The 2600C and 2600XCBA share the legacy idle state; the 2700 has its own. Other
             // types send nothing and report failure.
-            if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA) {
+            if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) {
                 ret = CurrentDevice.Set2600IdleState(CurrentDevice.CurrentDevId, CurrentIdleStateLegacy2600or2600H);
             }
-            else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700) {
+            else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) {
                 ret = CurrentDevice.Set2700IdleState(CurrentDevice.CurrentDevId, CurrentIdleState2700);
             }
 
@@ -234,18 +224,18 @@ namespace EvteRia.ViewModel
             StatusReturn2700_08_IdleState idleStateX = null;
 
             if (CurrentDevice != null && IsCurrentDeviceConnected
-                && (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C
-                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA
-                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700)) {
+                && (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy
+                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI
+                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy)) {
                 // Lock access to the current instrument.
                 if (Monitor.TryEnter(InstrumentAccessLockForProcessFunctions)) {
                     try {
                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Reading Idle Settings of the current instrument...");
-                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA) {
-                            ret = CurrentDevice.Get2600IdleState(CurrentDevice.CurrentDevId, ref idleStateLegacyX);
+                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) {
+                            ret = CurrentDevice.Get2600IdleState(CurrentDevice.CurrentDevId, out idleStateLegacyX);
                         }
-                        else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700) {
-                            ret = CurrentDevice.Get2700IdleState(CurrentDevice.CurrentDevId, ref idleStateX);
+                        else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) {
+                            ret = CurrentDevice.Get2700IdleState(CurrentDevice.CurrentDevId, out idleStateX);
                         }
                         // Only one of the two results is filled in, depending on the device type,
                         // so at most one of the setters below runs.
@@ -309,18 +299,18 @@ namespace EvteRia.ViewModel
             EEPROMSettings2700 eepromSettings2700X = null;
 
             if (CurrentDevice != null && IsCurrentDeviceConnected
-                && (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C
-                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA
-                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700)) {
+                && (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy
+                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI
+                    || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy)) {
                 // Lock access to the current instrument.
                 if (Monitor.TryEnter(InstrumentAccessLockForProcessFunctions)) {
                     try {
                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Reading EEPROM Settings of the current instrument...");
-                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA) {
-                            ret = CurrentDevice.GetEEPROMSettings2600(ref eepromSettings2600X);
+                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) {
+                            ret = CurrentDevice.GetEEPROMSettings2600(out eepromSettings2600X);
                         }
-                        else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700) {
-                            ret = CurrentDevice.GetEEPROMSettings2700(ref eepromSettings2700X);
+                        else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) {
+                            ret = CurrentDevice.GetEEPROMSettings2700(out eepromSettings2700X);
                         }
                         if (ret) {
                             if (eepromSettings2600X != null) {
@@ -337,10 +327,10 @@ namespace EvteRia.ViewModel
                                 if (eepromDataEditDlg.ShowAndChangeEEPROMSettings(CurrentDevice, CurrentTheme, out string errMsg)) {
                                     // The object written back is the one filled by the read above;
                                     // the device type chooses which of the two is sent.
-                                    if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA) {
+                                    if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) {
                                         ret = CurrentDevice.SetEEPROMSettings2600(eepromSettings2600X);
                                     }
-                                    else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700) {
+                                    else if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) {
                                         ret = CurrentDevice.SetEEPROMSettings2700(eepromSettings2700X);
                                     }
                                     if (ret) {
@@ -499,9 +489,9 @@ namespace EvteRia.ViewModel
 
                         // Only the 2600C, 2600XCBA and 2700 take a carrier gas command; any other
                         // type counts as a bad connection.
-                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600C
-                            || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2600XCBA
-                            || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Tek2700) {
+                        if (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy
+                            || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI
+                            || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) {
                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(msgStart);
                             if (CurrentDevice.SetCarrierGas(counts)) {
                                 CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(msgOk);

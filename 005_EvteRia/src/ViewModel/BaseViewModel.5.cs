@@ -1,22 +1,15 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Syncfusion.Windows.Shared;
 using System.Collections.ObjectModel;
-using EvteRia.Services;
 using EvteRia.Utilities;
 using WelmeTia;
-using WelmeTia.Controller.MessageBus;
 using WelmeTia.Data.DataProcess;
-using WelmeTia.Data.DataProcess.Chromatogram;
 using WelmeTia.Data.DataProcess.Peak;
-using WelmeTia.Data.DataProcess.SampleDef.TakenBy;
-using WelmeTia.Data.DataProcess.SampleDef.TypeOfQC;
 using WelmeTia.Devices;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.QC;
-using WelmeTia.Devices.EvteRia.Reports;
 using WelmeTia.Devices.EvteRia.Repository;
 using static WelmeTia.Devices.Types;
-using WelmeTia.WinFramework.Localization;
 using WelmeTia.WPFUI;
 using WelmeTia.WPFUI.Syncfusion;
 
@@ -33,7 +26,7 @@ namespace EvteRia.ViewModel
             ObservableCollection<EPA_Method> ret = new ObservableCollection<EPA_Method>();
             if (CurrentEvteRiaDataContext != null)
             {
-                foreach (var method in GetAllMethodList().Where(m => m.DeviceTypeIdentity == deviceTypeIdentity))
+                foreach (var method in GetAllMethodList().Where(m => m.SupportedDeviceTypeIdentity == deviceTypeIdentity))
                 {
                     ret.Add(method);
                 }
@@ -52,7 +45,7 @@ namespace EvteRia.ViewModel
             ObservableCollection<EPA_Method> ret = new ObservableCollection<EPA_Method>();
             if (CurrentEvteRiaDataContext != null)
             {
-                foreach (var method in (await GetAllMethodListAsync()).Where(m => m.DeviceTypeIdentity == deviceTypeIdentity))
+                foreach (var method in (await GetAllMethodListAsync()).Where(m => m.SupportedDeviceTypeIdentity == deviceTypeIdentity))
                 {
                     ret.Add(method);
                 }
@@ -62,6 +55,7 @@ namespace EvteRia.ViewModel
         #endregion QC Worksheet Editor
 
         #region EPA Method
+        int kb;
         /// <summary>
         /// Setting this index selects a method by name and refreshes every dependent editor
         /// property. It is the single entry point for switching methods in the editor.
@@ -340,10 +334,10 @@ namespace EvteRia.ViewModel
         public bool ShowQCSettings_Clean => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.Clean) ?? false;
         public string ShowQCSettings_Clean_Visibility => ShowQCSettings_Clean ? "Visible" : "Collapsed";
 
-        public bool ShowQCSettings_CalibrationBlank => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.CalibrationBlank) ?? false;
+        public bool ShowQCSettings_CalibrationBlank => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.Blank_Calibration) ?? false;
         public string ShowQCSettings_CalibrationBlank_Visibility => ShowQCSettings_CalibrationBlank ? "Visible" : "Collapsed";
 
-        public bool ShowQCSettings_PreparedBlank => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.PreparedBlank) ?? false;
+        public bool ShowQCSettings_PreparedBlank => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.Blank_Prepared) ?? false;
         public string ShowQCSettings_PreparedBlank_Visibility => ShowQCSettings_PreparedBlank ? "Visible" : "Collapsed";
 
         public bool ShowQCSettings_Standard => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.Standard) ?? false;
@@ -361,7 +355,7 @@ namespace EvteRia.ViewModel
         public bool ShowQCSettings_MatrixSpike => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixSpike) ?? false;
         public string ShowQCSettings_MatrixSpike_Visibility => ShowQCSettings_MatrixSpike ? "Visible" : "Collapsed";
 
-        public bool ShowQCSettings_MatrixSpikeDuplicates => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicate) ?? false;
+        public bool ShowQCSettings_MatrixSpikeDuplicates => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicates) ?? false;
         public string ShowQCSettings_MatrixSpikeDuplicates_Visibility => ShowQCSettings_MatrixSpikeDuplicates ? "Visible" : "Collapsed";
 
         public bool ShowQCSettings_CRM_LCS => CurrentBuiltInQcConditionsForEPA_MethodEditor?.HasConditionsForSampleType(SampleTypeOf26002700.CRM_LCS) ?? false;

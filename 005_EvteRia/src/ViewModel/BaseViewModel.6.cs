@@ -8,13 +8,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using EvteRia.Localization;
 using EvteRia.Model;
-using EvteRia.Model.LicenseTypes;
+using static EvteRia.Model.LicenseTypes;
 using EvteRia.Utilities;
-using EvteRia.Utilities.EtfEditor.Encryption;
 using EvteRia.Views;
-using Syrelor.LicenseSystem;
-using WelmeTia.Devices.Types;
-using WelmeTia.SdkInterface;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace EvteRia.ViewModel
@@ -52,8 +49,8 @@ namespace EvteRia.ViewModel
 
                 var isExpired =
                     !AppTools.HasActiveOnlineLicenseOfParticularInstrument(
-                        uniqueUserId: UniqueOnlineUserId,
-                        instrumentSerialNumberAndType: InstrumentSerialNumberAndTypeIdentity,
+                        uniqueOnlineUserId: UniqueOnlineUserId,
+                        instrumentSerialNumberAndTypeIdentity: InstrumentSerialNumberAndTypeIdentity,
                         out DateTime expirationDate,
                         out bool noLicenseFound);
                 // Same rule as the without-instrument case, but for the licence bound to the
@@ -120,8 +117,8 @@ namespace EvteRia.ViewModel
 
                 var isExpired =
                     !AppTools.HasActiveOnlineLicenseOfParticularInstrument(
-                        uniqueUserId: UniqueOnlineUserId,
-                        instrumentSerialNumberAndType: InstrumentSerialNumberAndTypeIdentity,
+                        uniqueOnlineUserId: UniqueOnlineUserId,
+                        instrumentSerialNumberAndTypeIdentity: InstrumentSerialNumberAndTypeIdentity,
                         out DateTime expirationDate,
                         out bool noLicenseFound);
                 // This differs from the within-grace variant only in the negated grace check, so
@@ -334,6 +331,10 @@ namespace EvteRia.ViewModel
             }
         }
 
+        // Needs the online licence system library (its licence file model, repository, provider,
+        // registration ticket) and its server, which the first commit lacks and no registry serves.
+        // Nothing calls this method; the offline licence checks below stay in force.
+#if ONLINE_LICENSE_SYSTEM
         public async Task<bool> GetLicenseOnlineAsync()
         {
             // Rule: a null result means the server returned no licence, and the method then
@@ -414,6 +415,7 @@ namespace EvteRia.ViewModel
             // True means the server answered, not that a licence is now active.
             return true;
         }
+#endif
 
         // Gets General License Status.
         public LicenseStatusInformation GetGeneralLicenseStatus(bool isOfflineLicense = true)
@@ -605,7 +607,7 @@ namespace EvteRia.ViewModel
                 var disabledDate = expirationDateValue.AddDays(30);
 
                 expiredInformation =
-                    $"The license has expired on {expirationDateValue.LogDate_DT()}. {featureInformation} will be disabled or limited after {disabledDate.LogDate_DT()}." +
+                    $"The license has expired on {SystemTools.LogDate_DT(expirationDateValue)}. {featureInformation} will be disabled or limited after {SystemTools.LogDate_DT(disabledDate)}." +
                     $"\n\n" +
                     $"Do you want to apply for a license now?";
                 messageBoxImage = MessageBoxImage.Warning;
@@ -636,7 +638,7 @@ namespace EvteRia.ViewModel
         {
             // Worksheet editors are refreshed without reloading samples or saving. The furnace is
             // fully refreshed so licence-gated parts update.
-            NotifyAllOpenedWorksheetEditors(refreshSampleList: false, savesWorksheet: false, fullyRefreshesFurnace: true);
+            NotifyAllOpenedWorksheetEditors(notifyShowHideSampleNameToolTip: false, notifyCustomPrefixListOfSampleName: false, notifyLicenseChangeStatus: true);
             NotifyPropertiesChanged();
             CurrentMainWindowViewModel?.NotifyPropertiesChanged();
             App.GetService<SampleRowPeaksWithEvteRiaChartForWPFView>().SafeSwitchFeaturesWithLicenseStatus();
@@ -795,7 +797,7 @@ namespace EvteRia.ViewModel
             }
         }
 
-        public static RunningWorksheetControlPage CurrentControlPageOfRunningWorksheet { get; private set; } = new();
+        public static RunningWorksheetControlPage CurrentControlPageOfRunningWorksheet { get; private set; }
 
         public bool IsAnyWorksheetRunning => CurrentControlPageOfRunningWorksheet.IsRunning;
 

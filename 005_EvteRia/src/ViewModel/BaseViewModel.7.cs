@@ -7,42 +7,19 @@ using System.Security.Policy;
 using System.Security.RightsManagement;
 using System.Threading.Tasks;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Commands;
-using WelmeTia.Devices.QUADELIA;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.EvteRia.VerificationTest;
-using WelmeTia.Devices.Types;
-using WelmeTia.Devices.Utilities;
-using WelmeTia.Devices.WarningInformation;
-using WelmeTia.Help;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
-using WelmeTia.Utilities.Instrumentation;
 using WelmeTia.WPFUI;
-using WelmeTia.WPFUI.Customer.QUADELIA;
-using WelmeTia.WPFUI.EvteRia;
-using WelmeTia.WPFUI.EvteRia.DevSettings;
-using WelmeTia.WPFUI.EvteRia.DevSettings.DirectControl;
-using WelmeTia.WPFUI.EvteRia.Widgets;
-using WelmeTia.WPFUI.VerificationTools;
-using WelmeTia.WPFUI.VerificationTools.VerificationSettings;
-using WelmeTia.WPFUI.VerificationTools.VerificationTest;
-using WelmeTia.WPFUI.VerificationTools.VerificationTest.VTTools;
-using EvteRia.Data;
 using EvteRia.Views;
-using WelmeTia.WPFUI.EvteRia.Dialogs.DevSettings;
-using WelmeTia.WPFUI.EvteRia.AutoSampler;
-using EvteRia.Views.DevSettings;
-using EvteRia.Views.DevSettings.DirectControl;
 using System.Windows;
 using Syncfusion.Windows.Tools.Controls;
-using WelmeTia.WPFUI.EvteRia.Widgets.WidgetItemTool;
 using System.Windows.Controls;
 using Syncfusion.UI.Xaml.Charts;
 using System.Windows.Media.TextFormatting;
 using WelmeTia.Logging;
 using System.Windows.Forms;
-using EvteRia.Views.DirectControl;
 using CommunityToolkit.Mvvm.Input;
 
 
@@ -60,6 +37,7 @@ namespace EvteRia.ViewModel
         /// context. With one method or none, no picker is shown and nothing is exported, since the
         /// whole flow sits inside the count check.
         /// </summary>
+        [RelayCommand]
         private async Task ExportMethodAsync()
         {
             IDataContextEvteRia dataContext = CurrentEvteRiaDataContext;
@@ -124,6 +102,7 @@ namespace EvteRia.ViewModel
         /// bindings. Every outcome except a cancelled dialog or a missing main window reports to
         /// the user.
         /// </summary>
+        [RelayCommand]
         private async Task ImportMethodAsync()
         {
             string extension = EvteRiaDbContextUtilities.ExtensionOfConfigurationToExport;

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -21,6 +22,7 @@ namespace EvteRia.ViewModel
         /// 导入Worksheet文件
         /// </summary>
         /// <returns></returns>
+        [RelayCommand]
         private async Task ImportWorksheetFileAsync()
         {
             // Runs before the file dialog, so a cancelled license check ends the import before any
@@ -51,7 +53,7 @@ namespace EvteRia.ViewModel
                     // This first open only validates the file and yields its method type; the
                     // actual import happens later in ImportWorksheet. A null result or null
                     // worksheet lands in the "failed to validate" branch.
-                    var openedWorksheetObject = await currentEvteRiaDataContext.OpenWorksheetAsync(openFileDialog.FileName);
+                    var openedWorksheetObject = await currentEvteRiaDataContext.OpenWorksheetAsync(openFileDialog.FileName, DatabaseAccessTimeout, true);
                     var newWorksheet = openedWorksheetObject?.Worksheet;
                     if (newWorksheet != null)
                     {

@@ -4,13 +4,9 @@ using System.IO;
 using System.Threading;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Logging;
-using WelmeTia.SampleProcessing;
-using WelmeTia.UI.Controls;
-using WelmeTia.UI.Dialog;
 using Application = System.Windows.Application;
-using Condition = WelmeTia.SampleProcessing.Condition;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
@@ -44,11 +40,11 @@ namespace EvteRia.ViewModel
                     {
                         if (CurrentDevice.IsUsingExternalAutoSampler)
                         {
-                            autoSampler = AutoSampler.Create(AutoSampler.AutoSamplerModel.AS3002, null, null);
+                            autoSampler = AutoSampler.Create(AutoSampler.AutoSamplerModel.IEH01, null, null);
                         }
                         else
                         {
-                            autoSampler = AutoSampler.Create(AutoSampler.AutoSamplerModel.AS3000, null, null);
+                            autoSampler = AutoSampler.Create(AutoSampler.AutoSamplerModel.AIM3300, null, null);
                         }
                     }
 
@@ -193,7 +189,7 @@ namespace EvteRia.ViewModel
                         // This starts as true, so an empty command list ends in the failure log
                         // below.
                         bool result = true;
-                        var cmdType = CommandTypeOf26002700.STDIN;
+                        var cmdType = CommandTypeOf26002700.AS_SetMatRackCommands;
                         var ydLog = CurrentLogger?.GetLogger(typeof(BaseViewModel));
                         DateTimeOffset? beginTime = null;
                         foreach (var writeCmd in writeCmdsAsollection)
@@ -202,11 +198,11 @@ namespace EvteRia.ViewModel
                             // to send or gets a rejecting reply stops the loop, so later motion
                             // variables are not written after a failure.
                             if (device_26002700.SendAutoSamplerCommand(
-                                writeCmd, cmdType, false, ref fullResponse, false))
+                                writeCmd, cmdType, false, out fullResponse, false))
                             {
                                 if (autoSampler_1.ParseResponse(
-                                    fullResponse, ref supportedCommand, ref result,
-                                    ref errorNumber, ref information))
+                                    fullResponse, out supportedCommand, out result,
+                                    out errorNumber, out information))
                                 {
                                     // A parsed result of false counts as the command having been
                                     // accepted. Only true is reported as a device-side error.
@@ -255,8 +251,8 @@ namespace EvteRia.ViewModel
                             // still parsed into separate error fields so that whatever the device
                             // returned can go into the message.
                             autoSampler_1.ParseResponse(
-                                    fullResponse, ref supportedCommand, ref result,
-                                    ref errorNumber_1, ref information_1);
+                                    fullResponse, out supportedCommand, out result,
+                                    out errorNumber_1, out information_1);
                             beginTime = DateTimeOffset.Now;
                             fullResponse =
                                 $"Failed to send autosampler command '{writeCmd.Replace("\r", "").Replace("\n", "")}', " +
@@ -329,7 +325,7 @@ namespace EvteRia.ViewModel
 
                             switch (commandType)
                             {
-                                case CommandTypeOf26002700.ASUP:
+                                case CommandTypeOf26002700.AS_UpCommand:
                                     {
                                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                             $"Sending Auto Sampler Up Command...",
@@ -349,7 +345,7 @@ namespace EvteRia.ViewModel
                                         }
                                         break;
                                     }
-                                case CommandTypeOf26002700.ASDW:
+                                case CommandTypeOf26002700.AS_DownCommand:
                                     {
                                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                             $"Sending Auto Sampler Down Command...",
@@ -371,9 +367,9 @@ namespace EvteRia.ViewModel
                                     }
                                 // A reset is logged as sent whatever its result. The caller gets
                                 // the real outcome through the returned value.
-                                case CommandTypeOf26002700.ASRESET:
+                                case CommandTypeOf26002700.AS_ResetCommand:
                                     {
-                                        result = device_26002700.SendASResetCommand(ref additionalInfo);
+                                        result = device_26002700.SendASResetCommand(out additionalInfo);
                                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                             $"Sent Auto Sampler Reset Command.",
                                             null, null, null);
@@ -381,7 +377,7 @@ namespace EvteRia.ViewModel
                                     }
                                 // A wash move first raises the needle. If the up command fails,
                                 // the move to the wash station is never sent.
-                                case CommandTypeOf26002700.ASWASH:
+                                case CommandTypeOf26002700.AS_WashStationCommand:
                                     {
                                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                             $"Sending Auto Sampler Up Command...",
@@ -391,7 +387,7 @@ namespace EvteRia.ViewModel
                                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                                 $"Sending Auto Sampler Move To Wash Station Command...",
                                                 null, null, null);
-                                            result = device_26002700.SendASMoveToWashStationCommand(ref additionalInfo);
+                                            result = device_26002700.SendASMoveToWashStationCommand(out additionalInfo);
                                             if (result)
                                             {
                                                 CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
@@ -415,7 +411,7 @@ namespace EvteRia.ViewModel
                                     }
                                 // A sample move raises the needle first. A null sample position is
                                 // logged and returns false without moving.
-                                case CommandTypeOf26002700.ASMOVE_XYWZ:
+                                case CommandTypeOf26002700.AS_MoveCommand:
                                     {
                                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                             $"Sending Auto Sampler Up Command...",
@@ -444,7 +440,7 @@ namespace EvteRia.ViewModel
                                                 CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                                     $"Sending Auto Sampler Move To {samplePos} Command...",
                                                     null, null, null);
-                                                result = device_26002700.SendASMoveSampleCommand(samplePos, ref additionalInfo);
+                                                result = device_26002700.SendASMoveSampleCommand(samplePos, out additionalInfo);
 
                                                 if (result)
                                                 {
@@ -515,7 +511,7 @@ namespace EvteRia.ViewModel
             {
                 if (device_26002700.SendASUpCommand(out additionalInfo))
                 {
-                    if (device_26002700.SendASMoveToWashStationCommand(ref additionalInfo))
+                    if (device_26002700.SendASMoveToWashStationCommand(out additionalInfo))
                     {
                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                             $"Succeeded to send Auto Sampler Move To Wash Station Command.",
@@ -531,7 +527,7 @@ namespace EvteRia.ViewModel
                                    out additionalInfo, out readPos) &&
                             readPos != null &&
                            device_26002700.SendASReadSysIdCommand(
-                           ref additionalInfo, ref uniqueIdentifier) &&
+                           out additionalInfo, out uniqueIdentifier) &&
                             uniqueIdentifier != null)
                         {
                             result = true;
@@ -581,7 +577,7 @@ namespace EvteRia.ViewModel
             return (CurrentDevice is { } device_26002700 &&
                 IsCurrentDeviceConnected &&
                 device_26002700.AutoSamplerDevice is { } _autoSampler_1 &&
-                device_26002700.SendASSetMatCommand(mat, ref response));
+                device_26002700.SendASSetMatCommand(mat, out response));
         }
     }
 }

@@ -12,9 +12,9 @@ using WelmeTia.Devices.AS;
 using WelmeTia.Utilities;
 using System.Collections.ObjectModel;
 using WelmeTia.WPFUI.Syncfusion;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using Application = System.Windows.Application;
-using static EvteRia.Utilities.UIConstants;
+using static EvteRia.UIConstants;
 
 namespace EvteRia.ViewModel;
 

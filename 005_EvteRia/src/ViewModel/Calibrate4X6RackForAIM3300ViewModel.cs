@@ -1,11 +1,9 @@
 using CommunityToolkit.Mvvm.Input;
 using System.Linq;
 using System.Windows;
-using EvteRia.GraphicUserInterface;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.EvteRia.AIM3300;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Logging;
 using Application = System.Windows.Application;

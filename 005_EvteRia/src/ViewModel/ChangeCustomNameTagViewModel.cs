@@ -3,12 +3,9 @@ namespace EvteRia.ViewModel;
 using CommunityToolkit.Mvvm.Input;
 using System.Windows.Controls;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Infrastructure;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Logging;
-using static EvteRia.Data.FriendlyNames;
-using static EvteRia.Data.MagicWord;
 
 /// <summary>
 /// The ChangeCustomNameTagViewModel.

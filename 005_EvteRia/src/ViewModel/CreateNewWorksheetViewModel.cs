@@ -5,15 +5,10 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Infrastructure;
-using WelmeTia.Devices.Instrument;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.Types;
-using WelmeTia.Infrastructure;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Logging;
-using static EvteRia.Data.FriendlyNames;
-using static EvteRia.Data.MagicWord;
 
 /// <summary>
 /// The CreateNewWorksheetViewModel.
@@ -62,7 +57,7 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
             if (CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet < 0
             || CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet > 2)
             {
-                return DeviceTypeIdentity.A260;
+                return DeviceTypeIdentity.Instrument2600Legacy;
             }
             else
             {
@@ -121,7 +116,7 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     {
         get
         {
-            var theTargetType = DeviceTypeIdentity.A260;
+            var theTargetType = DeviceTypeIdentity.Instrument2600Legacy;
 
             if ((CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet >= 0)
                 && (CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet <= 2))

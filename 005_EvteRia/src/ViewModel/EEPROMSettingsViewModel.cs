@@ -4,13 +4,10 @@ using CommunityToolkit.Mvvm.Input;
 using LiteDB;
 using System.Windows.Controls;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Infrastructure;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
-using static EvteRia.Data.FriendlyNames;
-using static EvteRia.Data.MagicWord;
 
 /// <summary>
 /// The EEPROMSettingsViewModel.

@@ -6,8 +6,6 @@ using System.Windows;
 using WelmeTia.Devices;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Helpers.Math;
-using WelmeTia.Models;
 
 namespace EvteRia.ViewModel
 {
@@ -146,7 +144,7 @@ namespace EvteRia.ViewModel
 
                     // Keyed by UniqueName, which this command never changes, so the same stored
                     // record is overwritten.
-                    var waiter1 = evteRiaDataContext.UpdateMethodByMethodNameAsync(method.UniqueName, method);
+                    var waiter1 = evteRiaDataContext.UpdateMethodByMethodNameAsync(method.UniqueName, method, DatabaseAccessTimeout);
                     try
                     {
                         await waiter1;
@@ -255,14 +253,14 @@ namespace EvteRia.ViewModel
                 method.MethodReleaseDate = DateTimeOffset.Now;
 
                 // Create method.
-                var waiter1 = context.CreateConfigurationAsync(method.MethodType, method);
+                var waiter1 = context.CreateConfigurationAsync(method.MethodType, method, DatabaseAccessTimeout);
                 try
                 {
                     await waiter1;
                     if (waiter1.Result.IsSuccess)
                     {
                         // Copy Files from old method to new method.
-                        var waiter2 = context.Copy_CustomETF_ETFX_Files_BetweenMethodsAsync(oldUniqueMethodName, newUniqueMethodName);
+                        var waiter2 = context.Copy_CustomETF_ETFX_Files_BetweenMethodsAsync(oldUniqueMethodName, newUniqueMethodName, DatabaseAccessTimeout);
                         try
                         {
                             await waiter2;
@@ -371,7 +369,7 @@ namespace EvteRia.ViewModel
                             // Worksheets are moved first, so a method whose worksheets could not
                             // be moved is never deleted and its files are not left without an
                             // owner.
-                            var waiterMoveWorksheets = context.MoveWorksheetsFilesOfMethodAsync(deletedMethodName, targetMethodName);
+                            var waiterMoveWorksheets = context.MoveWorksheetsFilesOfMethodAsync(deletedMethodName, targetMethodName, DatabaseAccessTimeout);
                             try
                             {
                                 await waiterMoveWorksheets;
@@ -381,7 +379,7 @@ namespace EvteRia.ViewModel
                                     // Runs only when the move reported success. If this delete
                                     // then fails, the worksheets already sit under the target
                                     // method.
-                                    var waiterDeleteConfig = context.DeleteConfigurationDbAsync(deletedMethodName);
+                                    var waiterDeleteConfig = context.DeleteConfigurationDbAsync(deletedMethodName, DatabaseAccessTimeout);
                                     try
                                     {
                                         await waiterDeleteConfig;
@@ -508,7 +506,7 @@ namespace EvteRia.ViewModel
                 CurrentEditingSamplePattern.SamplePatternName = CurrentEditingSamplePattern.SamplePatternName.Trim();
                 CurrentEditingSamplePattern.Description = CurrentEditingSamplePattern.Description != null ? CurrentEditingSamplePattern.Description.Trim() : string.Empty;
 
-                var waiter = context.UpdateSamplePatternsAsync(CurrentEditingSamplePattern);
+                var waiter = context.UpdateSamplePatternsAsync(CurrentEditingSamplePattern, DatabaseAccessTimeout);
                 try
                 {
                     await waiter;
@@ -563,7 +561,7 @@ namespace EvteRia.ViewModel
             {
                 SetEPA_MethodSettingsBusyStatus(true);
 
-                var waiter = context.DeleteSamplePatternsAsync(CurrentEditingSamplePattern);
+                var waiter = context.DeleteSamplePatternsAsync(CurrentEditingSamplePattern, DatabaseAccessTimeout);
                 try
                 {
                     await waiter;
@@ -617,7 +615,7 @@ namespace EvteRia.ViewModel
 
                 var ptr = SamplePattern.Create();
 
-                var waiter = context.AddASamplePatternAsync(ptr);
+                var waiter = context.AddASamplePatternAsync(ptr, DatabaseAccessTimeout);
                 try
                 {
                     await waiter;
@@ -686,7 +684,7 @@ namespace EvteRia.ViewModel
                 // the pattern that was copied.
                 CurrentEditingSamplePattern.Id = 0;
 
-                var waiter = context.AddASamplePatternAsync(CurrentEditingSamplePattern);
+                var waiter = context.AddASamplePatternAsync(CurrentEditingSamplePattern, DatabaseAccessTimeout);
                 try
                 {
                     await waiter;

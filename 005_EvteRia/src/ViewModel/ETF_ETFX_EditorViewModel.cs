@@ -10,7 +10,7 @@ using WelmeTia.Devices.AS;
 using WelmeTia.Devices.Sequence;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
 
@@ -278,7 +278,7 @@ namespace EvteRia.ViewModel
         {
             // With no chosen method the sequence is built for T2600.
             DeviceTypeIdentity deviceTypeIdentity = CurrentChosenEPA_Method_ForEditingETF is not null ? 
-                CurrentChosenEPA_Method_ForEditingETF.MethodType.GetSupportedDeviceTypeIdentity() : DeviceTypeIdentity.T2600;
+                CurrentChosenEPA_Method_ForEditingETF.MethodType.GetSupportedDeviceTypeIdentity() : DeviceTypeIdentity.Instrument2600Legacy;
 
             // A null argument falls back to the current editor text; a blank text makes an empty
             // sequence rather than parsing.
@@ -564,11 +564,11 @@ namespace EvteRia.ViewModel
         {
             switch (deviceTypeIdentityForEvteRia)
             {
-                case DeviceTypeIdentity.T2600:
+                case DeviceTypeIdentity.Instrument2600Legacy:
                     return Constants.ETFExtFilterOf2600;
-                case DeviceTypeIdentity.T2600H:
+                case DeviceTypeIdentity.Instrument2600HMI:
                     return Constants.ETFHExtFilterOf2600H;
-                case DeviceTypeIdentity.T2700:
+                case DeviceTypeIdentity.Instrument2700Legacy:
                     return Constants.ETFXExtFilterOf2700;
                 default:
                     return Constants.ETFExtFilterOf2600;
@@ -1140,7 +1140,7 @@ namespace EvteRia.ViewModel
             // is no longer running.
             runTestETF_ETFX_File_timer.Start();
             runTestETF_ETFX_File_CancellationTokenSource = new CancellationTokenSource();
-            cro.StartSequence(out _, useRemoteSync: false, IgnoreAutoSampler, cm.MethodType, runTestETF_ETFX_File_CancellationTokenSource.Token);
+            cro.StartSequence(out _, isIgnoredDoneCommand: false, IgnoreAutoSampler, cm.MethodType, runTestETF_ETFX_File_CancellationTokenSource.Token);
 
             return true;
         }
@@ -1170,7 +1170,7 @@ namespace EvteRia.ViewModel
             // stopping a sequence that has already ended.
             if (CurrentRunSequence is not null && CurrentRunSequence.IsSequenceRunning)
             {
-                CurrentRunSequence.StopSequence(SequenceEndedReason.Cancelled);
+                CurrentRunSequence.StopSequence(SequenceEndedReason.EndedByOperator);
             }
 
             // The flag is only written when it is set, so repeated stops do not raise the five

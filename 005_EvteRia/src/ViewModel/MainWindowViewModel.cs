@@ -29,7 +29,6 @@ using WelmeTia.IO.Ports;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
 using SampleTypeOf2600 = WelmeTia.Devices.Types.SampleTypeOf26002700;
-using static EvteRia.Utilities.GlobalResource;
 
 namespace EvteRia.ViewModel
 {
@@ -144,7 +143,7 @@ namespace EvteRia.ViewModel
         private async Task CreateNewWorksheetAsync()
         {
             // Nothing happens if the user cancels the name dialog.
-            if (App.GetService<CreateNewWorksheetView>().ShowAndInputWorksheetName(CurrentTheme, out string worksheetName, out string methodName, out string description, out string operatorName))
+            if (App.GetService<CreateNewWorksheetView>().ShowAndInputWorksheetName(CurrentTheme, out string worksheetName, out string methodName, out string operatorName, out string description))
             {
                 string message = string.Empty;
 
@@ -152,7 +151,7 @@ namespace EvteRia.ViewModel
                 {
                     // Timeouts passed to the data context here and below are 3600000 ms, that is
                     // one hour.
-                    Task<OpenedWorksheetObject> createTask = dataContext.CreateWorksheetAsync(methodName, worksheetName, description, operatorName, CurrentDevice.AutoSamplerDevice, CurrentDevice, 3600000);
+                    Task<OpenedWorksheetObject> createTask = dataContext.CreateWorksheetAsync(methodName, worksheetName, operatorName, description, CurrentDevice.AutoSamplerDevice, CurrentDevice, 3600000);
 
                     try
                     {
@@ -818,10 +817,10 @@ namespace EvteRia.ViewModel
                 // not inspected.
                 Rack? firstRack = CurrentDevice.AutoSamplerDevice?.CurrentMat?.SampleRacks?.FirstOrDefault();
 
-                if (firstRack != null && firstRack.RackType == Rack.AutoSamplerRackType.Rack4X6)
+                if (firstRack != null && firstRack.RackType == Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X)
                 {
                     MessageBox.Show(FindWindowByViewModel(this),
-                        $"The current sample rack type is '{Rack.GetRackName(Rack.AutoSamplerRackType.Rack4X6)}'." +
+                        $"The current sample rack type is '{Rack.GetRackName(Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X)}'." +
                         $"\n\n" +
                         $"There in NO dedicated Wash Station (WS) on 4 X6 Rack." +
                         $"\n\n" +
@@ -851,13 +850,13 @@ namespace EvteRia.ViewModel
             // Only the before-run checkpoint is evaluated, against both the worksheet and its
             // sample rows, for every sample type of the enum.
             bool passedQc = qcConditions.CheckIfPassedQcConditions(
-                [QC_Target_Type.Worksheet, QC_Target_Type.SampleRow],
-                [QC_Checkpoint_Type.BeforeRun],
+                [QC_Target_Type.MultipleSampleRowsOrTheWholeWorksheet, QC_Target_Type.SingleSampleRow],
+                [QC_Checkpoint_Type.CheckWhenStartRunningAWorksheet],
                 Enum.GetValues(typeof(SampleTypeOf2600)).Cast<SampleTypeOf2600>(),
                 CurrentFrontWorksheet,
                 null,
-                ref qcActions,
-                ref failedQcConditions);
+                out qcActions,
+                out failedQcConditions);
 
             bool needsToSuspendRun = qcActions.NeedsToSuspendRun;
 
@@ -1292,9 +1291,9 @@ namespace EvteRia.ViewModel
                 // disconnected at once.
                 switch (CurrentDeviceTypeIdentity)
                 {
-                    case DeviceTypeIdentity.Device2600:
-                    case DeviceTypeIdentity.Device2600HMI:
-                    case DeviceTypeIdentity.Device2700:
+                    case DeviceTypeIdentity.Instrument2600Legacy:
+                    case DeviceTypeIdentity.Instrument2600HMI:
+                    case DeviceTypeIdentity.Instrument2700Legacy:
                         CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Succeeded to connect to a " + Types.GetFriendlyName(CurrentDeviceTypeIdentity) + ".");
                         break;
                     default:
@@ -1313,7 +1312,7 @@ namespace EvteRia.ViewModel
                     CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Reading serial number...");
                     ThreadingTools.TakeADelay(100);
 
-                    if (CurrentDevice.ReadSerialNumberAndFMRevision(ref serialNumber, ref fmRevision, true))
+                    if (CurrentDevice.ReadSerialNumberAndFMRevision(out serialNumber, out fmRevision, true))
                     {
                         if (CurrentDevice.ValidateSerialNumber(serialNumber))
                         {

@@ -5,30 +5,15 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Windows.Controls;
 using EvteRia.Model;
-using WelmeTia.Compiler;
 using WelmeTia.Devices;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.BaseClasses;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Devices.EvteRia.Worksheet.BaseClasses;
 using WelmeTia.Logging;
-using WelmeTia.NotePad;
-using WelmeTia.Report;
-using WelmeTia.Threading;
 using WelmeTia.Utilities;
-using WelmeTia.Utilities.Accord;
-using WelmeTia.Utilities.Types;
-using WelmeTia.Utilities.Windows;
+using static WelmeTia.Devices.Types;
 using WelmeTia.WPFUI;
-using WelmeTia.WPFUI.Model;
-using WelmeTia.WPFUI.NotePad;
-using WelmeTia.WPFUI.Report;
-using WelmeTia.WPFUI.Sequences;
-using WelmeTia.WPFUI.Types;
-using WelmeTia.WPFUI.Views;
-using WelmeTia.WPFUI.Views.Device;
-using WelmeTia.WPFUI.Views.Settings;
+using static WelmeTia.Devices.Types;
 
 namespace EvteRia.ViewModel
 {

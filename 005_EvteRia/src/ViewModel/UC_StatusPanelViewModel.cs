@@ -11,8 +11,7 @@ using System.Windows.Media;
 using WelmeTia.Devices;
 using WelmeTia.Devices.DataFrame;
 using WelmeTia.Devices.DataFrame.StatusReturnResults;
-using WelmeTia.Devices.Interfaces;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.WPFUI;
 
 using EvteRia.Model;
@@ -914,15 +913,15 @@ namespace EvteRia.ViewModel
                 {
                     // The return value is ignored; only the out unit matters. An empty unit means
                     // the curves disagree.
-                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.Legacy2600, out unit);
+                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.Instrument2600Legacy, out unit);
                 }
                 else if (this.IsCurrentInstrument2600HMI)
                 {
-                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.hal2600, out unit);
+                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.Instrument2600HMI, out unit);
                 }
                 else if (this.IsCurrentInstrument2700)
                 {
-                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.P2700, out unit);
+                    HideShowSettings.IsAllCurvesShareSameUnit(DeviceTypeIdentity.Instrument2700Legacy, out unit);
                 }
 
                 return unit;
@@ -1432,7 +1431,7 @@ namespace EvteRia.ViewModel
                     {
                         // A 2600-type reply is drawn as 2600H only when the device identifies as
                         // hal2600. Otherwise it goes to the Legacy2600 series.
-                        if (this.CurrentDevice != null && ((BaseDevice26002700)this.CurrentDevice).CurrentDeviceTypeIdentity == DeviceTypeIdentity.hal2600)
+                        if (this.CurrentDevice != null && ((BaseDevice26002700)this.CurrentDevice).CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
                         {
                             this._GenerateShowingChartData_2600H(checkList);
                         }
@@ -2282,7 +2281,7 @@ namespace EvteRia.ViewModel
                     {
                         // Each valve cell is 10 characters wide, and the number is left out of the
                         // text.
-                        valvesStateString.Append(($"{valveState.ValveOutputString(i, isIncludeValveNum: false, 10)}"));
+                        valvesStateString.Append(($"{valveState.ValveOutputString(i, usingShortValveName: false, 10)}"));
                     }
                 }              
             }

@@ -156,11 +156,11 @@ public partial class AutoSamplerRackPickerView : BaseView
         {
             switch (matSettings.SamplerModel)
             {
-                case WelmeTia.Devices.AS.AutoSampler.AutoSamplerModel.Syrelor_Built_In_2621M:
+                case WelmeTia.Devices.AS.AutoSampler.AutoSamplerModel.AIM3300:
                     width = 500;
                     height = 600;
                     break;
-                case WelmeTia.Devices.AS.AutoSampler.AutoSamplerModel.Syrelor_External_2612:
+                case WelmeTia.Devices.AS.AutoSampler.AutoSamplerModel.IEH01:
                     width = 900;
                     height = 900;
                     break;

@@ -8,10 +8,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using MvvmCross.Base;
+using EvteRia.Utilities;
 using EvteRia.ViewModel;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.WinFormsUI;
 using Syncfusion.Windows.Tools.Controls;
 
@@ -122,7 +122,7 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
             SampleRacks: [_, _, ..]
         } && CurrentMatSettings.SampleRacks[0] is
         {
-            RackType: Rack.AutoSamplerRackType.Rack_3_By_5_Oversize
+            RackType: Rack.AutoSamplerRackType.Syrelor_3_By_5_OverSize_3X
         };
 
     private bool IsUsing_4_X_6_OverSizedRack =>
@@ -131,7 +131,7 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
             SampleRacks: [_, _, ..]
         } && CurrentMatSettings.SampleRacks[0] is
         {
-            RackType: Rack.AutoSamplerRackType.Rack_4_By_6_Oversize
+            RackType: Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X
         };
 
     private bool IsCalledByASMoveCommand { get; set; }
@@ -501,7 +501,7 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
                                 {
                                     SamplePosition samplePositionByPositionName = SamplePosition.GetSamplePositionByPositionName(tag);
                                     viewModel.InvokeProcessAutoSamplerTestCommand(
-                                        CommandTypeOf26002700.AS_Move_To_Any_Position, samplePositionByPositionName,
+                                        CommandTypeOf26002700.AS_MoveCommand, samplePositionByPositionName,
                                         out string _);
                                 });
 

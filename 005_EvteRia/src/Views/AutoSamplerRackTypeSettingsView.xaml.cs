@@ -17,7 +17,7 @@ namespace EvteRia.Views
     /// </summary>
     public partial class AutoSamplerRackTypeSettingsView : BaseView
     {
-        public List<string> StandardRackType => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Standard)];
+        public List<string> StandardRackType => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Standards_AIM3300_1_By_6)];
 
         public ObservableCollection<string> SampleRack_With_OverSizedRackType
         {
@@ -25,36 +25,36 @@ namespace EvteRia.Views
             // changes after a property change notification is raised.
             get
             {
-                if (AutoSamplerModel == AutoSamplerModel.AIM)
+                if (AutoSamplerModel == AutoSamplerModel.AIM3300)
                     return new ObservableCollection<string>(SampleRack_With_OverSizedRackType_AIM);
                 else
                     return new ObservableCollection<string>(SampleRack_With_OverSizedRackType_IEH);
             }
         }
 
-        public List<string> SampleRack_With_OverSizedRackType_AIM => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._16X4),
-                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._25X4),
-                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._48X2),
-                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._91X1)];
+        public List<string> SampleRack_With_OverSizedRackType_AIM => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_7),
+                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_8),
+                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Syrelor_3_By_5_OverSize_3X),
+                    WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X)];
 
-        public List<string> SampleRack_With_OverSizedRackType_IEH => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._25X4),
-            WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._91X1),];
+        public List<string> SampleRack_With_OverSizedRackType_IEH => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_8),
+            WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X),];
 
         public ObservableCollection<string> SampleRack_Without_OverSizedRackType
         {
             get
             {
-                if (AutoSamplerModel == AutoSamplerModel.AIM)
+                if (AutoSamplerModel == AutoSamplerModel.AIM3300)
                     return new ObservableCollection<string>(SampleRack_Without_OverSizedRackType_AIM);
                 else
                     return new ObservableCollection<string>(SampleRack_Without_OverSizedRackType_IEH);
             }
         }
 
-        public List<string> SampleRack_Without_OverSizedRackType_AIM => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._16X4),
-            WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._25X4)];
+        public List<string> SampleRack_Without_OverSizedRackType_AIM => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_7),
+            WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_8)];
 
-        public List<string> SampleRack_Without_OverSizedRackType_IEH => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._25X4)];
+        public List<string> SampleRack_Without_OverSizedRackType_IEH => [WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_8)];
         public string CautionText => "Caution: Using 4X6 Rack on 2621M requires a calibration when connected to a different or newly calibrated 2621M";
         public Visibility VisibilityOfCautionTextBlock => IsChosenRack4X6OnAIm3300 ? Visibility.Visible : Visibility.Collapsed;
         
@@ -64,16 +64,16 @@ namespace EvteRia.Views
             {
                 // The bounds check is needed because the index may be -1 or out of range while a
                 // remembered selection is being restored.
-                return AutoSamplerModel == AutoSamplerModel.AIM && SampleRack1TypeIndex >= 0
+                return AutoSamplerModel == AutoSamplerModel.AIM3300 && SampleRack1TypeIndex >= 0
                     && SampleRack1TypeIndex < SampleRack_With_OverSizedRackType.Count
                     && SampleRack_With_OverSizedRackType[SampleRack1TypeIndex]
-                    == WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType._91X1);
+                    == WelmeTia.Devices.AS.Rack.GetRackName(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Syrelor_4_By_6_OverSize_3X);
             }
         }
         public int StandardRackTypeIndex { get; set; }
 
         /// <summary>
-        /// Index 1 selects the second entry of the AIM list used by default, which is _25X4.
+        /// Index 1 selects the second entry of the AIM list used by default, which is Original_3_By_8.
         /// </summary>
         private int _sampleRack1TypeIndex = 1;
         public int SampleRack1TypeIndex
@@ -88,7 +88,7 @@ namespace EvteRia.Views
         }
         public int SampleRack2TypeIndex { get; set; } = 1;
         public int SampleRack3TypeIndex { get; set; } = 1;
-        public AutoSamplerModel AutoSamplerModel { get; private set; } = AutoSamplerModel.AIM;
+        public AutoSamplerModel AutoSamplerModel { get; private set; } = AutoSamplerModel.AIM3300;
 
         public AutoSamplerRackTypeSettingsView()
         {
@@ -104,7 +104,7 @@ namespace EvteRia.Views
         {
             this.AutoSamplerModel = autoSamplerModel;
             this.StandardRackTypeIndex = 0;
-            this.SampleRack1TypeIndex = this.SampleRack2TypeIndex = this.SampleRack3TypeIndex = (autoSamplerModel == AutoSamplerModel.AIM) ? 1 : 0;
+            this.SampleRack1TypeIndex = this.SampleRack2TypeIndex = this.SampleRack3TypeIndex = (autoSamplerModel == AutoSamplerModel.AIM3300) ? 1 : 0;
 
             // Raising change notifications here rebuilds the ComboBox lists for the new model
             // before any remembered selection is looked up or bound.
@@ -129,9 +129,9 @@ namespace EvteRia.Views
             }
             else
             {
-                SampleRack1TypeIndex = (autoSamplerModel == AutoSamplerModel.AIM2) ? 0 : 1;
-                SampleRack2TypeIndex = (autoSamplerModel == AutoSamplerModel.AIM2) ? 0 : 1;
-                SampleRack3TypeIndex = (autoSamplerModel == AutoSamplerModel.AIM2) ? 0 : 1;
+                SampleRack1TypeIndex = (autoSamplerModel == AutoSamplerModel.IEH01) ? 0 : 1;
+                SampleRack2TypeIndex = (autoSamplerModel == AutoSamplerModel.IEH01) ? 0 : 1;
+                SampleRack3TypeIndex = (autoSamplerModel == AutoSamplerModel.IEH01) ? 0 : 1;
             }
 
             // The comparison must run before CurrentTheme is overwritten on the next line.
@@ -175,9 +175,9 @@ namespace EvteRia.Views
             }
 
             // These are fallback values, replaced whenever the matching index is in range.
-            var sampleRackAutoSamplerRackTypes = WelmeTia.Devices.AS.Rack.AutoSamplerRackType._16X4;
-            var sampleRackWithoutOverSizedAutoSamplerRackType = WelmeTia.Devices.AS.Rack.AutoSamplerRackType._16X4;
-            var sampleRackWithoutOverSizedAutoSamplerRackType2 = WelmeTia.Devices.AS.Rack.AutoSamplerRackType._16X4;
+            var sampleRackAutoSamplerRackTypes = WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_7;
+            var sampleRackWithoutOverSizedAutoSamplerRackType = WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_7;
+            var sampleRackWithoutOverSizedAutoSamplerRackType2 = WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Original_3_By_7;
             var lstLastRackSettings = new List<WelmeTia.Devices.AS.Rack.AutoSamplerRackType>();
 
             // After the clamping above, and because every list has at least one entry, these three
@@ -204,18 +204,18 @@ namespace EvteRia.Views
             AppTools.SaveLastRackSettings(autoSamplerModel, lstLastRackSettings);
 
             // The resulting layout is one Standard rack, the three chosen sample racks in position
-            // order, and one Add1 rack.
+            // order, and one wash station rack.
             outMat = WelmeTia.Devices.AS.Mat.Create
                 (
                     autoSamplerModel,
-                    [WelmeTia.Devices.AS.Rack.Create(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Standard)],
+                    [WelmeTia.Devices.AS.Rack.Create(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Standards_AIM3300_1_By_6)],
                     [
                         WelmeTia.Devices.AS.Rack.Create(sampleRackAutoSamplerRackTypes),
                         WelmeTia.Devices.AS.Rack.Create(sampleRackWithoutOverSizedAutoSamplerRackType),
                         WelmeTia.Devices.AS.Rack.Create(sampleRackWithoutOverSizedAutoSamplerRackType2)
                     ],
-                    [WelmeTia.Devices.AS.Rack.Create(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.Add1)],
-                    WelmeTia.Devices.AS.Mat.AutoSamplerMatType.Standard
+                    [WelmeTia.Devices.AS.Rack.Create(WelmeTia.Devices.AS.Rack.AutoSamplerRackType.WashStation)],
+                    WelmeTia.Devices.AS.Mat.AutoSamplerMatType.FlatPackSampleMat
                 );
         }
 

@@ -1,4 +1,3 @@
-using MvvmCross.Base;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Threading;

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using EvteRia.Model;
 using EvteRia.Utilities;
-using WelmeTia.Data;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Data.DataProcess.Filters;
 using WelmeTia.Data.DataProcess.Peak;
@@ -204,9 +203,8 @@ namespace EvteRia.Views
                                     // The flag marks the run as a flush, so the end event is
                                     // routed to SequenceEndedEventHandler.
                                     return ControlPage.RunningSequence.StartSequence(out _, true, ControlPage.IgnoreAutoSamplerForCurrentRun, CurrentMethodTypeOfSequence, FlushCancellationToken,
-                                                                                    isRunningForFlushProcess: true, runForFlushProcessNotMasterCurve: false,
-                                                                                    IsConditioningOrActivingProcess: false,
-                                                                                    MFCType.NotSet);
+                                                                                    isFlushSequence: true,
+                                                                                    MFCValueOf2600: device26002700.CurrentMFCType);
                                 }
                             }
                         }
@@ -275,18 +273,18 @@ namespace EvteRia.Views
                                                 // Stays null for any other smoothing method; then no
                                                 // peak is found and the flush stops.
                                                 DataPoints? processDataSmoothed = null;
-                                                if (parametersSmoothing.SmoothingMethod == SmoothingMethod.ExponentialMovingAverage)
+                                                if (parametersSmoothing.SmoothingMethod == SmoothingMethod.Exponential_Moving_Average)
                                                 {
-                                                    MovingAverageFilter.CalcExponentialMovingAverage(flushComingAD24Data, ref processDataSmoothed, parametersSmoothing.FactorOfEMA);
+                                                    MovingAverageFilter.CalcExponentialMovingAverage(flushComingAD24Data, out processDataSmoothed, parametersSmoothing.FactorOfEMA);
                                                 }
-                                                else if (parametersSmoothing.SmoothingMethod == SmoothingMethod.SimpleMovingAverage)
+                                                else if (parametersSmoothing.SmoothingMethod == SmoothingMethod.Simple_Moving_Average)
                                                 {
-                                                    MovingAverageFilter.CalcSimpleMovingAverage(flushComingAD24Data, ref processDataSmoothed, parametersSmoothing.NumberOfPointsForMA);
+                                                    MovingAverageFilter.CalcSimpleMovingAverage(flushComingAD24Data, out processDataSmoothed, parametersSmoothing.NumberOfPointsForMA);
                                                 }
 
                                                 DataPoints? processChartDatasAfterBalance = null;
                                                 DataPoints? peakDataPoints = null;
-                                                if (processDataSmoothed != null && BalanceReadingsFilter.CalcBalanceReadings(processDataSmoothed, out processChartDatasAfterBalance, parametersBalancing.BalancingCalcPoints, WelmeTia.ChartsDefinitions.ForInstrumentsTester.ChartCurveType.Offline_TC))
+                                                if (processDataSmoothed != null && BalanceReadingsFilter.CalcBalanceReadings(processDataSmoothed, out processChartDatasAfterBalance, parametersBalancing.BalancingCalcPoints, WelmeTia.ChartsDefinitions.ForInstrumentsTester.ChartCurveType.Balanced))
                                                 {
 
                                                     // 2600 methods use delta peak detection; all other

@@ -78,11 +78,11 @@ namespace EvteRia.Views
                 int oldType = 0;
                 if (CurrentDevice.IsDevice2600)
                 {
-                    oldType = Convert.ToInt32(Sequence2600CommandType.SetAD24Start);
+                    oldType = Convert.ToInt32(Sequence2600CommandType.AD24Start);
                 }
                 else if (CurrentDevice.IsDevice2700)
                 {
-                    oldType = Convert.ToInt32(Sequence2700CommandType.SetAD24Start);
+                    oldType = Convert.ToInt32(Sequence2700CommandType.AD24Start);
                 }
 
                 for (int index = 0; index < CurrentRunSequence.Count; index++)
@@ -104,11 +104,11 @@ namespace EvteRia.Views
                 int oldType = 0;
                 if (CurrentDevice.IsDevice2600)
                 {
-                    oldType = Convert.ToInt32(Sequence2600CommandType.SetAD24Stop);
+                    oldType = Convert.ToInt32(Sequence2600CommandType.AD24Stop);
                 }
                 else if (CurrentDevice.IsDevice2700)
                 {
-                    oldType = Convert.ToInt32(Sequence2700CommandType.SetAD24Stop);
+                    oldType = Convert.ToInt32(Sequence2700CommandType.AD24Stop);
                 }
 
                 for (int index = 0; index < CurrentRunSequence.Count; index++)
@@ -156,11 +156,11 @@ namespace EvteRia.Views
                 int oldType = 0;
                 if (CurrentDevice.IsDevice2600)
                 {
-                    oldType = Convert.ToInt32(Sequence2600CommandType.ResetYAxis);
+                    oldType = Convert.ToInt32(Sequence2600CommandType.Reset);
                 }
                 else if (CurrentDevice.IsDevice2700)
                 {
-                    oldType = Convert.ToInt32(Sequence2700CommandType.ResetYAxis);
+                    oldType = Convert.ToInt32(Sequence2700CommandType.SystemReset);
                 }
 
                 for (int index = 0; index < CurrentRunSequence.Count; index++)
@@ -186,7 +186,7 @@ namespace EvteRia.Views
                 int oldType = 0;
                 if (CurrentDevice.IsDevice2700)
                 {
-                    oldType = Convert.ToInt32(Sequence2700CommandType.ProcessValueScan);
+                    oldType = Convert.ToInt32(Sequence2700CommandType.AD12_ProcessValueScan);
                 }
 
                 for (int index = 0; index < CurrentRunSequence.Count; index++)
@@ -263,11 +263,11 @@ namespace EvteRia.Views
             int oldType = 0;
             if (CurrentDevice.IsDevice2600)
             {
-                oldType = Convert.ToInt32(Sequence2600CommandType.SetAD24Stop);
+                oldType = Convert.ToInt32(Sequence2600CommandType.AD24Stop);
             }
             else if (CurrentDevice.IsDevice2700)
             {
-                oldType = Convert.ToInt32(Sequence2700CommandType.SetAD24Stop);
+                oldType = Convert.ToInt32(Sequence2700CommandType.AD24Stop);
             }
 
             for (int i = 0; i < CurrentRunSequence.Count; i++)
@@ -303,7 +303,7 @@ namespace EvteRia.Views
                         // its note.
                         CommandCountingDownCounterList[ad24StartCommandIndex] = 1;
                     }
-                    CurrentRunSequence.ParseAndRunCommandItem(ref ad24StopCommand, dispensingTime: 0, out _, out _, index: cmdIndex, showMessageAfterExecution: true);
+                    CurrentRunSequence.ParseAndRunCommandItem(ref ad24StopCommand, currentTimeCounter: 0, out _, out _, cmdZeroBasedIndex: cmdIndex, isSequenceCommandTest: true);
                 }
         }
 
@@ -336,7 +336,7 @@ namespace EvteRia.Views
             if (cmdIndex == CurrentProcessValueScan2700CommandIndex
                 || cmdIndex == CurrentValveStateScan2700CommandIndex)
             {
-                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, dispensingTime: 0, out _, out _, index: cmdIndex, showMessageAfterExecution: true);
+                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, currentTimeCounter: 0, out _, out _, cmdZeroBasedIndex: cmdIndex, isSequenceCommandTest: true);
             }
             else if (cmdIndex == CurrentDoneCommandIndex)
             {
@@ -360,7 +360,7 @@ namespace EvteRia.Views
                     }
                 }
                 #endregion
-                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, dispensingTime: 0, out _, out _, index: cmdIndex, showMessageAfterExecution: true);
+                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, currentTimeCounter: 0, out _, out _, cmdZeroBasedIndex: cmdIndex, isSequenceCommandTest: true);
             }
             else if (cmdIndex == CurrentResetCommandIndex)
             {
@@ -374,13 +374,13 @@ namespace EvteRia.Views
                     }
                 }
                 #endregion
-                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, dispensingTime: 0, out _, out _, index: cmdIndex, showMessageAfterExecution: true);
+                isSuccess = CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, currentTimeCounter: 0, out _, out _, cmdZeroBasedIndex: cmdIndex, isSequenceCommandTest: true);
             }
             else if (cmdIndex == CurrentAD24StopCommandIndex)
             {
                 RunAD24StopCommand();
             }
-            else if (CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, dispensingTime: 0, out _, out _, index: cmdIndex, showMessageAfterExecution: true))
+            else if (CurrentRunSequence.ParseAndRunCommandItem(ref theCommand, currentTimeCounter: 0, out _, out _, cmdZeroBasedIndex: cmdIndex, isSequenceCommandTest: true))
             {
                 #region Start to Count-Down
                 if (cmdIndex < CommandCountingDownCounterList.Count)
@@ -482,7 +482,7 @@ namespace EvteRia.Views
                 if (CurrentDevice != null)
                     return CurrentDevice.CurrentDeviceTypeIdentity;
                 else
-                    return DeviceTypeIdentity.XXXX;
+                    return DeviceTypeIdentity.BeginFlag;
             }
         }
 

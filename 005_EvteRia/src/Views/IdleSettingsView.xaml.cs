@@ -6,7 +6,6 @@ using Syncfusion.Windows.PropertyGrid;
 using EvteRia.Localization;
 using EvteRia.ViewModel;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Commands;
 using static WelmeTia.Devices.Types;
 
 namespace EvteRia.Views;
@@ -49,17 +48,17 @@ public partial class IdleSettingsView : BaseView
         {
             // Each model gets its own grid and window height so all of its fields fit; other
             // models keep their current sizes.
-            if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy_2600)
+            if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy)
             {
                 propertyGridForIdleSettings2600.Height = 355;
                 Height = 450;
             }
-            else if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy_2600HMI)
+            else if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
             {
                 propertyGridForIdleSettings2600.Height = 375;
                 Height = 470;
             }
-            else if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.V2700_431)
+            else if (currentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy)
             {
                 propertyGridForIdleSettings2700.Height = 479;
                 Height = 590;
@@ -147,7 +146,7 @@ public partial class IdleSettingsView : BaseView
     private void propertyGridForIdleSettings2600_AutoGeneratingPropertyGridItem(
         object sender, AutoGeneratingPropertyGridItemEventArgs e)
     {
-        if (currentDevice?.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy_2600)
+        if (currentDevice?.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy)
         {
             if (e.DisplayName == "Opt 1")
             {
@@ -159,8 +158,8 @@ public partial class IdleSettingsView : BaseView
             }
         }
 
-        if (currentDevice?.CurrentDeviceTypeIdentity is DeviceTypeIdentity.Legacy_2600
-            or DeviceTypeIdentity.Legacy_2600HMI)
+        if (currentDevice?.CurrentDeviceTypeIdentity is DeviceTypeIdentity.Instrument2600Legacy
+            or DeviceTypeIdentity.Instrument2600HMI)
         {
             if (e.DisplayName == "DAC 1 Pump (0 - 100%)")
                 //如果显示名称是DAC 1泵速，则取消显示
@@ -169,7 +168,7 @@ public partial class IdleSettingsView : BaseView
             }
         }
 
-        if (currentDevice?.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Legacy_2600)
+        if (currentDevice?.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy)
         {
             if (e.DisplayName == "Buzzer")
             {

@@ -32,7 +32,7 @@ public partial class ImportCalibrationView : BaseView
     public int MinWindowWidth { get; } = 800;
     public int MinWindowHeight { get; } = 630;
 
-    private string MethodUniqueName { set; get; } = Types.GetMethodName(MethodType.Basic_Calibration);
+    private string MethodUniqueName { set; get; } = Types.GetMethodName(MethodType.EPA_1631);
     private string ImportedWorksheetName { set; get; } = string.Empty;
     private bool HasCanceled { set; get; } = true;
 

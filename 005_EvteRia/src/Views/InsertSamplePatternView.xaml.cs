@@ -6,16 +6,10 @@ using System.Linq;
 using System.Text;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
-using WelmeTia.Devices.CfgSettings;
-using WelmeTia.Devices.ES;
-using WelmeTia.Devices.Helpers;
-using WelmeTia.Devices.Tagging;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.Tools;
 using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
-using WelmeTia.WinFormsUI.WpfChart.Property;
 using WelmeTia.WPFUI.Syncfusion;
 using static WelmeTia.Devices.EvteRia.Repository.IDataContextEvteRia;
 

@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using WelmeTia;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
+using DevicesTypes = WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace EvteRia.Views

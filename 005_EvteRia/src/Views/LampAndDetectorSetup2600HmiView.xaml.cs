@@ -13,7 +13,6 @@ using EvteRia.Model;
 using System.Windows.Controls.Primitives;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
-using EvteRia.ViewModel.Messages;
 using System.Windows.Controls;
 
 namespace EvteRia.Views
@@ -247,8 +246,8 @@ namespace EvteRia.Views
                         // Both frames start from an empty payload and are filled field by field
                         // below; any field whose control is empty or NaN keeps whatever the
                         // frame's constructor gave it.
-                        WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_11_PMTBaselineAndHV statusReturn2600H_11_PMTBaselineAndHV = new WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_11_PMTBaselineAndHV(Array.Empty<byte>(), WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument_2600H);
-                        WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_12_LampDoutAndBlockTemp statusReturn2600H_12_LampDoutAndBlockTemp = new WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_12_LampDoutAndBlockTemp(Array.Empty<byte>(), WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument_2600H);
+                        WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_11_PMTBaselineAndHV statusReturn2600H_11_PMTBaselineAndHV = new WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_11_PMTBaselineAndHV(Array.Empty<byte>(), WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument2600HMI);
+                        WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_12_LampDoutAndBlockTemp statusReturn2600H_12_LampDoutAndBlockTemp = new WelmeTia.Devices.DataFrame.StatusReturnResults.StatusReturn2600H_12_LampDoutAndBlockTemp(Array.Empty<byte>(), WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument2600HMI);
 
 
 

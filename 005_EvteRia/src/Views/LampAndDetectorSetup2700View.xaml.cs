@@ -9,7 +9,6 @@ namespace EvteRia.Views
     using System.Windows.Media;
     using System.Windows.Threading;
     using EvteRia.Model;
-    using EvteRia.Utility;
     using WelmeTia.Devices;
     using WelmeTia.Devices.DataFrame;
     using static EvteRia.ViewModel.BaseViewModel;

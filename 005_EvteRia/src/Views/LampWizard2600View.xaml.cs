@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text;
 using System.Windows;
 using System.ComponentModel;
@@ -5,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Documents;
 using System.Windows.Media;
-using MvvmCross.Binding.Extensions;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.UI.Xaml.Controls.DataPager;
 using System.Linq;
@@ -163,7 +163,7 @@ namespace EvteRia.Views
 				// every show.
 				sfDataPager.Source ??= Enumerable.Range(0, numberOfItems);
 				sfDataPager.PageIndex = 0;
-				sfDataPager.NumericButtonCount = sfDataPager.Source.Count();
+				sfDataPager.NumericButtonCount = sfDataPager.Source.Cast<object>().Count();
 			}
 		}
 		private void RefreshView()
@@ -190,7 +190,7 @@ namespace EvteRia.Views
 					{
 						// Each reading group is updated only when its own read succeeds, so a
 						// failed AD12 scan keeps the previous lamp and flow strings.
-						if (CurrentDevice.GetAD12Scan_2600(out StatusReturn2600_20_AD12 data, bPrint: false) 
+						if (CurrentDevice.GetAD12Scan_2600(out StatusReturn2600_20_AD12 data, recommendedToBeRecorded: false) 
 							&& data != null)
                         {
 							LampDriveString = data.Lamp_DriveVoltage_VoltsString;
@@ -200,7 +200,7 @@ namespace EvteRia.Views
 							PumpSpeedString = data.Pump_Speed_RpmString;
 							PumpCurrentString = data.Pump_Current_AmpsString;
                         }
-						if (CurrentDevice.GetOneLineOfAD24_2600Legacy(out List<double> waveformData, bPrint: false) 
+						if (CurrentDevice.GetOneLineOfAD24_2600Legacy(out List<double> waveformData, recommendedToBeRecorded: false) 
 							&& waveformData != null && waveformData.Count > 0)
 						{
 							// Baseline is the mean of one AD24 line, e.g. samples 0.1, 0.2 and 0.3

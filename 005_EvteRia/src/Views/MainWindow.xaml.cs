@@ -19,14 +19,11 @@ using System.Windows.Media.Effects;
 using EvteRia.CustomEventArgs;
 using EvteRia.Localization;
 using EvteRia.Model;
-using EvteRia.UC.UC_WorksheetList;
 using EvteRia.Utilities;
 using EvteRia.ViewModel;
 using WelmeTia;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.PeakChart;
 using WelmeTia.Devices.EvteRia.Repository;
-using WelmeTia.Devices.EvteRia.StatusInstrumentDevice;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using WelmeTia.Logging;
 using WelmeTia.Utilities;
@@ -509,7 +506,7 @@ namespace EvteRia.Views
                                             && !viewModel.IsTheWorksheetEditorTabItemExtCollected(tabItemExt))
                                         {
                                             // logic to save opened worksheet
-                                            var saveResult = dataContextEvteRia.UpdateWorksheet(tag, uc_WorksheetEditor.CurrentWorksheetLocal, ref message);
+                                            var saveResult = dataContextEvteRia.UpdateWorksheet(tag, uc_WorksheetEditor.CurrentWorksheetLocal, out message);
                                             if (!saveResult.IsSuccess)
                                             {
                                                 stringBuilder.AppendLine(message);
@@ -1236,9 +1233,9 @@ namespace EvteRia.Views
             // Get the ViewModel and call the procedure. Note: all the "Command" has already been properly set.
             if (DataContext is MainWindowViewModel viewModel)
             {
-                if (viewModel.ImportWorksheetCommand != null)
+                if (viewModel.ImportWorksheetFileCommand != null)
                 {
-                    await viewModel.ImportWorksheetCommand.ExecuteAsync(e);
+                    await viewModel.ImportWorksheetFileCommand.ExecuteAsync(e);
                 }
             }
         }

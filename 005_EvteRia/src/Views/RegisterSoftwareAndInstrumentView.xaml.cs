@@ -67,10 +67,10 @@ namespace EvteRia.Views
             }
         }
         /// <summary>
-        /// Starts on the MN400 liquid spectrometer type, which is also the fallback chosen when no
+        /// Starts on the first device type (BeginFlag), which is also the fallback chosen when no
         /// instrument is connected.
         /// </summary>
-        private string _currentSelectedDeviceTypeIdentityFriendlyName = GetFriendlyName(Types.DeviceTypeIdentity.MN400LiquidSpectrometer); 
+        private string _currentSelectedDeviceTypeIdentityFriendlyName = Types.GetFriendlyName(Types.DeviceTypeIdentity.BeginFlag); 
         #endregion Private Members
         public RegisterSoftwareAndInstrumentView(MainWindowViewModel viewModel)
         {
@@ -157,7 +157,7 @@ namespace EvteRia.Views
             {
                 _currentSelectedDeviceTypeIdentityFriendlyName = value;
 
-                CurrentRegisteringInstrumentDeviceTypeIdentityForEvteRia = Types.FindDeviceIdentityOf26002700ByFriendlyName(DeviceTypeIdentity.MN400LiquidSpectrometer, value);
+                CurrentRegisteringInstrumentDeviceTypeIdentityForEvteRia = Types.FindDeviceIdentityOf26002700ByFriendlyName(DeviceTypeIdentity.BeginFlag, value);
                 this.RefreshView();
             }
         }
@@ -332,7 +332,7 @@ namespace EvteRia.Views
             }
             else
             {
-                CurrentSelectedDeviceTypeIdentityFriendlyName = GetFriendlyName(DeviceTypeIdentity.MN400LiquidSpectrometer);
+                CurrentSelectedDeviceTypeIdentityFriendlyName = Types.GetFriendlyName(DeviceTypeIdentity.BeginFlag);
                 UseCurrentConnectedDevice = false;
             }
 
@@ -447,7 +447,7 @@ namespace EvteRia.Views
             this.CurrentRegisteringInstrumentSerialNumberString = FormatSerialNumber(CurrentRegisteringInstrumentSerialNumberString);
             var message = $"Please confirm the following instrument information:\n\n" +
                          $"Serial Number: {CurrentRegisteringInstrumentSerialNumberString}\n" +
-                         $"Instrument Type: {GetFriendlyName(CurrentRegisteringInstrumentDeviceTypeIdentityForEvteRia)}" +
+                         $"Instrument Type: {Types.GetFriendlyName(CurrentRegisteringInstrumentDeviceTypeIdentityForEvteRia)}" +
                          $"\n\nIs the instrument information correct for generating License Application String on this computer?";
 
             if (MessageBox.Show(message, "Confirm Instrument Information",

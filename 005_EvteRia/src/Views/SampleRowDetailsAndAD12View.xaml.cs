@@ -1,10 +1,10 @@
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Syncfusion.UI.Xaml.Controls.DataPager;
 using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.Windows.Forms.Collections;
 using EvteRia.Localization;
 using EvteRia.Model;
 using WelmeTia.Devices.EvteRia;
@@ -99,11 +99,11 @@ public partial class SampleRowDetailsAndAD12View
         }
     }
 
-    public ObservableList<AD12DetailsForSampleRowDetail>? CurrentAD12Details
+    public ObservableCollection<AD12DetailsForSampleRowDetail>? CurrentAD12Details
     {
         get
         {
-            var results = new ObservableList<AD12DetailsForSampleRowDetail>();
+            var results = new ObservableCollection<AD12DetailsForSampleRowDetail>();
 
             if (CurrentWorksheetItem is not null && CurrentWorksheetItem.AD12ScanResults is not null)
             {

@@ -12,11 +12,9 @@ using System.Windows.Controls;
 using EvteRia.CustomEventArgs;
 using EvteRia.Model;
 using EvteRia.ViewModel;
-using WelmeTia.Data;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Windows.Controls;
 
 namespace EvteRia.Views
 {

@@ -1,4 +1,3 @@
-using MvvmCross.Base;
 using Syncfusion.Licensing;
 using Syncfusion.Windows.Tools.Controls;
 using System;
@@ -83,6 +82,50 @@ namespace EvteRia.Views
 
 		#endregion Fields
 
+		#region Constructor
+
+		/// <summary>
+		/// The grid columns and the printed table share one order: sample name, finish date,
+		/// worksheet, final result, recovery, peak area and control area. The date range starts as
+		/// the last month up to today.
+		/// </summary>
+		public ShowQC_QA_ChartView(MainWindowViewModel viewModel)
+		{
+			CurrentMainWindowViewModel = viewModel;
+
+			DefaultWindowWidth = 1100;
+			DefaultWindowHeight = 800;
+			MinWindowWidth = 800;
+			MinWindowHeight = 600;
+			BorderBrushColor = Brushes.Gray;
+			BorderBrushThickness = new Thickness(1);
+			CurrentQCResultTitleSize = BaseViewModel.GeneralFontSize + 4;
+			_currentQCResultTitle = DefaultCurrentQCResultTitle;
+
+			ColumnName1 = "Sample Name";
+			ColumnName2 = "Finished Date";
+			ColumnName3 = "Worksheet";
+			ColumnName5 = "Recovery (%)";
+			ColumnName6 = "Peak Area";
+			ColumnName7 = "Control Area";
+			ColumnMappingName1 = nameof(QCSigmaLimitsControlItemForDataGrid.SampleName);
+			ColumnMappingName2 = nameof(QCSigmaLimitsControlItemForDataGrid.FinishDateTimeString);
+			ColumnMappingName3 = nameof(QCSigmaLimitsControlItemForDataGrid.WorksheetName);
+			ColumnMappingName4 = nameof(QCSigmaLimitsControlItemForDataGrid.FinalResultString);
+			ColumnMappingName5 = nameof(QCSigmaLimitsControlItemForDataGrid.RecoveryString);
+			ColumnMappingName6 = nameof(QCSigmaLimitsControlItemForDataGrid.PeakAreaString);
+			ColumnMappingName7 = nameof(QCSigmaLimitsControlItemForDataGrid.ControlAreaString);
+
+			MinimumXSpan = TimeSpan.FromDays(1);
+			InterpolationBaseLineStrokeDashArray = new DoubleCollection([4, 2]);
+			EndDateTime = DateTime.Today;
+			StartDateTime = EndDateTime.AddMonths(-1);
+
+			InitializeComponent();
+		}
+
+		#endregion Constructor
+
 		#region Properties
 
 		#region Common Properties
@@ -146,8 +189,8 @@ namespace EvteRia.Views
 		/// type.
 		/// </summary>
 		public string ColumnName4 => IsCurrentMethodAqueous ?
-			$"Final Result ({Types.GetFriendlyName(Types.FinalResultAqueousReportingUnit.Conventional)})" :
-			$"Gross Concentration ({Types.GetFriendlyName(Types.GrossConcentrationGaseousReportingUnit.Conventional)})";
+			$"Final Result ({Types.GetFriendlyName(Types.FinalResultAqueousReportingUnit.Default)})" :
+			$"Gross Concentration ({Types.GetFriendlyName(Types.GrossConcentrationGaseousReportingUnit.Default)})";
 
 		public string ColumnName5 { get; }
 		public string ColumnName6 { get; }
@@ -722,8 +765,8 @@ namespace EvteRia.Views
 
 			// The tooltip shows the value and unit for the method type. The plotted Y value is
 			// always FinalResult scaled.
-			string finalResultString = IsCurrentMethodAqueous ? $"Final Result: {item.FinalResultString} ({Types.GetFriendlyName(Types.FinalResultAqueousReportingUnit.Conventional)})  " :
-				$"Gross Concentration: {item.GrossConcentrationString} ({Types.GetFriendlyName(Types.GrossConcentrationGaseousReportingUnit.Conventional)})  ";
+			string finalResultString = IsCurrentMethodAqueous ? $"Final Result: {item.FinalResultString} ({Types.GetFriendlyName(Types.FinalResultAqueousReportingUnit.Default)})  " :
+				$"Gross Concentration: {item.GrossConcentrationString} ({Types.GetFriendlyName(Types.GrossConcentrationGaseousReportingUnit.Default)})  ";
 
 			string scatterTooltipString = $"Sample Name: {item.SampleName} - Worksheet: {item.WorksheetName}\n" +
 				$"Finished Date: {SystemTools.LogDateTimeDTS(item.FinishedDateTime, true)}\n" +

@@ -11,7 +11,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Xps.Packaging;
-using MvvmCross.Base;
 using Syncfusion.Data;
 using Syncfusion.UI.Xaml.Charts;
 using Syncfusion.UI.Xaml.Grid;
@@ -175,7 +174,7 @@ namespace EvteRia.Views
 
                     // Limit-of-detection rows are never listed, and only finished rows are shown.
                     // Invalidated rows stay in the list so they can be revalidated.
-                    var items = this.CurrentWorksheetClone.Items.Where(a => a.IsFinished && a.SampleType is not SampleTypeOf26002700.LimitOfDetection);
+                    var items = this.CurrentWorksheetClone.Items.Where(a => a.IsFinished && a.SampleType is not SampleTypeOf26002700.Clean);
 
                     // With an imported calibration, this worksheet's own batch blanks and
                     // standards are replaced by the imported calibration rows. Those rows are
@@ -184,8 +183,8 @@ namespace EvteRia.Views
                     {
                         items = items
                             .Where(a =>
-                                a.SampleType is not SampleTypeOf26002700.BatchBlank
-                                && a.SampleType is not SampleTypeOf26002700.ForCalibration
+                                a.SampleType is not SampleTypeOf26002700.Blank_Calibration
+                                && a.SampleType is not SampleTypeOf26002700.Standard
                                 );
 
                         var itemList = this.CurrentWorksheetClone.ImportedCalibrationSampleRows.ToList();
@@ -214,10 +213,10 @@ namespace EvteRia.Views
                     // imported rows are never added.
                     var itemsCollection = this.CurrentWorksheetClone.Items.Where(a =>
                             a.IsFinished &&
-                            a.SampleType is not SampleTypeOf26002700.LimitOfDetection &&
-                            a.SampleType is not SampleTypeOf26002700.BatchBlank &&
-                            a.SampleType is not SampleTypeOf26002700.SystemBlank &&
-                            a.SampleType is not SampleTypeOf26002700.ForCalibration);
+                            a.SampleType is not SampleTypeOf26002700.Clean &&
+                            a.SampleType is not SampleTypeOf26002700.Blank_Calibration &&
+                            a.SampleType is not SampleTypeOf26002700.Blank_Prepared &&
+                            a.SampleType is not SampleTypeOf26002700.Standard);
 
                     foreach (var item in itemsCollection)
                     {
@@ -240,9 +239,9 @@ namespace EvteRia.Views
                     var items = this.CurrentWorksheetClone.Items.Where(a =>
                             a.IsFinished &&
                             (
-                                a.SampleType is SampleTypeOf26002700.BatchBlank
-                                || a.SampleType is SampleTypeOf26002700.SystemBlank
-                                || a.SampleType is SampleTypeOf26002700.ForCalibration
+                                a.SampleType is SampleTypeOf26002700.Blank_Calibration
+                                || a.SampleType is SampleTypeOf26002700.Blank_Prepared
+                                || a.SampleType is SampleTypeOf26002700.Standard
                             )
                         );
 
@@ -253,8 +252,8 @@ namespace EvteRia.Views
                     {
                         items = items
                             .Where(a =>
-                                a.SampleType is not SampleTypeOf26002700.ForCalibration
-                                && a.SampleType is not SampleTypeOf26002700.BatchBlank
+                                a.SampleType is not SampleTypeOf26002700.Standard
+                                && a.SampleType is not SampleTypeOf26002700.Blank_Calibration
                                 );
 
                         var itemList = this.CurrentWorksheetClone.ImportedCalibrationSampleRows.ToList();
@@ -288,12 +287,12 @@ namespace EvteRia.Views
                     if (!this.CurrentWorksheetClone.IsUsingImportedCalibration)
                     {
                         items = this.CurrentWorksheetClone.Items.Where(a =>
-                            a.IsFinished && a.SampleType is SampleTypeOf26002700.ForCalibration);
+                            a.IsFinished && a.SampleType is SampleTypeOf26002700.Standard);
                     }
                     else
                     {
                         items = this.CurrentWorksheetClone.ImportedCalibrationSampleRows.Where(a =>
-                            a.IsFinished && a.SampleType is SampleTypeOf26002700.ForCalibration);
+                            a.IsFinished && a.SampleType is SampleTypeOf26002700.Standard);
                     }
 
                     foreach (var item in items)
@@ -323,13 +322,13 @@ namespace EvteRia.Views
                     {
                         items = this.CurrentWorksheetClone.Items.Where(a =>
 
-                            a.IsFinishedAndValid && a.SampleType is SampleTypeOf26002700.ForCalibration);
+                            a.IsFinishedAndValid && a.SampleType is SampleTypeOf26002700.Standard);
                     }
                     else
                     {
                         items = this.CurrentWorksheetClone.ImportedCalibrationSampleRows.Where(a =>
 
-                            a.IsFinishedAndValid && a.SampleType is SampleTypeOf26002700.ForCalibration);
+                            a.IsFinishedAndValid && a.SampleType is SampleTypeOf26002700.Standard);
                     }
 
 
@@ -520,14 +519,14 @@ namespace EvteRia.Views
                         var calSettings = this.CurrentWorksheetClone.CalibrationSettings;
                         if (calSettings is not null)
                         {
-                            if (calSettings.CalibrationType is CalibrationType.CalibrationFactor)
+                            if (calSettings.CalibrationType is CalibrationType.Calibration_Factor)
                             {
                                 // Only the worksheet's calibration settings decide which factor
                                 // sizes the axis. The radio buttons change that setting through
                                 // SwitchCalibrationType.
                                 return calibrationResult.MeanCalibrationFactor;
                             }
-                            else if (calSettings.CalibrationType is CalibrationType.LinearRegression)
+                            else if (calSettings.CalibrationType is CalibrationType.LinearLeastSquare_Without_YIntercept)
                             {
                                 return calibrationResult.CalibrationSlope;
                             }
@@ -584,7 +583,7 @@ namespace EvteRia.Views
         {
             get
             {
-                return this.GetDashArrayForStandardsLine(CalibrationType.CalibrationFactor);
+                return this.GetDashArrayForStandardsLine(CalibrationType.Calibration_Factor);
             }
         }
 
@@ -592,7 +591,7 @@ namespace EvteRia.Views
         {
             get
             {
-                return this.GetDashArrayForStandardsLine(CalibrationType.LinearRegression);
+                return this.GetDashArrayForStandardsLine(CalibrationType.LinearLeastSquare_Without_YIntercept);
             }
         }
 
@@ -600,7 +599,7 @@ namespace EvteRia.Views
         {
             get
             {
-                if (this.CurrentWorksheetClone is null) return CalibrationType.CalibrationFactor;
+                if (this.CurrentWorksheetClone is null) return CalibrationType.Calibration_Factor;
 
                 return this.CurrentWorksheetClone.CalibrationType;
             }
@@ -620,9 +619,9 @@ namespace EvteRia.Views
 
                 if (calSettings is not null)
                 {
-                    if (calSettings.CalibrationType is CalibrationType.CalibrationFactor)
+                    if (calSettings.CalibrationType is CalibrationType.Calibration_Factor)
                     {
-                        if (calibrationType is CalibrationType.CalibrationFactor)
+                        if (calibrationType is CalibrationType.Calibration_Factor)
                         {
                             isSelected = true;
                         }
@@ -631,9 +630,9 @@ namespace EvteRia.Views
                             isSelected = false;
                         }
                     }
-                    else if (calSettings.CalibrationType is CalibrationType.LinearRegression)
+                    else if (calSettings.CalibrationType is CalibrationType.LinearLeastSquare_Without_YIntercept)
                     {
-                        if (calibrationType is CalibrationType.LinearRegression)
+                        if (calibrationType is CalibrationType.LinearLeastSquare_Without_YIntercept)
                         {
                             isSelected = true;
                         }
@@ -737,11 +736,11 @@ namespace EvteRia.Views
                     // Checking a radio button raises its Checked handler, which writes the type
                     // back into the clone and recalculates. This happens before the first refresh.
                     // A type other than these two leaves both buttons unchecked.
-                    if (syrelorWorksheet.CalibrationSettings.CalibrationType is CalibrationType.CalibrationFactor)
+                    if (syrelorWorksheet.CalibrationSettings.CalibrationType is CalibrationType.Calibration_Factor)
                     {
                         this.radioBtnCalibrationFactor.IsChecked = true;
                     }
-                    else if (syrelorWorksheet.CalibrationSettings.CalibrationType is CalibrationType.LinearRegression)
+                    else if (syrelorWorksheet.CalibrationSettings.CalibrationType is CalibrationType.LinearLeastSquare_Without_YIntercept)
                     {
                         this.radioBtnLinearRegression.IsChecked = true;
                     }
@@ -892,7 +891,7 @@ namespace EvteRia.Views
         /// </summary>
         private void OnCalibrationFactorRadioChecked(object sender, RoutedEventArgs e)
         {
-            this.SwitchCalibrationType(CalibrationType.CalibrationFactor);
+            this.SwitchCalibrationType(CalibrationType.Calibration_Factor);
         }
 
         /// <summary>
@@ -900,7 +899,7 @@ namespace EvteRia.Views
         /// </summary>
         private void OnLinearRegressionRadioChecked(object sender, RoutedEventArgs e)
         {
-            this.SwitchCalibrationType(CalibrationType.LinearRegression);
+            this.SwitchCalibrationType(CalibrationType.LinearLeastSquare_Without_YIntercept);
         }
 
         private void buttonAdvPrint_Click(object sender, RoutedEventArgs e)
@@ -932,11 +931,10 @@ namespace EvteRia.Views
                     out _,
                     out _,
                     out var errorMsg,
-                    letterWidth: 8.5,
-                    letterHeight: 11,
-                    adjustForPaperMargins: 25.0,
-                    printTitle: string.Empty,
-                    addFrameAroundContent: false))
+                    pageWidthInches: 8.5,
+                    pageHeightInches: 11,
+                    padding: 25.0,
+                    description: string.Empty))
             {
                 MessageBox.Show("Failed to print standard chart.\n\n" + errorMsg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows;
-using EvteRia.Common;
 
 namespace EvteRia.Views;
 

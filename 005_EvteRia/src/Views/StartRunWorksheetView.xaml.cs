@@ -1,11 +1,8 @@
 using System.ComponentModel;
 using System.Windows;
-using WelmeTia.Common;
 using WelmeTia.Devices.Sequence;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.WPFUI.Services;
 using EvteRia.ViewModel;
-using EvteRia.Common;
 using EvteRia.Model;
 using EvteRia.Localization;
 

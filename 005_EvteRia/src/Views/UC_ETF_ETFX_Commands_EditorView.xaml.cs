@@ -6,8 +6,6 @@ using Tasks = System.Threading.Tasks;
 using WelmeTia.Devices.Sequence;
 using static WelmeTia.Devices.Types;
 using EvteRia.ViewModel;
-using EvteRia.Common;
-using WelmeTia.WPFUI.Services;
 
 namespace EvteRia.Views;
 
@@ -92,11 +90,11 @@ public partial class UC_ETF_ETFX_Commands_EditorView : BaseUserControl
     }
 
     /// <summary>
-    /// Without a sequence, the FT device type is assumed.
+    /// Without a sequence, the first device type (the legacy 2600) is assumed.
     /// </summary>
     private DeviceTypeIdentity CurrentDeviceTypeIdentity
     {
-        get => CurrentRunSequence == null ? DeviceTypeIdentity.EvteRia_FT : CurrentRunSequence.CurrentDeviceTypeIdentity;
+        get => CurrentRunSequence == null ? DeviceTypeIdentity.BeginFlag : CurrentRunSequence.CurrentDeviceTypeIdentity;
     }
 
     public double DataGridWith => sfDataGrid.ActualWidth;
@@ -192,9 +190,9 @@ public partial class UC_ETF_ETFX_Commands_EditorView : BaseUserControl
         if (e.NewObject is Command cmd)
         {
             cmd.DeviceTypeIdentity = CurrentDeviceTypeIdentity;
-            // MT and FT devices default new rows to a Temperature command, every other device type
-            // to T_Car_Flow.
-            cmd.SequenceCommandType = (CurrentDeviceTypeIdentity == DeviceTypeIdentity.EvteRia_MT || CurrentDeviceTypeIdentity == DeviceTypeIdentity.EvteRia_FT) ? (int)ETF_CommandType.Temperature : (int)ETF_CommandType.T_Car_Flow;
+            // 2600 devices default new rows to the 2600 Insert Command, every other device type
+            // to the 2700 one.
+            cmd.SequenceCommandType = (CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI || CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) ? (int)Sequence2600CommandType.InsertCommand : (int)Sequence2700CommandType.InsertCommand;
         }
     }
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.WPFUI.Services;
 using EvteRia.ViewModel;
 
 namespace EvteRia.Views;

@@ -2,10 +2,8 @@ using System.Windows;
 
 using Syncfusion.UI.Xaml.Grid;
 
-using WelmeTia.Devices.Base;
 using WelmeTia.Devices.EvteRia;
 
-using static QuickCasting.Models.Config.Enums;
 
 namespace EvteRia.Views;
 

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Windows.Xps.Packaging;
-using MvvmCross.Base;
 using EvteRia.CustomEventArgs;
 using EvteRia.Localization;
 using EvteRia.Model;
@@ -75,6 +74,37 @@ public partial class UC_PeakChartForEvteRia : BaseUserControl
             FrameworkPropertyMetadataOptions.AffectsRender,
             null, null)
     );
+
+    /// <summary>
+    /// The four curve names are the XAML names of their series, so both the Tag set on a curve and
+    /// a legend item's Series.Name start with them. The Y axis starts auto-scaled over the default
+    /// range, and the timer that follows a running row ticks every TimerIntervalSecond.
+    /// </summary>
+    public UC_PeakChartForEvteRia()
+    {
+        DefaultXBindingPath = DataPointForPeakChartView.XBindingName;
+        DefaultYBindingPath = DataPointForPeakChartView.YBindingName;
+        OriginalCurveSeriesName = nameof(lineSeriesForOriginal);
+        ProcessedCurveSeriesName = nameof(lineSeriesForProcessed);
+        OriginalOverlappedCurveSeriesName = nameof(lineSeriesOverlappedForOriginal);
+        ProcessedOverlappedCurveSeriesName = nameof(lineSeriesOverlappedForProcessed);
+        CrossHairStrokeDashArray = new DoubleCollection([2, 2]);
+        InterpolationBaseLineStrokeDashArray = new DoubleCollection([4, 2]);
+        Line_OriginalCurve = [];
+        Line_ProcessedCurve = [];
+        Line_OverlappedOriginalCurve = [];
+        Line_OverlappedProcessedCurve = [];
+
+        _IsAutoScaleY = true;
+        _YAxisMinRange = YMinRangeSetting = DefaultYAxisMinRange;
+        _YAxisMin = YAxisMinSetting = DefaultYMinValue;
+        _YAxisMax = YAxisMaxSetting = DefaultYAxisMaxValue;
+
+        _dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(TimerIntervalSecond) };
+        _dispatcherTimer.Tick += _dispatcherTimer_Tick;
+
+        InitializeComponent();
+    }
 
     #region things to construct chart
     public string DefaultXBindingPath { get; }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using Syncfusion.Windows.Tools.Controls;
 using WelmeTia.Devices.EvteRia.QC;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.WinFormsUI;
 using EvteRia.ViewModel;
 
@@ -134,11 +134,11 @@ namespace EvteRia.Views
         {
             get
             {
-                // The calibration blank group reads Standard1, the prepared blank group reads
-                // Standard2, and the standard group reads Standard3. The matching ShowQCSettings_
+                // The calibration blank group reads Blank_Calibration, the prepared blank group reads
+                // Blank_Prepared, and the standard group reads Standard. The matching ShowQCSettings_
                 // getter must use the same sample type, or a group can show as visible while its
                 // list is empty.
-                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Standard1, false);
+                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Blank_Calibration, false);
                 return (boxedConditions?.Conditions ?? new System.Collections.Generic.List<IQcCondition>()).ToArray();
             }
         }
@@ -147,7 +147,7 @@ namespace EvteRia.Views
         {
             get
             {
-                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Standard2, false);
+                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Blank_Prepared, false);
                 return (boxedConditions?.Conditions ?? new System.Collections.Generic.List<IQcCondition>()).ToArray();
             }
         }
@@ -156,7 +156,7 @@ namespace EvteRia.Views
         {
             get
             {
-                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Standard3, false);
+                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.Standard, false);
                 return (boxedConditions?.Conditions ?? new System.Collections.Generic.List<IQcCondition>()).ToArray();
             }
         }
@@ -183,7 +183,7 @@ namespace EvteRia.Views
         {
             get
             {
-                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.MatrixDuplicate, false);
+                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.MatrixDuplicates, false);
                 return (boxedConditions?.Conditions ?? new System.Collections.Generic.List<IQcCondition>()).ToArray();
             }
         }
@@ -201,7 +201,7 @@ namespace EvteRia.Views
         {
             get
             {
-                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicate, false);
+                var boxedConditions = CurrentBuiltInQcConditions?.GetQcConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicates, false);
                 return (boxedConditions?.Conditions ?? new System.Collections.Generic.List<IQcCondition>()).ToArray();
             }
         }
@@ -341,7 +341,7 @@ namespace EvteRia.Views
 
         public bool ShowQCSettings_CalibrationBlank
         {
-            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Standard1) ?? false; }
+            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Blank_Calibration) ?? false; }
         }
         public string ShowQCSettings_CalibrationBlank_Visibility
         {
@@ -350,7 +350,7 @@ namespace EvteRia.Views
 
         public bool ShowQCSettings_PreparedBlank
         {
-            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Standard2) ?? false; }
+            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Blank_Prepared) ?? false; }
         }
         public string ShowQCSettings_PreparedBlank_Visibility
         {
@@ -359,7 +359,7 @@ namespace EvteRia.Views
 
         public bool ShowQCSettings_Standard
         {
-            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Standard3) ?? false; }
+            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.Standard) ?? false; }
         }
         public string ShowQCSettings_Standard_Visibility
         {
@@ -386,7 +386,7 @@ namespace EvteRia.Views
 
         public bool ShowQCSettings_MatrixDuplicates
         {
-            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixDuplicate) ?? false; }
+            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixDuplicates) ?? false; }
         }
         public string ShowQCSettings_MatrixDuplicates_Visibility
         {
@@ -404,7 +404,7 @@ namespace EvteRia.Views
 
         public bool ShowQCSettings_MatrixSpikeDuplicates
         {
-            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicate) ?? false; }
+            get { return this.CurrentBuiltInQcConditions?.HasConditionsForSampleType(SampleTypeOf26002700.MatrixSpikeDuplicates) ?? false; }
         }
         public string ShowQCSettings_MatrixSpikeDuplicates_Visibility
         {

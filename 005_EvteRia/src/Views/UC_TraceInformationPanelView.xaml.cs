@@ -82,13 +82,13 @@ namespace EvteRia.Views
 
                     switch (logLevel)
                     {
-                        case LogLevel.Error:
-                        case LogLevel.Fatal:
+                        case LogLevel.ERROR:
+                        case LogLevel.FATAL:
                             para.FontWeight = FontWeights.Bold;
                             para.FontStyle = FontStyles.Italic;
                             needShowTraceInformationDockPanel = true;
                             break;
-                        case LogLevel.Warn:
+                        case LogLevel.WARN:
                             para.FontStyle = FontStyles.Italic;
                             break;
                         default:

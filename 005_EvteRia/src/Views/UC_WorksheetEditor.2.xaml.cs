@@ -2,16 +2,12 @@ namespace EvteRia.Views;
 
 using System.Printing;
 
-using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.Grid;
 
-using EvteRia.Charting;
 
 using WelmeTia;
 using WelmeTia.Data.DataProcess;
-using WelmeTia.Data.MultiLanguage;
 
-using WPFUI;
 
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -209,7 +205,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.CalBlank)}{DefaultCalBlank_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.Blank_Calibration)}{DefaultCalBlank_Tips_Example}";
         }
     }
 
@@ -225,7 +221,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.PrepBlk)}{DefaultPrepareBlank_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.Blank_Prepared)}{DefaultPrepareBlank_Tips_Example}";
         }
     }
 
@@ -241,7 +237,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.STD)}{DefaultSTD_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.Standard)}{DefaultSTD_Tips_Example}";
         }
     }
 
@@ -310,7 +306,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MD)}{DefaultMD_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MatrixDuplicates)}{DefaultMD_Tips_Example}";
         }
     }
 
@@ -326,7 +322,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MS)}{DefaultMS_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MatrixSpike)}{DefaultMS_Tips_Example}";
         }
     }
     private string DefaultMS_Tips_Example
@@ -348,7 +344,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MSD)}{DefaultMSD_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.MatrixSpikeDuplicates)}{DefaultMSD_Tips_Example}";
         }
     }
 
@@ -364,7 +360,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
     {
         get
         {
-            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.CRM)}{DefaultLCS_CRM_Tips_Example}";
+            return $"{SampleNamePrefixSpaces}{this.GetCustomSampleNamePrefix(WelmeTia.Devices.Types.SampleTypeOf26002700.CRM_LCS)}{DefaultLCS_CRM_Tips_Example}";
         }
     }
 

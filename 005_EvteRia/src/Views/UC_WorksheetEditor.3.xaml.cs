@@ -16,7 +16,7 @@ using WelmeTia.Devices.AS;
 using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.QC;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Utilities;
 
 namespace EvteRia.Views
@@ -200,6 +200,8 @@ namespace EvteRia.Views
                             // needed here.
                             SampleType_ETF_ETFX_Settings settings = CurrentSampleType_ETF_ETFX_Settings; //It is OK but not GetSampleType_ETF_ETFX_SettingsGeneric(), because reset CurrentSampleType_ETF_ETFX_Settings is not needed. 
                             AssignDefaultETF_ETFX(worksheetItem, settings);
+                            // a renamed MD/MS/MSD row is checked against the worksheet (an invalid name gets marked)
+                            ProcessCheckMD_MS_MSD_SampleRow(worksheetItem);
 
                             //No need to call RefreshEditor(); , calling it in the end of this function.
                         }
@@ -467,7 +469,7 @@ namespace EvteRia.Views
             if (CurrentWorksheetLocal == null)
                 return;
 
-            InsertRows(numberOfNewRows: 1, null, null, sfDataGridWorksheetItems.SelectedIndex, this.DefaultAutoFillVolume, this.DefaultAutoFillVolume, SyrelorWorksheetItem.DefaultSampleMass_Aqueous,
+            InsertRows(numberOfRows: 1, null, null, sfDataGridWorksheetItems.SelectedIndex, this.DefaultAutoFillVolume, this.DefaultAutoFillVolume, SyrelorWorksheetItem.DefaultSampleMass_Aqueous,
                                             SyrelorWorksheetItem.DefaultExternalDilutionFactor, SyrelorWorksheetItem.DefaultDigestVolume, CurrentWorksheetLocal.DefaultAutoFillBrClLevelDoubleValue_Aqueous, CurrentSampleType_ETF_ETFX_Settings, true);
         }
 

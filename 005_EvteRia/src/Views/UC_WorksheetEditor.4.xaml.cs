@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Uwp.Notifications;
 using Syncfusion.UI.Xaml.Grid;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,8 +15,6 @@ using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using WelmeTia.Utilities;
 using WelmeTia.WPFUI;
-using static EvteRia.Controls.Constants;
-using static EvteRia.Localization.Constant;
 using ProgressBar = System.Windows.Controls.ProgressBar;
 
 namespace EvteRia.Views
@@ -558,7 +556,7 @@ namespace EvteRia.Views
             // targeting are not shifted during the overwrite.
             foreach (CopyPasteAllRowDataForWorksheetEditorEntry entry in remainingPastedItems)
             {
-                InsertRowFromCopyPasteAllRowDataForWorksheetEditorEntry(entry);
+                InsertRowFromCopyPasteAllRowDataForWorksheetEditorEntry(entry, -1, false);
             }
             
             RefreshEditor();

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using Microsoft.Toolkit.Uwp.Notifications;
 using Syncfusion.Data.Extensions;
 using Syncfusion.Windows.Controls;
 using Syncfusion.Windows.Controls.Input;
@@ -22,11 +21,7 @@ using EvteRia.Utilities;
 using EvteRia.ViewModel;
 using WelmeTia;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Helper;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.Calibration;
-using WelmeTia.Devices.EvteRia.Instrument;
-using WelmeTia.Devices.EvteRia.Instrument.WorkSampleListBuild;
 using WelmeTia.Devices.EvteRia.QC;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
@@ -154,6 +149,11 @@ namespace EvteRia.Views
             var o = (SfTextBoxExt)parameter.OriginalSource;
             o.SelectAll();
         }
+
+        // The sample name editor of the grid raises these two events into the commands above.
+        private void sfTextBoxExtSampleName_PreviewTextInput(object sender, TextCompositionEventArgs e) => PreviewTextInputCommand.Execute(e);
+
+        private void sfTextBoxExtSampleName_Loaded(object sender, RoutedEventArgs e) => LoadedCommand.Execute(e);
         #endregion
 
         #region Update List of Sample Names
@@ -348,7 +348,7 @@ namespace EvteRia.Views
         /// </summary>
         /// <param name="warningTitle"></param>
         /// <param name="warningMessage"></param>
-        protected void SendInformation(string warningTitle, string warningMessage, bool isWarningMessage, bool sendingWindowsNotification)
+        protected void SendInformation(string warningTitle, string warningMessage, bool isWarningMessage, bool sendingWindowsNotification = true)
         {
             // A null message becomes empty so the logger and the notification always get a string.
             warningMessage = string.IsNullOrWhiteSpace(warningMessage) ? string.Empty : warningMessage;

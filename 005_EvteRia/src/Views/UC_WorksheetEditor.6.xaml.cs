@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.ScrollAxis;
 using System;
 using System.Collections.Concurrent;
@@ -14,25 +13,14 @@ using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using System.Xaml;
 using System.Xml.Serialization;
-using EvteRia.InstrumentIntegrations;
-using EvteRia.Messaging;
 using EvteRia.Model;
-using EvteRia.UI;
-using EvteRia.ViewModels;
-using WelmeTia.Devices.DataConnection;
-using WelmeTia.Devices.Message;
-using WelmeTia.Devices.Repository;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.InstrumentModel;
-using WelmeTia.Devices.EvteRia.OpenWrtModel;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Devices.Types;
+using static WelmeTia.Devices.Types;
 using WelmeTia.Devices;
 using Syncfusion.UI.Xaml.Grid;
 using System.Windows.Markup;
-using Syncfusion.Data.Helpers;
-using WelmeTia.Devices.Utils;
 
 namespace EvteRia.Views;
 
@@ -284,7 +272,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
 			// The worksheet is read into a local once, so all three checks use the same instance.
 			var currentWorksheetLocal = CurrentWorksheetLocal;
 
-			if (sampleRow.SampleType == SampleTypeOf26002700.MatrixDuplicate && !currentWorksheetLocal.ValidateMatrixDuplicates(sampleRow, false, out string messageByteField))
+			if (sampleRow.SampleType == SampleTypeOf26002700.MatrixDuplicates && !currentWorksheetLocal.ValidateMatrixDuplicates(sampleRow, false, out string messageByteField))
 			{
 				// The operator is told first, then the name is marked with the invalid prefix. A
 				// row that fails is renamed, not rejected.
@@ -298,7 +286,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
 				sampleRow.AddInvalidPrefixToSampleName();
 			}
 
-			if (sampleRow.SampleType == SampleTypeOf26002700.MatrixSpikeDuplicate && !currentWorksheetLocal.ValidateMatrixSpikeDuplicates(sampleRow, false, out messageByteField))
+			if (sampleRow.SampleType == SampleTypeOf26002700.MatrixSpikeDuplicates && !currentWorksheetLocal.ValidateMatrixSpikeDuplicates(sampleRow, false, out messageByteField))
 			{
 				SendInformation("Sample Naming Error", messageByteField, true);
 				sampleRow.AddInvalidPrefixToSampleName();

@@ -1,11 +1,8 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 using Syncfusion.Windows.Tools.Controls;
-using EvteRia.Helpers;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using System;
@@ -20,19 +17,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using WelmeTia;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Devices.EvteRia.Monitoring;
-using WelmeTia.Devices.EvteRia.Printing;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
-using WelmeTia.Exceptions;
-using WelmeTia.Serial;
-using WelmeTia.ThemeHandling;
 using WelmeTia.Utilities;
-using WelmeTia.Utilities.Messenger;
-using WelmeTia.Utilities.Printing;
-using WelmeTia.Utilities.Printing.Parameters;
-using Utility = WelmeTia.DataProcessing.DataProcessingUtility;
-using appdir = WelmeTia.AppDirectory;
 using System.Printing;
 
 

@@ -86,12 +86,12 @@ namespace EvteRia.Views
                 var selectedItemCount = sfDataGridWorksheetItems.SelectedItems.Count;
                 // This upper limit is applied after the license check, so an unlicensed user sees
                 // the license outcome first.
-                if (selectedItemCount > this.MaxSelectedSampleRowsForPeakChart)
+                if (selectedItemCount > MaxSelectedSampleRowsForPeakChart)
                 {
                     MessageBox.Show(
                         Window.GetWindow(this),
                         $"The number of selected sample rows '{selectedItemCount}' " +
-                        $"is above the limit '{this.MaxSelectedSampleRowsForPeakChart}'." +
+                        $"is above the limit '{MaxSelectedSampleRowsForPeakChart}'." +
                         $"\n\n" +
                         $"Please select less sample rows.",
                         "Too Many Sample Rows",
@@ -344,7 +344,7 @@ namespace EvteRia.Views
                     selectedRows.Add(newRow);
 
                 //輸入Pattern名後 轉存一份sample rows到Pattern中
-                App.GetService<NamingSamplePatternBeforeSavingView>().ShowAndNamingSamplePatter(this.CurrentTheme, out string patternName, out bool isCanceled);
+                App.GetService<NamingSamplePatternBeforeSavingView>().ShowAndNamingSamplePatter(CurrentTheme, out string patternName, out bool isCanceled);
                 // Canceling the naming dialog ends the operation without saving or showing any
                 // message.
                 if (isCanceled)
@@ -835,6 +835,9 @@ namespace EvteRia.Views
                 #region Notify property changes for all pages
 
                 this.NotifyPropertyChangesForAll();
+
+                // the grid's rows are the worksheet's list itself: re-read it for inserted and deleted rows
+                this.RefreshWorksheetItemsView();
 
                 
                 // refresh Auto-Complete

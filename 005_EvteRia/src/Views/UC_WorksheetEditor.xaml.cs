@@ -171,50 +171,7 @@ namespace EvteRia.Views
             // refreshed, and only then is the choice persisted.
             this.CurrentWorksheetLocal?.SetReportingUnitSettings(this.CurrentReportingUnitSettings);
             this.RefreshEditor();
-            await SaveChangeBackToReportingUnitAsync();
-        }
-
-        private async Task SaveChangeBackToReportingUnitAsync()
-        {
-            // Only a worksheet that has been saved before, with an ID greater than zero, is
-            // written back. The save also needs the main window to be a BaseWindow, because that
-            // window decides which store is used.
-            if (CurrentWorksheet != null && CurrentWorksheet.ID > 0 && (App.Current.MainWindow as BaseWindow is BaseWindow baseWindow))
-            {
-                switch (baseWindow.CurrentDataSource)
-                {
-                    case WelmeTia.Devices.EvteRia.Repository.DataContextEnum.EvteRiaDbContext:
-                        {
-                            await this.DataContextEvteRia.ExecuteAsync((ttt) =>
-                            {
-                                // The stored header is loaded by ID, updated and written back.
-                                // When the ID is not found in the store, nothing happens.
-                                if (ttt.WorksheetHeaders.FindOneById(CurrentWorksheet.ID) is var foundWorksheet && foundWorksheet != null)
-                                {
-                                    foundWorksheet.SetReportingUnitSettings(this.CurrentReportingUnitSettings);
-                                    _ = ttt.WorksheetHeaders.Update(foundWorksheet);
-                                }
-                            });
-                        }
-                        break;
-                    // The same update is sent to the offline store. Any other data source value is
-                    // skipped without saving.
-                    case WelmeTia.Devices.EvteRia.Repository.DataContextEnum.EvteRiaOfflineDbContext:
-                        {
-                            await this.DataContextEvteRia.ExecuteOfflineAsync((ttt) =>
-                            {
-                                if (ttt.WorksheetHeaders.FindOneById(CurrentWorksheet.ID) is var foundWorksheet && foundWorksheet != null)
-                                {
-                                    foundWorksheet.SetReportingUnitSettings(this.CurrentReportingUnitSettings);
-                                    _ = ttt.WorksheetHeaders.Update(foundWorksheet);
-                                }
-                            });
-                        }
-                        break;
-                    default:
-                        break;
-                }
-            }
+            await SaveCurrentReportingUnitSettingsAsync();
         }
 
         public int ColumnHeaderText_GrossConcentrationReportingUnitSelectedIndex
@@ -239,21 +196,21 @@ namespace EvteRia.Views
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.nanograms_per_cubic_meter);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.ngPerM3);
             }
         }
         public string ColumnHeaderText_GrossConcentrationGaseousReportingUnit2
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.nanograms_per_liter);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.ugPerM3);
             }
         }
         public string ColumnHeaderText_GrossConcentrationGaseousReportingUnit3
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.nanograms_per_meter_cubic);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.GrossConcentrationGaseousReportingUnit.mgPerM3);
             }
         }
 
@@ -278,28 +235,28 @@ namespace EvteRia.Views
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.pg_per_g);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ngPerG);
             }
         }
         public string ColumnHeaderText_SolidConcentrationAqueousReportingUnit2
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ng_per_g);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ugPerG);
             }
         }
         public string ColumnHeaderText_SolidConcentrationAqueousReportingUnit3
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ug_per_kg);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ugPerKg);
             }
         }
         public string ColumnHeaderText_SolidConcentrationAqueousReportingUnit4
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.ng_per_kg);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.SolidConcentrationAqueousReportingUnit.mgPerKg);
             }
         }
 
@@ -323,14 +280,14 @@ namespace EvteRia.Views
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.FinalResultAqueousReportingUnit.nanograms_per_liter);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.FinalResultAqueousReportingUnit.ngPerL);
             }
         }
         public string ColumnHeaderText_FinalResultAqueousReportingUnit2
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.FinalResultAqueousReportingUnit.pg_per_L);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.FinalResultAqueousReportingUnit.ugPerL);
             }
         }
 
@@ -354,21 +311,21 @@ namespace EvteRia.Views
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.pg_per_L);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.pgPerTrap);
             }
         }
         public string ColumnHeaderText_RawResultGaseousReportingUnit2
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.ng_per_L);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.ngPerTrap);
             }
         }
         public string ColumnHeaderText_RawResultGaseousReportingUnit3
         {
             get
             {
-                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.ug_per_m3);
+                return WelmeTia.Devices.Types.GetFriendlyName(WelmeTia.Devices.Types.RawResultGaseousReportingUnit.ugPerTrap);
             }
         }
 
@@ -658,7 +615,7 @@ namespace EvteRia.Views
                 {
                     return CurrentMethod.MethodType;
                 }
-                return WelmeTia.Devices.Types.MethodType.AqueousPCDD_PCDF;
+                return WelmeTia.Devices.Types.MethodType.EPA_1631;
             }
         }
 

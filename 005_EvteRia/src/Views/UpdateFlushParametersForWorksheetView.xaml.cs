@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using EvteRia.ViewModel;
-using WelmeTia.Devices.Model;
-using WelmeTia.Devices.Util;
 using WelmeTia.Devices.EvteRia;
 
 

@@ -5,11 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using EvteRia.ViewModel;
 using WelmeTia.Devices;
-using WelmeTia.Devices.Model;
 using WelmeTia.Devices.EvteRia;
-using WelmeTia.Log;
-using WelmeTia.EvteRia.Common;
-using WelmeTia.Units;
 using Screen = System.Windows.Forms.Screen;
 
 namespace EvteRia.Views

@@ -812,7 +812,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                             IsAD24ReadingRunning = isSuccess;
                                             break;
                                         case Types.Sequence2600CommandType.AD24Stop:
-                                            StopAD24Polling(false);
+                                            isSuccess = StopAD24Polling(false);
                                             break;
                                         case Types.Sequence2600CommandType.AD12_ProcessValueScan:
                                             isSuccess = Current26002700Device.CheckAD12StatusFor2600_20(Current26002700Device.CurrentDevId, out StatusReturn2600_20_AD12? status26002700, true);
@@ -990,7 +990,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                             IsAD24ReadingRunning = isSuccess;
                                             break;
                                         case Types.Sequence2700CommandType.AD24Stop:
-                                            StopAD24Polling(false);
+                                            isSuccess = StopAD24Polling(false);
                                             break;
                                         case Types.Sequence2700CommandType.AD12_ProcessValueScan:
                                             parameterNumber = Types.ParameterNumberStr(Types.ParameterListFor2700.AD12_ReturnAllCurrentProcessValue);

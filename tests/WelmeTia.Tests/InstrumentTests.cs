@@ -1,0 +1,208 @@
+using System.IO.Ports;
+using System.Text;
+using Instrument;
+using WelmeTia.Data.DataProcess;
+using WelmeTia.Data.DataProcess.Peak;
+using WelmeTia.Devices;
+using WelmeTia.Devices.AS;
+using WelmeTia.Devices.Sequence;
+using WelmeTia.IO;
+using Xunit;
+using SerialPort = WelmeTia.IO.Ports.SerialPort;
+
+namespace WelmeTia.Tests;
+
+/// <summary>
+/// Device26002700 created as App's ConfigureServices creates it, talking to the instrument stand-in
+/// over a Linux pseudo-terminal. A pty refuses RTS with Handshake.None, hence RequestToSend here.
+/// The class runs alone: a status return must be read within the device's 250 ms, and System.IO.Ports
+/// on Linux takes about 1 ms for each byte ReadData reads.
+/// </summary>
+[CollectionDefinition(nameof(InstrumentTests), DisableParallelization = true)]
+[Collection(nameof(InstrumentTests))]
+public sealed class InstrumentTests : IDisposable
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+    private readonly Device26002700 device = new();
+    private InstrumentStandIn? standIn;
+
+    public void Dispose()
+    {
+        device.Disconnect();
+        SerialPort.CurrentCOMPortsVidPidList.RemoveAll(v => v.COMPortName == standIn?.PortName);
+        standIn?.Dispose();
+    }
+
+    /// <summary>Starts a stand-in and connects as the program does; a USB product id stands in for what the port search finds on Windows.</summary>
+    private async Task<Analyser26002700> Connect(AnalyserModel model, string? usbProductId = null)
+    {
+        standIn = new InstrumentStandIn(model);
+        standIn.Start();
+        if (usbProductId != null)
+            SerialPort.CurrentCOMPortsVidPidList.Add(new VidPid { VID = VidPid.VID_Syrelor, PID = usbProductId, COMPortName = standIn.PortName });
+
+        Assert.True(device.ConnectToInstrument(standIn.PortName, "", false, cHandshake: Handshake.RequestToSend));
+        Assert.True(await device.AutoCheckConnectionAndSetInstrumentTypeAsync().WaitAsync(Wait));
+        return standIn.Analyser;
+    }
+
+    [Theory]
+    [InlineData(AnalyserModel.Model2600, null, Types.DeviceTypeIdentity.Instrument2600Legacy, "1.20")]
+    [InlineData(AnalyserModel.Model2600H, VidPid.PID_2600H, Types.DeviceTypeIdentity.Instrument2600HMI, "2.10")]
+    [InlineData(AnalyserModel.Model2700, VidPid.PID_2700, Types.DeviceTypeIdentity.Instrument2700Legacy, "1.80")]
+    public async Task ConnectsIdentifiesAndUpdatesTheSerialNumber(AnalyserModel model, string? usbProductId, Types.DeviceTypeIdentity identity, string firmware)
+    {
+        Analyser26002700 analyser = await Connect(model, usbProductId);
+
+        Assert.Equal(identity, device.CurrentDeviceTypeIdentity);
+        Assert.True(device.ReadSerialNumberAndFMRevision(out string sn, out string fw));
+        Assert.Equal(("1001", firmware), (sn, fw));
+
+        Assert.True(device.UpdateSerialNumber("4321"));
+        Assert.False(device.ValidateSerialNumber("70000"));
+        Assert.False(device.UpdateSerialNumber("70000"));  // refused before anything is sent
+        Assert.Single(analyser.Received, r => r.StartsWith("P97,"));
+        Assert.True(device.ReadSerialNumberAndFMRevision(out sn, out _));
+        Assert.Equal(("4321", "4321"), (sn, device.SerialNumber));
+    }
+
+    [Fact]
+    public async Task ReadsStatusAndSetsIdleStateAndLimitsOfA2700()
+    {
+        Analyser26002700 analyser = await Connect(AnalyserModel.Model2700, VidPid.PID_2700);
+        byte[] id = device.CurrentDevId;
+
+        Assert.True(device.CheckCurrentStatusFor2700_24(id, out var status) && status.IsValid());
+        Assert.False(device.IsWaterSensorAlarmActivated);
+
+        Assert.True(device.Get2700IdleState(id, out var idle));
+        idle.Vavle_03_IdleState = true;
+        idle.TrapHeaterIdleTemperature_Display = 55;
+        Assert.True(device.Set2700IdleState(id, idle));
+
+        Assert.True(device.GetStatusReturn2700_06_DetectorAndLampLimits(id, out var limits));
+        limits.LampCurrentMax_Display = 35;
+        Assert.True(device.SetParameter2700_06_DetectorAndLampLimits(id, limits));
+        Assert.True(device.GetStatusReturn2700_10_WaterDetectParameters(id, out var water));
+        water.WaterDetectMax_Display = 150;
+        Assert.True(device.SetParameter2700_10_WaterDetectParameters(id, water));
+
+        Assert.True(device.Get2700IdleState(id, out idle));
+        Assert.True(idle.Vavle_03_IdleState);
+        Assert.Equal(55, idle.TrapHeaterIdleTemperature_Display);
+        Assert.True(device.GetStatusReturn2700_06_DetectorAndLampLimits(id, out limits));
+        Assert.Equal(35, limits.LampCurrentMax_Display);
+        Assert.True(device.GetStatusReturn2700_10_WaterDetectParameters(id, out water));
+        Assert.Equal(150, water.WaterDetectMax_Display);
+
+        // A status return that reports water raises the alarm.
+        bool alarmed = false;
+        device.OnWaterDetectedAlarm += (_, _) => alarmed = true;
+        analyser.WaterDetected = true;
+        Assert.True(device.CheckCurrentStatusFor2700_24(id, out _));
+        Assert.True(alarmed && device.IsWaterSensorAlarmActivated);
+    }
+
+    private static string EtfBlock(string title, params string[] descriptionsAndValues)
+    {
+        var text = new StringBuilder($"[{title}]\r\n");
+        for (int i = 0; i < 5; i++)
+            text.Append($"description{i + 1}={descriptionsAndValues[2 * i]}\r\nvalue{i + 1},0={descriptionsAndValues[2 * i + 1]}\r\n");
+        return text.Append("\r\n").ToString();
+    }
+
+    private static string EtfStep(int step, int time, int channel, string value, int duration)
+        => EtfBlock($"Step {step}", "Time", time.ToString(), "Channel", channel.ToString(), "Value", value, "Duration", duration.ToString(), "Note", "");
+
+    [Fact]
+    public async Task RunsASequenceAndItsReadingsGiveAPeak()
+    {
+        Analyser26002700 analyser = await Connect(AnalyserModel.Model2600);
+        analyser.LinePeriod = TimeSpan.FromMilliseconds(100);  // each 950 ms poll finds its line ready
+        analyser.PeakDelay = TimeSpan.FromMilliseconds(350);   // about the 35th reading, after the 20 of the baseline
+        analyser.PeakWidth = TimeSpan.FromMilliseconds(30);
+        string etf = EtfBlock("Header", "Name", "test", "Steps", "4", "Description", "short run", "Rev Date", "2024-01-01", "Rev Who", "test")
+            + EtfStep(1, 0, (int)Types.Sequence2600CommandType.HeaterA, "200", 2)
+            + EtfStep(2, 0, (int)Types.Sequence2600CommandType.AD24Start, "0", 1)
+            + EtfStep(3, 1, (int)Types.Sequence2600CommandType.AD12_ProcessValueScan, "0", 1)
+            + EtfStep(4, 6, (int)Types.Sequence2600CommandType.Done, "0", 1);
+
+        var readings = new DataPoints();
+        device.OnReceivedAD24Data += (_, e) => { lock (readings) foreach (double y in e.Data) readings.AddXY(readings.Count, y); };
+        RunSequence? sequence = RunSequence.Create(etf, device, device.CurrentDeviceTypeIdentity, true);
+        Assert.NotNull(sequence);
+        var ended = new TaskCompletionSource<SequenceEndedReason>();
+        sequence.OnSequenceEnded += (_, e) => ended.TrySetResult(e.EndedReason);
+
+        int before = analyser.Received.Length;
+        Assert.True(sequence.StartSequence(out string error, false, true, Types.MethodType.EPA_1631, CancellationToken.None), error);
+        Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait));
+
+        // Done status check, heater, A/D restart and start, lines read one by one, the AD12 scan, Done.
+        string[] received = analyser.Received[before..], others = received.Where(r => r[0] != 'R').ToArray();
+        Assert.Equal(new[] { "D", "A1,200,2", "G0", "G500" }, others.Take(4));
+        Assert.Equal(new[] { "!20", "D", "D" }, others.Skip(4));
+        Assert.Equal(Enumerable.Range(1, readings.Count / 10).Select(n => "R" + n), received.Where(r => r[0] == 'R').Take(readings.Count / 10));
+        Assert.InRange(readings.Count, 50, 70);  // ten a line, one line a poll
+        Assert.False(analyser.IsAcquiring || device.IsPolling);
+
+        // The readings, in volts, give the heater's peak.
+        var parameters = ParametersForDetectPeak.Create([new PresetPeakAreaPosition(0, 1000, "Hg")]);
+        parameters.MinimumPeakHeight = 0.01;
+        DetectPeak.ExtremumNew(readings, parameters.PresetPeakAreaPositions, parameters, out var peaks, out var baselines);
+        var peak = Assert.Single(peaks);
+        Assert.InRange(peak.PeakValue - baselines[0], 0.9, 1.1);
+    }
+
+    [Fact]
+    public async Task MovesTheAutoSamplerOverItsMat()
+    {
+        await Connect(AnalyserModel.Model2600);
+        AutoSamplerAimIeh sampler = standIn!.BuiltInAutoSampler!;
+        AutoSampler autoSampler = AutoSampler.Create(AutoSampler.AutoSamplerModel.AIM3300, Mat.Create(false));
+        device.SetAutoSampler(autoSampler);
+
+        Assert.True(device.SendASModelStatusCommand(out string model));
+        Assert.Equal("OK(AIM3300)", model);
+        Assert.True(device.SendASSetMatCommand(autoSampler.CurrentMat, out _));
+        Assert.True(device.SendASUpCommand(out _));
+        Assert.True(device.SendASMoveToWashStationCommand(out _));
+        Assert.True(device.SendASReadPositionCommand(out _, out NeedlePosition wash));
+        autoSampler.SetWashStationPosition(wash);
+        AssertAt(sampler, wash);
+
+        Assert.True(device.SendASMoveSampleCommand(new SamplePosition(1, 5), out _));
+        Assert.True(device.SendASDownCommand(out _));
+        Assert.True(device.SendASReadPositionCommand(out _, out NeedlePosition atSample));
+        AssertAt(sampler, atSample);
+        Assert.NotEqual((wash.X, wash.Y), (atSample.X, atSample.Y));
+        Assert.Equal(((AS_AIM3000SeriesOrIEHSeries)autoSampler).NeedleDown_Z, atSample.Z);
+
+        Assert.True(device.SendASUpCommand(out _));
+        Assert.Equal(0, sampler.Needle.Z);
+        Assert.True(device.SendASResetCommand(out _));
+        Assert.True(device.SendASReadPositionCommand(out _, out NeedlePosition home));
+        Assert.Equal((0.0, 0.0, 0.0), (home.X, home.Y, home.Z));
+    }
+
+    /// <summary>The sampler reports its position to one decimal.</summary>
+    private static void AssertAt(AutoSamplerAimIeh sampler, NeedlePosition read)
+    {
+        Assert.Equal(sampler.Needle.X, read.X, 1);
+        Assert.Equal(sampler.Needle.Y, read.Y, 1);
+        Assert.Equal(sampler.Needle.Z, read.Z, 1);
+    }
+
+    [Fact]
+    public async Task AnInstrumentThatDoesNotAnswerFailsToConnect()
+    {
+        Assert.False(device.ConnectToInstrument("/dev/no-such-port", "", false, cHandshake: Handshake.RequestToSend));
+        Assert.False(device.IsInstrumentConnected());
+
+        using var silentLine = new PseudoTerminal(_ => null);
+        Assert.True(device.ConnectToInstrument(silentLine.SlavePath, "", false, cHandshake: Handshake.RequestToSend));
+        Assert.False(await device.AutoCheckConnectionAndSetInstrumentTypeAsync().WaitAsync(Wait));
+        Assert.False(device.ReadSerialNumberAndFMRevision(out string sn, out _));
+        Assert.Equal("", sn);
+    }
+}
