@@ -129,7 +129,7 @@ namespace EvteRia.Views
             {
                 var menuItemAdv = new MenuItemAdv
                 {
-                    Header = uiTheme.FriendlyName,
+                    Header = uiTheme.ThemeName,
                     Tag = uiTheme.ThemeName
                 };
                 menuItemAdv.Click += OnSwitchTheme;
