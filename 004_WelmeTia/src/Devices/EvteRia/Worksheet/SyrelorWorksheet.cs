@@ -3255,22 +3255,22 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         private static List<string> _ColumnListForWorksheetAudit { get; set; } = new List<string>()
         {
             "SampleName",
-            "SamplePosition",
-            "SampleGroup",
+            "SamplePositionText",
+            "SampleGroupNumber",
             "SampleType",
-            "BrClLevel",
-            "Aliquot",
-            "AnalysisVolume",
-            "ExternalDilutionFactor",
-            "DigestVolume",
-            "SampleMass",
+            "BrClConcentration_Aqueous_Percentage",
+            "Aliquot_Aqueous",
+            "AnalysisVolume_Aqueous",
+            "ExternalDilutionFactor_Aqueous",
+            "DigestVolume_Aqueous",
+            "SampleMass_Aqueous",
             "DefaultLabeledValue",
             "LabeledValue",
             "ForceBaseline",
             "ForcedBaselineValue",
             "SourceTemperature",
             "SyringeTemperature",
-            "SampleVolume",
+            "SampleVolume_Gaseous",
         };
 
         public ReadOnlyCollection<string> ColumnListForWorksheetAudit => _ColumnListForWorksheetAudit.AsReadOnly();
