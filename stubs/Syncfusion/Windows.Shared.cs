@@ -37,7 +37,7 @@ public class DoubleTextBox : TextBox
     }
 }
 
-/// <summary>A text box editing a whole number: text typed in becomes Value when focus leaves.</summary>
+/// <summary>A text box editing a whole number: text typed in becomes Value as it is typed.</summary>
 public class IntegerTextBox : TextBox
 {
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(long?), typeof(IntegerTextBox),
