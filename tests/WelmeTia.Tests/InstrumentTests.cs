@@ -118,6 +118,10 @@ public sealed class InstrumentTests : IDisposable
     public async Task RunsASequenceAndItsReadingsGiveAPeak()
     {
         Analyser26002700 analyser = await Connect(AnalyserModel.Model2600);
+        // The lamp wizard's readings: an AD12 scan, and one A/D line read as soon as its Go is sent.
+        Assert.True(device.GetAD12Scan_2600(out _, false));
+        Assert.True(device.GetOneLineOfAD24_2600Legacy(out List<double> line, false));
+        Assert.Equal(10, line.Count);
         analyser.LinePeriod = TimeSpan.FromMilliseconds(100);  // each 950 ms poll finds its line ready
         analyser.PeakDelay = TimeSpan.FromMilliseconds(350);   // about the 35th reading, after the 20 of the baseline
         analyser.PeakWidth = TimeSpan.FromMilliseconds(30);

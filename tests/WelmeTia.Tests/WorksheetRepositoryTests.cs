@@ -30,7 +30,7 @@ internal sealed class EvteRiaStore : IDisposable
 
     public async Task<OpenedWorksheetObject> CreateWorksheetAsync(string methodName, string name)
     {
-        var created = await Db.CreateWorksheetAsync(methodName, name, "Ann", "issue 4", Device.AutoSamplerDevice, Device, Timeout);
+        var created = await Db.CreateWorksheetAsync(methodName, name, "Ann", "river water", Device.AutoSamplerDevice, Device, Timeout);
         Assert.NotNull(created.Worksheet);
         return created;
     }
@@ -90,7 +90,7 @@ public class WorksheetRepositoryTests
 
         var reopened = (await db.OpenWorksheetAsync(path, EvteRiaStore.Timeout)).Worksheet;
         Assert.Equal(["Clean", .. RowNames], Names(reopened));
-        Assert.Equal(("Ann", "issue 4", methodName), (reopened!.Operator, reopened.Description, reopened.MethodName));
+        Assert.Equal(("Ann", "river water", methodName), (reopened!.Operator, reopened.Description, reopened.MethodName));
 
         // A name already taken: a second "run1" gets its own file, and a rename onto it is refused.
         var second = await store.CreateWorksheetAsync(methodName, "run1");

@@ -89,9 +89,7 @@ public partial class BaseViewModel : ObservableObject
 
         if (dbContext is null) return;
 
-        if (mainWindow.tabControlWorksheet.SelectedItem is not TabItemExt) return;
-
-        var editorTabItem = (TabItemExt)mainWindow.tabControlWorksheet.SelectedItem;
+        var editorTabItem = mainWindow.tabControlWorksheet.SelectedItem as TabItemExt;
 
         Worksheet_Export_OperatingEventArgs? exportArgs = null;
 
@@ -99,7 +97,7 @@ public partial class BaseViewModel : ObservableObject
 
         // The worksheet open in the editor tab takes priority. The selected row in the worksheet
         // list is used only when no editor tab with a file path is active.
-        if (editorTabItem.Content is UC_WorksheetEditor worksheetEditor && worksheetEditor.CurrentWorksheet is SyrelorWorksheet worksheet && editorTabItem.Tag is string filePath)
+        if (editorTabItem?.Content is UC_WorksheetEditor worksheetEditor && worksheetEditor.CurrentWorksheet is SyrelorWorksheet worksheet && editorTabItem.Tag is string filePath)
         {
             // A running or saving worksheet is still being written. Exporting it now could capture
             // a partial file, so it is refused before any save prompt.

@@ -332,7 +332,7 @@ namespace EvteRia.ViewModel
         }
 
         // Needs the online licence system library (its licence file model, repository, provider,
-        // registration ticket) and its server, which the first commit lacks and no registry serves.
+        // registration ticket) and its server, which the program lacks and no registry serves.
         // Nothing calls this method; the offline licence checks below stay in force.
 #if ONLINE_LICENSE_SYSTEM
         public async Task<bool> GetLicenseOnlineAsync()

@@ -535,7 +535,7 @@ namespace EvteRia.Views
 
         /// <summary>
         /// Bound from each grid row's Delete button through the generated DeleteLicenseCommand,
-        /// with the row's LicenseValue as the parameter. A value that parses to an empty item is
+        /// with the row's LicenseString as the parameter. A value that parses to an empty item is
         /// ignored without asking. The confirmation defaults to No.
         /// </summary>
         [RelayCommand]

@@ -174,6 +174,54 @@ namespace EvteRia.Views
             await SaveCurrentReportingUnitSettingsAsync();
         }
 
+        // Needs a main window of type BaseWindow that tells the data source (DataContextEnum), and a
+        // data context with ExecuteAsync/ExecuteOfflineAsync over WorksheetHeaders, which the program
+        // lacks. Nothing calls this method; SaveCurrentReportingUnitSettingsAsync saves the units.
+#if WORKSHEET_HEADERS_STORE
+        private async Task SaveChangeBackToReportingUnitAsync()
+        {
+            // Only a worksheet that has been saved before, with an ID greater than zero, is
+            // written back. The save also needs the main window to be a BaseWindow, because that
+            // window decides which store is used.
+            if (CurrentWorksheet != null && CurrentWorksheet.ID > 0 && (App.Current.MainWindow as BaseWindow is BaseWindow baseWindow))
+            {
+                switch (baseWindow.CurrentDataSource)
+                {
+                    case WelmeTia.Devices.EvteRia.Repository.DataContextEnum.EvteRiaDbContext:
+                        {
+                            await this.DataContextEvteRia.ExecuteAsync((ttt) =>
+                            {
+                                // The stored header is loaded by ID, updated and written back.
+                                // When the ID is not found in the store, nothing happens.
+                                if (ttt.WorksheetHeaders.FindOneById(CurrentWorksheet.ID) is var foundWorksheet && foundWorksheet != null)
+                                {
+                                    foundWorksheet.SetReportingUnitSettings(this.CurrentReportingUnitSettings);
+                                    _ = ttt.WorksheetHeaders.Update(foundWorksheet);
+                                }
+                            });
+                        }
+                        break;
+                    // The same update is sent to the offline store. Any other data source value is
+                    // skipped without saving.
+                    case WelmeTia.Devices.EvteRia.Repository.DataContextEnum.EvteRiaOfflineDbContext:
+                        {
+                            await this.DataContextEvteRia.ExecuteOfflineAsync((ttt) =>
+                            {
+                                if (ttt.WorksheetHeaders.FindOneById(CurrentWorksheet.ID) is var foundWorksheet && foundWorksheet != null)
+                                {
+                                    foundWorksheet.SetReportingUnitSettings(this.CurrentReportingUnitSettings);
+                                    _ = ttt.WorksheetHeaders.Update(foundWorksheet);
+                                }
+                            });
+                        }
+                        break;
+                    default:
+                        break;
+                }
+            }
+        }
+#endif
+
         public int ColumnHeaderText_GrossConcentrationReportingUnitSelectedIndex
         {
             get
