@@ -9,10 +9,10 @@ public class LocalizationTests
 {
     /// <summary>
     /// Switching the culture refreshes every binding of the shared resources object, and the texts
-    /// come from the embedded lang table; a culture without its own table reads the English one.
+    /// come from the lang table of that culture: zh-CN reads its satellite, en-CA the English one.
     /// </summary>
     [Fact]
-    public void CultureSwitchRefreshesBindingsAndGivesTheEnglishText()
+    public void CultureSwitchRefreshesBindingsAndGivesThatCulturesText()
     {
         var ui = Thread.CurrentThread.CurrentUICulture;
         var culture = Thread.CurrentThread.CurrentCulture;
@@ -26,13 +26,13 @@ public class LocalizationTests
             LocalizationResources.ChangeCurrentThreadCulture(new CultureInfo("zh-CN"));
             Assert.Equal("zh-CN", Thread.CurrentThread.CurrentUICulture.Name);
             Assert.Equal([string.Empty], changed);
-            Assert.Equal("Cancel", LocalizationConstant.ButtonCancel);
+            Assert.Equal("取消", LocalizationConstant.ButtonCancel);
 
             resources.Language = "en-CA";
             Assert.Equal("en-CA", Thread.CurrentThread.CurrentUICulture.Name);
             Assert.Equal("en-CA", Thread.CurrentThread.CurrentCulture.Name);
             Assert.Equal(2, changed.Count);
-            Assert.Equal("Auto Sampler Settings", LocalizationAutoSamplerSettingsView.Title);
+            Assert.Equal("Cancel", LocalizationConstant.ButtonCancel);
 
             resources.Language = "en-CA";
             Assert.Equal(2, changed.Count);
