@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion's WPF charts (no registry serves them): the chart, its axes, series, legend
-// and annotations hold what is set on them (they draw no plot), with only the members this project uses.
+// and annotations hold what is set on them (they draw no plot, only the legend), with only the members
+// this project uses.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -16,7 +17,8 @@ namespace Syncfusion.UI.Xaml.Charts;
 
 /// <summary>
 /// Holds its header, axes, series, legend and annotations as logical children, so that bindings set
-/// on them in XAML see the chart's data context. Series written as its content join Series.
+/// on them in XAML see the chart's data context. Series written as its content join Series. It shows
+/// its legend, which lists one LegendItem per series.
 /// </summary>
 [ContentProperty(nameof(Series))]
 public class SfChart : Control, ICloneable
@@ -30,6 +32,9 @@ public class SfChart : Control, ICloneable
     {
         Series.CollectionChanged += OnPartsChanged;
         Annotations.CollectionChanged += OnPartsChanged;
+        var legend = new FrameworkElementFactory(typeof(ContentPresenter));
+        legend.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(LegendProperty));
+        Template = new ControlTemplate(typeof(SfChart)) { VisualTree = legend };
     }
 
     public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
@@ -57,6 +62,11 @@ public class SfChart : Control, ICloneable
         {
             chart.AddLogicalChild(newPart);
         }
+
+        if (e.Property == LegendProperty)
+        {
+            chart.UpdateLegend();
+        }
     }
 
     private void OnPartsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -69,6 +79,19 @@ public class SfChart : Control, ICloneable
         foreach (var part in e.NewItems?.OfType<FrameworkElement>() ?? Enumerable.Empty<FrameworkElement>())
         {
             AddLogicalChild(part);
+        }
+
+        if (sender == Series)
+        {
+            UpdateLegend();
+        }
+    }
+
+    private void UpdateLegend()
+    {
+        if (Legend is ChartLegend legend)
+        {
+            legend.ItemsSource = Series.Select(s => new LegendItem(s)).ToList();
         }
     }
 
@@ -353,22 +376,36 @@ public enum ChartDock
     Bottom
 }
 
-public class ChartLegend : Control, ICloneable
+/// <summary>Shows the LegendItems of its chart through ItemTemplate, each while its series' VisibilityOnLegend is Visible.</summary>
+public class ChartLegend : ItemsControl, ICloneable
 {
-    public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(nameof(ItemTemplate), typeof(DataTemplate), typeof(ChartLegend), new PropertyMetadata(null));
-
-    public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
     public ChartDock DockPosition { get; set; } = ChartDock.Top;
 
     public object Clone() => ChartCloning.CopyValues(this, new ChartLegend());
+
+    protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+    {
+        base.PrepareContainerForItemOverride(element, item);
+        BindingOperations.SetBinding(element, VisibilityProperty, new Binding(nameof(ChartSeries.VisibilityOnLegend)) { Source = ((LegendItem)item).Series });
+    }
 }
 
-/// <summary>What a legend shows for one series.</summary>
-public class LegendItem
+/// <summary>What a legend shows for one series: its Interior and Label, kept in step with the series.</summary>
+public class LegendItem : DependencyObject
 {
-    public LegendItem(ChartSeries series) => Series = series;
+    public static readonly DependencyProperty InteriorProperty = DependencyProperty.Register(nameof(Interior), typeof(Brush), typeof(LegendItem), new PropertyMetadata(null));
+    public static readonly DependencyProperty LabelProperty = DependencyProperty.Register(nameof(Label), typeof(string), typeof(LegendItem), new PropertyMetadata(null));
+
+    public LegendItem(ChartSeries series)
+    {
+        Series = series;
+        BindingOperations.SetBinding(this, InteriorProperty, new Binding(nameof(Interior)) { Source = series });
+        BindingOperations.SetBinding(this, LabelProperty, new Binding(nameof(Label)) { Source = series });
+    }
 
     public ChartSeries Series { get; }
+    public Brush Interior => (Brush)GetValue(InteriorProperty);
+    public string Label => (string)GetValue(LabelProperty);
 }
 
 /// <summary>A line across the plot at X1 (vertical) or Y1 (horizontal).</summary>

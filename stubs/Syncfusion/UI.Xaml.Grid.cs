@@ -137,6 +137,30 @@ public class SfDataGrid : DataGrid, IDisposable
         return true;
     }
 
+    /// <summary>
+    /// Columns are outside the element tree: each binding set on a column without a Source runs on an
+    /// element held by the grid (its logical child, with its DataContext), which the column follows.
+    /// </summary>
+    protected override void OnInitialized(EventArgs e)
+    {
+        base.OnInitialized(e);
+        foreach (var column in Columns)
+        {
+            var values = column.GetLocalValueEnumerator();
+            while (values.MoveNext())
+            {
+                if (BindingOperations.GetBinding(column, values.Current.Property) is { Source: null } binding)
+                {
+                    var host = new FrameworkElement();
+                    AddLogicalChild(host);
+                    host.SetBinding(DataContextProperty, new Binding(nameof(DataContext)) { Source = this });
+                    host.SetBinding(TagProperty, binding);
+                    BindingOperations.SetBinding(column, values.Current.Property, new Binding(nameof(Tag)) { Source = host, Mode = binding.Mode });
+                }
+            }
+        }
+    }
+
     protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
     {
         base.OnItemsSourceChanged(oldValue, newValue);
