@@ -5,6 +5,7 @@ using WelmeTia.Data.DataProcess;
 using WelmeTia.Data.DataProcess.Peak;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
+using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.Sequence;
 using WelmeTia.IO;
 using Xunit;
@@ -204,5 +205,33 @@ public sealed class InstrumentTests : IDisposable
         Assert.False(await device.AutoCheckConnectionAndSetInstrumentTypeAsync().WaitAsync(Wait));
         Assert.False(device.ReadSerialNumberAndFMRevision(out string sn, out _));
         Assert.Equal("", sn);
+    }
+
+    /// <summary>A regular sample row of EPA 1631 runs its default built-in table: it loads, heats and reads in order, and the readings give the peak.</summary>
+    [Fact]
+    public async Task RunsTheDefaultTableOfASampleRow()
+    {
+        Analyser26002700 analyser = await Connect(AnalyserModel.Model2600);
+        analyser.LinePeriod = TimeSpan.FromMilliseconds(100);
+        analyser.PeakDelay = TimeSpan.FromMilliseconds(350);
+        analyser.PeakWidth = TimeSpan.FromMilliseconds(30);
+        string etf = new ETF_ETFX_Resources(null).GetDefaultTextOfSample_ETF_ETFX(Types.MethodType.EPA_1631, Types.SampleTypeOf26002700.RegularSample);
+        var readings = new DataPoints();
+        device.OnReceivedAD24Data += (_, e) => { lock (readings) foreach (double y in e.Data) readings.AddXY(readings.Count, y); };
+        RunSequence? sequence = RunSequence.Create(etf, device, device.CurrentDeviceTypeIdentity, true);
+        Assert.NotNull(sequence);
+        var ended = new TaskCompletionSource<SequenceEndedReason>();
+        sequence.OnSequenceEnded += (_, e) => ended.TrySetResult(e.EndedReason);
+
+        int before = analyser.Received.Length;
+        Assert.True(sequence.StartSequence(out string error, false, true, Types.MethodType.EPA_1631, CancellationToken.None), error);
+        Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait));
+
+        // Load valve and pump, trap heater, A/D restart and start, the AD12 scan, fan, Done.
+        Assert.Equal(new[] { "D", "A6,1,2", "A11,2048,2", "A1,200,3", "G0", "G500", "!20", "A3,1,3", "D", "D" }, analyser.Received[before..].Where(r => r[0] != 'R'));
+        var parameters = ParametersForDetectPeak.Create([new PresetPeakAreaPosition(0, 1000, "Hg")]);
+        parameters.MinimumPeakHeight = 0.01;
+        DetectPeak.ExtremumNew(readings, parameters.PresetPeakAreaPositions, parameters, out var peaks, out var baselines);
+        Assert.InRange(Assert.Single(peaks).PeakValue - baselines[0], 0.9, 1.1);
     }
 }
