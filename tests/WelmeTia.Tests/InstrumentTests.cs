@@ -1,5 +1,4 @@
 using System.IO.Ports;
-using System.Text;
 using Instrument;
 using WelmeTia.Data.DataProcess;
 using WelmeTia.Data.DataProcess.Peak;
@@ -104,19 +103,9 @@ public sealed class InstrumentTests : IDisposable
         Assert.True(alarmed && device.IsWaterSensorAlarmActivated);
     }
 
-    private static string EtfBlock(string title, params string[] descriptionsAndValues)
-    {
-        var text = new StringBuilder($"[{title}]\r\n");
-        for (int i = 0; i < 5; i++)
-            text.Append($"description{i + 1}={descriptionsAndValues[2 * i]}\r\nvalue{i + 1},0={descriptionsAndValues[2 * i + 1]}\r\n");
-        return text.Append("\r\n").ToString();
-    }
-
-    private static string EtfStep(int step, int time, int channel, string value, int duration)
-        => EtfBlock($"Step {step}", "Time", time.ToString(), "Channel", channel.ToString(), "Value", value, "Duration", duration.ToString(), "Note", "");
-
+    /// <summary>A regular sample row of EPA 1631 runs its default built-in table: it loads, heats and reads in order, and the readings give the peak.</summary>
     [Fact]
-    public async Task RunsASequenceAndItsReadingsGiveAPeak()
+    public async Task RunsTheDefaultTableOfASampleRowAndItsReadingsGiveAPeak()
     {
         Analyser26002700 analyser = await Connect(AnalyserModel.Model2600);
         // The lamp wizard's readings: an AD12 scan, and one A/D line read as soon as its Go is sent.
@@ -126,11 +115,7 @@ public sealed class InstrumentTests : IDisposable
         analyser.LinePeriod = TimeSpan.FromMilliseconds(100);  // each 950 ms poll finds its line ready
         analyser.PeakDelay = TimeSpan.FromMilliseconds(350);   // about the 35th reading, after the 20 of the baseline
         analyser.PeakWidth = TimeSpan.FromMilliseconds(30);
-        string etf = EtfBlock("Header", "Name", "test", "Steps", "4", "Description", "short run", "Rev Date", "2024-01-01", "Rev Who", "test")
-            + EtfStep(1, 0, (int)Types.Sequence2600CommandType.HeaterA, "200", 2)
-            + EtfStep(2, 0, (int)Types.Sequence2600CommandType.AD24Start, "0", 1)
-            + EtfStep(3, 1, (int)Types.Sequence2600CommandType.AD12_ProcessValueScan, "0", 1)
-            + EtfStep(4, 6, (int)Types.Sequence2600CommandType.Done, "0", 1);
+        string etf = new ETF_ETFX_Resources(null).GetDefaultTextOfSample_ETF_ETFX(Types.MethodType.EPA_1631, Types.SampleTypeOf26002700.RegularSample);
 
         var readings = new DataPoints();
         device.OnReceivedAD24Data += (_, e) => { lock (readings) foreach (double y in e.Data) readings.AddXY(readings.Count, y); };
@@ -143,10 +128,10 @@ public sealed class InstrumentTests : IDisposable
         Assert.True(sequence.StartSequence(out string error, false, true, Types.MethodType.EPA_1631, CancellationToken.None), error);
         Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait));
 
-        // Done status check, heater, A/D restart and start, lines read one by one, the AD12 scan, Done.
+        // Done status check, load valve and pump, heater, A/D restart and start, lines read one by one, the AD12 scan, fan, Done.
         string[] received = analyser.Received[before..], others = received.Where(r => r[0] != 'R').ToArray();
-        Assert.Equal(new[] { "D", "A1,200,2", "G0", "G500" }, others.Take(4));
-        Assert.Equal(new[] { "!20", "D", "D" }, others.Skip(4));
+        Assert.Equal(new[] { "D", "A6,1,2", "A11,2048,2", "A1,200,3", "G0", "G500" }, others.Take(6));
+        Assert.Equal(new[] { "!20", "A3,1,3", "D", "D" }, others.Skip(6));
         Assert.Equal(Enumerable.Range(1, readings.Count / 10).Select(n => "R" + n), received.Where(r => r[0] == 'R').Take(readings.Count / 10));
         Assert.InRange(readings.Count, 50, 70);  // ten a line, one line a poll
         Assert.False(analyser.IsAcquiring || device.IsPolling);
@@ -211,31 +196,4 @@ public sealed class InstrumentTests : IDisposable
         Assert.Equal("", sn);
     }
 
-    /// <summary>A regular sample row of EPA 1631 runs its default built-in table: it loads, heats and reads in order, and the readings give the peak.</summary>
-    [Fact]
-    public async Task RunsTheDefaultTableOfASampleRow()
-    {
-        Analyser26002700 analyser = await Connect(AnalyserModel.Model2600);
-        analyser.LinePeriod = TimeSpan.FromMilliseconds(100);
-        analyser.PeakDelay = TimeSpan.FromMilliseconds(350);
-        analyser.PeakWidth = TimeSpan.FromMilliseconds(30);
-        string etf = new ETF_ETFX_Resources(null).GetDefaultTextOfSample_ETF_ETFX(Types.MethodType.EPA_1631, Types.SampleTypeOf26002700.RegularSample);
-        var readings = new DataPoints();
-        device.OnReceivedAD24Data += (_, e) => { lock (readings) foreach (double y in e.Data) readings.AddXY(readings.Count, y); };
-        RunSequence? sequence = RunSequence.Create(etf, device, device.CurrentDeviceTypeIdentity, true);
-        Assert.NotNull(sequence);
-        var ended = new TaskCompletionSource<SequenceEndedReason>();
-        sequence.OnSequenceEnded += (_, e) => ended.TrySetResult(e.EndedReason);
-
-        int before = analyser.Received.Length;
-        Assert.True(sequence.StartSequence(out string error, false, true, Types.MethodType.EPA_1631, CancellationToken.None), error);
-        Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait));
-
-        // Load valve and pump, trap heater, A/D restart and start, the AD12 scan, fan, Done.
-        Assert.Equal(new[] { "D", "A6,1,2", "A11,2048,2", "A1,200,3", "G0", "G500", "!20", "A3,1,3", "D", "D" }, analyser.Received[before..].Where(r => r[0] != 'R'));
-        var parameters = ParametersForDetectPeak.Create([new PresetPeakAreaPosition(0, 1000, "Hg")]);
-        parameters.MinimumPeakHeight = 0.01;
-        DetectPeak.ExtremumNew(readings, parameters.PresetPeakAreaPositions, parameters, out var peaks, out var baselines);
-        Assert.InRange(Assert.Single(peaks).PeakValue - baselines[0], 0.9, 1.1);
-    }
 }
