@@ -1,10 +1,9 @@
 using System.IO.Ports;
 using Instrument;
-using WelmeTia.Data.DataProcess;
-using WelmeTia.Data.DataProcess.Peak;
 using WelmeTia.Devices;
 using WelmeTia.Devices.AS;
 using WelmeTia.Devices.EvteRia;
+using WelmeTia.Devices.EvteRia.Worksheet;
 using WelmeTia.Devices.Sequence;
 using WelmeTia.IO;
 using Xunit;
@@ -103,7 +102,10 @@ public sealed class InstrumentTests : IDisposable
         Assert.True(alarmed && device.IsWaterSensorAlarmActivated);
     }
 
-    /// <summary>A regular sample row of EPA 1631 runs its default built-in table: it loads, heats and reads in order, and the readings give the peak.</summary>
+    /// <summary>
+    /// A regular sample row of an EPA 1631 worksheet runs its default built-in table as a run does:
+    /// it loads, heats and reads in order, and the readings added to the row give it a peak area.
+    /// </summary>
     [Fact]
     public async Task RunsTheDefaultTableOfASampleRowAndItsReadingsGiveAPeak()
     {
@@ -113,35 +115,35 @@ public sealed class InstrumentTests : IDisposable
         Assert.True(device.GetOneLineOfAD24_2600Legacy(out List<double> line, false));
         Assert.Equal(10, line.Count);
         analyser.LinePeriod = TimeSpan.FromMilliseconds(100);  // each 950 ms poll finds its line ready
-        analyser.PeakDelay = TimeSpan.FromMilliseconds(350);   // about the 35th reading, after the 20 of the baseline
+        analyser.PeakDelay = TimeSpan.FromMilliseconds(1000);  // about the 100th reading, mid-read
         analyser.PeakWidth = TimeSpan.FromMilliseconds(30);
-        string etf = new ETF_ETFX_Resources(null).GetDefaultTextOfSample_ETF_ETFX(Types.MethodType.EPA_1631, Types.SampleTypeOf26002700.RegularSample);
 
-        var readings = new DataPoints();
-        device.OnReceivedAD24Data += (_, e) => { lock (readings) foreach (double y in e.Data) readings.AddXY(readings.Count, y); };
-        RunSequence? sequence = RunSequence.Create(etf, device, device.CurrentDeviceTypeIdentity, true);
-        Assert.NotNull(sequence);
+        using var store = new EvteRiaStore();
+        SyrelorWorksheet worksheet = (await store.CreateWorksheetAsync("EPA_1631", "run1")).Worksheet!;
+        SyrelorWorksheetItem row = EvteRiaStore.AddRow(worksheet, "Sample A");
+        Assert.Equal(Types.SampleTypeOf26002700.RegularSample, row.SampleType);
+        device.OnReceivedAD24Data += (_, e) => { lock (row) row.AddReadingDataArray(e.Data); };
+        RunSequence sequence = RunSequence.Create(device, device.CurrentDeviceTypeIdentity, true)!;
+        Assert.True(sequence.ClearAndLoadSequence(row.GetCurrent_ETF_ETFX_Text_Of_Sequence(), row.SamplePosition));
         var ended = new TaskCompletionSource<SequenceEndedReason>();
         sequence.OnSequenceEnded += (_, e) => ended.TrySetResult(e.EndedReason);
 
         int before = analyser.Received.Length;
         Assert.True(sequence.StartSequence(out string error, false, true, Types.MethodType.EPA_1631, CancellationToken.None), error);
-        Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait));
+        Assert.Equal(SequenceEndedReason.EndedByDoneCommand, await ended.Task.WaitAsync(Wait * 2));
 
         // Done status check, load valve and pump, heater, A/D restart and start, lines read one by one, the AD12 scan, fan, Done.
         string[] received = analyser.Received[before..], others = received.Where(r => r[0] != 'R').ToArray();
         Assert.Equal(new[] { "D", "A6,1,2", "A11,2048,2", "A1,200,3", "G0", "G500" }, others.Take(6));
         Assert.Equal(new[] { "!20", "A3,1,3", "D", "D" }, others.Skip(6));
-        Assert.Equal(Enumerable.Range(1, readings.Count / 10).Select(n => "R" + n), received.Where(r => r[0] == 'R').Take(readings.Count / 10));
-        Assert.InRange(readings.Count, 50, 70);  // ten a line, one line a poll
+        int readings = row.OriginalReadings.Count;
+        Assert.Equal(Enumerable.Range(1, readings / 10).Select(n => "R" + n), received.Where(r => r[0] == 'R').Take(readings / 10));
+        Assert.InRange(readings, 190, 230);  // ten a line, one line a poll, for 20 s
         Assert.False(analyser.IsAcquiring || device.IsPolling);
 
-        // The readings, in volts, give the heater's peak.
-        var parameters = ParametersForDetectPeak.Create([new PresetPeakAreaPosition(0, 1000, "Hg")]);
-        parameters.MinimumPeakHeight = 0.01;
-        DetectPeak.ExtremumNew(readings, parameters.PresetPeakAreaPositions, parameters, out var peaks, out var baselines);
-        var peak = Assert.Single(peaks);
-        Assert.InRange(peak.PeakValue - baselines[0], 0.9, 1.1);
+        worksheet.ProcessFinishingAWorksheetItemWithDefaultPeakDetectingMethod(row);
+        // The heater's peak, 1 V high with a sigma of 3 readings: about 1000 mV x 2.5 x 3 readings. Noise alone gives under 100.
+        Assert.InRange(row.PeakAreaForPrimarySpeciesMiniVolt, 7000, 8000);
     }
 
     [Fact]
