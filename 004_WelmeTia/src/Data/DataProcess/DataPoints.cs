@@ -27,11 +27,10 @@ namespace WelmeTia.Data.DataProcess
         }
 
         /// <summary>
-        /// GetYValues stops before endIndex, so this list leaves out the last point. It is empty
-        /// when there are fewer than two points.
+        /// Holds the Y of every point, in the same order as XValues.
         /// </summary>
         [BsonIgnore]
-        public List<double> YValues => GetYValues(0, Points.Count - 1);
+        public List<double> YValues => Points.Select(p => p.Y).ToList();
 
 
         /// <summary>
@@ -89,9 +88,9 @@ namespace WelmeTia.Data.DataProcess
 
             double sumHeadYValue = 0;
             double sumTailYValue = 0;
-            // The loop runs 26 times (0..25) but divides by 25, so each average is slightly
-            // inflated. With 50 points, the head and tail windows overlap by two points.
-            for (int idx = 0; idx <= 25; idx++)
+            // The loop runs 25 times (0..24) and divides by 25. With 50 points, the head and tail
+            // windows meet without overlapping.
+            for (int idx = 0; idx < 25; idx++)
             {
                 sumHeadYValue += Points[idx].Y;
                 sumTailYValue += Points[cnt - 1 - idx].Y;
