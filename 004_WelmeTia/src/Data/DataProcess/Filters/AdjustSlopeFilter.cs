@@ -17,9 +17,9 @@ namespace WelmeTia.Data.DataProcess.Filters
                 double y2 = 0;
 
                 var size = readings.Count;
-                // The loop runs minimumPoints/2 + 1 times but divides by minimumPoints/2, e.g. 6
+                // The loop runs minimumPoints/2 times and divides by minimumPoints/2, e.g. 5
                 // samples summed and divided by 5 for the default 10.
-                for (int i = 0; i <= (minimumPoints / 2); i++)
+                for (int i = 0; i < (minimumPoints / 2); i++)
                 {
                     y1 += readings[i].Y;
                     y2 += readings[size - 1 - i].Y;
