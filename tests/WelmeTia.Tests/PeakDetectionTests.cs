@@ -45,6 +45,8 @@ public class PeakDetectionTests
 
         double driftBefore = readings[599].Y - readings[0].Y, driftAfter = balanced[599].Y - balanced[0].Y;
         Assert.True(Math.Abs(driftAfter) < 0.1 * Math.Abs(driftBefore), $"drift {driftBefore} became {driftAfter}");
+        // A straight drift is taken out whole: both ends sit at the same level.
+        Assert.Equal(balanced[0].Y, balanced[599].Y, 6);
         Assert.False(BalanceReadingsFilter.CalcBalanceReadings(new DataPoints(), out _));
     }
 

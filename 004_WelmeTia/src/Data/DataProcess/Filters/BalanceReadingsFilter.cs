@@ -23,9 +23,9 @@ namespace WelmeTia.Data.DataProcess.Filters
 
                 balancedReadings = new(readings.MiniatureLevels) { Name = ChartCurveLegendNameList[(int)curveType], Color = TheBalancedCurveColor };
 
-                // Sums calcPoint/2 + 1 points from each end, then divides by calcPoint/2, e.g. 26
+                // Sums calcPoint/2 points from each end, then divides by calcPoint/2, e.g. 25
                 // points divided by 25 for the default 50.
-                for (int i = 0; i <= (calcPoint / 2); i++)
+                for (int i = 0; i < (calcPoint / 2); i++)
                 {
                     y1 += readings[i].Y;
                     y2 += readings[size - 1 - i].Y;
