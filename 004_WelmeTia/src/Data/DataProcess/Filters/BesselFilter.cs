@@ -3,12 +3,12 @@ namespace WelmeTia.Data.DataProcess.Filters
     public static class BesselFilter
     {
         /// <summary>
-        /// Second-order IIR low-pass; the return value is always false whatever the output holds,
-        /// while Calc3rd always returns true.
+        /// Second-order IIR low-pass; the return value is always true,
+        /// as with Calc3rd.
         /// </summary>
         public static bool Calc2rd(DataPoints input, out DataPoints output)
         {
-            var hasResult = false;
+            var hasResult = true;
 
             // The gain and feedback coefficients belong together as one set; changing one alone
             // changes the filter response and its DC gain.
