@@ -111,9 +111,8 @@ namespace WelmeTia.Data.DataProcess.Peak
             {
                 int start = positions2[i].PeakIndexBegin;
                 int end = positions2[i].PeakIndexEnd;
-                // Here the second argument is the end index, while the other methods pass a length
-                // (end - start + 1).
-                if (input.GetMaxAndMin(start, end, out var min, out var max, out var maxIndex, out var minIndex) && max - min > detectPeakParameters.MinimumPeakHeight)
+                // The second argument is a length (end - start + 1), as in the other methods.
+                if (input.GetMaxAndMin(start, end - start + 1, out var min, out var max, out var maxIndex, out var minIndex) && max - min > detectPeakParameters.MinimumPeakHeight)
                 {
                     // Fixed takes the whole preset area as the peak, with no start or end search.
                     var peak = CalculatePeak.Calc(input, start, end, baselines[i], marginIndex);
