@@ -42,7 +42,7 @@ public class SamplePeak : IComparable, ICloneable
     /// <summary>
     /// Trapezoid under a straight line between the customized end values, inclusive of both ends.
     /// For example, positions 10 to 19 with end values 1 and 3 give 10 * 0.5 * 4 = 20. It uses only
-    /// the customized range, even when subtracted from the original accumulation.
+    /// the customized range.
     /// </summary>
     public double BaselineNoiseInterpolation
         => (EndingPosCustomized - BeginningPosCustomized + 1) * 0.5 * (ValueOfCustomizedPeakBeginning + ValueOfCustomizedPeakEnding);
@@ -164,10 +164,10 @@ public class SamplePeak : IComparable, ICloneable
     /// </summary>
     public double PeakAreaOfStandardBaseline => TotalAccumulation - StandardBaselineNoise * (EndingPos - BeginningPos + 1);
     /// <summary>
-    /// Subtracts the interpolated baseline of the customized range from the original accumulation,
-    /// so this value changes when the customized boundaries move.
+    /// Subtracts the interpolated baseline of the original range from the original accumulation,
+    /// so this value does not change when the customized boundaries move.
     /// </summary>
-    public double PeakAreaOfBaselineInterpolation => TotalAccumulation - BaselineNoiseInterpolation;
+    public double PeakAreaOfBaselineInterpolation => TotalAccumulation - ( EndingPos - BeginningPos + 1 ) * 0.5 * ( ValueOfPeakBeginning + ValueOfPeakEnding );
     #endregion
 
     #region Customized peak information
