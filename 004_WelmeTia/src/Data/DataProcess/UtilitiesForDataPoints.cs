@@ -238,8 +238,8 @@ public static class UtilitiesForDataPoints
     public static IList<double> HighOrderFiniteDifference( IList<double> input, int orderNumber, int startIndex, int length, 
         out double min, out double max, out IList<double> fdList )
     {
-        // An empty input throws at input[0]. The first element seeds min and max even when it lies
-        // before startIndex.
+        // An input without an element at startIndex throws there. The element at startIndex seeds
+        // min and max.
         if ( null == input ) throw new ArgumentNullException( nameof( input ) );
         fdList = null;
 
@@ -252,13 +252,13 @@ public static class UtilitiesForDataPoints
             orderNumber = FiniteDifferenceOrderLimit;
         }
 
-        min = input[0].Equals(double.NaN) ? double.MaxValue : input[0];
-        max = input[0].Equals(double.NaN) ? double.MinValue : input[0];
+        min = input[startIndex].Equals(double.NaN) ? double.MaxValue : input[startIndex];
+        max = input[startIndex].Equals(double.NaN) ? double.MinValue : input[startIndex];
 
         // Each pass differences the previous pass's output, and the final pass's list is returned
         // and assigned to fdList. Pass ii is padded with ii + 1 leading NaNs, then continues from
-        // startIndex + ii + 1. For startIndex 0 the list length therefore equals length; for any
-        // other start it is shorter, so indexes do not line up with the input.
+        // window position ii + 1. The list length therefore equals length, and index k matches
+        // input position startIndex + k.
         for ( int ii = 0; ii < orderNumber; ii++ )
         {
             List<double> newList = new();
@@ -300,6 +300,7 @@ public static class UtilitiesForDataPoints
             }
             fdList = newList;
             input = newList;
+            startIndex = 0;
         }
         return fdList;
     }
