@@ -1,3 +1,4 @@
+using System.Globalization;
 using WelmeTia.Devices.AS;
 using Xunit;
 using static WelmeTia.Devices.AS.AutoSampler;
@@ -58,5 +59,22 @@ public class MatLayoutTests
         Assert.Equal("A1", Next("B24"));
         Assert.Equal("A1", mat.GetNextSamplePosition(new SamplePosition(3, 1)).ToString());    // no rack C on this mat
         Assert.Throws<NotImplementedException>(() => MatLayoutFactory.Create((AutoSamplerModel)4));
+    }
+
+    /// <summary>The 3 x 8 rack's move is sent with a decimal point whatever the machine's culture.</summary>
+    [Fact]
+    public void The3By8RackMoveKeepsADecimalPointUnderACommaCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var move = new Rack_Syrelor_3_By_8().GetCommandMoveToSample(new SamplePosition(1, 1), AutoSamplerModel.AIM3300, new NeedlePosition(12.25, 20.5, 0));
+            Assert.DoesNotMatch(@"\d,\d", move.StringCommand);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

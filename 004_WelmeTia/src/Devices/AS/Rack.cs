@@ -34,9 +34,8 @@ namespace WelmeTia.Devices.AS
             // Wash Station Rack
             WashStation = 1000,
             /// <summary>
-            /// 10000 is above Standards_AIM3300_1_By_6, so IsStandardRackType returns true for this
-            /// type. GetRackName also takes the standards branch for it, and the out-of-range index
-            /// falls back to the first standards name.
+            /// 10000 is above Standards_AIM3300_1_By_6 and WashStation, so IsStandardRackType and
+            /// GetRackName handle this type separately.
             /// </summary>
             Syrelor_3_By_8 = 10000,
         };
@@ -48,11 +47,9 @@ namespace WelmeTia.Devices.AS
         private static List<string> _SampleRackNameList { get; } = ["Syrelor 3 X 7 Rack", "Syrelor 3 X 8 Rack", "Syrelor 3 X 5 Oversize (3X) Rack", "Syrelor 4 X 6 Oversize (3X) Rack"];
         private static List<string> _StandardsRackNameList { get; } = ["Syrelor 1 X 6 Standards Rack"];
         /// <summary>
-        /// Holds only three entries while there are four sample names. GetSampleRackSize on
-        /// Syrelor_4_By_6_OverSize_3X (3) reads past the end and throws
-        /// ArgumentOutOfRangeException.
+        /// Holds one entry per sample name, indexed by the enum value.
         /// </summary>
-        private static List<int> _SampleRackSizeList { get; } = [1, 1, 3];
+        private static List<int> _SampleRackSizeList { get; } = [1, 1, 3, 3];
 
         // Return a rack name for a give auto sampler rack type
         public static string GetRackName(AutoSamplerRackType type)
@@ -60,6 +57,7 @@ namespace WelmeTia.Devices.AS
             // Checked first because WashStation (1000) would otherwise match the standards test
             // below.
             if (type == AutoSamplerRackType.WashStation) return _WashStationName;
+            else if (type == AutoSamplerRackType.Syrelor_3_By_8) return _SampleRackNameList[(int)AutoSamplerRackType.Original_3_By_8];
             else if (type >= AutoSamplerRackType.Standards_AIM3300_1_By_6)
             {
                 // Standards types are numbered from 100, so type 100 maps to list index 0.
@@ -89,7 +87,7 @@ namespace WelmeTia.Devices.AS
         }
 
 
-        public static bool IsStandardRackType(AutoSamplerRackType rackType) => rackType >= AutoSamplerRackType.Standards_AIM3300_1_By_6;
+        public static bool IsStandardRackType(AutoSamplerRackType rackType) => rackType >= AutoSamplerRackType.Standards_AIM3300_1_By_6 && rackType < AutoSamplerRackType.WashStation;
         /// <summary>
         /// Includes 100 itself, so Standards_AIM3300_1_By_6 counts as both a sample and a standards
         /// type.
@@ -134,7 +132,7 @@ namespace WelmeTia.Devices.AS
         public static IList<string> GetSampleRackNameList() => new List<string>(_SampleRackNameList);
 
         /// <summary>
-        /// Lists the sample racks whose size is at most maxRackSize. With sizes [1, 1, 3], a
+        /// Lists the sample racks whose size is at most maxRackSize. With sizes [1, 1, 3, 3], a
         /// maxRackSize of 1 returns the first two names. Names without a size entry are never
         /// returned.
         /// </summary>
@@ -405,9 +403,9 @@ namespace WelmeTia.Devices.AS
 
                 if (sampleIndex >= 1 && sampleIndex <= TotalWays && rackIndex >= 1)
                 {
-                    // These sums are formatted with the current culture and full precision, unlike
+                    // These sums are formatted with the invariant culture and full precision, unlike
                     // the oversize racks' invariant F3 format.
-                    var stringWithIndexes = $"move_xy({washStationPosition.X+Utilities.AutoSamplerTools.Syrelor_3_By_8_Rack_SampleXPos(rackIndex, sampleIndex)}, {washStationPosition.Y+Utilities.AutoSamplerTools.Syrelor_3_By_8_Rack_SampleYPos(rackIndex, sampleIndex)})" + AutoSampler.GetCommandSuffix(autoSamplerModel);
+                    var stringWithIndexes = FormattableString.Invariant($"move_xy({washStationPosition.X+Utilities.AutoSamplerTools.Syrelor_3_By_8_Rack_SampleXPos(rackIndex, sampleIndex)}, {washStationPosition.Y+Utilities.AutoSamplerTools.Syrelor_3_By_8_Rack_SampleYPos(rackIndex, sampleIndex)})") + AutoSampler.GetCommandSuffix(autoSamplerModel);
 
                     return new ASCommand { IsStringCommand = true, StringCommand = stringWithIndexes };
                 }
