@@ -24,15 +24,16 @@ public class Obsolete_DoubleType_Editor : ITypeEditor
     #region 接口单个成员实现
     public void Attach(PropertyViewItem property, PropertyItem info)
     {
-        // Read-only properties get no binding, so the control shows no value from the property; a
-        // null editor (Attach before Create or after Detach) is skipped.
-        if (info.CanWrite && _doubleEditor != null)
+        // Read-only properties get a one-way binding and a read-only textbox, so the control only
+        // shows the property's value; a null editor (Attach before Create or after Detach) is skipped.
+        if (_doubleEditor != null)
         {
-            // Two-way binding to PropertyItem.Value, with exceptions and IDataErrorInfo errors
+            _doubleEditor.IsReadOnly = !info.CanWrite;
+            // Binding to PropertyItem.Value (two-way when writable), with exceptions and IDataErrorInfo errors
             // surfaced as validation errors in the textbox.
             Binding binding = new Binding("Value")
                         {
-                            Mode = BindingMode.TwoWay,
+                            Mode = info.CanWrite ? BindingMode.TwoWay : BindingMode.OneWay,
                             Source = info,
                             ValidatesOnExceptions = true,
                             ValidatesOnDataErrors = true,
