@@ -1,3 +1,4 @@
+using WelmeTia.Devices;
 using WelmeTia.Devices.DataFrame;
 using Xunit;
 using static WelmeTia.Devices.Types;
@@ -77,5 +78,21 @@ public class FrameTests
 
         Assert.Equal(good, read.OutputRawData());
         Assert.Equal(300u, read.PmtGainInt);
+    }
+
+    /// <summary>A board frame whose header arrives with less than a frame queued is read whole once the rest comes.</summary>
+    [Fact]
+    public void AFrameSplitAfterItsHeaderIsReadOnTheNextRead()
+    {
+        var setting = new WriteFrameOf2700Board(BoardADCType.UDM) { SetPmtGainInt = 300 };
+        byte[] frame = BoardFrame(setting, setting, setting, setting);
+        var device = new Device26002700();
+        int frames = 0;
+        device.OnReceived2700BoardData += (_, _) => frames++;
+
+        device.Process2700BoardFrame([.. new byte[10], .. frame[..50]], true);
+        device.Process2700BoardFrame(frame[50..], true);
+
+        Assert.Equal(1, frames);
     }
 }

@@ -740,12 +740,13 @@ namespace WelmeTia.Devices
                                         FlagOfReadingsOf2700Board = 1;
 
                                         // After finding a header with less than a frame left,
-                                        // scanning stops; the header byte is still dequeued below
-                                        // and the flag stays at 1, so assembly resumes on the next
-                                        // call.
+                                        // scanning stops; the header byte is left in the queue
+                                        // and the flag goes back to 0, so the next call reads the
+                                        // frame from its header.
                                         if (ReadingsOf2700BoardQueue.Count < 52)
                                         {
                                             //节省队伍扫描的时间
+                                            FlagOfReadingsOf2700Board = 0;
                                             break;
                                         }
                                     }
@@ -1109,10 +1110,13 @@ namespace WelmeTia.Devices
                             }
                         }
 
-                        // Success is reported whatever the rack results were; a rack failure only
-                        // stops the later rack writes.
-                        RaiseInfoEvent("Succeeded to set mat for Auto Sampler.", Types.CommandTypeOf26002700.AS_SetMatRackCommands, false, false, true);
-                        return true;
+                        // Success is reported only when every rack write succeeded; a rack failure
+                        // stops the later rack writes and returns false.
+                        if (settingRackSuccess == true)
+                        {
+                            RaiseInfoEvent("Succeeded to set mat for Auto Sampler.", Types.CommandTypeOf26002700.AS_SetMatRackCommands, false, false, true);
+                            return true;
+                        }
                     }
                 }
                 else
