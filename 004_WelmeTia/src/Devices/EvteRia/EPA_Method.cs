@@ -294,7 +294,7 @@ namespace WelmeTia.Devices.EvteRia
             string friendlyName = Types.GetFriendlyName_MethodType(methodType);
             string description = Types.GetFriendlyName_MethodType(methodType);
             Version version = SystemTools.CurrentVersion; // current version
-            DateTimeOffset releaseDate = new(File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location), DateTimeOffset.Now.Offset);
+            DateTimeOffset releaseDate = new(File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location));
             BaseEEPROMSettings hardwareSettings = null;
             List<PresetPeakAreaPosition> presetPeakAreaPositions = [PresetPeakAreaPosition.Create()];
             CalibrationSettings calibrationSettings = CalibrationSettings.Create(methodType);
