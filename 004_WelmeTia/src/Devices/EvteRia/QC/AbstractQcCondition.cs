@@ -188,15 +188,14 @@ namespace WelmeTia.Devices.EvteRia.QC
                 this.actions = value;
 
                 var actionsFriendlyNames = new List<string>();
-                // Goes through the property setter, which also clears Actions and adds the listed
-                // actions again, so each action comes back with empty AdditionalInformation.
+                // Writes the backing field directly, so the assigned actions are kept as they are.
                 foreach (var action in this.Actions.ActionList) { actionsFriendlyNames.Add(WelmeTia.Devices.Types.GetFriendlyName_QC_Action(action.QCActionType)); }
                 var temp = new ObservableCollection<object>();
                 foreach (var item in actionsFriendlyNames)
                 {
                     temp.Add(item);
                 }
-                this.SelectedActionFriendlyNameList = temp;
+                this.selectedActionFriendlyNameList = temp;
             }
         }
 
