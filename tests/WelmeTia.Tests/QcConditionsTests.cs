@@ -1,5 +1,6 @@
 using WelmeTia.Devices;
 using WelmeTia.Devices.EvteRia.QC;
+using WelmeTia.Devices.EvteRia.QC.Conditions;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using Xunit;
 using static WelmeTia.Devices.Types;
@@ -44,5 +45,18 @@ public class QcConditionsTests
         // recalculation, where the blanks and standards pass theirs and only that IPR fails.
         Assert.False(passed);
         Assert.Equal(failingCondition, Assert.Single(failedInWorksheet.Conditions).GetType().Name);
+    }
+
+    /// <summary>The rule of five non-zero standards for calculating counts finished standards only, not queued ones.</summary>
+    [Fact]
+    public async Task FiveNonZeroStandardsForCalculatingCountOnlyFinishedStandards()
+    {
+        using var store = new EvteRiaStore();
+        var ws = (await store.CreateWorksheetAsync(MethodType.EPA_1631.GetMethodName(), "five")).Worksheet!;
+        foreach (var (labeled, height) in new[] { ("0", 0.001), ("0.5", 0.1), ("1", 0.2), ("5", 1.0), ("25", 5.0) }) EvteRiaStore.AddRow(ws, $"Std_{labeled}ng/L", height);
+        EvteRiaStore.AddRow(ws, "Std_100ng/L");
+
+        Assert.Equal(5, ws.FinishedValidStandards.Count);
+        Assert.False(new QcConditionOfStandardOfEpa1631_02_5NonZeroStandardPointsForCalculate().CheckIfPassedQcCondition(ws, null));
     }
 }

@@ -35,11 +35,8 @@ public class QcConditionOfStandardOfEpa1631_02_5NonZeroStandardPointsForCalculat
             return false;
         }
 
-        // Without imported calibration this recounts all labeled standards, not only the finished
-        // ones counted above.
-        var finishedLabeledValuesList = syrelorWorksheet.IsUsingImportedCalibration
-            ? SyrelorWorksheet.GetGetLabeledValuesFromStandards(finishedLabeledValues)
-            : syrelorWorksheet.GetLabeledValuesOfAllStandards();
+        // Labeled values are taken only from the finished standards counted above.
+        var finishedLabeledValuesList = SyrelorWorksheet.GetGetLabeledValuesFromStandards(finishedLabeledValues);
 
         if (finishedLabeledValuesList is null || finishedLabeledValuesList.Count < IntegerValue)
         {
