@@ -2201,6 +2201,10 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
                 // instance, after which the exception is rethrown.
                 if (DataBaseErrorRetryCounter < MaxDataBaseErrorRetryCounts)
                 {
+                    // The counter is never reset, so 30 failures at any time during the instance's
+                    // life use up all retries.
+                    DataBaseErrorRetryCounter++;
+
                     ForceCloseDatabase(AutoCompleteDB);
                     AutoCompleteDB = null;
 
@@ -2214,10 +2218,6 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
                 {
                     throw;
                 }
-
-                // The counter is never reset, so 30 failures at any time during the instance's
-                // life use up all retries.
-                DataBaseErrorRetryCounter++;
             }
         }
     }
@@ -3530,14 +3530,15 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
                     catch (Exception ex)
                     {
                         CloseOpenedWorksheet(dbUriPath);
+                        isClosed = true;
 
                         errInfo = $"Failed to update worksheet.\n\nInformation: {ex.Message}";
                         Logger?.ERROR(errInfo);
                     }
                     finally
                     {
-                        // isClosed stays false when an exception occurs before the close, so the
-                        // rollback runs against the still-open database.
+                        // isClosed is set once the database has been closed, so the rollback
+                        // runs only against a still-open database.
                         if (!allOperationSuccess && !isClosed)
                         {
                             openedWorksheet.Database.Rollback();
