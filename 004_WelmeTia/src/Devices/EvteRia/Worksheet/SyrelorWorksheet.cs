@@ -1551,11 +1551,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         }
 
         /// <summary>
-        /// Values of 0 or below are stored as 1. For example, -1 becomes 1 and 3 stays 3.
+        /// Negative values are stored as 0. For example, -1 becomes 0 and 3 stays 3.
         /// </summary>
         public void SetTargetedPeakIndex(int targetedPeakIndex)
         {
-            this.CalibrationSettings.PeakIndexOfPrimarySpecie = targetedPeakIndex > 0 ? targetedPeakIndex : 1;
+            this.CalibrationSettings.PeakIndexOfPrimarySpecie = targetedPeakIndex >= 0 ? targetedPeakIndex : 0;
 
             // Rows receive the value after it has been stored in the settings, so they get the
             // adjusted value.

@@ -269,8 +269,8 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         public int PeakIndexOfPrimarySpecies => this.CalibrationSettings.PeakIndexOfPrimarySpecie;
         public void SetPeakIndexOfPrimarySpecie(int targetedPeakIndex)
         {
-            // Indices of 0 or below are stored as 1.
-            this.CalibrationSettings.PeakIndexOfPrimarySpecie = targetedPeakIndex > 0 ? targetedPeakIndex : 1;
+            // Negative indices are stored as 0.
+            this.CalibrationSettings.PeakIndexOfPrimarySpecie = targetedPeakIndex >= 0 ? targetedPeakIndex : 0;
         }
        
         [BsonIgnore]
