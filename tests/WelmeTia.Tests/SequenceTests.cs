@@ -121,4 +121,15 @@ public class SequenceTests
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    /// <summary>A Done step sorts after every other step, even one that starts later, and compares equal to itself.</summary>
+    [Fact]
+    public void DoneSortsLastAndEqualsItself()
+    {
+        var done = Command.Create(DeviceTypeIdentity.Instrument2600Legacy, (int)Sequence2600CommandType.Done, "0", "", 70, 71);
+        var later = Command.Create(DeviceTypeIdentity.Instrument2600Legacy, (int)Sequence2600CommandType.HeaterA, "127", "", 75, 80);
+
+        Assert.Equal(0, done.CompareTo(done));
+        Assert.True(done.CompareTo(later) > 0 && later.CompareTo(done) < 0);
+    }
 }

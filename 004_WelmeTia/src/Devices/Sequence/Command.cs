@@ -302,7 +302,7 @@ namespace WelmeTia.Devices.Sequence
         /// <summary>
         /// Two steps are equal when their rounded start second and command type match; device,
         /// value, end time and note are ignored. This differs from Equals(object), which compares
-        /// references, and from GetHashCode, which covers more fields.
+        /// references; GetHashCode uses the same two fields as this method.
         /// </summary>
         public bool Equals(Command? other)
         {
@@ -317,9 +317,13 @@ namespace WelmeTia.Devices.Sequence
 
         public override bool Equals(object? obj) => this as object == obj;
 
+        private static bool IsDoneStep(Command c)
+            => ((c.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy || c.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) && c.SequenceCommandType == (int)Sequence2600CommandType.Done)
+               || (c.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy && c.SequenceCommandType == (int)Sequence2700CommandType.Done);
+
         /// <summary>
-        /// A null argument sorts before this instance. If the argument is a MethodBegin step it is
-        /// always treated as later than this one (-1), whatever its time, and start-time checks are
+        /// A null argument sorts before this instance. A Done step is treated as later than any
+        /// other step, whatever its time, two Done steps compare equal, and start-time checks are
         /// skipped.
         /// </summary>
         public int CompareTo(Command? cmd)
@@ -331,15 +335,19 @@ namespace WelmeTia.Devices.Sequence
             bool specCaseControl1 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
             bool specCaseControl2 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
             bool specCaseControl3 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) && (cmd.SequenceCommandType == (int)Sequence2700CommandType.Done);
+            bool thisIsDone = IsDoneStep(this);
             if (specCaseControl1 || specCaseControl2 || specCaseControl3)
             {
-                return -1;
+                return thisIsDone ? 0 : -1;
+            }
+            if (thisIsDone)
+            {
+                return 1;
             }
 
-            // This raw comparison runs before rounding, so 4.6 vs 4.9 returns 1 here, while 4.9 vs
-            // 4.6 falls through to the rounded check, finds both equal to 5 and orders by command
-            // type.
-            if (cmd.CommandStartTime < this.CommandStartTime)//Daha küçük durumu
+            // Start times are compared after rounding to whole seconds, so 4.6 and 4.9 both count
+            // as 5 and are ordered by command type.
+            if (Math.Floor(cmd.CommandStartTime + 0.5) < Math.Floor(this.CommandStartTime + 0.5))//Daha küçük durumu
             {
                 return 1;
             }
@@ -372,15 +380,17 @@ namespace WelmeTia.Devices.Sequence
             }
         }
 
-        public override int GetHashCode() => HashCode.Combine(DeviceTypeIdentity, SequenceCommandType, CommandETFValue, CommandStartTime, CommandRestartTime, CommandEndTime, CommandNote, HasBeenExecuted);
+        public override int GetHashCode() => HashCode.Combine((int)Math.Floor(CommandStartTime + 0.5), SequenceCommandType);
 
         /// <summary>
-        /// Two nulls are reported as not equal; otherwise this uses the start-time and type
+        /// Two nulls are reported as equal; otherwise this uses the start-time and type
         /// equality above.
         /// </summary>
         public static bool operator ==(Command? left, Command? right)
         {
-            if (left is null || right is null)
+            if (left is null)
+                return right is null;
+            if (right is null)
                 return false;
 
             return left.Equals(right);
