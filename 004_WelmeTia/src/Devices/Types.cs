@@ -492,7 +492,7 @@ public static class Types
         else if ((int)index is >= (int)ParameterListFor2600And2600H.ReturnCurrentLowResolutionADValue
                             and <= (int)ParameterListFor2600And2600H.CurrentStatusOf2600)
         {
-            int portionToAdd = 10;
+            int portionToAdd = 13;
             int portionToSubtract = 20;
             int indexMid = (int)index - portionToSubtract + portionToAdd;
             result = _ParameterSettingListFor2600Names[indexMid];
