@@ -436,7 +436,12 @@ namespace WelmeTia.IO.Ports
                         bRet = new byte[bytesToRead];
 
                         // Start reading
-                        _port.Read(bRet, 0, bytesToRead);
+                        int readCount = _port.Read(bRet, 0, bytesToRead);
+
+                        if (readCount < bytesToRead)
+                        {
+                            Array.Resize(ref bRet, readCount);
+                        }
 
                         if (bRet != null)
                         {
