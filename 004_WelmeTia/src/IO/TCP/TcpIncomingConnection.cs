@@ -101,8 +101,8 @@ namespace WelmeTia.IO.TCP
         {
             try
             {
-                // A read of zero means the peer closed; receiving is then not re-armed and no
-                // failure event is raised.
+                // A read of zero means the peer closed; the socket is closed and
+                // OnBeginReceiveFailed is raised.
                 int read = clientSocket == null ? 0 : clientSocket.EndReceive(ar);
                 LastActiveTime = DateTime.Now;
                 if (clientSocket != null && read > 0)
@@ -119,6 +119,11 @@ namespace WelmeTia.IO.TCP
                     // further reads.
                     if (Buffer != null)
                         clientSocket.BeginReceive(Buffer, 0, BufferSize, SocketFlags.None, OnClientDataComing, this);
+                }
+                else if (clientSocket != null)
+                {
+                    Close();
+                    OnBeginReceiveFailed?.Invoke(this, new ClientFailedEventArgs() { DeviceID = DeviceID });
                 }
             }
             catch (ObjectDisposedException ex)
@@ -223,6 +228,8 @@ namespace WelmeTia.IO.TCP
                 if (disposing)
                 {
                     ClearEventsHandlers();
+                    if (clientSocket != null)
+                        Close();
                 }
 
                 _disposedValue = true;
