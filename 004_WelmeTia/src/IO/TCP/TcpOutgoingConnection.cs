@@ -81,6 +81,17 @@ namespace WelmeTia.IO.TCP
         {
             try
             {
+                var connecting = ar.AsyncState as Socket;
+                try
+                {
+                    connecting?.EndConnect(ar);
+                }
+                catch (SocketException ex)
+                {
+                    DebugTools.HandleException(ex);
+                    OnConnectFailed?.Invoke(this, new EventArgs());
+                    return;
+                }
                 // Receiving starts before OnConnectSuccessful, so data cannot arrive before a
                 // handler can see it.
                 if (Buffer != null)
@@ -114,7 +125,8 @@ namespace WelmeTia.IO.TCP
                 if (socket != null && Buffer != null && MasterSocket != null)
                 {
                     int read = socket.EndReceive(ar);
-                    // A zero read means the server closed; the loop stops with no event raised.
+                    // A zero read means the server closed; the socket is closed and
+                    // OnBeginReceiveFailed is raised.
                     if (read > 0)
                     {
                         var data = new byte[read];
@@ -122,6 +134,12 @@ namespace WelmeTia.IO.TCP
                         var args = new DataComingEventArgs { Size = read, Data = data };
                         OnDataComing?.Invoke(this, args);
                         MasterSocket.BeginReceive(Buffer, 0, BufferSize, SocketFlags.None, OnServerDataComing, MasterSocket);
+                    }
+                    else
+                    {
+                        if (socket == MasterSocket)
+                            Close();
+                        OnBeginReceiveFailed?.Invoke(this, new EventArgs());
                     }
                 }
             }
@@ -182,7 +200,7 @@ namespace WelmeTia.IO.TCP
             {
 
                 var ep = new IPEndPoint(RemoteIPAddress, RemotePort);
-                MasterSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                MasterSocket = new Socket(ep.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
                 // Binds only when a local address was given, so with IPAddress.None the OS picks
                 // the interface and port.
