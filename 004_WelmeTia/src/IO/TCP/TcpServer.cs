@@ -119,6 +119,18 @@ namespace WelmeTia.IO.TCP
                     OnBeginAcceptFailed?.Invoke(this, new EventArgs());
 
                     CloseClient(deviceID);
+                    try
+                    {
+                        serverSocket?.BeginAccept(OnClientConnected, null);
+                    }
+                    catch (ObjectDisposedException ex2)
+                    {
+                        DebugTools.HandleException(ex2);
+                    }
+                    catch (SocketException ex2)
+                    {
+                        DebugTools.HandleException(ex2);
+                    }
                 }
             }
             else
