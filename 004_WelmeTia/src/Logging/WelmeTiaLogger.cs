@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using WelmeTia.Data;
 using WelmeTia.Data.DataOps;
@@ -38,6 +39,7 @@ namespace WelmeTia.Logging
 
 
         private readonly object accessLock = new();
+        private readonly HashSet<string> attachedLoggerNames = new();
 
         public event EventHandler<LoggingEventArgs<WelmeTiaLogger>>? OnNewLogComing;
 
@@ -73,7 +75,7 @@ namespace WelmeTia.Logging
 
 
         /// <summary>
-        /// The handler is attached only when the logger is first created, so each logger writes to
+        /// The handler is attached only when this manager first fetches the logger, so each logger writes to
         /// the files once, even if it is fetched again. This call also changes the shared path base
         /// for every logger.
         /// </summary>
@@ -85,11 +87,11 @@ namespace WelmeTia.Logging
             lock (accessLock)
             {
                 // if not existing, create a new one && adding trigger
-                bool NewOne = !ILoggerProvider<WelmeTiaLogger>.IsLoggerExisted(loggerName);
+                bool NewOne = !attachedLoggerNames.Contains(loggerName);
 
                 // Passing false turns queueing off again on a logger that already exists.
                 logger = ILoggerProvider<WelmeTiaLogger>.CreateLogger(loggerName, false);
-                if (NewOne && logger != null) logger.OnNewLogComing += Logger_OnNewLogComing;
+                if (NewOne && logger != null && attachedLoggerNames.Add(loggerName)) logger.OnNewLogComing += Logger_OnNewLogComing;
                 SetLogWritePathBase(logWritePathBase);
             }
 
