@@ -119,4 +119,21 @@ public sealed class ModbusTests : IDisposable
         Assert.Equal(0, device.HoldingRegisters[4]);
         Assert.Equal(0x0102, device.HoldingRegisters[5]);
     }
+
+    /// <summary>
+    /// With a little-endian data setting, a write-multiple request has only its register data swapped
+    /// (not the byte count), and a write reply, which carries no data, passes through unchanged.
+    /// </summary>
+    [Fact]
+    public void LittleEndianDataSettingSwapsOnlyTheDataOfWriteFrames()
+    {
+        var littleEndian = new ModbusEndiannessAndAddressOffset { Endianness = ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian };
+        var bigEndian = new ModbusEndiannessAndAddressOffset();
+        ModbusMessage Parse(byte[] frame, ModbusMessage.ModbusMessageType type) => new(frame, DateTime.Now, type, littleEndian, "", "", bigEndian, bigEndian);
+
+        byte[] request = [0, 1, 0, 0, 0, 11, 1, 0x10, 0, 4, 0, 2, 4, 0x11, 0x22, 0x33, 0x44];
+        Assert.Equal([4, 0x22, 0x11, 0x44, 0x33], Parse(request, ModbusMessage.ModbusMessageType.Request).Message.SendingMessage[12..]);
+        byte[] reply = [0, 1, 0, 0, 0, 6, 1, 0x10, 0, 4, 0, 2];
+        Assert.Equal(reply, Parse(reply, ModbusMessage.ModbusMessageType.Response).Message.SendingMessage);
+    }
 }

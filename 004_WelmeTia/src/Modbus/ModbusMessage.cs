@@ -346,17 +346,26 @@ namespace WelmeTia.Modbus
                             break;
                         case 0x0F:     //15-Write Multiple Coils
                         case 0x10:     //16-Write Multiple Holding Registers
-                            dataBodyIndex = 12;
+                            dataBodyIndex = 13;
                             break;
                     }
 
                 }
                 else if (message.MessageType == ModbusMessageType.Response)
                 {
-                    // Response data is taken from byte 9, which matches the start of
-                    // RespondDataBody.
+                    // Read response data is taken from byte 9, which matches the start of
+                    // RespondDataBody; single-write responses echo the value from byte 10.
                     dataBodyIndex = 9;
                     dataBodyLength = message.RespondDataBody.Length;
+                    if (message.FuncCode == 0x05 || message.FuncCode == 0x06)
+                    {
+                        dataBodyIndex = 10;
+                        dataBodyLength -= 1;
+                    }
+                    else if (message.FuncCode == 0x0F || message.FuncCode == 0x10)
+                    {
+                        dataBodyIndex = -1;
+                    }
                 }
 
                 if (dataBodyIndex > -1)
@@ -461,10 +470,10 @@ namespace WelmeTia.Modbus
                             if (functionCode == 0x0F || functionCode == 0x10)          //15, 16
                             {
                                 WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[10], ref rawMessageClone[11]);
-                            }
 
-                            var newData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
-                            message.TotalNumberOfResponseData = newData;
+                                var newData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
+                                message.TotalNumberOfResponseData = newData;
+                            }
                         }
                     }
 
