@@ -149,8 +149,8 @@ namespace WelmeTia.Modbus
         }
 
         /// <summary>
-        /// The failed link is dropped from the client map by its own DeviceID, so the next request
-        /// from that client opens a new link.
+        /// The failed link is dropped from the client map under the key of the client it serves, so
+        /// the next request from that client opens a new link.
         /// </summary>
         private void OnTCPMasterBeginReceiveFailed(object? sender, EventArgs e)
         {
@@ -159,7 +159,8 @@ namespace WelmeTia.Modbus
 
             if (tcpmaster != null)
             {
-                TCPMasterListForClient.TryRemove(tcpmaster.DeviceID, out _);
+                KeyValuePair<Guid, TcpOutgoingConnection> pair = TCPMasterListForClient.FirstOrDefault(item => item.Value.DeviceID.Equals(tcpmaster.DeviceID));
+                if (pair.Value != null) TCPMasterListForClient.TryRemove(pair.Key, out _);
             }
             OnConnectToTCPIncomingFailed?.Invoke(sender, new EventArgs());
         }
@@ -193,7 +194,8 @@ namespace WelmeTia.Modbus
 
             if (tcpmaster != null)
             {
-                TCPMasterListForClient.TryRemove(tcpmaster.DeviceID, out _);
+                KeyValuePair<Guid, TcpOutgoingConnection> pair = TCPMasterListForClient.FirstOrDefault(item => item.Value.DeviceID.Equals(tcpmaster.DeviceID));
+                if (pair.Value != null) TCPMasterListForClient.TryRemove(pair.Key, out _);
             }
             OnConnectToTCPIncomingFailed?.Invoke(sender, new EventArgs());
         }
@@ -427,6 +429,9 @@ namespace WelmeTia.Modbus
                 TCPServerPort,
                 TCPClientBufferSize,
                 TCPMaxConnections);
+                TCPServer.OnBeginAcceptFailed += OnTCPServerStartFailed;
+                TCPServer.OnNewConnection += OnTCPServerNewConnectionComing;
+                TCPServer.OnStartServerSuccessful += OnTCPServerOnStartServerSuccessful;
 
                 return TCPServer.Open();
             }
