@@ -68,6 +68,7 @@ namespace WelmeTia.Utilities
             // it stays modal.
             if (_state != null && _state.IsFinished)
             {
+                timer.Enabled = false;
                 this.Close();
             }
         }
@@ -94,6 +95,7 @@ namespace WelmeTia.Utilities
             _operatingInfo = operatingInfo;
             _waitingPeriod = waitingPeriod;
             _state = state;
+            timer.Enabled = true;
             this.ShowDialog();
         }
 
@@ -102,6 +104,10 @@ namespace WelmeTia.Utilities
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                timer.Dispose();
             }
             base.Dispose(disposing);
         }
