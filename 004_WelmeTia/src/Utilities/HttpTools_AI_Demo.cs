@@ -46,13 +46,15 @@ namespace WelmeTia.Utilities
                 try
                 {
                     using Stream stream = await httpClient.GetStreamAsync(downloadUrl, cancellationToken);
-                    // Reading Length requires a seekable stream; when it throws, the error is
-                    // reported and false returned.
-                    if (stream.Length > 0)
+                    // Length and Seek are used only when the stream can seek.
+                    if (!stream.CanSeek || stream.Length > 0)
                     {
-                        using FileStream fileStream = File.OpenWrite(saveFilePath);
+                        using FileStream fileStream = File.Create(saveFilePath);
                         // Ensure beginning of the stream
-                        _ = stream.Seek(0, SeekOrigin.Begin);
+                        if (stream.CanSeek)
+                        {
+                            _ = stream.Seek(0, SeekOrigin.Begin);
+                        }
                         // The token is not passed here, so cancellation has no effect once copying
                         // starts.
                         await stream.CopyToAsync(fileStream);
