@@ -186,7 +186,6 @@ namespace WelmeTia.Utilities
                     spreadsheetDocument.WorkbookPart.Workbook.Sheets?.AppendChild(sheet);
 
                     //Styles can be appearance of cell like Colour,Bold etc. (Style Info). Or they can also be defining a sheet as a type of Grid or Chart sheet etc.(Style Information Types…)
-                    spreadsheetDocument.WorkbookPart.AddNewPart<WorksheetPart>();
                     //If I don't add workbookstylesheet,the StyleIndex = ? code will work in properly or throw NullReferenceException.
                     if (spreadsheetDocument.WorkbookPart.WorkbookStylesPart == null)
                     {
