@@ -102,9 +102,8 @@ namespace WelmeTia.Utilities
 
                     for (int n = 0; n < k; n++)
                     {
-                        // The same exponent is used for every n, so the inner sums use one factor
-                        // per p rather than one that changes with n.
-                        power = Complex.Pow(MATH_E_C, exponent);
+                        // The half size transform factor e^(-2*pi*i*p*n/(N/2)) changes with both p and n.
+                        power = Complex.Pow(MATH_E_C, new Complex(0, originalExpressionResult * 2 * p * n));
                         ThisResultValue += timeSampleInput[2 * n] * power; //Even index inputs;
                         CounterResultValue += timeSampleInput[2 * n + 1] * power; //Odd index inputs
                     }
