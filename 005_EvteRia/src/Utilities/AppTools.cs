@@ -873,9 +873,9 @@ namespace EvteRia.Utilities
                         sb.Append(itemValue.ToLowerInvariant().Trim());
                         sb.Append(SeparatorForCustomPrefixes);
                     }
-
-                    success = success && SystemTools.WriteStringToRegistry(WorksheetEditorSampleNamePrefixSubKey, item.Key.ToString(), sb.ToString());
                 }
+
+                success = SystemTools.WriteStringToRegistry(WorksheetEditorSampleNamePrefixSubKey, item.Key.ToString(), sb.ToString()) && success;
             }
 
             return success;
