@@ -51,9 +51,9 @@ namespace EvteRia.Utilities
 
             newPageVisual.Children.Add(contentContainer);
 
-            // The page is built at the size captured in the constructor, so changing PageSize
-            // afterwards does not change the size of returned pages.
-            return new DocumentPage(newPageVisual, _originalPageSize, originalPage.BleedBox, originalPage.ContentBox);
+            // The page is built at the wrapped paginator's current size, so changing PageSize
+            // afterwards changes the size of returned pages.
+            return new DocumentPage(newPageVisual, _paginator.PageSize, originalPage.BleedBox, originalPage.ContentBox);
         }
     }
 }
