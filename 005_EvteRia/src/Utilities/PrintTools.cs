@@ -331,9 +331,9 @@ namespace EvteRia.Utilities {
 
 		public static bool PrintXpsDocument(string xpsFilePath, bool hidePrintDialog = false) {
 			try {
-				// The XPS document stays open after printing because the paginator reads from it
-				// while the print job runs.
-				var xpsDoc = new XpsDocument(xpsFilePath, FileAccess.Read);
+				// The XPS document stays open until this method returns because the paginator
+				// reads from it while the print job runs.
+				using var xpsDoc = new XpsDocument(xpsFilePath, FileAccess.Read);
 				var paginator = xpsDoc.GetFixedDocumentSequence().DocumentPaginator;
 
 				// Preview
