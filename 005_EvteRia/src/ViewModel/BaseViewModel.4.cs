@@ -28,7 +28,7 @@ namespace EvteRia.ViewModel
         // Min width: 1366*768
         public static int MaxWidth { get { return UIConstants.MaxWidth; } }
         // Min height: 1366*768
-        public static int MaxHeight { get { return UIConstants.MaxWidth; } }
+        public static int MaxHeight { get { return UIConstants.MaxHeight; } }
         public static string UserManualName { get { return (string)"UserManual.pdf"; } }
         public static string UserManualRelativePath { get { return (string)"Help"; } }
         public static string AdobeReaderDownloadURL { get { return (string)"https://get.adobe.com/reader/"; } }
