@@ -34,7 +34,7 @@ namespace EvteRia.ViewModel
 
         /// <summary>
         /// Exports one stored method to a file the user picks. Does nothing when there is no data
-        /// context. With one method or none, no picker is shown and nothing is exported, since the
+        /// context. With no methods, no picker is shown and nothing is exported, since the
         /// whole flow sits inside the count check.
         /// </summary>
         [RelayCommand]
@@ -45,7 +45,7 @@ namespace EvteRia.ViewModel
                 return;
 
             ObservableCollection<EPA_Method> methodList = GetAllMethodList();
-            if (methodList.Count > 1)
+            if (methodList.Count > 0)
             {
                 App.GetService<ChooseTargetMethodToExportView>().ShowAndChooseTargetMethod(CurrentTheme, methodList, out string methodUniqueName, out string methodFriendlyName, out bool isCanceled);
                 if (isCanceled)
