@@ -349,7 +349,7 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
             gridContainer.RowDefinitions[2].Height = new GridLength(3, GridUnitType.Star);
             gridContainer.RowDefinitions[3].Height = new GridLength(3, GridUnitType.Star);
             // This branch reads SampleRacks[0..2], so a standard tray needs three sample racks.
-            if (CurrentMatSettings.SampleRacks is not null && CurrentMatSettings.SampleRacks.Count > 0 &&
+            if (CurrentMatSettings.SampleRacks is not null && CurrentMatSettings.SampleRacks.Count > 2 &&
                 CurrentMatSettings.SampleRacks[0] != null && CurrentMatSettings.SampleRacks[1] != null &&
                 CurrentMatSettings.SampleRacks[2] != null
                 && CurrentMatSettings.SampleRacks[0] is not Rack_Syrelor_3_By_5_Oversize_3X)
@@ -392,13 +392,13 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
             }
         }
 
-        // Only the one position whose tag matches is pre-checked. If nothing matches, nothing is
-        // checked.
+        // Only the one position whose tag holds the name is pre-checked; the 4x6 first position
+        // matches either of its names. If nothing matches, nothing is checked.
         if (preSelectedStatus != null)
         {
             var preSelectedPositionString = preSelectedStatus.PositionString;
             
-            var targetButtonToSelect = Buttons.FirstOrDefault(a => a.Tag is string tag && tag.Equals(preSelectedPositionString));
+            var targetButtonToSelect = Buttons.FirstOrDefault(a => a.Tag is string tag && tag.Split('/').Contains(preSelectedPositionString));
             if (targetButtonToSelect != null)
                 targetButtonToSelect.IsChecked = true;
         }
@@ -437,8 +437,8 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
                 var sampleRackButtonAdv = GenerateButtonAdv(
                     buttonWidth,
                     buttonHeight,
-                    positionName,
                     label,
+                    positionName,
                     false,
                     ButtonMargin);
 
