@@ -87,6 +87,7 @@ public partial class ChooseTargetMethodToExportView : BaseView
         OnPropertyChanged(nameof(MethodNameList));
         OnPropertyChanged(nameof(SelectedIndex));
 
+        IsCanceled = true;
         ShowDialog();
 
         isCanceled = IsCanceled;

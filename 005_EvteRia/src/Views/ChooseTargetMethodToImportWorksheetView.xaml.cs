@@ -74,10 +74,11 @@ public partial class ChooseTargetMethodToImportWorksheetView : BaseView
         this.OnPropertyChanged(nameof(this.SelectedIndex));
         //----------------------------------------------
         // Show and input information
+        IsCanceled = true;
         this.ShowDialog();
         //----------------------------------------------
-        // Handle input result
-        if (this.IsSelectedIndexValid())
+        // Handle input result: closing with the window's close button chooses nothing
+        if (!IsCanceled && this.IsSelectedIndexValid())
         {
             EPA_Method? method = this.MethodList?[this.SelectedIndex];
             if(method is not null)
@@ -99,8 +100,11 @@ public partial class ChooseTargetMethodToImportWorksheetView : BaseView
                 (this.SelectedIndex < this.MethodList.Count);
     }
 
+    private bool IsCanceled { get; set; }
+
     private void OkClicked(object sender, RoutedEventArgs e)
     {
+        IsCanceled = false;
         this.Close();
     }
 
