@@ -240,6 +240,7 @@ namespace EvteRia.Views
             _FinishedFlushProcess++;
 
             bool flushProcessContinue = false;
+            bool nextRunFailedToStart = false;
             if (!this.FlushCancellationToken.IsCancellationRequested)
             {
 
@@ -305,6 +306,7 @@ namespace EvteRia.Views
                                                     }
                                                 }
 
+                                                _PreviousPeakArea = 0;
                                                 if (peakDataPoints != null)
                                                 {
                                                     SamplePeak? sp = peakDataPoints.GetSamplePeakClone(flushCalibrationSettingsForFlush.PeakIndexOfPrimarySpecie);
@@ -327,16 +329,14 @@ namespace EvteRia.Views
                                                 {
                                                     if (_FinishedFlushProcess < flushSettings.FlushTimes)
                                                     {
-                                                        // When no peak is found, the area from the previous
-                                                        // run is compared again, or 0 on the first run,
-                                                        // which stops the flush.
+                                                        // When no peak is found, the area is 0, which stops
+                                                        // the flush.
                                                         if (_PreviousPeakArea >= flushSettings.StopThresholdOfPeakArea)
                                                         {
-                                                            flushProcessContinue = true;
-                                                            // The return value is ignored. If the next run fails
-                                                            // to start, flushProcessContinue stays true and the
-                                                            // window stays open with no run.
-                                                            this._StartFlushSequence();//start sequence for next flush
+                                                            // If the next run fails to start,
+                                                            // flushProcessContinue is false and the window closes.
+                                                            flushProcessContinue = this._StartFlushSequence();//start sequence for next flush
+                                                            nextRunFailedToStart = !flushProcessContinue;
                                                         }
                                                     }
                                                 }
@@ -344,8 +344,8 @@ namespace EvteRia.Views
                                                 {
                                                     if (_PreviousPeakArea >= flushSettings.StopThresholdOfPeakArea)
                                                     {
-                                                        flushProcessContinue = true;
-                                                        this._StartFlushSequence();// start sequence for next flush
+                                                        flushProcessContinue = this._StartFlushSequence();// start sequence for next flush
+                                                        nextRunFailedToStart = !flushProcessContinue;
                                                     }
                                                 }
                                             }
@@ -363,9 +363,11 @@ namespace EvteRia.Views
 
             // Cancellation is checked again because it may be requested while the next run is
             // being started.
+            // A script that failed to load for the next run keeps the error that
+            // _StartFlushSequence set, as when the first run fails to start.
             if (!flushProcessContinue  || this.FlushCancellationToken.IsCancellationRequested)
             {
-                StopFlushProcess(string.Empty,false);
+                StopFlushProcess(string.Empty, nextRunFailedToStart && this.ErrorOccurred);
             }
         }
 
