@@ -621,7 +621,7 @@ namespace EvteRia.Views
 
                     // Throws when no column has the counting-down header, since the index is then
                     // -1.
-                    sfDataGrid.Columns[CurrentCountingDownColumnIndex].ValueBinding = new Binding($"CommandList[{i}].CommandNote");
+                    sfDataGrid.Columns[CurrentCountingDownColumnIndex].ValueBinding = new Binding(nameof(Command.CommandNote));
 
                     // Sending stop also sets the counter to 1 only when it is above 1, so a
                     // counter already at 0 stays at 0 and stop is sent only once.
@@ -634,7 +634,7 @@ namespace EvteRia.Views
                 {
                     CurrentRunSequence.CommandList[i].CommandNote = "Not Started";
 
-                    sfDataGrid.Columns[CurrentCountingDownColumnIndex].ValueBinding = new Binding($"CommandList[{i}].CommandNote");
+                    sfDataGrid.Columns[CurrentCountingDownColumnIndex].ValueBinding = new Binding(nameof(Command.CommandNote));
                 }
             }
         }
