@@ -117,10 +117,13 @@ namespace EvteRia.Views
                    )
                 {
                     // The chosen pattern is fetched fresh from the repository on every read. If
-                    // the guard fails, the last fetched value is returned, which may be from an
-                    // earlier selection.
+                    // the guard fails, null is returned.
                     _CurrentChosenSamplePattern =
                         DataContextEvteRia.GetASamplePattern(CurrentChosenSamplePatternId);
+                }
+                else
+                {
+                    _CurrentChosenSamplePattern = null;
                 }
 
                 return _CurrentChosenSamplePattern;
