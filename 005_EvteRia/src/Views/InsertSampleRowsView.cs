@@ -137,6 +137,9 @@ namespace EvteRia.Views
         /// </summary>
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (!this.IsClickedOk)
+                this.NumberOfRows = 0;
+
             if (!IsExitAppClosing)
             {
                 e.Cancel = true;
