@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Media;
 using static EvteRia.ViewModel.BaseViewModel;
 
@@ -51,7 +52,7 @@ namespace EvteRia.Views
 
             // Focus goes to Suspend and Exit so pressing Enter keeps the sequence suspended
             // instead of forcing it to resume.
-            _ = buttonSuspendAndExit.Focus(); //default to suspend, instead of forcibly resume
+            FocusManager.SetFocusedElement(this, buttonSuspendAndExit); //default to suspend, instead of forcibly resume
 
             OnPropertyChanged(nameof(CanceledSuspendRunningSequence));
             OnPropertyChanged(nameof(IsRequiredToSuspendRunningSequence));
