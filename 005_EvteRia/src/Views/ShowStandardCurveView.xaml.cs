@@ -385,7 +385,7 @@ namespace EvteRia.Views
                 // The top of the concentration axis is 10% above the largest labeled value among
                 // the valid standards. For example, a largest standard of 50 gives 55 before the
                 // display scaling is applied.
-                return this.CurrentAll_Standards_Items_ForCalculating.Max(a => a.LabeledValue) * 1.1;
+                return this.CurrentAll_Standards_Items_ForCalculating.Select(a => a.LabeledValue).DefaultIfEmpty().Max() * 1.1;
             }
         }
 
