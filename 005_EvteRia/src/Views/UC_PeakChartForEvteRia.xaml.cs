@@ -1041,7 +1041,7 @@ public partial class UC_PeakChartForEvteRia : BaseUserControl
             foreach (object o in this.CurrentSelectedItems)
             {
                 SyrelorWorksheetItem item = o as SyrelorWorksheetItem;
-                if (item != null)
+                if (item != null && item.OriginalReadings.Count > 0 && item.OriginalReadings.Count == item.ProcessedReadings.Count)
                 {
                     this._GenerateAndAddAStripLineFromSyrelorWorksheetItem(item, beginXIndex);
                     // The offset advances by the longer of the two reading sets, matching where
