@@ -72,7 +72,7 @@ namespace EvteRia.Views
         /// <summary>
         /// 指示当前是否可允许编辑.
         /// </summary>
-        public bool AllowEditing { get; set; }
+        public bool AllowEditing { get => (bool)this.GetValue(AllowEditingProperty); set => this.SetValue(AllowEditingProperty, value); }
 
         /// <summary>
         /// Shows "N/A" when no position is set. Otherwise it uses the SamplePosition's own text.
@@ -95,7 +95,7 @@ namespace EvteRia.Views
 
         #region 可变属性
 
-        public SamplePosition? Position { get; set; }
+        public SamplePosition? Position { get => (SamplePosition?)this.GetValue(PositionProperty); set => this.SetValue(PositionProperty, value); }
 
         private bool _AllowEditingLocal = true;
         public bool AllowEditingLocal
