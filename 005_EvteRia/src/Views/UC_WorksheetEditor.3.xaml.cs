@@ -67,7 +67,7 @@ namespace EvteRia.Views
             {
                 if (grid.Equals(sfDataGridWorksheetItems) && CurrentWorksheetLocal != null)
                 {
-                    if (grid.SelectedItem is SyrelorWorksheetItem worksheetItem)
+                    if (grid.CurrentItem is SyrelorWorksheetItem worksheetItem)
                     {
 
                         // Editable rows are always allowed, and so is the Comment column on any
@@ -543,9 +543,9 @@ namespace EvteRia.Views
 
                         for (int i = 0; i < lines.Length; i++)
                         {
-                            // Tabs and spaces both separate fields, so a sample name that contains
-                            // a space is split, and its second word is read as the position.
-                            string[] cols = lines[i].Split(new[] { "\t", " " }, StringSplitOptions.RemoveEmptyEntries);
+                            // Tabs separate fields when the line has one, otherwise spaces do, so a
+                            // tab-separated sample name may contain a space.
+                            string[] cols = lines[i].Split(lines[i].Contains('\t') ? new[] { "\t" } : new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                             if (cols.Length > 0)
                             {
                                 string sampleName = cols[0] ?? " ";
