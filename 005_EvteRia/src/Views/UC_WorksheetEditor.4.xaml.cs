@@ -347,10 +347,11 @@ namespace EvteRia.Views
 
             for (int i = 0; i < Math.Min(targetRows.Count, lines.Length); i++)
             {
-                // Tabs and spaces both act as separators, and empty fields are dropped. A blank
+                // Tabs act as separators when the line has one, otherwise spaces do, and empty
+                // fields are dropped. A blank
                 // name would otherwise vanish and shift the mass or volume into the name field,
                 // which is why copy writes a placeholder for it.
-                string[] clipboardRow = lines[i].Split(new string[] { "\t"," "}, StringSplitOptions.RemoveEmptyEntries);
+                string[] clipboardRow = lines[i].Split(lines[i].Contains('\t') ? new string[] { "\t" } : new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Lines with fewer than two fields are skipped. The target row at the same
                 // position keeps its values, so later lines still land on their own rows.
