@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using LiteDB;
@@ -551,9 +552,9 @@ public class StatusReturn2700_24_CurrentStatus : StatusReturn
         if (ResponseParameters == null || ResponseParameters.Length != 1)
             return false;
 
-        // The parameter is read as a decimal unsigned integer; a hex text, a sign or a value above
-        // 4294967295 fails TryParse and leaves the previous bitmap in place.
-        bool suc2 = uint.TryParse(ResponseParameters[0], out uint value);
+        // The parameter is read as a hexadecimal unsigned integer; a non-hex text, a sign or a value above
+        // FFFFFFFF fails TryParse and leaves the previous bitmap in place.
+        bool suc2 = uint.TryParse(ResponseParameters[0], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint value);
         if (!suc2)
             return false;
         else
