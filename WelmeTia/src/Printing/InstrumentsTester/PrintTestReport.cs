@@ -28,15 +28,15 @@ namespace WelmeTia.Printing.InstrumentsTester
             pd.BeginPrint += new PrintEventHandler(printDocument_BeginPrint);
         }
 
-        public void Print(string text1, Font font1, Image chartPMT, Image chartLampDout, Image chartLDR)
+        public void Print(string reportText, Font reportFont, Image chartPMT, Image chartLampDout, Image chartLDR)
         {
             // Reset before and after the dialogs, so a print that was cancelled part-way cannot
             // start on page two next time.
             _currentPage = 0;
 
-            if (PrinterSetup(text1, font1, chartPMT, chartLampDout, chartLDR) == DialogResult.OK)
+            if (PrinterSetup(reportText, reportFont, chartPMT, chartLampDout, chartLDR) == DialogResult.OK)
             {
-                PrintPreview(text1, font1, chartPMT, chartLampDout, chartLDR);
+                PrintPreview(reportText, reportFont, chartPMT, chartLampDout, chartLDR);
             }
 
             _currentPage = 0;
@@ -46,29 +46,29 @@ namespace WelmeTia.Printing.InstrumentsTester
             imgLDR = null;
         }
 
-        protected DialogResult PrinterSetup(string text1, Font font1, Image chartPMT, Image chartLampDout, Image chartLDR)
+        protected DialogResult PrinterSetup(string reportText, Font reportFont, Image chartPMT, Image chartLampDout, Image chartLDR)
         {
             // The print handler reads these fields, so they must be set before either dialog can
             // render pages.
-            txt = text1;
-            fnt = font1;
+            txt = reportText;
+            fnt = reportFont;
 
             imgPMT = chartPMT;
             imgLampDout = chartLampDout;
             imgLDR = chartLDR;
 
-            PrintDialog printDialog1 = new PrintDialog { Document = pd };
-            return printDialog1.ShowDialog();
+            PrintDialog printDialog = new PrintDialog { Document = pd };
+            return printDialog.ShowDialog();
         }
 
-        protected DialogResult PrintPreview(string text1, Font font1, Image chartPMT, Image chartLampDout, Image chartLDR)
+        protected DialogResult PrintPreview(string reportText, Font reportFont, Image chartPMT, Image chartLampDout, Image chartLDR)
         {
-            var wxc = new PrintPreviewDialog
+            var previewDialog = new PrintPreviewDialog
             {
                 Icon = frmRes.Icon,
                 Document = pd
             };
-            return wxc.ShowDialog();
+            return previewDialog.ShowDialog();
         }
 
         protected void printDocument_PrintPages(Object sender, PrintPageEventArgs ev)
