@@ -100,7 +100,7 @@ namespace WelmeTia.Data.DataProcess
 
             // 50 / 2 gives 25, so the divisor is cnt - 25. Example: cnt 100, head average 1, tail
             // average 3 gives (3 - 1) / 75.
-            balanceTan = (sumTailYValue - sumHeadYValue) / (cnt - (Convert.ToInt32(50) / 2));
+            balanceTan = (sumTailYValue - sumHeadYValue) / (cnt - (50 / 2));
             // The flag is cleared only on the full path. Under 50 points it stays set, so the
             // slope is recomputed on every call.
             NeedsToCalcBalanceTan = false;
