@@ -58,7 +58,7 @@ public static class CalculatePeak
         }
         // Peak height above the baseline. Every threshold below is a fraction of it, measured from
         // the baseline.
-        var half = maxValue - standardBaseline;
+        var peakHeight = maxValue - standardBaseline;
 
         // Calc major position
         samplePeak.PeakPosition = peakPos;
@@ -67,32 +67,32 @@ public static class CalculatePeak
         for ( var ii = startPos; ii < endPos + 1; ii++ )
         {
             // Calc first 10%
-            if ( samplePeak.First10PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > half * 0.1 && ii < samplePeak.PeakPosition )
+            if ( samplePeak.First10PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > peakHeight * 0.1 && ii < samplePeak.PeakPosition )
             {
                 samplePeak.First10PercentPos = ii;
             }
             // Calc first 90%
-            if ( samplePeak.First90PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > half * 0.9 && ii > samplePeak.First10PercentPos && ii < samplePeak.PeakPosition )
+            if ( samplePeak.First90PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > peakHeight * 0.9 && ii > samplePeak.First10PercentPos && ii < samplePeak.PeakPosition )
             {
                 samplePeak.First90PercentPos = ii;
             }
             // Calc second 90%
-            if ( samplePeak.Second90PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < half * 0.9 && ii > samplePeak.PeakPosition )
+            if ( samplePeak.Second90PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < peakHeight * 0.9 && ii > samplePeak.PeakPosition )
             {
                 samplePeak.Second90PercentPos = ii;
             }
             // Calc second 10%
-            if ( samplePeak.Second10PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < half * 0.1 && ii > samplePeak.Second90PercentPos && ii > samplePeak.PeakPosition )
+            if ( samplePeak.Second10PercentPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < peakHeight * 0.1 && ii > samplePeak.Second90PercentPos && ii > samplePeak.PeakPosition )
             {
                 samplePeak.Second10PercentPos = ii;
             }
             // Calc first half
-            if ( samplePeak.FirstHalfPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > half * 0.5 && ii < samplePeak.PeakPosition )
+            if ( samplePeak.FirstHalfPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise > peakHeight * 0.5 && ii < samplePeak.PeakPosition )
             {
                 samplePeak.FirstHalfPos = ii;
             }
             // Calc second half
-            if ( samplePeak.FirstHalfPos > 0 && samplePeak.SecondHalfPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < half * 0.5 && ii > samplePeak.PeakPosition )
+            if ( samplePeak.FirstHalfPos > 0 && samplePeak.SecondHalfPos == 0 && input[ii].Y_Value - samplePeak.StandardBaselineNoise < peakHeight * 0.5 && ii > samplePeak.PeakPosition )
             {
                 samplePeak.SecondHalfPos = ii - 1;
             }
