@@ -508,12 +508,12 @@ namespace WelmeTia.Data.DataProcess
                         // The customized ends are read straight from Points, with no range check.
                         Peaks[idx].ValueOfCustomizedPeakBeginning = Points[bp].Y;
                         Peaks[idx].ValueOfCustomizedPeakEnding = Points[ep].Y;
-                        var temp = CalculatePeak.Calc(this, bp, ep, Peaks[idx].StandardBaselineNoise, numberOfPointsPerSecond: 10);
-                        if (temp != null)
+                        var recalculatedPeak = CalculatePeak.Calc(this, bp, ep, Peaks[idx].StandardBaselineNoise, numberOfPointsPerSecond: 10);
+                        if (recalculatedPeak != null)
                         {
-                            Peaks[idx].TotalAccumulationCustomized = temp.TotalAccumulation;
-                            Peaks[idx].PeakValueCustomized = temp.PeakValue;
-                            Peaks[idx].PeakPositionCustomized = temp.PeakPositionCustomized;
+                            Peaks[idx].TotalAccumulationCustomized = recalculatedPeak.TotalAccumulation;
+                            Peaks[idx].PeakValueCustomized = recalculatedPeak.PeakValue;
+                            Peaks[idx].PeakPositionCustomized = recalculatedPeak.PeakPositionCustomized;
                         }
                     }
                 }
