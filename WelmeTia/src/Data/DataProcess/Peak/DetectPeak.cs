@@ -100,17 +100,17 @@ namespace WelmeTia.Data.DataProcess.Peak
         /// <returns></returns>
         public static DataPoints Fixed(this DataPoints input, IList<PresetPeakAreaPosition> positions, ParametersForDetectPeak detectPeakParameters, out IList<SamplePeak> samplePeaks, out List<double> baselines)
         {
-            var positions2 = PreProcessPeakDetecting(input, positions, detectPeakParameters, out baselines);
+            var clippedPositions = PreProcessPeakDetecting(input, positions, detectPeakParameters, out baselines);
             samplePeaks = new List<SamplePeak>();
 
             #region Algorithm
 
             // Margin passed to CalculatePeak.Calc; every method uses the same 10.
             const int marginIndex = 10;
-            for (int i = 0; i < positions2.Count; i++)
+            for (int i = 0; i < clippedPositions.Count; i++)
             {
-                int start = positions2[i].PeakIndexBegin;
-                int end = positions2[i].PeakIndexEnd;
+                int start = clippedPositions[i].PeakIndexBegin;
+                int end = clippedPositions[i].PeakIndexEnd;
                 // The second argument is a length (end - start + 1), as in the other methods.
                 if (input.GetMaxAndMin(start, end - start + 1, out var min, out var max, out var maxIndex, out var minIndex) && max - min > detectPeakParameters.MinimumPeakHeight)
                 {
@@ -136,15 +136,15 @@ namespace WelmeTia.Data.DataProcess.Peak
 
         public static DataPoints Variance(this DataPoints input, IList<PresetPeakAreaPosition> positions, ParametersForDetectPeak detectPeakParameters, out IList<SamplePeak> samplePeaks, out List<double> baselines)
         {
-            var positions2 = PreProcessPeakDetecting(input, positions, detectPeakParameters, out baselines);
+            var clippedPositions = PreProcessPeakDetecting(input, positions, detectPeakParameters, out baselines);
             samplePeaks = new List<SamplePeak>();
 
             #region Algorithm
 
-            for (int i = 0; i < positions2.Count; i++)
+            for (int i = 0; i < clippedPositions.Count; i++)
             {
-                int start = positions2[i].PeakIndexBegin;
-                int end = positions2[i].PeakIndexEnd;
+                int start = clippedPositions[i].PeakIndexBegin;
+                int end = clippedPositions[i].PeakIndexEnd;
 
                 if (input.GetMaxAndMin(start, end - start + 1, out var min, out var max, out var maxIndex, out var minIndex))
                 {
@@ -210,7 +210,7 @@ namespace WelmeTia.Data.DataProcess.Peak
 
         public static DataPoints Delta(this DataPoints input, IList<PresetPeakAreaPosition> presetPositions, ParametersForDetectPeak detectPeakParameters, out IList<SamplePeak> samplePeaks, out List<double> baselines)
         {
-            var presetPositions2 = PreProcessPeakDetecting(input, presetPositions, detectPeakParameters, out baselines);
+            var clippedPositions = PreProcessPeakDetecting(input, presetPositions, detectPeakParameters, out baselines);
             samplePeaks = new List<SamplePeak>();
             // Both windows need at least 2 points so that each delta compares two different
             // points; otherwise no peaks are found and stored peaks are left as they are.
@@ -221,10 +221,10 @@ namespace WelmeTia.Data.DataProcess.Peak
             // The scan stops maxWindowWidth - 1 points before the area end so that j + width - 1
             // stays inside the area for either window.
             int maxWindowWidth = detectPeakParameters.BeforePeakWindowWidthForDelta > detectPeakParameters.AfterPeakWindowWidthForDelta ? detectPeakParameters.BeforePeakWindowWidthForDelta : detectPeakParameters.AfterPeakWindowWidthForDelta;
-            for (var i = 0; i < presetPositions2.Count; i++)
+            for (var i = 0; i < clippedPositions.Count; i++)
             {
-                var peakAreaStart = presetPositions2[i].PeakIndexBegin;
-                var peakAreaEnd = presetPositions2[i].PeakIndexEnd;
+                var peakAreaStart = clippedPositions[i].PeakIndexBegin;
+                var peakAreaEnd = clippedPositions[i].PeakIndexEnd;
                 int peakStart = -1, peakEnd = -1;
                 bool isStarted = false, isEnd = false;
                 // Thresholds are forced positive on the shared parameters object, so the caller
@@ -503,13 +503,13 @@ namespace WelmeTia.Data.DataProcess.Peak
             {
                 throw new ArgumentNullException(nameof(input));
             }
-            var presetPositions2 = PreProcessPeakDetecting(input, presetPositions, detectPeakParameters, out baselines);
+            var clippedPositions = PreProcessPeakDetecting(input, presetPositions, detectPeakParameters, out baselines);
             samplePeaks = new List<SamplePeak>();
 
-            for (var i = 0; i < presetPositions2.Count; i++)
+            for (var i = 0; i < clippedPositions.Count; i++)
             {
-                var start = presetPositions2[i].PeakIndexBegin;
-                var end = presetPositions2[i].PeakIndexEnd;
+                var start = clippedPositions[i].PeakIndexBegin;
+                var end = clippedPositions[i].PeakIndexEnd;
 
                 if (input.GetMaxAndMin(start, end - start + 1, out var min, out var max, out var maxIndex, out var minIndex))
                 {
