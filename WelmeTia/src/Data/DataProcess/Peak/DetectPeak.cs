@@ -105,8 +105,8 @@ namespace WelmeTia.Data.DataProcess.Peak
 
             #region Algorithm
 
-            // Margin passed to CalculatePeak.Calc; every method uses the same 10.
-            const int marginIndex = 10;
+            // Points per second passed to CalculatePeak.Calc; every method uses the same 10.
+            const int pointsPerSecond = 10;
             for (int i = 0; i < clippedPositions.Count; i++)
             {
                 int start = clippedPositions[i].PeakIndexBegin;
@@ -115,7 +115,7 @@ namespace WelmeTia.Data.DataProcess.Peak
                 if (input.GetMaxAndMin(start, end - start + 1, out var min, out var max, out var maxIndex, out var minIndex) && max - min > detectPeakParameters.MinimumPeakHeight)
                 {
                     // Fixed takes the whole preset area as the peak, with no start or end search.
-                    var peak = CalculatePeak.Calc(input, start, end, baselines[i], marginIndex);
+                    var peak = CalculatePeak.Calc(input, start, end, baselines[i], pointsPerSecond);
                     if (peak != null)
                     {
                         samplePeaks.Add(peak);
@@ -188,8 +188,8 @@ namespace WelmeTia.Data.DataProcess.Peak
                         // A peak is kept only when both a start and an end were found in the area.
                         if (isStarted && isEnd)
                         {
-                            const int margin = 10;
-                            var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], margin);
+                            const int pointsPerSecond = 10;
+                            var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], pointsPerSecond);
                             if (peak != null)
                             {
                                 samplePeaks.Add(peak);
@@ -284,8 +284,8 @@ namespace WelmeTia.Data.DataProcess.Peak
                         }
                         if (isStarted && isEnd)
                         {
-                            const int marginIndex = 10;
-                            var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], marginIndex);
+                            const int pointsPerSecond = 10;
+                            var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], pointsPerSecond);
                             if (peak != null)
                             {
                                 samplePeaks.Add(peak);
@@ -359,8 +359,8 @@ namespace WelmeTia.Data.DataProcess.Peak
                             }
                             if (isStarted && isEnd)
                             {
-                                const int margin = 10;
-                                var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], margin);
+                                const int pointsPerSecond = 10;
+                                var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], pointsPerSecond);
                                 if (peak != null)
                                 {
                                     samplePeaks.Add(peak);
@@ -480,8 +480,8 @@ namespace WelmeTia.Data.DataProcess.Peak
 
                     if (gotPeak)
                     {
-                        const int margin = 10;
-                        var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], margin);
+                        const int pointsPerSecond = 10;
+                        var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], pointsPerSecond);
                         if (peak != null)
                         {
                             samplePeaks.Add(peak);
@@ -596,8 +596,8 @@ namespace WelmeTia.Data.DataProcess.Peak
 
                     if (gotPeak)
                     {
-                        const int margin = 10;
-                        var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], margin);
+                        const int pointsPerSecond = 10;
+                        var peak = CalculatePeak.Calc(input, peakStart, peakEnd, baselines[i], pointsPerSecond);
                         if (peak != null)
                         {
                             samplePeaks.Add(peak);
