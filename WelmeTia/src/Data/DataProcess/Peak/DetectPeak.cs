@@ -154,7 +154,7 @@ namespace WelmeTia.Data.DataProcess.Peak
                     }
                     // The per-point coefficients are compared with the Delta thresholds and window
                     // width below; the other outputs are not used.
-                    input.StandardDeviationAndMaxMin(start, end - start + 1, out var stdDev, out var secondMin, out var secondMax, true, out var slopes, out var coefficients);
+                    input.StandardDeviationAndMaxMin(start, end - start + 1, out var windowMin, out var windowMax, out var windowSD, true, out var sdList, out var coefficients);
                     bool isStarted = false, isEnd = false;
                     int peakStart = 0, peakEnd = 0;
                     if (coefficients != null)
@@ -332,7 +332,7 @@ namespace WelmeTia.Data.DataProcess.Peak
                     }
                     // This runs on the whole data, not just the area, so j below is a data index,
                     // like minIndex.
-                    var coefficients = input.HighOrderFiniteDifference(orderNumber, out var max2, out var min2, out var maxIndices);
+                    var coefficients = input.HighOrderFiniteDifference(orderNumber, out var inputMin, out var inputMax, out var fdList);
                     if (coefficients != null && coefficients.Count > 0)
                     {
                         int peakStart = -1, peakEnd = -1;
