@@ -80,15 +80,11 @@ public class SamplePeak : IComparable, ICloneable
     #endregion
 
     #region Set customized information
-    /// <summary>
-    /// The parameter FWHM shadows the FWHM property inside this method, so line 296 copies the
-    /// argument, not the detected width.
-    /// </summary>
     public void SetCustomizedPeakInformation( int beginPos, int endPos,
         int firstHalfPos, int secondHalfPos,
         int first10PercentPos, int first90PercentPos, int second10PercentPos, int second90PercentPos,
         double totalAccumulation, double peakValue, int peakPosition,
-        double FWHM, double riseTime, double fallTime,
+        double fwhm, double riseTime, double fallTime,
         double valueOfPeakBeginning, double valueOfPeakEnding )
     {
         BeginningPosCustomized = beginPos;
@@ -102,7 +98,7 @@ public class SamplePeak : IComparable, ICloneable
         TotalAccumulationCustomized = totalAccumulation;
         PeakValueCustomized = peakValue;
         PeakPositionCustomized = peakPosition;
-        FWHMCustomized = FWHM;
+        FWHMCustomized = fwhm;
         RiseTimeCustomized = riseTime;
         FallTimeCustomized = fallTime;
         ValueOfCustomizedPeakBeginning = valueOfPeakBeginning;
