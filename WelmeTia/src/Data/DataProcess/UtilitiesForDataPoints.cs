@@ -352,7 +352,7 @@ public static class UtilitiesForDataPoints
                 int seqNumber = 0;
                 double dv;
                 bool seqStart = true;
-                double cw;
+                double movingAverage;
                 double xVal;
                 MovingAverageCalculator ma = new();
                 // Reading stops at the first blank or whitespace-only line, so any data after a
@@ -376,8 +376,8 @@ public static class UtilitiesForDataPoints
                         {
                             // seqStart is true only for the first line read, so the averager is
                             // told to start fresh once, even if that line was invalid.
-                            cw = ma.CalcLiveSimpleMovingAverage(dv, numberOfPointsForMA, seqStart);
-                            mvDPs?.AddXY(xVal, cw);
+                            movingAverage = ma.CalcLiveSimpleMovingAverage(dv, numberOfPointsForMA, seqStart);
+                            mvDPs?.AddXY(xVal, movingAverage);
                         }
                     }
                     else
@@ -413,16 +413,16 @@ public static class UtilitiesForDataPoints
     /// <returns>Converted result for saving into file</returns>
     public static string GetSaveStringToRAWFile(in DataPoints inDPs)
     {
-        StringBuilder t = new();
+        StringBuilder fileContent = new();
         for (int ii = 0; ii < inDPs.Count; ii++)
         {
             // Writes one value per line, multiplied by 1000, which is the inverse of the load
             // step, so a saved file reloads to the same Y values.
-            t.Append(inDPs[ii].Y * HistoricalDataFactorOf26002700);//Reconvert
-            t.Append(Environment.NewLine);
+            fileContent.Append(inDPs[ii].Y * HistoricalDataFactorOf26002700);//Reconvert
+            fileContent.Append(Environment.NewLine);
         }
 
-        return t.ToString();
+        return fileContent.ToString();
     }
 
     /// <summary>
@@ -432,16 +432,16 @@ public static class UtilitiesForDataPoints
     /// <returns>Converted result for saving into file</returns>
     public static string GetSaveStringToTextFile(in DataPoints inDPs)
     {
-        StringBuilder t = new();
+        StringBuilder fileContent = new();
         for (int ii = 0; ii < inDPs.Count; ii++)
         {
             // The text format writes Y unscaled, unlike the raw format. Loading it through
             // LoadRawDataFromFile would still divide by 1000.
-            t.Append(inDPs[ii].Y);
-            t.Append(Environment.NewLine);
+            fileContent.Append(inDPs[ii].Y);
+            fileContent.Append(Environment.NewLine);
         }
 
-        return t.ToString();
+        return fileContent.ToString();
     }
 
     /// <summary>
