@@ -368,7 +368,7 @@ public static class UtilitiesForDataPoints
                     {
                         // Values are stored divided by 1000. GetSaveStringToRAWFile multiplies by
                         // HistoricalDataFactorOf26002700 to restore the file scale.
-                        dv = dValue / 1000;
+                        dv = dValue / HistoricalDataFactorOf26002700;
                         seqNumber++;
                         rawDPs.AddXY(xVal, dv);
 
