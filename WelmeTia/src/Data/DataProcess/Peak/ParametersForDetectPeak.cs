@@ -23,11 +23,11 @@ namespace WelmeTia.Data.DataProcess.Peak
             {
 
             }
-            public CustomizedListPresetPeakAreaPosition(CustomizedListPresetPeakAreaPosition obj)
+            public CustomizedListPresetPeakAreaPosition(CustomizedListPresetPeakAreaPosition source)
             {
-                if (obj != null)
+                if (source != null)
                 {
-                    foreach (var p in obj)
+                    foreach (var p in source)
                     {
                         this.Add((PresetPeakAreaPosition)p.Clone());
                     }
@@ -76,19 +76,19 @@ namespace WelmeTia.Data.DataProcess.Peak
 
                     // Null entries are skipped, so numbering counts only non-null windows and can
                     // differ from list indices.
-                    var args = this.Select(a=>a).Where(a=>a != null);
+                    var windows = this.Select(a=>a).Where(a=>a != null);
 
-                    foreach (var arg in args)
+                    foreach (var window in windows)
                     {
-                        // args is re-enumerated by Count() on every pass; the last item uses
+                        // windows is re-enumerated by Count() on every pass; the last item uses
                         // Append so the text ends without a line break.
-                        if (i < args.Count())
+                        if (i < windows.Count())
                         {
-                            sbDisplay.AppendLine($"Peak {i} {arg}");
+                            sbDisplay.AppendLine($"Peak {i} {window}");
                         }
                         else
                         {
-                            sbDisplay.Append($"Peak {i} {arg}");
+                            sbDisplay.Append($"Peak {i} {window}");
                         }
                         i++;
                     }
@@ -213,20 +213,20 @@ namespace WelmeTia.Data.DataProcess.Peak
         /// </summary>
         public static ParametersForDetectPeak Create(IList<PresetPeakAreaPosition> presetPeakAreaPositions)
         {
-            var obj = new ParametersForDetectPeak();
+            var parameters = new ParametersForDetectPeak();
 
 
             if (presetPeakAreaPositions != null)
             {
-                obj.PresetPeakAreaPositions.Clear();
+                parameters.PresetPeakAreaPositions.Clear();
 
                 foreach (var p in presetPeakAreaPositions)
                 {
-                    obj.PresetPeakAreaPositions.Add((PresetPeakAreaPosition)p.Clone());
+                    parameters.PresetPeakAreaPositions.Add((PresetPeakAreaPosition)p.Clone());
                 }
             }
 
-            return obj;
+            return parameters;
         }
 
         /// <summary>
@@ -525,9 +525,9 @@ namespace WelmeTia.Data.DataProcess.Peak
         /// </summary>
         public static PresetPeakAreaPosition Create()
         {
-            var obj = new PresetPeakAreaPosition();
-            obj.CopyFrom(0, ParametersForDetectPeak.Default_SingleSpecieMercuryPeakAreaEndIndex, string.Empty);
-            return obj;
+            var position = new PresetPeakAreaPosition();
+            position.CopyFrom(0, ParametersForDetectPeak.Default_SingleSpecieMercuryPeakAreaEndIndex, string.Empty);
+            return position;
         }
         public object Clone()
         {
