@@ -184,24 +184,24 @@ namespace WelmeTia.Data.DataProcess
         /// <summary>
         /// Initialize by a summary result in tester 2600.
         /// </summary>
-        /// <param name="obj">A summary result in tester 2600</param>
-        public PMTCalculateResultsOf26002700(PMTCalculateResultsOf26002700 obj) : this()
+        /// <param name="source">A summary result in tester 2600</param>
+        public PMTCalculateResultsOf26002700(PMTCalculateResultsOf26002700 source) : this()
         {
             // Copies every stored property. _PeakRatio is computed, so the copy reproduces it from
             // _Max and _FWHM. A property added to this class must be added here too, or Clone will
             // leave it NaN.
-            _Min = obj._Min;
-            _Max = obj._Max;
-            _StandardDeviation = obj._StandardDeviation;
-            _FWHM = obj._FWHM;
-            _PeakHeight = obj._PeakHeight;
-            _PeakArea = obj._PeakArea;
-            _RiseTime = obj._RiseTime;
-            _FallTime = obj._FallTime;
-            _BaselineNoise = obj._BaselineNoise;
-            _BalancedTotalMin = obj._BalancedTotalMin;
-            _BalancedTotalMax = obj._BalancedTotalMax;
-            _BalancedStandardDeviation = obj._BalancedStandardDeviation;
+            _Min = source._Min;
+            _Max = source._Max;
+            _StandardDeviation = source._StandardDeviation;
+            _FWHM = source._FWHM;
+            _PeakHeight = source._PeakHeight;
+            _PeakArea = source._PeakArea;
+            _RiseTime = source._RiseTime;
+            _FallTime = source._FallTime;
+            _BaselineNoise = source._BaselineNoise;
+            _BalancedTotalMin = source._BalancedTotalMin;
+            _BalancedTotalMax = source._BalancedTotalMax;
+            _BalancedStandardDeviation = source._BalancedStandardDeviation;
         }
 
         /// <summary>
