@@ -30,7 +30,7 @@ namespace WelmeTia.IO.TCP
         public event EventHandler? OnDataSendSuccessful;
         public event EventHandler<ClientFailedEventArgs>? OnBeginReceiveFailed;
         public event EventHandler<ClientFailedEventArgs>? OnBeginSendFailed;
-        int BufferSize { get; set; } = 2048;
+        int BufferSize { get; set; } = Utilities_Tcp.DefaultBufferSize;
 
         public Guid LastSessionId { get; set; } = Guid.Empty; //last session ID 
 

@@ -29,7 +29,7 @@ namespace WelmeTia.IO.TCP
         public event EventHandler? OnConnectSuccessful;
         public event EventHandler? OnConnectFailed;
         public event EventHandler? OnBeginReceiveFailed;
-        int BufferSize { get; set; } = 2048;
+        int BufferSize { get; set; } = Utilities_Tcp.DefaultBufferSize;
         public Guid LastSessionId { get; set; } = Guid.Empty; //last session ID 
 
         public TcpOutgoingConnection()
@@ -68,7 +68,7 @@ namespace WelmeTia.IO.TCP
             if (bufferSize > 0)
                 BufferSize = bufferSize;
             else
-                BufferSize = 2048;
+                BufferSize = Utilities_Tcp.DefaultBufferSize;
             InitBuffer();
 
             return Reconnect(isDirectConnect);

@@ -18,8 +18,8 @@ namespace WelmeTia.IO.TCP
         public event EventHandler? OnBeginAcceptFailed;
         public event EventHandler? OnStartServerSuccessful;
 
-        public int MaxConnections { get; set; } = 1000;
-        public int BufferSizeOfClientSocket { get; set; } = 2048;
+        public int MaxConnections { get; set; } = Utilities_Tcp.DefaultMaxConnections;
+        public int BufferSizeOfClientSocket { get; set; } = Utilities_Tcp.DefaultBufferSize;
 
         public event EventHandler<NewConnectionComingEventArgs>? OnNewConnection;
 
@@ -29,7 +29,7 @@ namespace WelmeTia.IO.TCP
         {
         }
 
-        public TcpServer(IPAddress localIP, ushort port, int clientSocketBufferSize = 2048, int maxConnections = 1000)
+        public TcpServer(IPAddress localIP, ushort port, int clientSocketBufferSize = Utilities_Tcp.DefaultBufferSize, int maxConnections = Utilities_Tcp.DefaultMaxConnections)
         {
             ListenPort = port;
             LocalIPAddress = localIP;
