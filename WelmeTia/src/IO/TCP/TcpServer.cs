@@ -173,10 +173,10 @@ namespace WelmeTia.IO.TCP
         /// </summary>
         public void CloseClient(Guid id)
         {
-            Clients.TryGetValue(id, out var cd);
-            if (cd != null)
+            Clients.TryGetValue(id, out var client);
+            if (client != null)
             {
-                cd.Close();
+                client.Close();
                 Clients.TryRemove(id, out _);
             }
         }
@@ -213,17 +213,17 @@ namespace WelmeTia.IO.TCP
         #region "Get Client"
         public TcpIncomingConnection? GetClientByID(Guid id)
         {
-            Clients.TryGetValue(id, out var cd);
-            return cd;
+            Clients.TryGetValue(id, out var client);
+            return client;
         }
         #endregion
 
         #region "Send"
         public bool Send(Guid id, byte[] data)
         {
-            var dev = GetClientByID(id);
+            var client = GetClientByID(id);
             // False both for an unknown id and for a send that failed to queue.
-            return (dev != null) && dev.Send(data);
+            return (client != null) && client.Send(data);
         }
 
         #endregion
