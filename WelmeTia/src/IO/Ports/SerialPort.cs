@@ -511,7 +511,7 @@ namespace WelmeTia.IO.Ports
                         // arrived; bRet is assigned only here, so a shorter reply returns null.
                         if (dataEndFlag != null && dataEndFlag.Length > 0 && data.Count > dataEndFlag.Length)
                         {
-                            var isPatternMatch = false;
+                            var isPatternMismatch = false;
 
                             bRet = data.ToArray();
 
@@ -521,17 +521,17 @@ namespace WelmeTia.IO.Ports
 
                                 if (bRet[bRet.Length - i] != dataEndFlag[dataEndFlagIndex])
                                 {
-                                    // isPatternMatch is set when a trailing byte differs from the
+                                    // isPatternMismatch is set when a trailing byte differs from the
                                     // flag; the loop ends only when every trailing byte equals the
                                     // flag.
-                                    isPatternMatch = true;
+                                    isPatternMismatch = true;
 
                                     break;
                                 }
 
                             }
 
-                            if (!isPatternMatch)
+                            if (!isPatternMismatch)
                             {
                                 break;
                             }
