@@ -395,15 +395,15 @@ namespace WelmeTia.IO.Ports
             {
                 try
                 {
-                    var encLinux = System.Text.Encoding.Default;
-                    var encWindows = System.Text.Encoding.ASCII;
+                    var encDefault = System.Text.Encoding.Default;
+                    var encAscii = System.Text.Encoding.ASCII;
 
-                    var sendingMessage = encLinux.GetBytes(data);
+                    var sendingMessage = encDefault.GetBytes(data);
                     // The text is re-encoded to ASCII, so characters outside ASCII are sent as '?'
                     // rather than as multi-byte sequences.
-                    var sendingMessageInWindows = System.Text.Encoding.Convert(encLinux, encWindows, sendingMessage);
+                    var sendingMessageInAscii = System.Text.Encoding.Convert(encDefault, encAscii, sendingMessage);
 
-                    bRet = SendData(sendingMessageInWindows, insertDelayPerHowManyBytes, delayBetweenBytesInMillisecond);
+                    bRet = SendData(sendingMessageInAscii, insertDelayPerHowManyBytes, delayBetweenBytesInMillisecond);
                 }
                 catch (InvalidOperationException ex)
                 {
@@ -823,14 +823,14 @@ namespace WelmeTia.IO.Ports
                     // Make the special COM port be at the top of the sorted list
                     CurrentSortedFullCOMPortNameList.Sort((a, b) =>
                     {
-                        bool aIsPortFTDI = a.IndexOf(includingNameThatPutOnTheFront, StringComparison.InvariantCultureIgnoreCase) > -1;
-                        bool bIsPortFTDI = b.IndexOf(includingNameThatPutOnTheFront, StringComparison.InvariantCultureIgnoreCase) > -1;
+                        bool aHasFrontName = a.IndexOf(includingNameThatPutOnTheFront, StringComparison.InvariantCultureIgnoreCase) > -1;
+                        bool bHasFrontName = b.IndexOf(includingNameThatPutOnTheFront, StringComparison.InvariantCultureIgnoreCase) > -1;
 
-                        if (aIsPortFTDI && !bIsPortFTDI)
+                        if (aHasFrontName && !bHasFrontName)
                         {
                             return -1;
                         }
-                        else if (!aIsPortFTDI && bIsPortFTDI)
+                        else if (!aHasFrontName && bHasFrontName)
                         {
                             return 1;
                         }
