@@ -863,8 +863,8 @@ namespace WelmeTia.IO.Ports
             {
                 if (mb != null)
                 {
-                    var p = mb["DeviceID"].ToString();
-                    if (p != null && p.Equals(portID, StringComparison.OrdinalIgnoreCase))
+                    var deviceID = mb["DeviceID"].ToString();
+                    if (deviceID != null && deviceID.Equals(portID, StringComparison.OrdinalIgnoreCase))
                     {
                         comPortFullName = mb["Name"].ToString();
 
@@ -907,8 +907,8 @@ namespace WelmeTia.IO.Ports
 
                 foreach (var mb in managementObjecs)
                 {
-                    var p = mb["Name"].ToString();
-                    if (p != null && p.Equals(portName, StringComparison.OrdinalIgnoreCase))
+                    var name = mb["Name"].ToString();
+                    if (name != null && name.Equals(portName, StringComparison.OrdinalIgnoreCase))
                     {
                         comPortID = mb["DeviceID"].ToString();
                         break;
