@@ -80,67 +80,67 @@ namespace WelmeTia.Modbus
                 return;
             try
             {
-                ModbusRequestAndResponse? sessionClone;
+                ModbusRequestAndResponse? session;
                 if (message.Message.MessageType == ModbusMessage.ModbusMessageType.Request)
                 {
-                    sessionClone = new ModbusRequestAndResponse();
-                    sessionClone.IndexKey = indexKey;
-                    sessionClone.Request = message;
+                    session = new ModbusRequestAndResponse();
+                    session.IndexKey = indexKey;
+                    session.Request = message;
 
                     // If the key is already stored, this request is dropped and the stored session
                     // stays as it was.
-                    StoredModbusSessions.TryAdd(indexKey, sessionClone);
+                    StoredModbusSessions.TryAdd(indexKey, session);
                     return;
                 }
 
                 if (message.Message.MessageType == ModbusMessage.ModbusMessageType.Response)
                 {
-                    var foundMatch = StoredModbusSessions.TryGetValue(indexKey, out sessionClone);
+                    var foundMatch = StoredModbusSessions.TryGetValue(indexKey, out session);
 
-                    if (foundMatch && sessionClone != null)
+                    if (foundMatch && session != null)
                     {
                         // A second response for the same key replaces the first.
-                        sessionClone.Response = message;
+                        session.Response = message;
                         return;
                     }
 
                     // Response seen before its request: open the session now so that the later
                     // request's TryAdd finds the key taken.
-                    sessionClone = new ModbusRequestAndResponse();
-                    sessionClone.IndexKey = indexKey;
-                    sessionClone.Response = message;
+                    session = new ModbusRequestAndResponse();
+                    session.IndexKey = indexKey;
+                    session.Response = message;
 
-                    StoredModbusSessions.TryAdd(indexKey, sessionClone);
+                    StoredModbusSessions.TryAdd(indexKey, session);
                     return;
                 }
 
                 if (message.Message.MessageType == ModbusMessage.ModbusMessageType.WrongRequest)
                 {
 
-                    sessionClone = new ModbusRequestAndResponse();
-                    sessionClone.IndexKey = indexKey;
-                    sessionClone.WrongRequest = message;
+                    session = new ModbusRequestAndResponse();
+                    session.IndexKey = indexKey;
+                    session.WrongRequest = message;
 
-                    StoredModbusSessions.TryAdd(indexKey, sessionClone);
+                    StoredModbusSessions.TryAdd(indexKey, session);
                     return;
                 }
 
                 //for WrongResponse:
                 {
-                    var foundMatch = StoredModbusSessions.TryGetValue(indexKey, out sessionClone);
+                    var foundMatch = StoredModbusSessions.TryGetValue(indexKey, out session);
 
-                    if (foundMatch && sessionClone != null)
+                    if (foundMatch && session != null)
                     {
-                        sessionClone.WrongResponse = message;
+                        session.WrongResponse = message;
                         return;
                     }
 
 
-                    sessionClone = new ModbusRequestAndResponse();
-                    sessionClone.IndexKey = indexKey;
-                    sessionClone.WrongResponse = message;
+                    session = new ModbusRequestAndResponse();
+                    session.IndexKey = indexKey;
+                    session.WrongResponse = message;
 
-                    StoredModbusSessions.TryAdd(indexKey, sessionClone);
+                    StoredModbusSessions.TryAdd(indexKey, session);
                 }
             }
             catch (OverflowException ex)
