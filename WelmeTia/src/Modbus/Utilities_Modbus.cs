@@ -138,12 +138,12 @@ namespace WelmeTia.Modbus
                                 // Register reads are limited to 125 units. At 2 bytes each that is
                                 // 250 bytes, which is MaxLengthOfModbusDataBody.
                                 if (message.Message.DataAddress > 9999) error = ModBusAddressAndDataNumberError.HoldingRegisterReadRequestAddressError;
-                                else if (message.Message.TotalNumberOfRequestData > Convert.ToUInt16(125)) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
+                                else if (message.Message.TotalNumberOfRequestData > 125) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
                                 break;
                             // 0x04 Read input registers in 3x reference
                             case 0x04:
                                 if (message.Message.DataAddress > 9999) error = ModBusAddressAndDataNumberError.InputRegisterReadRequestAddressError;
-                                else if (message.Message.TotalNumberOfRequestData > Convert.ToUInt16(125)) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
+                                else if (message.Message.TotalNumberOfRequestData > 125) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
                                 break;
                             // 0x05 Write single coil
                             case 0x05:
@@ -161,7 +161,7 @@ namespace WelmeTia.Modbus
                             // 0x10 Write multiple holding registers in 4x reference
                             case 0x10:
                                 if (message.Message.DataAddress > 9999) error = ModBusAddressAndDataNumberError.MultiRegistersWriteRequestAddressError;
-                                else if (message.Message.TotalNumberOfRequestData > Convert.ToUInt16(125)) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
+                                else if (message.Message.TotalNumberOfRequestData > 125) error = ModBusAddressAndDataNumberError.TotalNumberOfRequestError;
                                 break;
                         }
                         break;
@@ -202,7 +202,7 @@ namespace WelmeTia.Modbus
                             // 0x10 Write multiple holding registers in 4x reference
                             case 0x10:
                                 if (message.Message.DataAddress > 9999) error = ModBusAddressAndDataNumberError.MultiRegistersWriteResponseAddressError;
-                                else if (message.Message.TotalNumberOfResponseData > Convert.ToUInt16(125)) error = ModBusAddressAndDataNumberError.TotalNumberOfResponseError;
+                                else if (message.Message.TotalNumberOfResponseData > 125) error = ModBusAddressAndDataNumberError.TotalNumberOfResponseError;
                                 break;
                         }
                         break;
