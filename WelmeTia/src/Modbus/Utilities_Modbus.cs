@@ -81,19 +81,19 @@ namespace WelmeTia.Modbus
             // An odd last byte is dropped, because the length is divided by two with rounding
             // down.
             ushort[] uArray = new ushort[AIn.Length / 2];
-            int tempIndex;
+            int byteIndex;
 
 
             for (int i = 0; i < uArray.Length; i++)
             {
-                tempIndex = i + i;
+                byteIndex = i + i;
                 // When IsSystemLittleEndian is true, the first byte of each pair becomes the high
                 // byte, which is wire (big-endian) order, e.g. {0x12, 0x34} gives 0x1234. When it
                 // is false the pair is swapped.
                 if (IsSystemLittleEndian)
-                    uArray[i] = Convert.ToUInt16(AIn[tempIndex] * HighByteFactor + AIn[tempIndex + 1]);
+                    uArray[i] = Convert.ToUInt16(AIn[byteIndex] * HighByteFactor + AIn[byteIndex + 1]);
                 else
-                    uArray[i] = Convert.ToUInt16(AIn[tempIndex + 1] * HighByteFactor + AIn[tempIndex]);
+                    uArray[i] = Convert.ToUInt16(AIn[byteIndex + 1] * HighByteFactor + AIn[byteIndex]);
             }
 
             return uArray;
@@ -257,8 +257,8 @@ namespace WelmeTia.Modbus
             // last byte is padded with 0.
             ushort[] UArray = new ushort[(AnIn.Length + 1) / 2];
 
-            ushort temp1 = 0;
-            ushort temp2 = 0;
+            ushort highByte = 0;
+            ushort lowByte = 0;
             for (int i = 0; i < UArray.Length; i++)
             {
                 // Each pair of cases below yields the same order within the pair. Word order has
@@ -267,20 +267,20 @@ namespace WelmeTia.Modbus
                 {
                     case ModbusEndianness.InsideLittleEndian:
                     case ModbusEndianness.BothBigEndian:
-                        temp1 = AnIn[i * 2];
-                        if (i * 2 + 1 < AnIn.Length) temp2 = AnIn[i * 2 + 1];
-                        else temp2 = 0;
+                        highByte = AnIn[i * 2];
+                        if (i * 2 + 1 < AnIn.Length) lowByte = AnIn[i * 2 + 1];
+                        else lowByte = 0;
                         break;
                     case ModbusEndianness.InsideBigEndian:
                     case ModbusEndianness.BothLittleEndian:
-                        temp2 = AnIn[i * 2];
-                        if (i * 2 + 1 < AnIn.Length) temp1 = AnIn[i * 2 + 1];
-                        else temp1 = 0;
+                        lowByte = AnIn[i * 2];
+                        if (i * 2 + 1 < AnIn.Length) highByte = AnIn[i * 2 + 1];
+                        else highByte = 0;
                         break;
                 }
-                // If the Endianness value is none of the four listed, temp1 and temp2 keep the
+                // If the Endianness value is none of the four listed, highByte and lowByte keep the
                 // values from the previous pass, and both start at 0.
-                UArray[i] = Convert.ToUInt16(temp1 * HighByteFactor + temp2);
+                UArray[i] = Convert.ToUInt16(highByte * HighByteFactor + lowByte);
             }
             return UArray;
         }
@@ -290,28 +290,28 @@ namespace WelmeTia.Modbus
             // Trailing bytes that do not fill a whole 4-byte value are ignored.
             float[] SingleArray = new float[AIn.Length / 4];
 
-            int tempIndex;
+            int byteIndex;
             byte[] NumberBytes = new byte[5];
 
             for (int i = 0; i < SingleArray.Length; i++)
             {
-                tempIndex = i * 4;
+                byteIndex = i * 4;
 
 
                 // This reorders AIn in place, so the caller's array is left in big-endian order
                 // after the call. Running it twice on the same buffer gives a different result.
-                Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref AIn, tempIndex, EndiannessAndOffset);
+                Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref AIn, byteIndex, EndiannessAndOffset);
 
                 // The bytes are now big-endian, so they are reversed for a little-endian host
                 // before BitConverter. NumberBytes has room for 5 bytes, but only 4 are read.
                 if (IsSystemLittleEndian)
                 {
-                    NumberBytes[0] = AIn[tempIndex + 3];
-                    NumberBytes[1] = AIn[tempIndex + 2];
-                    NumberBytes[2] = AIn[tempIndex + 1];
-                    NumberBytes[3] = AIn[tempIndex];
+                    NumberBytes[0] = AIn[byteIndex + 3];
+                    NumberBytes[1] = AIn[byteIndex + 2];
+                    NumberBytes[2] = AIn[byteIndex + 1];
+                    NumberBytes[3] = AIn[byteIndex];
                 }
-                else Array.Copy(AIn, tempIndex, NumberBytes, 0, 4);
+                else Array.Copy(AIn, byteIndex, NumberBytes, 0, 4);
 
                 SingleArray[i] = BitConverter.ToSingle(NumberBytes, 0);
             }
@@ -322,23 +322,23 @@ namespace WelmeTia.Modbus
         {
             int[] IntegerArray = new int[AIn.Length / 4];
 
-            int tempIndex;
+            int byteIndex;
             byte[] NumberBytes = new byte[5];
             for (int i = 0; i < IntegerArray.Length; i++)
             {
-                tempIndex = i * 4;
+                byteIndex = i * 4;
 
                 // As with the float version, this rewrites the caller's buffer in place.
-                Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref AIn, tempIndex, EndiannessAndOffset);
+                Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref AIn, byteIndex, EndiannessAndOffset);
 
                 if (IsSystemLittleEndian)
                 {
-                    NumberBytes[0] = AIn[tempIndex + 3];
-                    NumberBytes[1] = AIn[tempIndex + 2];
-                    NumberBytes[2] = AIn[tempIndex + 1];
-                    NumberBytes[3] = AIn[tempIndex];
+                    NumberBytes[0] = AIn[byteIndex + 3];
+                    NumberBytes[1] = AIn[byteIndex + 2];
+                    NumberBytes[2] = AIn[byteIndex + 1];
+                    NumberBytes[3] = AIn[byteIndex];
                 }
-                else Array.Copy(AIn, tempIndex, NumberBytes, 0, 4);
+                else Array.Copy(AIn, byteIndex, NumberBytes, 0, 4);
 
 
                 IntegerArray[i] = BitConverter.ToInt32(NumberBytes, 0);
