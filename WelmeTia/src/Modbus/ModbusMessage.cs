@@ -455,8 +455,7 @@ namespace WelmeTia.Modbus
 
                             // Read again even when the function code did not match, so the count
                             // always reflects bytes 10-11 of the frame.
-                            var newData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
-                            message.TotalNumberOfRequestData = newData;
+                            message.TotalNumberOfRequestData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
                         }
                     }
                     else if (message.MessageType == ModbusMessageType.Response)
@@ -471,8 +470,7 @@ namespace WelmeTia.Modbus
                             {
                                 WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[10], ref rawMessageClone[11]);
 
-                                var newData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
-                                message.TotalNumberOfResponseData = newData;
+                                message.TotalNumberOfResponseData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
                             }
                         }
                     }
