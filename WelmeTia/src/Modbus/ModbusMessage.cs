@@ -234,9 +234,9 @@ namespace WelmeTia.Modbus
                 // Little-endian settings put the low byte of the address first on the wire.
                 if (sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian
                     || sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.BothLittleEndian)
-                    address = (ushort)(rawMessageClone[9] * 0x100 + rawMessageClone[8]);
+                    address = (ushort)(rawMessageClone[9] * Utilities_Modbus.HighByteFactor + rawMessageClone[8]);
                 else
-                    address = (ushort)(rawMessageClone[8] * 0x100 + rawMessageClone[9]);
+                    address = (ushort)(rawMessageClone[8] * Utilities_Modbus.HighByteFactor + rawMessageClone[9]);
 
                 if(message.MessageType == ModbusMessageType.Request)
                 {
@@ -270,8 +270,8 @@ namespace WelmeTia.Modbus
                             break;
                     }
 
-                    rawMessageClone[8] = (byte)(address / 0x100);
-                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * 0x100));
+                    rawMessageClone[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
+                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * Utilities_Modbus.HighByteFactor));
                 }
                 else if(message.MessageType == ModbusMessageType.Response)
                 {
@@ -303,8 +303,8 @@ namespace WelmeTia.Modbus
                             break;
                     }
 
-                    rawMessageClone[8] = (byte)(address / 0x100);
-                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * 0x100));
+                    rawMessageClone[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
+                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * Utilities_Modbus.HighByteFactor));
                 }
 
                 message.DataAddress = address;
@@ -455,7 +455,7 @@ namespace WelmeTia.Modbus
 
                             // Read again even when the function code did not match, so the count
                             // always reflects bytes 10-11 of the frame.
-                            message.TotalNumberOfRequestData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
+                            message.TotalNumberOfRequestData = (ushort)((rawMessageClone[10] * Utilities_Modbus.HighByteFactor) + rawMessageClone[11]);
                         }
                     }
                     else if (message.MessageType == ModbusMessageType.Response)
@@ -470,7 +470,7 @@ namespace WelmeTia.Modbus
                             {
                                 WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[10], ref rawMessageClone[11]);
 
-                                message.TotalNumberOfResponseData = (ushort)((rawMessageClone[10] * 0x100) + rawMessageClone[11]);
+                                message.TotalNumberOfResponseData = (ushort)((rawMessageClone[10] * Utilities_Modbus.HighByteFactor) + rawMessageClone[11]);
                             }
                         }
                     }
