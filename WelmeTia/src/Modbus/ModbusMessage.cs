@@ -227,16 +227,16 @@ namespace WelmeTia.Modbus
             if(message.RawMessage is not null && message.RawMessage.Length >= 10
                 && message.SendingMessage.Length >= 10)
             {
-                byte[] rawMessageClone = new byte[message.RawMessage.Length];
-                Array.Copy(message.SendingMessage, rawMessageClone, message.SendingMessage.Length);
+                byte[] convertedMessage = new byte[message.RawMessage.Length];
+                Array.Copy(message.SendingMessage, convertedMessage, message.SendingMessage.Length);
 
                 ushort address;
                 // Little-endian settings put the low byte of the address first on the wire.
                 if (sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian
                     || sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.BothLittleEndian)
-                    address = (ushort)(rawMessageClone[9] * Utilities_Modbus.HighByteFactor + rawMessageClone[8]);
+                    address = (ushort)(convertedMessage[9] * Utilities_Modbus.HighByteFactor + convertedMessage[8]);
                 else
-                    address = (ushort)(rawMessageClone[8] * Utilities_Modbus.HighByteFactor + rawMessageClone[9]);
+                    address = (ushort)(convertedMessage[8] * Utilities_Modbus.HighByteFactor + convertedMessage[9]);
 
                 if(message.MessageType == ModbusMessageType.Request)
                 {
@@ -270,8 +270,8 @@ namespace WelmeTia.Modbus
                             break;
                     }
 
-                    rawMessageClone[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
-                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * Utilities_Modbus.HighByteFactor));
+                    convertedMessage[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
+                    convertedMessage[9] = (byte)(address - (convertedMessage[8] * Utilities_Modbus.HighByteFactor));
                 }
                 else if(message.MessageType == ModbusMessageType.Response)
                 {
@@ -303,12 +303,12 @@ namespace WelmeTia.Modbus
                             break;
                     }
 
-                    rawMessageClone[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
-                    rawMessageClone[9] = (byte)(address - (rawMessageClone[8] * Utilities_Modbus.HighByteFactor));
+                    convertedMessage[8] = (byte)(address / Utilities_Modbus.HighByteFactor);
+                    convertedMessage[9] = (byte)(address - (convertedMessage[8] * Utilities_Modbus.HighByteFactor));
                 }
 
                 message.DataAddress = address;
-                message.SendingMessage = rawMessageClone;
+                message.SendingMessage = convertedMessage;
 
                 message.DataAddressEndianness.CopyFrom(sourceEndianness);
             }
@@ -327,8 +327,8 @@ namespace WelmeTia.Modbus
 
             if (message.RawMessage is not null && message.RawMessage.Length != 0)
             {
-                byte[] rawMessageClone = new byte[message.RawMessage.Length];
-                Array.Copy(message.SendingMessage, rawMessageClone, message.SendingMessage.Length);
+                byte[] convertedMessage = new byte[message.RawMessage.Length];
+                Array.Copy(message.SendingMessage, convertedMessage, message.SendingMessage.Length);
 
 
                 //3, 4, 16
@@ -381,15 +381,15 @@ namespace WelmeTia.Modbus
                                 // at offsets 0 and 4 of the body.
                                 for (int i = dataBodyIndex; i < dataBodyEndIndex; i += 4)
                                 {
-                                    Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref rawMessageClone, i, message.DataBodyEndianness);
+                                    Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref convertedMessage, i, message.DataBodyEndianness);
                                 }
                             }
                             else
                             {
                                 // Swaps each pair of bytes; an odd last byte is left in place.
-                                for (int i = dataBodyIndex; i + 1 < dataBodyEndIndex && i + 1 < rawMessageClone.Length; i += 2)
+                                for (int i = dataBodyIndex; i + 1 < dataBodyEndIndex && i + 1 < convertedMessage.Length; i += 2)
                                 {
-                                    WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[i], ref rawMessageClone[i + 1]);
+                                    WelmeTia.Utilities.GenericTools.Swap(ref convertedMessage[i], ref convertedMessage[i + 1]);
                                 }
                             }
                             break;
@@ -401,22 +401,22 @@ namespace WelmeTia.Modbus
                             {
                                 for (int i = dataBodyIndex; i < dataBodyEndIndex; i += 4)
                                 {
-                                    Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref rawMessageClone, i, message.DataBodyEndianness);
+                                    Utilities_Modbus.ConvertCompatibleModBus4BytesDataToBeIncompatible(ref convertedMessage, i, message.DataBodyEndianness);
                                 }
                             }
                             break;
 
                         case ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian:
-                            for (int i = dataBodyIndex; i + 1 < dataBodyEndIndex && i + 1 < rawMessageClone.Length; i += 2)
+                            for (int i = dataBodyIndex; i + 1 < dataBodyEndIndex && i + 1 < convertedMessage.Length; i += 2)
                             {
-                                WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[i], ref rawMessageClone[i + 1]);
+                                WelmeTia.Utilities.GenericTools.Swap(ref convertedMessage[i], ref convertedMessage[i + 1]);
                             }
                             break;
                     }
 
                 }
 
-                message.SendingMessage = rawMessageClone;
+                message.SendingMessage = convertedMessage;
                 message.DataBodyEndianness.CopyFrom(sourceEndianness);
             }
 
@@ -434,8 +434,8 @@ namespace WelmeTia.Modbus
 
             if (message.RawMessage is not null && message.RawMessage.Length != 0)
             {
-                byte[] rawMessageClone = new byte[message.RawMessage.Length];
-                Array.Copy(message.SendingMessage, rawMessageClone, message.SendingMessage.Length);
+                byte[] convertedMessage = new byte[message.RawMessage.Length];
+                Array.Copy(message.SendingMessage, convertedMessage, message.SendingMessage.Length);
 
                 try
                 {
@@ -443,39 +443,39 @@ namespace WelmeTia.Modbus
                     {
                         if ((sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian
                             || sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.BothLittleEndian)
-                            && rawMessageClone.Length >= 12)
+                            && convertedMessage.Length >= 12)
                         {
                             byte functionCode = message.FuncCode;
 
                             if ((functionCode >= 0x01 && functionCode <= 0x04)        //01, 02, 03, 04, 
                              || functionCode == 0x0F || functionCode == 0x10)           //15, 16
                             {
-                                WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[10], ref rawMessageClone[11]);
+                                WelmeTia.Utilities.GenericTools.Swap(ref convertedMessage[10], ref convertedMessage[11]);
                             }
 
                             // Read again even when the function code did not match, so the count
                             // always reflects bytes 10-11 of the frame.
-                            message.TotalNumberOfRequestData = (ushort)((rawMessageClone[10] * Utilities_Modbus.HighByteFactor) + rawMessageClone[11]);
+                            message.TotalNumberOfRequestData = (ushort)((convertedMessage[10] * Utilities_Modbus.HighByteFactor) + convertedMessage[11]);
                         }
                     }
                     else if (message.MessageType == ModbusMessageType.Response)
                     {
                         if ((sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.InsideLittleEndian
                             || sourceEndianness.Endianness == ModbusEndiannessAndAddressOffset.ModbusEndianness.BothLittleEndian)
-                            && rawMessageClone.Length >= 12)
+                            && convertedMessage.Length >= 12)
                         {
                             byte functionCode = message.FuncCode;
 
                             if (functionCode == 0x0F || functionCode == 0x10)          //15, 16
                             {
-                                WelmeTia.Utilities.GenericTools.Swap(ref rawMessageClone[10], ref rawMessageClone[11]);
+                                WelmeTia.Utilities.GenericTools.Swap(ref convertedMessage[10], ref convertedMessage[11]);
 
-                                message.TotalNumberOfResponseData = (ushort)((rawMessageClone[10] * Utilities_Modbus.HighByteFactor) + rawMessageClone[11]);
+                                message.TotalNumberOfResponseData = (ushort)((convertedMessage[10] * Utilities_Modbus.HighByteFactor) + convertedMessage[11]);
                             }
                         }
                     }
 
-                    message.SendingMessage = rawMessageClone; ;
+                    message.SendingMessage = convertedMessage; ;
                     message.DataTotalNumberEndianness.CopyFrom(sourceEndianness);
                     
                 }
