@@ -211,8 +211,8 @@ namespace WelmeTia.Modbus
         /// </summary>
         private void OnTCPMasterOnDataComing(object? sender, DataComingEventArgs e)
         {
-            TcpOutgoingConnection? sff = sender as TcpOutgoingConnection;
-            object? src = sff?.MasterSocket?.RemoteEndPoint;
+            TcpOutgoingConnection? master = sender as TcpOutgoingConnection;
+            object? src = master?.MasterSocket?.RemoteEndPoint;
 
             object? dest;
             // Used only when no paired client is found; a fresh time-ordered key keeps the
@@ -222,10 +222,10 @@ namespace WelmeTia.Modbus
 
             DateTime RecTime = DateTime.Now;
 
-            if (sff != null)
+            if (master != null)
             {
-                sff.LastActiveTime = RecTime;
-                DeviceID = sff.DeviceID;
+                master.LastActiveTime = RecTime;
+                DeviceID = master.DeviceID;
             }
 
             bool found = TCPClientListForTCPMaster.TryGetValue(DeviceID, out TcpIncomingConnection? tcpclient);
@@ -260,7 +260,7 @@ namespace WelmeTia.Modbus
             ModbusComm.SlaveDataTotalNumberEndianness.CopyFrom(this.SlaveDataTotalNumberEndianness);
 
 
-            ModbusMessage m = new ModbusMessage(e.Data, RecTime, ModbusMessageType.Response,
+            ModbusMessage message = new ModbusMessage(e.Data, RecTime, ModbusMessageType.Response,
                                                 ModbusComm.SlaveDataBodyEndianness,
                                                 src, dest,
                                                 ModbusComm.SlaveDataAddressEndianness,
@@ -269,13 +269,13 @@ namespace WelmeTia.Modbus
 
 
             // Queued even with no client to receive it, so every response is still shown.
-            ModbusComm.EnqueueAMessage(m);
+            ModbusComm.EnqueueAMessage(message);
 
             if (isSendResponse && tcpclient != null)
             {
                 tcpclient.LastActiveTime = RecTime;
 
-                tcpclient.Send(m.Message.SendingMessage);
+                tcpclient.Send(message.Message.SendingMessage);
 
             }
 
@@ -301,17 +301,17 @@ namespace WelmeTia.Modbus
         {
             try
             {
-                TcpIncomingConnection? sff = sender as TcpIncomingConnection;
-                object? src = sff?.ClientSocket?.RemoteEndPoint;
+                TcpIncomingConnection? client = sender as TcpIncomingConnection;
+                object? src = client?.ClientSocket?.RemoteEndPoint;
                 object? dest;
 
                 bool found = false;
 
                 TcpOutgoingConnection? tcpmaster = null;
 
-                if (sff != null)
+                if (client != null)
                 {
-                    found = TCPMasterListForClient.TryGetValue(sff.DeviceID, out tcpmaster);
+                    found = TCPMasterListForClient.TryGetValue(client.DeviceID, out tcpmaster);
                 }
 
                 if (found && tcpmaster != null && tcpmaster.MasterSocket != null)
@@ -320,10 +320,10 @@ namespace WelmeTia.Modbus
                 }
                 else
                 {
-                    if (sff != null)
+                    if (client != null)
                     {
                         //尝试已其他设备ID识别的结果进行重连
-                        TCPMasterListForClient.TryRemove(sff.DeviceID, out _);
+                        TCPMasterListForClient.TryRemove(client.DeviceID, out _);
                     }
 
                     // With no remote address set, no link is made and the request is queued
@@ -336,10 +336,10 @@ namespace WelmeTia.Modbus
 
                     // Both maps are filled only when the new link has a connected endpoint, so a
                     // failed attempt is retried on the next request.
-                    if (tcpmaster != null && sff != null && tcpmaster.MasterSocket != null && tcpmaster.MasterSocket.RemoteEndPoint != null)
+                    if (tcpmaster != null && client != null && tcpmaster.MasterSocket != null && tcpmaster.MasterSocket.RemoteEndPoint != null)
                     {
-                        TCPMasterListForClient.TryAdd(sff.DeviceID, tcpmaster);
-                        TCPClientListForTCPMaster.TryAdd(tcpmaster.DeviceID, sff);
+                        TCPMasterListForClient.TryAdd(client.DeviceID, tcpmaster);
+                        TCPClientListForTCPMaster.TryAdd(tcpmaster.DeviceID, client);
                         dest = tcpmaster.MasterSocket.RemoteEndPoint;
                     }
                     else
@@ -354,25 +354,25 @@ namespace WelmeTia.Modbus
                 ModbusComm.MasterDataBodyEndianness.CopyFrom(this.MasterDataBodyEndianness);
                 ModbusComm.MasterDataTotalNumberEndianness.CopyFrom(this.MasterDataTotalNumberEndianness);
 
-                ModbusMessage m = new ModbusMessage(e.Data, RecTime, ModbusMessageType.Request,
+                ModbusMessage message = new ModbusMessage(e.Data, RecTime, ModbusMessageType.Request,
                                                     ModbusComm.MasterDataBodyEndianness,
                                                     src, dest,
                                                     ModbusComm.MasterDataAddressEndianness,
                                                     ModbusComm.MasterDataTotalNumberEndianness);
 
-                if (sff != null)
+                if (client != null)
                 {
                     //记录最新的通讯ID
-                    sff.LastSessionId = m.IndexKey;
-                    sff.LastActiveTime = RecTime;
+                    client.LastSessionId = message.IndexKey;
+                    client.LastActiveTime = RecTime;
                 }
 
-                ModbusComm.EnqueueAMessage(m);
+                ModbusComm.EnqueueAMessage(message);
 
                 if (tcpmaster != null)
                 {
                     tcpmaster.LastActiveTime = RecTime;
-                    tcpmaster.Send(m.Message.SendingMessage);
+                    tcpmaster.Send(message.Message.SendingMessage);
                 }
 
                 OnNewModbusCommComing?.Invoke(ModbusComm, new EventArgs());
@@ -469,20 +469,20 @@ namespace WelmeTia.Modbus
             this.TCPMasterLocalPort = LocalPort;
             this.TCPMasterBufferSize = BuffSize;
 
-            TcpOutgoingConnection tCPMaster = new TcpOutgoingConnection();
-            tCPMaster.OnBeginReceiveFailed += OnTCPMasterBeginReceiveFailed;
-            tCPMaster.OnBeginSendFailed += OnTCPMasterOnBeginSendFailed;
-            tCPMaster.OnConnectFailed += OnTCPMasterOnConnectFailed;
-            tCPMaster.OnConnectSuccessful += OnTCPMasterOnConnectSuccessful;
-            tCPMaster.OnDataComing += OnTCPMasterOnDataComing;
-            tCPMaster.OnDataSending += OnTCPMasterOnDataSending;
+            TcpOutgoingConnection tcpMaster = new TcpOutgoingConnection();
+            tcpMaster.OnBeginReceiveFailed += OnTCPMasterBeginReceiveFailed;
+            tcpMaster.OnBeginSendFailed += OnTCPMasterOnBeginSendFailed;
+            tcpMaster.OnConnectFailed += OnTCPMasterOnConnectFailed;
+            tcpMaster.OnConnectSuccessful += OnTCPMasterOnConnectSuccessful;
+            tcpMaster.OnDataComing += OnTCPMasterOnDataComing;
+            tcpMaster.OnDataSending += OnTCPMasterOnDataSending;
 
 
-            if (tCPMaster.Connect(this.TCPMasterRemoteIP, this.TCPMasterRemotePort, isDirectConnect, this.TCPMasterLocalIP, this.TCPMasterLocalPort, this.TCPMasterBufferSize))
+            if (tcpMaster.Connect(this.TCPMasterRemoteIP, this.TCPMasterRemotePort, isDirectConnect, this.TCPMasterLocalIP, this.TCPMasterLocalPort, this.TCPMasterBufferSize))
             {
 
 
-                connected = tCPMaster;
+                connected = tcpMaster;
             }
 
             return connected;
@@ -512,76 +512,76 @@ namespace WelmeTia.Modbus
         /// </summary>
         public void CloseAllTimeoutClients(double timeOutSeconds = 600)
         {
-            DateTime t2 = DateTime.Now;
+            DateTime now = DateTime.Now;
             TimeSpan timeInterval;
 
             if (TCPServer != null)
             {
                 // Candidates are gathered first and closed after the loop so the server's client
                 // collection is not changed while it is enumerated.
-                List<TcpIncomingConnection> needDel = new List<TcpIncomingConnection>();
+                List<TcpIncomingConnection> timedOutClients = new List<TcpIncomingConnection>();
 
                 foreach (KeyValuePair<Guid, TcpIncomingConnection> item in TCPServer.Clients)
                 {
                     if (item.Value != null)
                     {
-                        timeInterval = t2 - item.Value.LastActiveTime;
+                        timeInterval = now - item.Value.LastActiveTime;
                         if (timeInterval.TotalSeconds > timeOutSeconds)
                         {
-                            needDel.Add(item.Value);
+                            timedOutClients.Add(item.Value);
                         }
                     }
                 }
 
-                for (int i = 0; i < needDel.Count; i++)
+                for (int i = 0; i < timedOutClients.Count; i++)
                 {
-                    TCPServer?.CloseClient(needDel[i].DeviceID);
+                    TCPServer?.CloseClient(timedOutClients[i].DeviceID);
                 }
-                needDel.Clear();
+                timedOutClients.Clear();
             }
 
-            List<Guid> tempDel = new();
+            List<Guid> timedOutMasterKeys = new();
             foreach (KeyValuePair<Guid, TcpOutgoingConnection> item in TCPMasterListForClient)
             {
                 if (item.Value != null)
                 {
-                    timeInterval = t2 - item.Value.LastActiveTime;
+                    timeInterval = now - item.Value.LastActiveTime;
                     if (timeInterval.TotalSeconds > timeOutSeconds)
                     {
                         item.Value.Close();
 
-                        tempDel.Add(item.Key);
+                        timedOutMasterKeys.Add(item.Key);
                     }
                 }
             }
 
-            for (int i = 0; i < tempDel.Count; i++)
+            for (int i = 0; i < timedOutMasterKeys.Count; i++)
             {
-                TCPMasterListForClient.TryRemove(tempDel[i], out _);
+                TCPMasterListForClient.TryRemove(timedOutMasterKeys[i], out _);
             }
-            tempDel.Clear();
+            timedOutMasterKeys.Clear();
 
 
-            List<Guid> tempDel2 = new();
+            List<Guid> timedOutClientKeys = new();
             foreach (KeyValuePair<Guid, TcpIncomingConnection> item in TCPClientListForTCPMaster)
             {
                 if (item.Value != null)
                 {
-                    timeInterval = t2 - item.Value.LastActiveTime;
+                    timeInterval = now - item.Value.LastActiveTime;
                     if (timeInterval.TotalSeconds > timeOutSeconds)
                     {
                         item.Value.Close();
 
-                        tempDel2.Add(item.Key);
+                        timedOutClientKeys.Add(item.Key);
                     }
                 }
             }
 
-            for (int i = 0; i < tempDel2.Count; i++)
+            for (int i = 0; i < timedOutClientKeys.Count; i++)
             {
-                TCPClientListForTCPMaster.TryRemove(tempDel2[i], out _);
+                TCPClientListForTCPMaster.TryRemove(timedOutClientKeys[i], out _);
             }
-            tempDel2.Clear();
+            timedOutClientKeys.Clear();
         }
 
         /// <summary>
