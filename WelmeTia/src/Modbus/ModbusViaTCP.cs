@@ -84,15 +84,15 @@ namespace WelmeTia.Modbus
 
         public IPAddress TCPServerLocalIP { get; set; } = IPAddress.None;
 
-        public int TCPClientBufferSize { get; set; } = 2048;
+        public int TCPClientBufferSize { get; set; } = Utilities_Tcp.DefaultBufferSize;
 
-        public int TCPMaxConnections { get; set; } = 1000;
+        public int TCPMaxConnections { get; set; } = Utilities_Tcp.DefaultMaxConnections;
 
         public ushort TCPMasterPort { get; set; }
 
         public IPAddress TCPMasterLocalIP { get; set; } = IPAddress.None;
 
-        public int TCPMasterBufferSize { get; set; } = 2048;
+        public int TCPMasterBufferSize { get; set; } = Utilities_Tcp.DefaultBufferSize;
 
         public IPAddress? TCPMasterRemoteIP { get; set; }
 
@@ -455,7 +455,7 @@ namespace WelmeTia.Modbus
         /// Returns null when Connect fails; the handlers stay attached to that unused object.
         /// </summary>
         public TcpOutgoingConnection? ConnectToTCPModbusSlave(IPAddress RemoteIP, ushort RemotePort, bool isDirectConnect = true,
-                                                         IPAddress? LocalIP = null, ushort LocalPort = 0, int BuffSize = 2048)
+                                                         IPAddress? LocalIP = null, ushort LocalPort = 0, int BuffSize = Utilities_Tcp.DefaultBufferSize)
         {
             TcpOutgoingConnection? connected = null;
 
