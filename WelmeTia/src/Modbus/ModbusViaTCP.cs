@@ -19,8 +19,7 @@ namespace WelmeTia.Modbus
         private bool disposedValue;
 
         /// <summary>
-        /// Seconds; this matches the default of CloseAllTimeoutClients, which does not read this
-        /// constant.
+        /// Seconds; the default of CloseAllTimeoutClients.
         /// </summary>
         public const double TCPClientConnectionTimeOut = 600;
 
@@ -510,7 +509,7 @@ namespace WelmeTia.Modbus
         /// A connection is closed when its idle time is strictly greater than the limit: with a
         /// limit of 600, 600.5 seconds idle closes it and exactly 600 does not.
         /// </summary>
-        public void CloseAllTimeoutClients(double timeOutSeconds = 600)
+        public void CloseAllTimeoutClients(double timeOutSeconds = TCPClientConnectionTimeOut)
         {
             DateTime now = DateTime.Now;
             TimeSpan timeInterval;
@@ -588,7 +587,7 @@ namespace WelmeTia.Modbus
         /// Runs the sweep on a thread-pool thread so the caller, such as a UI timer, is not
         /// blocked.
         /// </summary>
-        public async Task CloseAllTimeoutClientsAsync(double timeOutSeconds = 600)
+        public async Task CloseAllTimeoutClientsAsync(double timeOutSeconds = TCPClientConnectionTimeOut)
         {
             await Task.Run(() => { CloseAllTimeoutClients(timeOutSeconds); });
         }
