@@ -70,8 +70,7 @@ namespace WelmeTia.Utilities {
                 sum_sq_x += Math.Pow(input.Points[i].X - mean_x, 2);
                 sum_sq_y += Math.Pow(input.Points[i].Y - mean_y, 2);
             }
-            double corr = sum_mult / Math.Sqrt(sum_sq_x * sum_sq_y);
-            return corr;
+            return sum_mult / Math.Sqrt(sum_sq_x * sum_sq_y);
         }
 
         public static double CalcR2(this DataPoints input) {
