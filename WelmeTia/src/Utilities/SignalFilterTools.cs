@@ -77,39 +77,39 @@ namespace WelmeTia.Utilities
             try
             {
                 //{Math.E ^ -2(1i) * PI / N) }}
-                double originalExpressionResult = -2 * MATH_PI / timeSampleInput.Length;
+                double angleStep = -2 * MATH_PI / timeSampleInput.Length;
 
                 //{\mathrm {e})^{(-2\pi i/N)k}={\mathrm {e}}^{-2\pi ik/N}={\mathrm {e}}^{\frac {-2\pi ik}{N}}}
-                Complex originalResult;
-                originalResult = default;
+                Complex twiddleFactor;
+                twiddleFactor = default;
                 Complex power;
                 power = default;
 
                 Complex exponent = Complex.Zero;
-                Complex ThisResultValue = Complex.Zero;
-                Complex CounterResultValue = Complex.Zero;
+                Complex evenSum = Complex.Zero;
+                Complex oddSum = Complex.Zero;
 
                 // k is N/2, and each p fills bins p and p + k from one butterfly, so the loop
                 // covers all N outputs.
                 for (int k = timeSampleInput.Length / 2, p = 0; p < k; p++)
                 {
-                    ThisResultValue = Complex.Zero;
-                    CounterResultValue = Complex.Zero;
+                    evenSum = Complex.Zero;
+                    oddSum = Complex.Zero;
                     //Complex result for the exponential.
-                    exponent = new Complex(0, originalExpressionResult * p);
+                    exponent = new Complex(0, angleStep * p);
                     //e to the power of the exponent
-                    originalResult = Complex.Pow(MATH_E_C, exponent);
+                    twiddleFactor = Complex.Pow(MATH_E_C, exponent);
 
                     for (int n = 0; n < k; n++)
                     {
                         // The half size transform factor e^(-2*pi*i*p*n/(N/2)) changes with both p and n.
-                        power = Complex.Pow(MATH_E_C, new Complex(0, originalExpressionResult * 2 * p * n));
-                        ThisResultValue += timeSampleInput[2 * n] * power; //Even index inputs;
-                        CounterResultValue += timeSampleInput[2 * n + 1] * power; //Odd index inputs
+                        power = Complex.Pow(MATH_E_C, new Complex(0, angleStep * 2 * p * n));
+                        evenSum += timeSampleInput[2 * n] * power; //Even index inputs;
+                        oddSum += timeSampleInput[2 * n + 1] * power; //Odd index inputs
                     }
 
-                    frequencyOutput[p] = ThisResultValue + originalResult * CounterResultValue;
-                    frequencyOutput[k + p] = ThisResultValue - originalResult * CounterResultValue;
+                    frequencyOutput[p] = evenSum + twiddleFactor * oddSum;
+                    frequencyOutput[k + p] = evenSum - twiddleFactor * oddSum;
 
                 }
 
