@@ -59,9 +59,9 @@ namespace WelmeTia.Utilities
         {
 
             // A parse failure also gives 0, so 0 cannot be told apart from invalid input.
-            if (int.TryParse(str, out int targetFrameNumber))
+            if (int.TryParse(str, out int value))
             {
-                return targetFrameNumber;
+                return value;
             }
             else return 0;
         }
@@ -192,14 +192,14 @@ namespace WelmeTia.Utilities
             {
                 // Each run of digits is one match, so "a12b3" gives {"12", "3"}. Signs and decimal
                 // points split numbers: "-1.5" gives {"1", "5"}. Null input gives null.
-                var tempMatch = Regex.Matches(strInput, @"(\d+)");
-                string[] targetFrameNumberStr = null;
-                targetFrameNumberStr = new string[tempMatch.Count];
-                for (int i = tempMatch.Count, j = 0; j < i; j++)
+                var matches = Regex.Matches(strInput, @"(\d+)");
+                string[] numbers = null;
+                numbers = new string[matches.Count];
+                for (int i = matches.Count, j = 0; j < i; j++)
                 {
-                    targetFrameNumberStr[j] = tempMatch[j].Value.ToString();
+                    numbers[j] = matches[j].Value.ToString();
                 }
-                return targetFrameNumberStr;
+                return numbers;
             }
             catch (ArgumentNullException ex) { DebugTools.HandleException(ex); }
             catch (ArgumentException ex) { DebugTools.HandleException(ex); }
