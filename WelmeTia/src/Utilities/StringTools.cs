@@ -197,7 +197,7 @@ namespace WelmeTia.Utilities
                 numbers = new string[matches.Count];
                 for (int i = matches.Count, j = 0; j < i; j++)
                 {
-                    numbers[j] = matches[j].Value.ToString();
+                    numbers[j] = matches[j].Value;
                 }
                 return numbers;
             }
