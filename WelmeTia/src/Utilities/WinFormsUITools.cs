@@ -137,16 +137,16 @@ namespace WelmeTia.Utilities
             }
         }
 
-        public static void ChangeToolStripComboBoxEnable(System.Windows.Forms.ToolStrip ts, System.Windows.Forms.ToolStripComboBox tb, bool value)
+        public static void ChangeToolStripComboBoxEnable(System.Windows.Forms.ToolStrip ts, System.Windows.Forms.ToolStripComboBox comboBox, bool value)
         {
             if (ts.InvokeRequired)
             {
                 System.Action<System.Windows.Forms.ToolStrip, System.Windows.Forms.ToolStripComboBox, bool> tmp = ChangeToolStripComboBoxEnable;
-                ts.BeginInvoke(tmp, ts, tb, value);
+                ts.BeginInvoke(tmp, ts, comboBox, value);
             }
             else
             {
-                tb.Enabled = value;
+                comboBox.Enabled = value;
             }
         }
 
@@ -176,49 +176,49 @@ namespace WelmeTia.Utilities
             }
         }
 
-        public static void ChangeLabelText(System.Windows.Forms.Label tb, string value)
+        public static void ChangeLabelText(System.Windows.Forms.Label label, string value)
         {
-            if (tb.InvokeRequired)
+            if (label.InvokeRequired)
             {
                 System.Action<System.Windows.Forms.Label, string> tmp = ChangeLabelText;
 
-                tb.BeginInvoke(tmp, tb, value);
+                label.BeginInvoke(tmp, label, value);
             }
             else
             {
                 // Trims the text, and a null value throws here on the UI thread.
-                tb.Text = value.Trim();
+                label.Text = value.Trim();
             }
         }
 
-        public static void ChangeProgressBarValue(System.Windows.Forms.ProgressBar tb, int value)
+        public static void ChangeProgressBarValue(System.Windows.Forms.ProgressBar progressBar, int value)
         {
-            if (tb.InvokeRequired)
+            if (progressBar.InvokeRequired)
             {
                 System.Action<System.Windows.Forms.ProgressBar, int> tmp = ChangeProgressBarValue;
 
-                tb.BeginInvoke(tmp, tb, value);
+                progressBar.BeginInvoke(tmp, progressBar, value);
             }
             else
             {
                 // Throws if value lies outside Minimum..Maximum; UpdateProgressBar checks the
                 // range instead.
-                tb.Value = value;
+                progressBar.Value = value;
             }
         }
 
-        public static void SwitchTextBoxEnable(System.Windows.Forms.TextBox cb, bool status)
+        public static void SwitchTextBoxEnable(System.Windows.Forms.TextBox textBox, bool status)
         {
-            if (cb == null) return;
-            if (cb.InvokeRequired)
+            if (textBox == null) return;
+            if (textBox.InvokeRequired)
             {
                 System.Action<System.Windows.Forms.TextBox, bool> tmp = SwitchTextBoxEnable;
 
-                cb.BeginInvoke(tmp, cb, status);
+                textBox.BeginInvoke(tmp, textBox, status);
             }
             else
             {
-                cb.Enabled = status;
+                textBox.Enabled = status;
             }
         }
 
@@ -281,18 +281,18 @@ namespace WelmeTia.Utilities
             }
         }
 
-        public static void SwitchRadioButtonEnable(System.Windows.Forms.RadioButton cb, bool status)
+        public static void SwitchRadioButtonEnable(System.Windows.Forms.RadioButton radioButton, bool status)
         {
-            if (cb == null) return;
-            if (cb.InvokeRequired)
+            if (radioButton == null) return;
+            if (radioButton.InvokeRequired)
             {
                 System.Action<System.Windows.Forms.RadioButton, bool> tmp = SwitchRadioButtonEnable;
 
-                cb.BeginInvoke(tmp, cb, status);
+                radioButton.BeginInvoke(tmp, radioButton, status);
             }
             else
             {
-                cb.Enabled = status;
+                radioButton.Enabled = status;
             }
         }
 
@@ -317,19 +317,19 @@ namespace WelmeTia.Utilities
             }
         }
 
-        public static void HideForm(System.Windows.Forms.Form tb)
+        public static void HideForm(System.Windows.Forms.Form form)
         {
 
-            if (tb != null)
+            if (form != null)
             {
-                if (tb.InvokeRequired)
+                if (form.InvokeRequired)
                 {
                     System.Action<System.Windows.Forms.Form> tmp = HideForm;
-                    tb.BeginInvoke(tmp, tb);
+                    form.BeginInvoke(tmp, form);
                 }
                 else
                 {
-                    tb.Hide();
+                    form.Hide();
                 }
             }
         }
@@ -338,19 +338,19 @@ namespace WelmeTia.Utilities
         /// When marshalled, the modal dialog runs from the UI message loop, and the caller gets no
         /// result.
         /// </summary>
-        public static void ShowDialogForm(System.Windows.Forms.Form tb)
+        public static void ShowDialogForm(System.Windows.Forms.Form form)
         {
 
-            if (tb != null)
+            if (form != null)
             {
-                if (tb.InvokeRequired)
+                if (form.InvokeRequired)
                 {
                     System.Action<System.Windows.Forms.Form> tmp = ShowDialogForm;
-                    tb.BeginInvoke(tmp, tb);
+                    form.BeginInvoke(tmp, form);
                 }
                 else
                 {
-                    tb.ShowDialog();
+                    form.ShowDialog();
                 }
             }
         }
