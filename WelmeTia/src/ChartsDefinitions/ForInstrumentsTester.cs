@@ -29,7 +29,7 @@ public static class ForInstrumentsTester
     /// This equals double.MinValue and marks an invalid calibration output. Compare against it
     /// exactly rather than treating it as a real reading.
     /// </summary>
-    public const double InvalidOutput = -1.7976931348623157E+308;
+    public const double InvalidOutput = double.MinValue;
 
     public const string DefaultChartSerieName = "Readings";
 
