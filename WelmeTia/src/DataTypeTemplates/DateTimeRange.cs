@@ -31,7 +31,7 @@ public class DateTimeRange
     {
         bool
             isInRange_FromPerspectiveOf_StartDateTime = (isIncludingLowBound ? dateTimeForEvaluation >= this.StartDateTime : dateTimeForEvaluation > this.StartDateTime),
-            isInRange_pFromPerspectiveOf_EndDateTime = (isIncludingHighBound ? dateTimeForEvaluation <= this.EndDateTime : dateTimeForEvaluation < this.EndDateTime);
-        return (isInRange_FromPerspectiveOf_StartDateTime && isInRange_pFromPerspectiveOf_EndDateTime);
+            isInRange_FromPerspectiveOf_EndDateTime = (isIncludingHighBound ? dateTimeForEvaluation <= this.EndDateTime : dateTimeForEvaluation < this.EndDateTime);
+        return (isInRange_FromPerspectiveOf_StartDateTime && isInRange_FromPerspectiveOf_EndDateTime);
     }
 }
