@@ -15,7 +15,7 @@ namespace WelmeTia.WPFUI
     /// raises PropertyChanged for every bound property; coercion runs on each set even when no
     /// change callback is registered.
     /// </summary>
-    public static readonly DependencyProperty TimeSpanProperty = DependencyProperty.Register(nameof (TimeSpan), typeof (CommandTimeSpan), typeof (SequenceCommandTimeSpanBar), (PropertyMetadata) new FrameworkPropertyMetadata((object) null, FrameworkPropertyMetadataOptions.AffectsRender, (PropertyChangedCallback) null, new CoerceValueCallback(SequenceCommandTimeSpanBar.OnTimeSpanCoerced)));
+    public static readonly DependencyProperty TimeSpanProperty = DependencyProperty.Register(nameof (TimeSpan), typeof (CommandTimeSpan), typeof (SequenceCommandTimeSpanBar), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, null, new CoerceValueCallback(SequenceCommandTimeSpanBar.OnTimeSpanCoerced)));
 
     public event PropertyChangedEventHandler PropertyChanged;
 
@@ -24,7 +24,7 @@ namespace WelmeTia.WPFUI
       PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
       if (propertyChanged == null)
         return;
-      propertyChanged((object) this, new PropertyChangedEventArgs(nameOfProperty));
+      propertyChanged(this, new PropertyChangedEventArgs(nameOfProperty));
     }
 
     public SequenceCommandTimeSpanBar()
@@ -63,8 +63,8 @@ namespace WelmeTia.WPFUI
 
     public CommandTimeSpan TimeSpan
     {
-      get => this.GetValue(SequenceCommandTimeSpanBar.TimeSpanProperty) is CommandTimeSpan commandTimeSpan ? commandTimeSpan : (CommandTimeSpan) null;
-      set => this.SetValue(SequenceCommandTimeSpanBar.TimeSpanProperty, (object) value);
+      get => this.GetValue(SequenceCommandTimeSpanBar.TimeSpanProperty) is CommandTimeSpan commandTimeSpan ? commandTimeSpan : null;
+      set => this.SetValue(SequenceCommandTimeSpanBar.TimeSpanProperty, value);
     }
 
     public Thickness MarginForBar
