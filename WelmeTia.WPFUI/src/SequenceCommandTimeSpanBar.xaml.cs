@@ -78,9 +78,9 @@ namespace WelmeTia.WPFUI
         {
           // Pixels per time unit; for width 300 and sequence end 60, a command from 10 to 20 gets
           // Left 50 and Right 200.
-          double num = this.ActualWidth / timeSpanForLocal.SequenceEndTime;
-          thickness.Left = timeSpanForLocal.CommandStartTime * num;
-          thickness.Right = this.ActualWidth - timeSpanForLocal.CommandEndTime * num;
+          double pixelsPerTimeUnit = this.ActualWidth / timeSpanForLocal.SequenceEndTime;
+          thickness.Left = timeSpanForLocal.CommandStartTime * pixelsPerTimeUnit;
+          thickness.Right = this.ActualWidth - timeSpanForLocal.CommandEndTime * pixelsPerTimeUnit;
           thickness.Top = (this.ActualHeight - this.BarHeight) / 2.0;
           // When the margins would leave under one pixel, one pixel is taken back from the right
           // so the bar stays visible.
@@ -135,8 +135,8 @@ namespace WelmeTia.WPFUI
         CommandTimeSpan timeSpanForLocal = this.TimeSpanForLocal;
         if (timeSpanForLocal == null)
           return 0.0;
-        double num = (timeSpanForLocal.CommandEndTime - timeSpanForLocal.CommandStartTime) / timeSpanForLocal.SequenceEndTime;
-        double barWidth = this.ActualWidth * num;
+        double widthFraction = (timeSpanForLocal.CommandEndTime - timeSpanForLocal.CommandStartTime) / timeSpanForLocal.SequenceEndTime;
+        double barWidth = this.ActualWidth * widthFraction;
         // At least one pixel wide so very short commands still show.
         if (barWidth < 1.0)
           barWidth = 1.0;
