@@ -13,14 +13,12 @@ namespace EvteRia.Utilities
         private readonly DocumentPaginator _paginator;
         private readonly string _headerText;
         private readonly string _footerTextPrefix;
-        private Size _originalPageSize;
 
         public HeaderFooterDocumentPaginator(DocumentPaginator paginator, string headerText, string footerTextPrefix)
         {
             _paginator = paginator;
             _headerText = headerText;
             _footerTextPrefix = footerTextPrefix;
-            _originalPageSize = paginator.PageSize;
         }
 
         public override bool IsPageCountValid => _paginator.IsPageCountValid;
