@@ -29,10 +29,10 @@ namespace EvteRia.ViewModel
         public static int MaxWidth { get { return UIConstants.MaxWidth; } }
         // Min height: 1366*768
         public static int MaxHeight { get { return UIConstants.MaxHeight; } }
-        public static string UserManualName { get { return (string)"UserManual.pdf"; } }
-        public static string UserManualRelativePath { get { return (string)"Help"; } }
-        public static string AdobeReaderDownloadURL { get { return (string)"https://get.adobe.com/reader/"; } }
-        public static string AdobeReaderName { get { return (string)"Adobe Acrobat Reader"; } }
+        public static string UserManualName { get { return "UserManual.pdf"; } }
+        public static string UserManualRelativePath { get { return "Help"; } }
+        public static string AdobeReaderDownloadURL { get { return "https://get.adobe.com/reader/"; } }
+        public static string AdobeReaderName { get { return "Adobe Acrobat Reader"; } }
 
         /// <summary>
         /// Lamp and detector are polled once per second.
