@@ -69,11 +69,11 @@ namespace EvteRia.ViewModel
                     if (CurrentDevice.IsUsingExternalAutoSampler)
                     {
                         App.GetService<Views.AutoSamplerRackTypeSettingsView>().ShowAndChangeRackTypes(
-                            CurrentTheme, model, autoSampler.CurrentMat, out Mat autoSamplerMat_);
+                            CurrentTheme, model, autoSampler.CurrentMat, out Mat externalAutoSamplerMat);
 
                         // The mat chosen in the dialog is stored on the autosampler before it is
                         // attached to the device. Later device calls read it from there.
-                        autoSampler.SetMat(autoSamplerMat_);
+                        autoSampler.SetMat(externalAutoSamplerMat);
                         CurrentDevice.SetAutoSampler(autoSampler);
 
                         // The external autosampler's wash station is set to a fixed position, not
@@ -99,9 +99,9 @@ namespace EvteRia.ViewModel
                         return;
                     }
                     App.GetService<Views.AutoSamplerRackTypeSettingsView>().ShowAndChangeRackTypes(
-                        CurrentTheme, model, autoSampler.CurrentMat, out Mat _autoSamplerMat);
+                        CurrentTheme, model, autoSampler.CurrentMat, out Mat builtInAutoSamplerMat);
 
-                    autoSampler.SetMat(_autoSamplerMat);
+                    autoSampler.SetMat(builtInAutoSamplerMat);
                     CurrentDevice.SetAutoSampler(autoSampler);
 
                     // The mat command is sent only if the device is connected. When it fails,
@@ -118,7 +118,7 @@ namespace EvteRia.ViewModel
                     if (CurrentDevice.IsInstrumentConnected())
                     {
                         if (_GetAndSetWashStationPosition_And_UniqueIdentifier_MustEnterLockFirst(
-                            out fullResponse, out var _readPos))
+                            out fullResponse, out var washStationPosition))
                         {
                             // The four corner positions of the 4x6 rack are applied only to this
                             // series, and only after the wash position was read successfully.
@@ -172,41 +172,41 @@ namespace EvteRia.ViewModel
         {
             if (CurrentDevice is Device26002700 device_26002700)
             {
-                if (device_26002700.AutoSamplerDevice is { } autoSampler_1 &&
+                if (device_26002700.AutoSamplerDevice is { } autoSampler &&
                     device_26002700.IsInstrumentConnected())
                 {
-                    if (CurrentMainWindow is Views.MainWindow cw)
+                    if (CurrentMainWindow is Views.MainWindow mainWindow)
                     {
                         var motionVariables = new MotionVariables();
-                        var writeCmdsAsollection = motionVariables.WriteCommands;
+                        var writeCommands = motionVariables.WriteCommands;
                         var fullResponse = string.Empty;
-                        string supportedCommand = null!;
+                        string responseBody = null!;
                         int errorNumber = 0;
                         string information = null!;
-                        int errorNumber_1 = 0;
-                        string information_1 = null!;
+                        int sendFailureErrorNumber = 0;
+                        string sendFailureInformation = null!;
 
                         // This starts as true, so an empty command list ends in the failure log
                         // below.
-                        bool result = true;
+                        bool isError = true;
                         var cmdType = CommandTypeOf26002700.AS_SetMatRackCommands;
-                        var ydLog = CurrentLogger?.GetLogger(typeof(BaseViewModel));
+                        var logger = CurrentLogger?.GetLogger(typeof(BaseViewModel));
                         DateTimeOffset? beginTime = null;
-                        foreach (var writeCmd in writeCmdsAsollection)
+                        foreach (var writeCommand in writeCommands)
                         {
                             // Each write command goes out in order. The first command that fails
                             // to send or gets a rejecting reply stops the loop, so later motion
                             // variables are not written after a failure.
                             if (device_26002700.SendAutoSamplerCommand(
-                                writeCmd, cmdType, false, out fullResponse, false))
+                                writeCommand, cmdType, false, out fullResponse, false))
                             {
-                                if (autoSampler_1.ParseResponse(
-                                    fullResponse, out supportedCommand, out result,
+                                if (autoSampler.ParseResponse(
+                                    fullResponse, out responseBody, out isError,
                                     out errorNumber, out information))
                                 {
                                     // A parsed result of false counts as the command having been
                                     // accepted. Only true is reported as a device-side error.
-                                    if (result == false)
+                                    if (isError == false)
                                     {
                                         beginTime = DateTimeOffset.Now;
                                         continue;
@@ -216,73 +216,73 @@ namespace EvteRia.ViewModel
                                     // command name in the headline only, so it reads on one line.
                                     // The full command is still shown under "Send".
                                     fullResponse =
-                                        $"Failed to send autosampler command '{writeCmd.Replace("\r", "").Replace("\n", "")}', " +
+                                        $"Failed to send autosampler command '{writeCommand.Replace("\r", "").Replace("\n", "")}', " +
                                         $"please disconnect and re-connect the current instrument." +
                                         $"\n\n" +
                                         $"\nError number: {errorNumber}" +
-                                        $"\nSend: {writeCmd}" +
+                                        $"\nSend: {writeCommand}" +
                                         $"\nResponse: {fullResponse}" +
                                         $"\nInformation: {information}";
 
-                                    if (ydLog != null)
-                                        ydLog.ERROR(fullResponse,
+                                    if (logger != null)
+                                        logger.ERROR(fullResponse,
                                             beginTime, null, null);
-                                    MessageBox.Show(cw, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    MessageBox.Show(mainWindow, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
                                     break;
                                 }
                                 // This point is reached when the command was sent but its reply
                                 // could not be parsed.
                                 beginTime = DateTimeOffset.Now;
                                 fullResponse =
-                                    $"Failed to send autosampler command '{writeCmd.Replace("\r", "").Replace("\n", "")}', " +
+                                    $"Failed to send autosampler command '{writeCommand.Replace("\r", "").Replace("\n", "")}', " +
                                     $"please disconnect and re-connect the current instrument." +
                                     $"\n\n" +
                                     $"Error number: {errorNumber}\n" +
-                                    $"Send: {writeCmd}\n" +
+                                    $"Send: {writeCommand}\n" +
                                     $"Response: {fullResponse}\n" +
                                     $"Information: {information}";
-                                if (ydLog != null)
-                                    ydLog.ERROR(fullResponse,
+                                if (logger != null)
+                                    logger.ERROR(fullResponse,
                                         beginTime, null, null);
-                                MessageBox.Show(cw, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show(mainWindow, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
                                 break;
                             }
                             // This point is reached when the send itself failed. The reply is
                             // still parsed into separate error fields so that whatever the device
                             // returned can go into the message.
-                            autoSampler_1.ParseResponse(
-                                    fullResponse, out supportedCommand, out result,
-                                    out errorNumber_1, out information_1);
+                            autoSampler.ParseResponse(
+                                    fullResponse, out responseBody, out isError,
+                                    out sendFailureErrorNumber, out sendFailureInformation);
                             beginTime = DateTimeOffset.Now;
                             fullResponse =
-                                $"Failed to send autosampler command '{writeCmd.Replace("\r", "").Replace("\n", "")}', " +
+                                $"Failed to send autosampler command '{writeCommand.Replace("\r", "").Replace("\n", "")}', " +
                                 $"please disconnect and re-connect the current instrument." +
                                 $"\n\n" +
-                                $"Error number: {errorNumber_1}\n" +
-                                $"Send: {writeCmd}\n" +
+                                $"Error number: {sendFailureErrorNumber}\n" +
+                                $"Send: {writeCommand}\n" +
                                 $"Response: {fullResponse}\n" +
-                                $"Information: {information_1}";
-                            if (ydLog != null)
-                                ydLog.ERROR(fullResponse,
+                                $"Information: {sendFailureInformation}";
+                            if (logger != null)
+                                logger.ERROR(fullResponse,
                                     beginTime, null, null);
-                            MessageBox.Show(cw, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(mainWindow, fullResponse, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
                             break;
                         }
                         // The final log checks only the last parsed result. When every command is
                         // accepted, the result stays false and the run is logged as a success.
                         // After a break, it depends on the result from the failing step.
-                        if (result==false)
+                        if (isError==false)
                         {
                             fullResponse = $"Succeeded{PartialInfoForSetMotionVariables}";
-                            if (ydLog != null)
-                                ydLog.INFO(fullResponse,
+                            if (logger != null)
+                                logger.INFO(fullResponse,
                                 beginTime, null, null);
                         }
                         else
                         {
                             fullResponse = $"Failed{PartialInfoForSetMotionVariables}";
-                            if (ydLog != null)
-                                ydLog.ERROR(fullResponse,
+                            if (logger != null)
+                                logger.ERROR(fullResponse,
                                 beginTime, null, null);
                         }
                     }
@@ -429,7 +429,7 @@ namespace EvteRia.ViewModel
                                                 if (device_26002700.AutoSamplerDevice.WashStationPosition == null)
                                                 {
                                                     _GetAndSetWashStationPosition_And_UniqueIdentifier_MustEnterLockFirst(
-                                                    out additionalInfo, out var _readPos);
+                                                    out additionalInfo, out var washStationPosition);
                                                 }
 
                                                 if (device_26002700.AutoSamplerDevice.WashStationPosition == null)
@@ -507,7 +507,7 @@ namespace EvteRia.ViewModel
             additionalInfo = null!;
             string uniqueIdentifier = null!;
             if (CurrentDevice is { } device_26002700 &&
-                device_26002700.AutoSamplerDevice is { } autoSampler_21)
+                device_26002700.AutoSamplerDevice is { } autoSampler)
             {
                 if (device_26002700.SendASUpCommand(out additionalInfo))
                 {
@@ -521,7 +521,7 @@ namespace EvteRia.ViewModel
                         // leaves the result false, so callers log it as a failure.
                         if (device_26002700.IsUsingExternalAutoSampler)
                         {
-                            autoSampler_21.SetWashStationPosition(new NeedlePosition(337, 200, 0));
+                            autoSampler.SetWashStationPosition(new NeedlePosition(337, 200, 0));
                         }
                         else if (device_26002700.SendASReadPositionCommand(
                                    out additionalInfo, out readPos) &&
@@ -531,12 +531,12 @@ namespace EvteRia.ViewModel
                             uniqueIdentifier != null)
                         {
                             result = true;
-                            autoSampler_21.SetWashStationPosition(readPos);
+                            autoSampler.SetWashStationPosition(readPos);
                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                 $"Succeeded to send Auto Sampler Read Position Command.",
                                 null, null, null);
 
-                            autoSampler_21.SetUniqueIdentifier(uniqueIdentifier);
+                            autoSampler.SetUniqueIdentifier(uniqueIdentifier);
                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO(
                                 $"Succeeded to send Auto Sampler Read System ID Command.",
                                 null, null, null);
@@ -576,7 +576,7 @@ namespace EvteRia.ViewModel
             response = null!;
             return (CurrentDevice is { } device_26002700 &&
                 IsCurrentDeviceConnected &&
-                device_26002700.AutoSamplerDevice is { } _autoSampler_1 &&
+                device_26002700.AutoSamplerDevice is { } autoSampler &&
                 device_26002700.SendASSetMatCommand(mat, out response));
         }
     }
