@@ -37,31 +37,31 @@ namespace EvteRia.ViewModel
         /// <summary>
         /// Lamp and detector are polled once per second.
         /// </summary>
-        public static double PollingIntervalSecondsForLampAndDetector { get { return (double)1; } }
+        public static double PollingIntervalSecondsForLampAndDetector { get { return 1; } }
 
         /// <summary>
         /// Polling interval for the status panel, in seconds, allowed from 1 to 10.
         /// </summary>
-        public static int DefaultPollingIntervalSecondsForSystemStatusPanel { get { return (int)1; } }
-        public static int MinPollingIntervalSecondsForSystemStatusPanel { get { return (int)1; } }
-        public static int MaxPollingIntervalSecondsForSystemStatusPanel { get { return (int)10; } }
+        public static int DefaultPollingIntervalSecondsForSystemStatusPanel { get { return 1; } }
+        public static int MinPollingIntervalSecondsForSystemStatusPanel { get { return 1; } }
+        public static int MaxPollingIntervalSecondsForSystemStatusPanel { get { return 10; } }
         /// <summary>
         /// Shown time span of the status panel, in minutes, allowed from 1 to 10.
         /// </summary>
-        public static int DefaultShowingDataRangeMinutesForSystemStatusPanel { get { return (int)1; } }
-        public static int MinShowingDataRangeMinutesForSystemStatusPanel { get { return (int)1; } }
-        public static int MaxShowingDataRangeMinutesForSystemStatusPanel { get { return (int)10; } }
+        public static int DefaultShowingDataRangeMinutesForSystemStatusPanel { get { return 1; } }
+        public static int MinShowingDataRangeMinutesForSystemStatusPanel { get { return 1; } }
+        public static int MaxShowingDataRangeMinutesForSystemStatusPanel { get { return 10; } }
         /// <summary>
         /// The lower Y bound may be 0 to 999 and the upper 0.1 to 1000; auto scaling is on by
         /// default.
         /// </summary>
-        public static int DefaultYScaleRange_Low_ForSystemStatusPanel { get { return (int)0; } }
-        public static int MinYScaleRange_Low_ForSystemStatusPanel { get { return (int)0; } }
-        public static int MaxYScaleRange_Low_ForSystemStatusPanel { get { return (int)999; } }
-        public static int DefaultYScaleRange_High_ForSystemStatusPanel { get { return (int)500; } }
-        public static double MintYScaleRange_High_ForSystemStatusPanel { get { return (double)0.1; } }
-        public static double MaxYScaleRange_High_ForSystemStatusPanel { get { return (double)1000; } }
-        public static bool DefaultStatusPanelYScaleAutoScaling { get { return (bool)true; } }
+        public static int DefaultYScaleRange_Low_ForSystemStatusPanel { get { return 0; } }
+        public static int MinYScaleRange_Low_ForSystemStatusPanel { get { return 0; } }
+        public static int MaxYScaleRange_Low_ForSystemStatusPanel { get { return 999; } }
+        public static int DefaultYScaleRange_High_ForSystemStatusPanel { get { return 500; } }
+        public static double MintYScaleRange_High_ForSystemStatusPanel { get { return 0.1; } }
+        public static double MaxYScaleRange_High_ForSystemStatusPanel { get { return 1000; } }
+        public static bool DefaultStatusPanelYScaleAutoScaling { get { return true; } }
 
         #endregion . View Constants .
 
@@ -241,10 +241,10 @@ namespace EvteRia.ViewModel
                         // so at most one of the setters below runs.
                         if (ret) {
                             if (idleStateLegacyX != null) {
-                                SetCurrentIdleState2600((StatusReturn2600_08_IdleState)idleStateLegacyX);
+                                SetCurrentIdleState2600(idleStateLegacyX);
                             }
                             if (idleStateX != null) {
-                                SetCurrentIdleState2700((StatusReturn2700_08_IdleState)idleStateX);
+                                SetCurrentIdleState2700(idleStateX);
                             }
                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Succeeded to read Idle Settings of the current instrument.");
 
