@@ -17,13 +17,13 @@ namespace EvteRia.Model
 		{
 			try
 			{
-				AutoCheckForUpdate? tmp = JsonSerializer.Deserialize<AutoCheckForUpdate>(jsonString);
+				AutoCheckForUpdate? parsedUpdate = JsonSerializer.Deserialize<AutoCheckForUpdate>(jsonString);
 				// Both fields must pass before either is copied, so a half-valid record is never
 				// kept.
-				if ((tmp != null) && (Version.TryParse(tmp.LatestVersion, out _)) && !string.IsNullOrWhiteSpace(tmp.DownloadUrl))
+				if ((parsedUpdate != null) && (Version.TryParse(parsedUpdate.LatestVersion, out _)) && !string.IsNullOrWhiteSpace(parsedUpdate.DownloadUrl))
 				{
-					LatestVersion = tmp.LatestVersion;
-					DownloadUrl = tmp.DownloadUrl;
+					LatestVersion = parsedUpdate.LatestVersion;
+					DownloadUrl = parsedUpdate.DownloadUrl;
 					return;
 				}
 			}
