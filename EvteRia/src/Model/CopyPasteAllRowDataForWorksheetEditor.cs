@@ -74,8 +74,7 @@ namespace EvteRia.Model
         {
             try
             {
-                JsonSerializerOptions o = options ?? DefaultJsonWriteOption;
-                return JsonSerializer.Serialize(this, o);
+                return JsonSerializer.Serialize(this, options ?? DefaultJsonWriteOption);
             }
             catch (Exception)
             {
