@@ -34,13 +34,13 @@ namespace EvteRia.Model
                                 string releaseNumber = string.Empty;
                                 // DisplayVersion is read first, with ReleaseId as the fallback; if
                                 // neither is a string the release part stays empty.
-                                if(displayVersion is string str)
+                                if(displayVersion is string displayVersionText)
                                 {
-                                    releaseNumber = str.ToString();
+                                    releaseNumber = displayVersionText;
                                 }
-                                else if(releaseId is string str2)
+                                else if(releaseId is string releaseIdText)
                                 {
-                                    releaseNumber = str2.ToString();
+                                    releaseNumber = releaseIdText;
                                 }
 
                                 // Build 22000 and above keep major version 10, but the name is
@@ -85,11 +85,11 @@ namespace EvteRia.Model
 
                     if (rk != null)
                     {
-                        string? productName = rk.GetValue("ProcessorNameString") as string;
+                        string? processorName = rk.GetValue("ProcessorNameString") as string;
 
-                        if (productName != null)
+                        if (processorName != null)
                         {
-                            return productName;
+                            return processorName;
                         }
                     }
                 }
