@@ -31,7 +31,7 @@ namespace EvteRia.Model
         /// Cached result of the first successful parse. It stays null while parsing fails, so each
         /// read retries.
         /// </summary>
-        static Changelog? ls;
+        static Changelog? cachedChangelog;
 
         //
         // Summary:
@@ -45,7 +45,7 @@ namespace EvteRia.Model
             {
                 // The check and assignment are not locked, so two threads reading at once may both
                 // parse. Each gets an equal list and the later one wins.
-                if (ls == null)
+                if (cachedChangelog == null)
                 {
                     try
                     {
@@ -56,7 +56,7 @@ namespace EvteRia.Model
                         // rather than storing null as a success.
                         if (deserialized != null)
                         {
-                            ls = deserialized;
+                            cachedChangelog = deserialized;
                         }
                     }
                     catch (Exception ex)
@@ -67,7 +67,7 @@ namespace EvteRia.Model
                     }
                 }
                 // Callers must handle null, which means no changelog could be parsed.
-                return ls;
+                return cachedChangelog;
             }
         }
         #endregion
