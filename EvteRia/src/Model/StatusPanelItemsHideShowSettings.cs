@@ -262,11 +262,11 @@ namespace EvteRia.Model
             // always show.
             get
             {
-                int dictionarySize = 5;
-                var result = new List<string>(dictionarySize);
+                int nameCount = 5;
+                var result = new List<string>(nameCount);
                 // SetCount sizes the list to 5 so the span can be filled by index. The size must
                 // equal the number of assignments below, or the extra slots stay null.
-                CollectionsMarshal.SetCount(result, dictionarySize);
+                CollectionsMarshal.SetCount(result, nameCount);
                 var span = CollectionsMarshal.AsSpan(result);
                 span[0] = HideShowName_Legacy2600_MFC;
                 span[1] = HideShowName_Legacy2600_LampTemperature;
@@ -636,9 +636,9 @@ namespace EvteRia.Model
             {
                 // Must equal the 11 assignments below; changing the order changes the meaning of
                 // saved 2600-H strings.
-                int dictionarySize = 11;
-                var result = new List<string>(dictionarySize);
-                CollectionsMarshal.SetCount(result, dictionarySize);
+                int nameCount = 11;
+                var result = new List<string>(nameCount);
+                CollectionsMarshal.SetCount(result, nameCount);
                 var span = CollectionsMarshal.AsSpan(result);
                 span[0] = HideShowName_2600H_MFC;
                 span[1] = HideShowName_2600H_SpargeFlow;
@@ -1256,9 +1256,9 @@ namespace EvteRia.Model
         {
             get
             {
-                int dictionarySize = 18;
-                var result = new List<string>(dictionarySize);
-                CollectionsMarshal.SetCount(result, dictionarySize);
+                int nameCount = 18;
+                var result = new List<string>(nameCount);
+                CollectionsMarshal.SetCount(result, nameCount);
                 var span = CollectionsMarshal.AsSpan(result);
                 span[0] = HideShowName2700_CurrentStatus;
                 span[1] = HideShowName2700_PMTSignal;
@@ -1310,23 +1310,23 @@ namespace EvteRia.Model
                 results.AddRange(Enumerable.Repeat(true, HideShowAllSettingsNameList_2700.Count)); // default hide all items
 
                 // show some inner settings
-                List<int> hideItemIndexList = new List<int>();
+                List<int> shownItemIndexList = new List<int>();
                 int itemIndex = 0;
                 // show PMTSignal
                 itemIndex = HideShowAllSettingsNameList_2700.FindIndex(a => (a == HideShowName2700_PMTSignal));
                 // FindIndex returns -1 if the name is absent; that index is skipped by the range
                 // check further down rather than throwing.
-                hideItemIndexList.Add(itemIndex);
+                shownItemIndexList.Add(itemIndex);
 
                 foreach (string valveName in HideShowName2700_Valves)
                 {
                     itemIndex = HideShowAllSettingsNameList_2700.FindIndex(a => (a == valveName));
-                    hideItemIndexList.Add(itemIndex);
+                    shownItemIndexList.Add(itemIndex);
                 }
 
-                for (int hidingIndex = 0; hidingIndex < hideItemIndexList.Count; hidingIndex++)
+                for (int listIndex = 0; listIndex < shownItemIndexList.Count; listIndex++)
                 {
-                    itemIndex = hideItemIndexList[hidingIndex];
+                    itemIndex = shownItemIndexList[listIndex];
                     if ((itemIndex >= 0) && (itemIndex < results.Count))
                         results[itemIndex] = false;
                 }
@@ -1413,7 +1413,7 @@ namespace EvteRia.Model
             {
                 case DeviceTypeIdentity.Instrument2600HMI:
                     {
-                        foreach (string hideShowName in HideShowSettingsNameList_2600H.Where(equals => !GetHideShowSetting_2600H_ByItemName(equals) && !string.IsNullOrWhiteSpace(equals)))
+                        foreach (string hideShowName in HideShowSettingsNameList_2600H.Where(itemName => !GetHideShowSetting_2600H_ByItemName(itemName) && !string.IsNullOrWhiteSpace(itemName)))
                         {
                             string unit = GetUnitFromHideShowName(hideShowName);
                             // An empty unit from an item without brackets counts as "not set yet",
@@ -1441,7 +1441,7 @@ namespace EvteRia.Model
                         // Current Status and Detector State are skipped here because they are not
                         // numeric curves. Valves are never considered, since only the list without
                         // valves is walked.
-                        foreach (string hideShowName in HideShowSettingsNameList_2700_WithoutValves.Where(equals => !(equals == HideShowName2700_CurrentStatus || equals == HideShowName2700_DetectorState) && !GetHideShowSetting_2700_ByItemName(equals) && !string.IsNullOrWhiteSpace(equals)))
+                        foreach (string hideShowName in HideShowSettingsNameList_2700_WithoutValves.Where(itemName => !(itemName == HideShowName2700_CurrentStatus || itemName == HideShowName2700_DetectorState) && !GetHideShowSetting_2700_ByItemName(itemName) && !string.IsNullOrWhiteSpace(itemName)))
                         {
                             string unit = GetUnitFromHideShowName(hideShowName);
                             if (curveUnit == string.Empty)
@@ -1462,7 +1462,7 @@ namespace EvteRia.Model
                 // Any device type other than 2600-H and 2700 falls back to the Legacy 2600 list.
                 default:
                     {
-                        foreach (string hideShowName in HideShowSettingsNameList_Legacy2600.Where(equals => !GetHideShowSetting_Legacy2600_ByItemName(equals) && !string.IsNullOrWhiteSpace(equals)))
+                        foreach (string hideShowName in HideShowSettingsNameList_Legacy2600.Where(itemName => !GetHideShowSetting_Legacy2600_ByItemName(itemName) && !string.IsNullOrWhiteSpace(itemName)))
                         {
                             string unit = GetUnitFromHideShowName(hideShowName);
                             if (curveUnit == string.Empty)
