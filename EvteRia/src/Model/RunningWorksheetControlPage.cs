@@ -1233,8 +1233,8 @@ namespace EvteRia.Model
 
                                 if (operationResult_dataContext_SaveRunningWorksheet.IsSuccess)
                                 {
-                                    string messageFFF = $"Succeeded to save worksheet '{RunningWorksheetTabPage?.Header}' to database.";
-                                    Logger?.INFO(messageFFF);
+                                    string savedMessage = $"Succeeded to save worksheet '{RunningWorksheetTabPage?.Header}' to database.";
+                                    Logger?.INFO(savedMessage);
                                 }
                                 else
                                 {
@@ -1248,16 +1248,16 @@ namespace EvteRia.Model
                             }
                             catch (Exception exp)
                             {
-                                string messageFFF = $"Failed to save worksheet '{RunningWorksheetTabPage?.Header}' to database." +
+                                string saveFailedMessage = $"Failed to save worksheet '{RunningWorksheetTabPage?.Header}' to database." +
                                                     $"\n\nInformation: {exp.Message}";
-                                Logger?.ERROR(messageFFF);
+                                Logger?.ERROR(saveFailedMessage);
                                 // After a failed save, every row's running and paused flags are
                                 // cleared and the run is stopped. Setting isStopRequested stops
                                 // the code further down from starting the next row.
                                 ClearRunningAndPausedStatusForAllWorksheetItems();
                                 StopImmediately();
                                 isStopRequested = true;
-                                MessageBox.Show(mainWindow, $"{messageFFF}" + $"\n\n" + $"Please" + $"\n - 1. Restart the current computer" +
+                                MessageBox.Show(mainWindow, $"{saveFailedMessage}" + $"\n\n" + $"Please" + $"\n - 1. Restart the current computer" +
                                                                         $"\n - 2. Restart {AppTools.AppNameForDisplay}" +
                                                                         $"\n - 3. Reopen the worksheet",
                                                                         $"Fatal Error: Failed to Save Worksheet", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -1275,12 +1275,12 @@ namespace EvteRia.Model
                                 this.RefreshWorksheetEditorAndMainUI();
 
                                 this.StartFlushProcess(isResumingSequenceAfterFlush: true,
-                                                       shouldContinueToRun: out bool geneneralOperationsForExecutingSequence,
+                                                       shouldContinueToRun: out bool shouldContinueToRun,
                                                        relatedSampleName: runningWorksheetItem.SampleName,
                                                        relatedPeakAreaString: runningWorksheetItem.PeakAreaForPrimarySpeciesMiniVoltString);
                                 // A false shouldContinueToRun only adds a stop; it never clears a
                                 // stop that was already requested.
-                                if (!isStopRequested && geneneralOperationsForExecutingSequence == false)
+                                if (!isStopRequested && shouldContinueToRun == false)
                                 {
                                     isStopRequested = true;
                                 }
@@ -1339,14 +1339,14 @@ namespace EvteRia.Model
                                     //
                                     if (needsSuspendRunDueToQCResult)
                                     {
-                                        string messageFFF = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been suspended by failing to pass quality control.";
-                                        Logger?.ERROR(messageFFF);
-                                        SendNotification(messageFFF, "QC Error - Suspend Sequence");
+                                        string qcSuspendMessage = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been suspended by failing to pass quality control.";
+                                        Logger?.ERROR(qcSuspendMessage);
+                                        SendNotification(qcSuspendMessage, "QC Error - Suspend Sequence");
                                     }
 
                                     // This stays false when no popup is shown. In that case, a
                                     // required suspend always leads to a stop.
-                                    bool isContinuePopupPromptingDueToNotCheckedByOperator = false;
+                                    bool isSuspendCanceledByOperator = false;
                                     if (qcActions.NeedsToShowWarningInPopupWindow || needsSuspendRunDueToQCResult)
                                     {
                                         App.GetService<EvteRia.Views.ShowQcWarningWithPopupWindowView>()
@@ -1355,12 +1355,12 @@ namespace EvteRia.Model
                                                                          warningMessageList: qcResults.GetDescriptions(distinct: true),
                                                                          isRequiredToSuspendRunningSequence: needsSuspendRunDueToQCResult,
                                                                          showModalDialog: true,
-                                                                         canceledSuspendRunningSequence: out isContinuePopupPromptingDueToNotCheckedByOperator);
+                                                                         canceledSuspendRunningSequence: out isSuspendCanceledByOperator);
                                     }
 
                                     // A suspend is skipped only when the popup returns
                                     // checkedByOperator as true.
-                                    if (needsSuspendRunDueToQCResult && !isContinuePopupPromptingDueToNotCheckedByOperator)
+                                    if (needsSuspendRunDueToQCResult && !isSuspendCanceledByOperator)
                                     {
                                         isStopRequested = true;
                                     }
@@ -1373,11 +1373,11 @@ namespace EvteRia.Model
                                         // requested by the worksheet has already run for this row.
                                         // Each one replaces the token source.
                                         this.StartFlushProcess(isResumingSequenceAfterFlush: true,
-                                                               shouldContinueToRun: out bool geneneralOperationsForExecutingSequence,
+                                                               shouldContinueToRun: out bool shouldContinueToRun,
                                                                relatedSampleName: runningWorksheetItem.SampleName,
                                                                relatedPeakAreaString: runningWorksheetItem.PeakAreaForPrimarySpeciesMiniVoltString);
 
-                                        if (!isStopRequested && geneneralOperationsForExecutingSequence == false)
+                                        if (!isStopRequested && shouldContinueToRun == false)
                                         {
                                             isStopRequested = true;
                                         }
@@ -1418,23 +1418,23 @@ namespace EvteRia.Model
                                                     methodTypeOfSequence: this.CurrentMethodTypeOfSequence,
                                                     out string runPromptingMessage))
                                     {
-                                        string messageFFF = $"Failed to start running Worksheet '{RunningWorksheetTabPage?.Header}'." + $"\n\n" + $"{runPromptingMessage}";
-                                        Logger?.ERROR(messageFFF);
-                                        MessageBox.Show(mainWindow, $"{messageFFF}", $"Failed to Start", MessageBoxButton.OK, MessageBoxImage.Error);
+                                        string startFailedMessage = $"Failed to start running Worksheet '{RunningWorksheetTabPage?.Header}'." + $"\n\n" + $"{runPromptingMessage}";
+                                        Logger?.ERROR(startFailedMessage);
+                                        MessageBox.Show(mainWindow, $"{startFailedMessage}", $"Failed to Start", MessageBoxButton.OK, MessageBoxImage.Error);
                                     }
                                 }
                                 else
                                 {
-                                    string messageFFF = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been finished correctly.";
-                                    Logger?.INFO(messageFFF);
-                                    SendNotification(messageFFF, "Information", isNormalMessage: true);
+                                    string finishedMessage = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been finished correctly.";
+                                    Logger?.INFO(finishedMessage);
+                                    SendNotification(finishedMessage, "Information", isNormalMessage: true);
                                 }
                             }
                             else
                             {
-                                string messageFFF = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been stopped.";
-                                Logger?.INFO(messageFFF);
-                                SendNotification(messageFFF, "Information", isNormalMessage: true);
+                                string stoppedMessage = $"Worksheet '{RunningWorksheetTabPage?.Header}' has been stopped.";
+                                Logger?.INFO(stoppedMessage);
+                                SendNotification(stoppedMessage, "Information", isNormalMessage: true);
                             }
                             break;
                     }
