@@ -1325,8 +1325,7 @@ namespace EvteRia.Model
                                     // and shown.
                                     var descriptions = qcResults.GetDescriptions(distinct: true);
 
-                                    string messageForLogFFFF = $"QC Check Failed:";
-                                    Logger?.WARN(messageForLogFFFF);
+                                    Logger?.WARN($"QC Check Failed:");
 
                                     int indexOfFailedMessages = 1;
                                     foreach (var description in descriptions)
