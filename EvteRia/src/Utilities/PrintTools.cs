@@ -114,9 +114,9 @@ namespace EvteRia.Utilities {
 			};
 
 			// Primary Axis
-			var adsSelected = PrintTools.DefaultPrintForegroundColorBrush;
-			clonedChart.PrimaryAxis.Foreground = adsSelected;
-			clonedChart.SecondaryAxis.Foreground = adsSelected;
+			var axisForeground = PrintTools.DefaultPrintForegroundColorBrush;
+			clonedChart.PrimaryAxis.Foreground = axisForeground;
+			clonedChart.SecondaryAxis.Foreground = axisForeground;
 
 			// 轴线和标签
 			// 轴线
@@ -207,9 +207,9 @@ namespace EvteRia.Utilities {
 				};
 
 				// Primary Axis
-				var adsSelected = DefaultPrintForegroundColorBrush;
-				clonedChart.PrimaryAxis.Foreground = adsSelected;
-				clonedChart.SecondaryAxis.Foreground = adsSelected;
+				var axisForeground = DefaultPrintForegroundColorBrush;
+				clonedChart.PrimaryAxis.Foreground = axisForeground;
+				clonedChart.SecondaryAxis.Foreground = axisForeground;
 
 				// 轴线和标签
 				// 轴线
@@ -286,9 +286,9 @@ namespace EvteRia.Utilities {
 			}
 
 			// Primary Axis
-			var selected = DefaultPrintForegroundColorBrush;
-			clonedChart.PrimaryAxis.Foreground = selected;
-			clonedChart.SecondaryAxis.Foreground = selected;
+			var axisForeground = DefaultPrintForegroundColorBrush;
+			clonedChart.PrimaryAxis.Foreground = axisForeground;
+			clonedChart.SecondaryAxis.Foreground = axisForeground;
 
 			// 轴线和标签
 			// 轴线
@@ -410,22 +410,22 @@ namespace EvteRia.Utilities {
 
 					// WPF layout units are 1/96 inch, so an 8.5 x 11 inch page becomes 816 x 1056
 					// units.
-					double intDpi = 96;
-					var intPageWidth = pageWidthInches * intDpi;
-					var intPageHeight = pageHeightInches * intDpi;
+					double dpi = 96;
+					var pageWidth = pageWidthInches * dpi;
+					var pageHeight = pageHeightInches * dpi;
 
 					// Controlling Page Size and Padding
-					flowDoc.PageWidth = intPageWidth;
-					flowDoc.PageHeight = intPageHeight;
+					flowDoc.PageWidth = pageWidth;
+					flowDoc.PageHeight = pageHeight;
 					// Setting the column width to the full page width keeps the flow document in
 					// one column instead of splitting the page into several.
-					flowDoc.ColumnWidth = intPageWidth;
+					flowDoc.ColumnWidth = pageWidth;
 
 					flowDoc.PagePadding = new Thickness(padding);
 
 					// Preparing to Paginate the FlowDocument
-					var documnetPaginator = ((IDocumentPaginatorSource)flowDoc).DocumentPaginator;
-					documnetPaginator.PageSize = new Size() { Width = intPageWidth, Height = intPageHeight };
+					var documentPaginator = ((IDocumentPaginatorSource)flowDoc).DocumentPaginator;
+					documentPaginator.PageSize = new Size() { Width = pageWidth, Height = pageHeight };
 
 					var package = Package.Open(new MemoryStream(), FileMode.Create, FileAccess.ReadWrite);
 					var pkgUri = new Uri($"memorystream://{Guid.CreateVersion7()}.xps");
@@ -434,18 +434,18 @@ namespace EvteRia.Utilities {
 
 					// Start Writing.
 					var writer = XpsDocument.CreateXpsDocumentWriter(outXpsDoc);
-					writer.Write(documnetPaginator);
+					writer.Write(documentPaginator);
 
 					// The writer may have registered the package under this URI; removing it first
 					// lets AddPackage succeed instead of throwing on a duplicate key.
 					PackageStore.RemovePackage(pkgUri);
 					PackageStore.AddPackage(pkgUri, package);
 
-					var fixedDocumnetSequence = outXpsDoc.GetFixedDocumentSequence();
-					if(fixedDocumnetSequence.References.Count > 0) {
+					var fixedDocumentSequence = outXpsDoc.GetFixedDocumentSequence();
+					if(fixedDocumentSequence.References.Count > 0) {
 						// Only the first fixed document of the sequence is exposed through
 						// outFixedDoc.
-						outFixedDoc = fixedDocumnetSequence.References[0].GetDocument(true);
+						outFixedDoc = fixedDocumentSequence.References[0].GetDocument(true);
 					}
 
 					// Preview
@@ -465,7 +465,7 @@ namespace EvteRia.Utilities {
 						}
 					}
 
-					printDialog.PrintDocument(documnetPaginator, $"Print {description}");
+					printDialog.PrintDocument(documentPaginator, $"Print {description}");
 					PackageStore.RemovePackage(pkgUri);
 					isSucceed = true;
 				}
