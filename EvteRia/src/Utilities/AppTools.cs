@@ -155,7 +155,7 @@ namespace EvteRia.Utilities
         public static string AutosamplerRegSubkey => $@"{GlobalRegSubDir}\Autosampler";
 
         public static string NeedleDownHeightFor_3X7_3X8_RegularRacksBuiltInAS_RegKey => "NeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS";
-        public static int FirstNeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS => 150;
+        public static int FirstNeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS => AS_AIM3000SeriesOrIEHSeries.AIM_AS_DefaultNeedleDown_Z_For_3X7_3X8_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -168,9 +168,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 155)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown)
             {
-                return 155;
+                return AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown;
             }
 
             return height;
@@ -180,7 +180,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteIntToRegistry(AutosamplerRegSubkey, NeedleDownHeightFor_3X7_3X8_RegularRacksBuiltInAS_RegKey, height);
 
         public static string NeedleDownHeightFor_3X5_IrregularRackBuiltInAS_RegKey => "NeedleDownHeightFor_3X5_IrregularRack_BuiltInAS";
-        public static int FirstNeedleDownHeightFor_3X5_IrregularRack_BuiltInAS => 142;
+        public static int FirstNeedleDownHeightFor_3X5_IrregularRack_BuiltInAS => AS_AIM3000SeriesOrIEHSeries.AIM_AS_DefaultNeedleDown_Z_For_3X5_4X6_IrregularRack;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -193,9 +193,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 155)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown)
             {
-                return 155;
+                return AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown;
             }
 
             return height;
@@ -205,7 +205,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteIntToRegistry(AutosamplerRegSubkey, NeedleDownHeightFor_3X5_IrregularRackBuiltInAS_RegKey, height);
 
         public static string NeedleDownHeightFor_3X8_RegularRackExternalAS_RegKey => "NeedleDownHeightFor_3X8_RegularRack_ExternalAS";
-        public static int FirstNeedleDownHeightFor_3X8_RegularRack_ExternalAS => 142;
+        public static int FirstNeedleDownHeightFor_3X8_RegularRack_ExternalAS => AS_AIM3000SeriesOrIEHSeries.IEH_AS_DefaultNeedleDown_Z_For_3X8_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -218,9 +218,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 150)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown)
             {
-                return 150;
+                return AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown;
             }
 
             return height;
@@ -231,7 +231,7 @@ namespace EvteRia.Utilities
 
 
         public static string NeedleDownHeightFor_4X6_RegularRackExternalAS_RegKey => "NeedleDownHeightFor_4X6_RegularRack_ExternalAS";
-        public static int FirstNeedleDownHeightFor_4X6_RegularRack_ExternalAS => 134;
+        public static int FirstNeedleDownHeightFor_4X6_RegularRack_ExternalAS => AS_AIM3000SeriesOrIEHSeries.IEH_AS_DefaultNeedleDown_Z_For_4X6_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -244,9 +244,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 150)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown)
             {
-                return 150;
+                return AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown;
             }
 
             return height;
@@ -260,7 +260,7 @@ namespace EvteRia.Utilities
         #region 1st Dead Air Volume Position
 
         public static string X_Position_A1For4X6_AIM_RegKey => "TopLeft_X";//xPos of position A1, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A1For4X6_AIM_RegKey => 22.41;
+        public static double FirstX_Position_A1For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A1;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -280,7 +280,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A1For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A1For4X6_AIM_RegKey => "TopLeft_Y";//yPos of position A1, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A1For4X6_AIM_RegKey => 10.98;
+        public static double FirstY_Position_A1For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A1;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -304,7 +304,7 @@ namespace EvteRia.Utilities
         #region 4th Dead Air Volume Position
 
         public static string X_Position_A4For4X6_AIM_RegKey => "TopRight_X";//xPos of position A4, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A4For4X6_AIM_RegKey => 18.44;
+        public static double FirstX_Position_A4For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A4;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -324,7 +324,7 @@ namespace EvteRia.Utilities
              SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A4For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A4For4X6_AIM_RegKey => "TopRight_Y";//yPos of position A4, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A4For4X6_AIM_RegKey => 213.42;
+        public static double FirstY_Position_A4For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A4;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -348,7 +348,7 @@ namespace EvteRia.Utilities
         #region 21st Dead Air Volume Position
 
         public static string X_Position_A21For4X6_AIM_RegKey => "BottomLeft_X";//xPos of position A21, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A21For4X6_AIM_RegKey => 366.25;
+        public static double FirstX_Position_A21For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A21;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -368,7 +368,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A21For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A21For4X6_AIM_RegKey => "BottomLeft_Y";//yPos of position A21, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A21For4X6_AIM_RegKey => 12.35;
+        public static double FirstY_Position_A21For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A21;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -392,7 +392,7 @@ namespace EvteRia.Utilities
         #region 24th Dead Air Volume Position
 
         public static string X_Position_A24For4X6_AIM_RegKey => "BottomRight_X";//xPos of position A24, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A24For4X6_AIM_RegKey => 362.64;
+        public static double FirstX_Position_A24For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A24;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -412,7 +412,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A24For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A24For4X6_AIM_RegKey => "BottomRight_Y";//yPos of position A24, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A24For4X6_AIM_RegKey => 214.97;
+        public static double FirstY_Position_A24For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A24;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
