@@ -119,8 +119,7 @@ namespace EvteRia.Utilities
         {
             try
             {
-                var success = await HttpTools.DownloadExecutableFileAsync(new HttpClient(), downloadUrl, DownloadedInstallationSaveFilePath, true, cancellationToken);
-                return success;
+                return await HttpTools.DownloadExecutableFileAsync(new HttpClient(), downloadUrl, DownloadedInstallationSaveFilePath, true, cancellationToken);
             }
             catch (Exception e)
             {
@@ -503,8 +502,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string GetUIThemeNameFromRegistry()
         {
-            var themeName = SystemTools.ReadStringFromRegistry(UIRegSubkey, ThemeNameRegKey);
-            return themeName;
+            return SystemTools.ReadStringFromRegistry(UIRegSubkey, ThemeNameRegKey);
         }
 
         public static bool SaveUIThemeNameToRegistry(string themeName) =>
@@ -518,8 +516,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string GetUILanguageFromRegistry()
         {
-            var language = SystemTools.ReadStringFromRegistry(UIRegSubkey, LanguageRegKey);
-            return language;
+            return SystemTools.ReadStringFromRegistry(UIRegSubkey, LanguageRegKey);
         }
 
         public static bool SaveUILanguageToRegistry(string language) =>
@@ -985,8 +982,7 @@ namespace EvteRia.Utilities
             {
                 return [];
             }
-            var splitValue = value.Split('|', StringSplitOptions.RemoveEmptyEntries);
-            return splitValue.ToList();
+            return value.Split('|', StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
         public static bool SavePinnedTabsSettingsToRegistry(List<string> pinnedTabs)
