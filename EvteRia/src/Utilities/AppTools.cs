@@ -459,12 +459,12 @@ namespace EvteRia.Utilities
             };
 
             // Read and split
-            var strArray = SystemTools.ReadStringFromRegistry(AutosamplerRegSubkey, key).Split('|', StringSplitOptions.RemoveEmptyEntries);
+            var rackTypeTexts = SystemTools.ReadStringFromRegistry(AutosamplerRegSubkey, key).Split('|', StringSplitOptions.RemoveEmptyEntries);
 
             var result = new List<AutoSamplerRackType>();
-            for (var i = 0; i < strArray.Length; i++)
+            for (var i = 0; i < rackTypeTexts.Length; i++)
             {
-                if (Enum.TryParse(strArray[i], out AutoSamplerRackType rackType))
+                if (Enum.TryParse(rackTypeTexts[i], out AutoSamplerRackType rackType))
                 {
                     result.Add(rackType);
                 }
@@ -716,10 +716,10 @@ namespace EvteRia.Utilities
         /// </summary>
         public static StatusPanelItemsHideShowSettings GetStatusPanelItemsHideShowSettingsFromRegistry()
         {
-            var legacy2600Setttings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_Legacy2600RegKey);
-            var setting2700Settings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2700RegKey);
-            var setting2600HSettings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2600HRegKey);
-            return new StatusPanelItemsHideShowSettings(legacy2600Setttings, setting2700Settings, setting2600HSettings);
+            var legacy2600Settings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_Legacy2600RegKey);
+            var settings2700 = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2700RegKey);
+            var settings2600H = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2600HRegKey);
+            return new StatusPanelItemsHideShowSettings(legacy2600Settings, settings2700, settings2600H);
         }
 
         public static bool SaveStatusPanelItemsHideShowSettingsToRegistry(StatusPanelItemsHideShowSettings settings)
