@@ -23,14 +23,14 @@ public partial class Calibrate4X6RackForAIM3300ViewModel : BaseViewModel
         Step_5_mm
     }
     /// <summary>
-    /// The defaults 22.41/10.98, 18.44/213.42, 366.25/12.35 and 362.64/214.97 also appear as
-    /// literals in the reset dialog, the reset assignments and each Save range check. A changed
-    /// default must be changed in all four places.
+    /// The defaults are the autosampler's Default_X/Y_Position_AIM_4X6_* values, also used by the
+    /// reset assignments and each Save range check. The reset dialog repeats them as literals, so
+    /// a changed default must be changed there too.
     /// </summary>
-    public DataPoint A1Position { get; set; } = new DataPoint(22.41, 10.98);
-    public DataPoint A4Position { get; set; } = new DataPoint(18.44, 213.42);
-    public DataPoint A21Position { get; set; } = new DataPoint(366.25, 12.35);
-    public DataPoint A24Position { get; set; } = new DataPoint(362.64, 214.97);
+    public DataPoint A1Position { get; set; } = new DataPoint(AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A1, AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A1);
+    public DataPoint A4Position { get; set; } = new DataPoint(AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A4, AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A4);
+    public DataPoint A21Position { get; set; } = new DataPoint(AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A21, AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A21);
+    public DataPoint A24Position { get; set; } = new DataPoint(AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A24, AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A24);
 
     // limit the positions within a reasonable range to avoid user moving the positions to dramatically wrong places, which could cause the rack calibration failure and affect the subsequent measurement if the user did not reset them properly.
     private double XY_shiftLimitFromDefaultPosition = 30;
@@ -184,14 +184,14 @@ A4 Default: (X = {(18.44)}, Y = {(213.42)})
 A21 Default: (X = {(366.25)}, Y = {(12.35)})
 A24 Default: (X = {(362.64)}, Y = {(214.97)})", "Reset A1, A4, A21 and A24 Positions", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
         {
-            A1Position.X = 22.41;
-            A1Position.Y = 10.98;
-            A4Position.X = 18.44;
-            A4Position.Y = 213.42;
-            A21Position.X = 366.25;
-            A21Position.Y = 12.35;
-            A24Position.X = 362.64;
-            A24Position.Y = 214.97;
+            A1Position.X = AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A1;
+            A1Position.Y = AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A1;
+            A4Position.X = AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A4;
+            A4Position.Y = AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A4;
+            A21Position.X = AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A21;
+            A21Position.Y = AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A21;
+            A24Position.X = AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A24;
+            A24Position.Y = AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A24;
         }
     }
 
@@ -231,8 +231,8 @@ A24 Default: (X = {(362.64)}, Y = {(214.97)})", "Reset A1, A4, A21 and A24 Posit
             return;
         }
         // limit the shift from the default
-        if(Math.Abs(currentNeedlePosition.X - 22.41) > XY_shiftLimitFromDefaultPosition ||
-           Math.Abs(currentNeedlePosition.Y - 10.98) > XY_shiftLimitFromDefaultPosition)  
+        if(Math.Abs(currentNeedlePosition.X - AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A1) > XY_shiftLimitFromDefaultPosition ||
+           Math.Abs(currentNeedlePosition.Y - AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A1) > XY_shiftLimitFromDefaultPosition)  
         {
             MessageBox.Show(CurrentMainWindow, "The current needle position is too far from the default A1 position. Please adjust the needle position again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
@@ -268,8 +268,8 @@ A24 Default: (X = {(362.64)}, Y = {(214.97)})", "Reset A1, A4, A21 and A24 Posit
             return;
         }
         // limit the shift from the default
-        if (Math.Abs(currentNeedlePosition.X - 18.44) > XY_shiftLimitFromDefaultPosition ||
-           Math.Abs(currentNeedlePosition.Y - 213.42) > XY_shiftLimitFromDefaultPosition)
+        if (Math.Abs(currentNeedlePosition.X - AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A4) > XY_shiftLimitFromDefaultPosition ||
+           Math.Abs(currentNeedlePosition.Y - AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A4) > XY_shiftLimitFromDefaultPosition)
         {
             MessageBox.Show(CurrentMainWindow, "The current needle position is too far from the default A4 position. Please adjust the needle position again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
@@ -301,8 +301,8 @@ A24 Default: (X = {(362.64)}, Y = {(214.97)})", "Reset A1, A4, A21 and A24 Posit
             return;
         }
         // limit the shift from the default
-        if (Math.Abs(currentNeedlePosition.X - 366.25) > XY_shiftLimitFromDefaultPosition ||
-           Math.Abs(currentNeedlePosition.Y - 12.35) > XY_shiftLimitFromDefaultPosition)
+        if (Math.Abs(currentNeedlePosition.X - AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A21) > XY_shiftLimitFromDefaultPosition ||
+           Math.Abs(currentNeedlePosition.Y - AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A21) > XY_shiftLimitFromDefaultPosition)
         {
             MessageBox.Show(CurrentMainWindow, "The current needle position is too far from the default A21 position. Please adjust the needle position again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
@@ -334,8 +334,8 @@ A24 Default: (X = {(362.64)}, Y = {(214.97)})", "Reset A1, A4, A21 and A24 Posit
             return;
         }
         // limit the shift from the default
-        if (Math.Abs(currentNeedlePosition.X - 362.64) > XY_shiftLimitFromDefaultPosition ||
-           Math.Abs(currentNeedlePosition.Y - 214.97) > XY_shiftLimitFromDefaultPosition)
+        if (Math.Abs(currentNeedlePosition.X - AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A24) > XY_shiftLimitFromDefaultPosition ||
+           Math.Abs(currentNeedlePosition.Y - AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A24) > XY_shiftLimitFromDefaultPosition)
         {
             MessageBox.Show(CurrentMainWindow, "The current needle position is too far from the default A24 position. Please adjust the needle position again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
