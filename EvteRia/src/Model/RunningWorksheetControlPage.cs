@@ -1229,7 +1229,7 @@ namespace EvteRia.Model
                                 // of a large worksheet is not cut short.
                                 var operationResult_dataContext_SaveRunningWorksheet = await dataContextEvteRia.UpdateWorksheetAsync(dbUriPath: this.FilePathOfRunningWorksheet,
                                                                                                                                    worksheet: this.RunningWorksheet,
-                                                                                                                                   timeoutMilliseconds: 3600_000);
+                                                                                                                                   timeoutMilliseconds: BaseViewModel.DatabaseAccessTimeout);
 
                                 if (operationResult_dataContext_SaveRunningWorksheet.IsSuccess)
                                 {

@@ -146,7 +146,7 @@ namespace EvteRia.ViewModel
             if (CurrentEvteRiaDataContext != null)
             {
                 // Waits up to 3600000 ms, one hour, for the method store.
-                Task<ReadOnlyDictionary<string, EPA_Method>> waiter = CurrentEvteRiaDataContext.GetAllMethodsAsync(3600000);
+                Task<ReadOnlyDictionary<string, EPA_Method>> waiter = CurrentEvteRiaDataContext.GetAllMethodsAsync(DatabaseAccessTimeout);
                 try {
                     await waiter;
                     foreach (KeyValuePair<string, EPA_Method> kvp in waiter.Result.Where(x => x.Value != null))

@@ -393,7 +393,7 @@ namespace EvteRia.ViewModel
 
                             // The timeout argument is 3600000, which is one hour if read as
                             // milliseconds.
-                            waiter = db.Update_CustomETF_ETFX_FileByUpdatingTextAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, CurrentRunSequence.ETF_ETFX_Text, 3600000);
+                            waiter = db.Update_CustomETF_ETFX_FileByUpdatingTextAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
 
                             //Final workaround for huge sequence text, i.e., huge custom ETF/ETFX file.
                             try
@@ -491,7 +491,7 @@ namespace EvteRia.ViewModel
 
                                 Task<DbOpsReturnValue> waiter;
 
-                                waiter = db.Delete_CustomETF_ETFX_FileAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, 3600000);
+                                waiter = db.Delete_CustomETF_ETFX_FileAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, DatabaseAccessTimeout);
 
                                 try
                                 {
@@ -611,7 +611,7 @@ namespace EvteRia.ViewModel
                 {
                     // The write is awaited for at most 3600000 ms (one hour); if the wait times
                     // out, that is reported like any other failure.
-                    await File.WriteAllTextAsync(saveFileDialog1.FileName, etf_etfxFileTextInEditor, Encoding.UTF8).WaitAsync(new TimeSpan(0, 0, 0, 0, 3600000));
+                    await File.WriteAllTextAsync(saveFileDialog1.FileName, etf_etfxFileTextInEditor, Encoding.UTF8).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
 
                     MessageBox.Show(parentWindow, "Succeeded to export current ETF/ETFX file to '" + Path.GetFileName(saveFileDialog1.FileName) + "'.", "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
                     CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))?.INFO("Succeeded to export current ETF/ETFX file to '" + saveFileDialog1.FileName + "'.");
@@ -666,7 +666,7 @@ namespace EvteRia.ViewModel
                  * Only save the file to database, the ETF/ETFX files can be saved.
                  */
 
-                var text = await File.ReadAllTextAsync(openFileDialog1.FileName).WaitAsync(new TimeSpan(0, 0, 0, 0, 3600000));
+                var text = await File.ReadAllTextAsync(openFileDialog1.FileName).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
 
                 // The name is checked against the current method's list without regard to case, so
                 // "A.etf" clashes with "a.etf".
@@ -709,7 +709,7 @@ namespace EvteRia.ViewModel
                     }
 
                     /*If add is failed, the old file will be retained.*/
-                    Task<DbOpsReturnValue> waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(cm.UniqueName, saveFn, text, 3600000);
+                    Task<DbOpsReturnValue> waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(cm.UniqueName, saveFn, text, DatabaseAccessTimeout);
                     await waiter;
 
                     DbOpsReturnValue addRes = waiter.Result;
@@ -815,7 +815,7 @@ namespace EvteRia.ViewModel
 
                                     Task<DbOpsReturnValue> waiter;
 
-                                    waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(scm.UniqueName, saveFn, CurrentRunSequence.ETF_ETFX_Text, 3600000);
+                                    waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(scm.UniqueName, saveFn, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
 
                                     //Final workaround for huge sequence text, i.e., huge custom ETF/ETFX file.
                                     try

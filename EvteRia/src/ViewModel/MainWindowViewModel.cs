@@ -151,7 +151,7 @@ namespace EvteRia.ViewModel
                 {
                     // Timeouts passed to the data context here and below are 3600000 ms, that is
                     // one hour.
-                    Task<OpenedWorksheetObject> createTask = dataContext.CreateWorksheetAsync(methodName, worksheetName, operatorName, description, CurrentDevice.AutoSamplerDevice, CurrentDevice, 3600000);
+                    Task<OpenedWorksheetObject> createTask = dataContext.CreateWorksheetAsync(methodName, worksheetName, operatorName, description, CurrentDevice.AutoSamplerDevice, CurrentDevice, DatabaseAccessTimeout);
 
                     try
                     {
@@ -343,14 +343,14 @@ namespace EvteRia.ViewModel
             // loaded.
             try
             {
-                await dataContext.ReloadAutoCompleteAsync(3600000);
+                await dataContext.ReloadAutoCompleteAsync(DatabaseAccessTimeout);
             }
             catch (Exception ex)
             {
                 CurrentLogger?.GetLogger(typeof(MainWindowViewModel))?.ERROR("Failed to reload AutoComplete from database: " + ex.Message);
             }
 
-            Task<OpenedWorksheetObject> openTask = dataContext.OpenWorksheetAsync(worksheetFilePath, 3600000, false);
+            Task<OpenedWorksheetObject> openTask = dataContext.OpenWorksheetAsync(worksheetFilePath, DatabaseAccessTimeout, false);
 
             string message;
 
@@ -400,7 +400,7 @@ namespace EvteRia.ViewModel
                     string methodName = openedWorksheet.Worksheet.MethodName;
                     EPA_Method? method = null;
                     dataContext.GetMethodByMethodName(methodName);
-                    method = await dataContext.GetMethodByMethodNameAsync(methodName, 3600000);
+                    method = await dataContext.GetMethodByMethodNameAsync(methodName, DatabaseAccessTimeout);
 
                     ReportingUnitSettings reportingUnitSettings = dataContext.GetReportingUnitSettings();
                     LicenseStatusInformation licenseStatus = GetGeneralOfflineLicenseStatus();
@@ -544,7 +544,7 @@ namespace EvteRia.ViewModel
             {
                 if (dataContext != null)
                 {
-                    await dataContext.UpdateAutoCompleteAsync(3600000);
+                    await dataContext.UpdateAutoCompleteAsync(DatabaseAccessTimeout);
                 }
             }
             catch (Exception ex)
@@ -582,12 +582,12 @@ namespace EvteRia.ViewModel
                     // Only Yes saves. No closes the store entry without writing changes.
                     if (answer == MessageBoxResult.Yes && worksheet != null)
                     {
-                        updateResult = await dataContext.UpdateWorksheetAsync(args.FilePath, worksheet, 3600000);
+                        updateResult = await dataContext.UpdateWorksheetAsync(args.FilePath, worksheet, DatabaseAccessTimeout);
                     }
 
                     // The store entry is closed even if saving failed, so a failed save is
                     // reported after the worksheet is already closed.
-                    await dataContext.CloseOpenedWorksheetAsync(args.FilePath, 3600000);
+                    await dataContext.CloseOpenedWorksheetAsync(args.FilePath, DatabaseAccessTimeout);
 
                     if (updateResult != null && !updateResult.IsSuccess && answer == MessageBoxResult.Yes)
                     {
