@@ -702,12 +702,12 @@ public partial class BaseViewModel : ObservableObject
     /// <summary>
     /// The numberDecimalDigitsForPeakDetect is 7.
     /// </summary>
-    public int NumberDecimalDigitsForPeakDetect => 7;
+    public int NumberDecimalDigitsForPeakDetect => AppTools.NumberDecimalDigitsForPeakDetect;
 
     /// <summary>
     /// The numberDecimalDigitsForTwoDigits is 2.
     /// </summary>
-    public int NumberDecimalDigitsForTwoDigits => 2;
+    public int NumberDecimalDigitsForTwoDigits => AppTools.NumberDecimalDigitsForTwoDigits;
     #endregion
 
     #region Toolbar buttons action implementations.
