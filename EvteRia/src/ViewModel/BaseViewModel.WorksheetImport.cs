@@ -60,23 +60,23 @@ namespace EvteRia.ViewModel
                         // Candidate target methods are those matching the worksheet's method type.
                         // With several, the user chooses; with one, it is taken without asking;
                         // with none, targetMethodId stays empty and the import stops.
-                        var meIdCurrentMethod = GetMethodListByMethodType(newWorksheet.MethodType);
+                        var matchingMethods = GetMethodListByMethodType(newWorksheet.MethodType);
                         string worksheetFileName = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
                         string targetMethodId = string.Empty;
-                        string stringTargetMethodId = string.Empty;
+                        string targetMethodFriendlyName = string.Empty;
                         // If the user closes the chooser without a choice, targetMethodId is
                         // expected to come back blank and is caught by the check below.
-                        if (meIdCurrentMethod.Count > 1)
+                        if (matchingMethods.Count > 1)
                         {
                             ChooseTargetMethodToImportWorksheetView chooseTargetMethodView = App.GetService<ChooseTargetMethodToImportWorksheetView>();
-                            chooseTargetMethodView.ShowAndChooseTargetMethod(this.CurrentTheme, meIdCurrentMethod, out targetMethodId, out stringTargetMethodId);
+                            chooseTargetMethodView.ShowAndChooseTargetMethod(this.CurrentTheme, matchingMethods, out targetMethodId, out targetMethodFriendlyName);
                         }
-                        else if (meIdCurrentMethod.Count == 1 && meIdCurrentMethod[0] != null)
+                        else if (matchingMethods.Count == 1 && matchingMethods[0] != null)
                         {
                             // UniqueName is the key passed to ImportWorksheet and to the list
                             // refresh; FriendlyName is used only in the message text.
-                            targetMethodId = meIdCurrentMethod[0].UniqueName;
-                            stringTargetMethodId = meIdCurrentMethod[0].FriendlyName;
+                            targetMethodId = matchingMethods[0].UniqueName;
+                            targetMethodFriendlyName = matchingMethods[0].FriendlyName;
                         }
 
                         // Blank or whitespace-only ids count as "no method selected".
@@ -93,7 +93,7 @@ namespace EvteRia.ViewModel
                                 string worksheetNameContent = dbOpsReturnValue.SameNameTargetExisted ? $"\n\nwith new name '{Path.GetFileNameWithoutExtension(dbOpsReturnValue.NewWorksheetFileName)}'" : ".";
                                 resultMessage = $"Succeeded to import worksheet '{worksheetFileName}'" +
                                                 $"\n\n" +
-                                                $"into method '[{targetMethodId}]{stringTargetMethodId}'" +
+                                                $"into method '[{targetMethodId}]{targetMethodFriendlyName}'" +
                                                 $"{worksheetNameContent}";
                                 MessageBox.Show(this.CurrentMainWindow, resultMessage, "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
                                 this.CurrentLogger?.GetLogger(typeof(BaseViewModel))?.INFO(resultMessage);
