@@ -376,7 +376,7 @@ public partial class BaseViewModel : ObservableObject
             // Instrument commands block, so they run on a worker thread to keep the UI responsive.
             await Task.Run(() =>
             {
-                ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_ResetCommand, null, out var t);
+                ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_ResetCommand, null, out _);
             });
         }
     }
@@ -392,7 +392,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_WashStationCommand, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_WashStationCommand, null, out _);
         });
     }
 
@@ -407,7 +407,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_DownCommand, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_DownCommand, null, out _);
         });
     }
 
@@ -422,7 +422,7 @@ public partial class BaseViewModel : ObservableObject
 
         await Task.Run(() =>
         {
-            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_UpCommand, null, out var t);
+            ProcessAutoSamplerTestCommand(CommandTypeOf26002700.AS_UpCommand, null, out _);
         });
     }
 
@@ -655,8 +655,8 @@ Click 'Yes' to download and install {AdobeReaderName}.", "No PDF file reader", M
 
                 if (CurrentDevice.AutoSamplerDevice.CurrentMat is not null)
                 {
-                    var spv = App.GetService<AutoSamplerRackPickerWPFView>();
-                    spv.ShowAndPickSamplePosition(CurrentTheme, isCalledByASSMoveCommand, out results, out additionalInfo, out var currentMat, out var isNeedToSendMatDefinition, null, false);
+                    var rackPickerView = App.GetService<AutoSamplerRackPickerWPFView>();
+                    rackPickerView.ShowAndPickSamplePosition(CurrentTheme, isCalledByASSMoveCommand, out results, out additionalInfo, out var currentMat, out var isNeedToSendMatDefinition, null, false);
 
                     // An empty result means the picker was cancelled or nothing was chosen.
                     isSampleValid = results.Count > 0;
