@@ -55,21 +55,21 @@ namespace EvteRia.ViewModel
         #endregion QC Worksheet Editor
 
         #region EPA Method
-        int kb;
+        int _CurrentChosenEPA_Method_Index;
         /// <summary>
         /// Setting this index selects a method by name and refreshes every dependent editor
         /// property. It is the single entry point for switching methods in the editor.
         /// </summary>
         public int CurrentChosenEPA_Method_Index
         {
-            get { return kb; }
+            get { return _CurrentChosenEPA_Method_Index; }
             set
             {
-                kb = value;
+                _CurrentChosenEPA_Method_Index = value;
                 // The chosen method only changes when the index is within _EPA_MethodNameList. For
                 // -1 or any out-of-range value it keeps the earlier method, yet the change
                 // notifications below still fire.
-                if (CurrentEvteRiaDataContext != null && kb > -1 && kb < _EPA_MethodNameList.Count)
+                if (CurrentEvteRiaDataContext != null && _CurrentChosenEPA_Method_Index > -1 && _CurrentChosenEPA_Method_Index < _EPA_MethodNameList.Count)
                 {
                     _CurrentChosenEPA_Method = CurrentEvteRiaDataContext.GetMethodByMethodName(_EPA_MethodNameList[CurrentChosenEPA_Method_Index]);
                 }
@@ -173,9 +173,9 @@ namespace EvteRia.ViewModel
             get
             {
                 ObservableCollection<string> ret = new ObservableCollection<string>();
-                foreach (string ss in Types.GetCalibrationTypeFriendlyNameList())
+                foreach (string calibrationTypeName in Types.GetCalibrationTypeFriendlyNameList())
                 {
-                    ret.Add(ss);
+                    ret.Add(calibrationTypeName);
                 }
                 return ret;
             }
@@ -535,8 +535,8 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                var csps = _CurrentCustomSamplePatternList;
-                if (csps.Count > 0 && CurrentEvteRiaDataContext != null && CurrentChosenSamplePattern_Index > -1 && CurrentChosenSamplePattern_Index < csps.Count)
+                var customSamplePatterns = _CurrentCustomSamplePatternList;
+                if (customSamplePatterns.Count > 0 && CurrentEvteRiaDataContext != null && CurrentChosenSamplePattern_Index > -1 && CurrentChosenSamplePattern_Index < customSamplePatterns.Count)
                 {
                     _CurrentChosenSamplePattern = CurrentEvteRiaDataContext.GetASamplePattern(CurrentChosenSamplePatternId);
                 }
@@ -555,8 +555,8 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                var csids = CurrentCustomSamplePatternIdList;
-                if (CurrentChosenSamplePattern_Index > -1 && CurrentChosenSamplePattern_Index < csids.Count)
+                var customSamplePatternIds = CurrentCustomSamplePatternIdList;
+                if (CurrentChosenSamplePattern_Index > -1 && CurrentChosenSamplePattern_Index < customSamplePatternIds.Count)
                 {
                     return CurrentCustomSamplePatternIdList[CurrentChosenSamplePattern_Index];
                 }
