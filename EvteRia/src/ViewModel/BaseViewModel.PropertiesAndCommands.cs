@@ -420,9 +420,9 @@ namespace EvteRia.ViewModel
 
 
         #region EPA_Methods
-        protected void SetCurrentEPA_MethodSettingsViewModel(EPA_MethodSettingsViewModel eEPROMSettingsViewModel)
+        protected void SetCurrentEPA_MethodSettingsViewModel(EPA_MethodSettingsViewModel epaMethodSettingsViewModel)
         {
-            _CurrentEPA_MethodSettingsViewModel = eEPROMSettingsViewModel;
+            _CurrentEPA_MethodSettingsViewModel = epaMethodSettingsViewModel;
         }
 
         public EPA_MethodSettingsViewModel CurrentEPA_MethodSettingsViewModel
@@ -744,17 +744,17 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                var aTheme = AppTools.GetUIThemeNameFromRegistry();
+                var savedThemeName = AppTools.GetUIThemeNameFromRegistry();
                 if (!UIThemeList.Exists(a =>
                 {
-                    return a.ThemeName.Equals(aTheme);
+                    return a.ThemeName.Equals(savedThemeName);
                 }))
                 {
                     return FirstTimeTheme;
                 }
                 else
                 {
-                    return aTheme;
+                    return savedThemeName;
                 }
             }
         }
@@ -990,8 +990,8 @@ namespace EvteRia.ViewModel
         /// </summary>
         public string GetNewWorksheetNameWithoutExtension()
         {
-            int plusOne = AppTools.GetNamingCounterFromRegistry();
-            return $"{DefaultCustomNameTagOfWorkstation}_{plusOne:D8}";
+            int namingCounter = AppTools.GetNamingCounterFromRegistry();
+            return $"{DefaultCustomNameTagOfWorkstation}_{namingCounter:D8}";
         }
         #endregion // Workstation
 
