@@ -1276,7 +1276,7 @@ namespace EvteRia.ViewModel
 
                 // Fixed serial settings: 19200 baud, no parity, one stop bit, no handshake, 8 data
                 // bits.
-                CurrentDevice.ConnectToInstrument(instrumentComPort, externalASComPort, IsChosenToUseExternalAS, 0, 19200, Parity.None, StopBits.One, Handshake.None, 8, 10);
+                CurrentDevice.ConnectToInstrument(instrumentComPort, externalASComPort, IsChosenToUseExternalAS, 0, Constants.InstrumentBaudRate, Parity.None, StopBits.One, Handshake.None, 8, 10);
                 // The short pause gives the port time to settle before the first query.
                 ThreadingTools.TakeADelay(100);
 
