@@ -1220,10 +1220,7 @@ namespace EvteRia.ViewModel
                         {
                             if (this.CurrentDevice.IsPolling == true)
                             {
-                                // The cast assumes the current device is a BaseDevice26002700. Any
-                                // other type throws, and the catch below swallows it, skipping the
-                                // tick.
-                                theLastAD24ReadingValue = ((BaseDevice26002700)this.CurrentDevice).TheLastAD24Reading;
+                                theLastAD24ReadingValue = this.CurrentDevice.TheLastAD24Reading;
                             }
                         }
                         else
@@ -1431,7 +1428,7 @@ namespace EvteRia.ViewModel
                     {
                         // A 2600-type reply is drawn as 2600H only when the device identifies as
                         // hal2600. Otherwise it goes to the Legacy2600 series.
-                        if (this.CurrentDevice != null && ((BaseDevice26002700)this.CurrentDevice).CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
+                        if (this.CurrentDevice != null && this.CurrentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
                         {
                             this._GenerateShowingChartData_2600H(checkList);
                         }
