@@ -1352,10 +1352,10 @@ namespace EvteRia.ViewModel
                 {
                     // Clones the reply so the stored history cannot change if the device object is
                     // reused for the next poll. At most one of these two is non-null.
-                    StatusReturn2600_20_AD12? statusResult = status as StatusReturn2600_20_AD12 != null ? (StatusReturn2600_20_AD12)((StatusReturn2600_20_AD12)status).Clone() : null;
-                    StatusReturn2700_20_AD12ReturnAllProcessValue? statusPtrResult = status as StatusReturn2700_20_AD12ReturnAllProcessValue != null ? (StatusReturn2700_20_AD12ReturnAllProcessValue)((StatusReturn2700_20_AD12ReturnAllProcessValue)status).Clone() : null;
-                    var has2600Container = statusResult != null;
-                    var has2700Container = statusPtrResult != null;
+                    StatusReturn2600_20_AD12? status2600Result = status as StatusReturn2600_20_AD12 != null ? (StatusReturn2600_20_AD12)((StatusReturn2600_20_AD12)status).Clone() : null;
+                    StatusReturn2700_20_AD12ReturnAllProcessValue? status2700Result = status as StatusReturn2700_20_AD12ReturnAllProcessValue != null ? (StatusReturn2700_20_AD12ReturnAllProcessValue)((StatusReturn2700_20_AD12ReturnAllProcessValue)status).Clone() : null;
+                    var has2600Container = status2600Result != null;
+                    var has2700Container = status2700Result != null;
                     if (has2600Container || has2700Container)
                     {
                         if (has2600Container)
@@ -1365,7 +1365,7 @@ namespace EvteRia.ViewModel
                             // family.
                             this.StoredChartDataOfStatusReturnList.Add(new StatusPanelPollingChartData()
                             {
-                                AD12_2600 = statusResult,
+                                AD12_2600 = status2600Result,
                                 AD12_2700 = null,
                                 PollingDateTime = addDT,
                                 TheLastAD24Reading = theLastAD24Reading,
@@ -1376,7 +1376,7 @@ namespace EvteRia.ViewModel
                             this.StoredChartDataOfStatusReturnList.Add(new StatusPanelPollingChartData()
                             {
                                 AD12_2600 = null,
-                                AD12_2700 = statusPtrResult,
+                                AD12_2700 = status2700Result,
                                 PollingDateTime = addDT,
                                 TheLastAD24Reading = theLastAD24Reading,
                             });
@@ -1416,30 +1416,30 @@ namespace EvteRia.ViewModel
         private void _GenerateShowingChartData()
         {
             //从dateTimePollingStepChartDataList选择能够符合绘图的数据，分别添加到VM提供的绘图数据集合中。
-            List<StatusPanelPollingChartData>? checkList = this.StoredChartDataOfStatusReturnList;
-            if (checkList != null && checkList.Count > 0)
+            List<StatusPanelPollingChartData>? storedChartDataList = this.StoredChartDataOfStatusReturnList;
+            if (storedChartDataList != null && storedChartDataList.Count > 0)
             {
                 // Only the newest entry decides which family is drawn. Earlier entries were added
                 // on earlier ticks.
-                StatusPanelPollingChartData? ptr = checkList[checkList.Count - 1];
-                if (ptr != null)
+                StatusPanelPollingChartData? latestChartData = storedChartDataList[storedChartDataList.Count - 1];
+                if (latestChartData != null)
                 {
-                    if (ptr.AD12_2600 != null)//认定为是2600 series的反馈数据
+                    if (latestChartData.AD12_2600 != null)//认定为是2600 series的反馈数据
                     {
                         // A 2600-type reply is drawn as 2600H only when the device identifies as
                         // hal2600. Otherwise it goes to the Legacy2600 series.
                         if (this.CurrentDevice != null && this.CurrentDevice.CurrentDeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI)
                         {
-                            this._GenerateShowingChartData_2600H(checkList);
+                            this._GenerateShowingChartData_2600H(storedChartDataList);
                         }
                         else
                         {
-                            this._GenerateShowingChartData_Legacy2600(checkList);
+                            this._GenerateShowingChartData_Legacy2600(storedChartDataList);
                         }
                     }
-                    else if (ptr.AD12_2700 != null)//认定为是2700 series的反馈数据
+                    else if (latestChartData.AD12_2700 != null)//认定为是2700 series的反馈数据
                     {
-                        this._GenerateShowingChartData_2700(checkList);
+                        this._GenerateShowingChartData_2700(storedChartDataList);
                     }
 
                     // The autoscale pass stores the new range through the setters, so it is
@@ -1485,13 +1485,13 @@ namespace EvteRia.ViewModel
                 int countBefore = list.Count;
 
                 #region 选择出最新的一笔绘图数据
-                StatusPanelPollingChartData? ptr = list[list.Count - 1];
-                if (ptr != null)
+                StatusPanelPollingChartData? latestChartData = list[list.Count - 1];
+                if (latestChartData != null)
                 {
                     #region 根据传入的AD12的结果，将传入的值应用到对应的绘图队列上
 
                     #region 数据依赖于新连接控制设备的结果
-                    StatusReturn2600_20_AD12? currentValue = ptr.AD12_2600;
+                    StatusReturn2600_20_AD12? currentValue = latestChartData.AD12_2600;
                     if (currentValue != null)
                     {
                         #region MFC_Speed_Flow
@@ -1499,7 +1499,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_MFC.Add(new DateTimeBasedDataPoint()//AD12中的位置1，MFC Speed Flow
                             {
                                 YValue = currentValue.MFC_Speed_Flow,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_MFC && this.YScaleAutoScaling)
                             {
@@ -1520,7 +1520,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_SpargeFlow.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.SpargeFlow_mlPerMin,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_SpargeFlow && this.YScaleAutoScaling)
                             {
@@ -1536,7 +1536,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_PurgeFlow.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.PurgeFlow_mlPerMin,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_PurgeFlow && this.YScaleAutoScaling)
                             {
@@ -1552,7 +1552,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_SpareFlow.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.SpareFlow_mlPerMin,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_SpareFlow && this.YScaleAutoScaling)
                             {
@@ -1568,7 +1568,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_PMTHighVoltage.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.PMTHighVoltage_Volts,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_PMTHighVoltage && this.YScaleAutoScaling)
                             {
@@ -1584,7 +1584,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_LampTemperature.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.Lamp_Temperature_Celsius,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_LampTemperature && this.YScaleAutoScaling)
                             {
@@ -1600,7 +1600,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_LampIntensity.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.Lamp_Intensity_Volts,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_LampIntensity && this.YScaleAutoScaling)
                             {
@@ -1616,7 +1616,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_LampDriveVoltage.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.Lamp_DriveVoltage_Volts,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_LampDriveVoltage && this.YScaleAutoScaling)
                             {
@@ -1632,7 +1632,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_LampCurrent.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.LampCurrent_mA,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_LampCurrent && this.YScaleAutoScaling)
                             {
@@ -1648,7 +1648,7 @@ namespace EvteRia.ViewModel
                             ChartData_2600H_BaselineVoltage.Add(new DateTimeBasedDataPoint()
                             {
                                 YValue = currentValue.BaselineVoltage_Volts,
-                                XValue_DateTimeOffset = ptr.PollingDateTime
+                                XValue_DateTimeOffset = latestChartData.PollingDateTime
                             });
                             if (this.HideShowSettings.Visible_2600H_BaselineVoltage && this.YScaleAutoScaling)
                             {
@@ -1731,11 +1731,11 @@ namespace EvteRia.ViewModel
                 int countBefore = list.Count;
 
                 #region 选择出最新的一笔绘图数据
-                StatusPanelPollingChartData? ptr = list[list.Count - 1];
+                StatusPanelPollingChartData? latestChartData = list[list.Count - 1];
                 {
-                    // ptr is read before its null check below. The list holds only non-null
-                    // entries added by ProcessReceivedChartData.
-                    double theLastAD24ReadingValue = ptr.TheLastAD24Reading;
+                    // latestChartData is read before its null check below. The list holds only
+                    // non-null entries added by ProcessReceivedChartData.
+                    double theLastAD24ReadingValue = latestChartData.TheLastAD24Reading;
                     var textInformation_AD24VoltageValueStr = theLastAD24ReadingValue.ToString("F2");
 
                     // The plotted value is still 0, but the readout says the device is not
@@ -1747,9 +1747,9 @@ namespace EvteRia.ViewModel
                     #region 绘图data集合能够增加一笔数据，依赖于期间的结果判断，外面由 poling环节触发调用
 
                     #region 根据传入的AD12的结果，将传入的值应用到对应的绘图队列上
-                    if (ptr != null)
+                    if (latestChartData != null)
                     {
-                        StatusReturn2600_20_AD12? currentValue = ptr.AD12_2600;
+                        StatusReturn2600_20_AD12? currentValue = latestChartData.AD12_2600;
                         if (currentValue != null)
                         {
                             #region MFC_Speed_Flow
@@ -1757,7 +1757,7 @@ namespace EvteRia.ViewModel
                                 ChartData_Legacy2600_MFC.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.MFC_Speed_Flow,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_Legacy2600_MFC && this.YScaleAutoScaling)
                                 {
@@ -1773,7 +1773,7 @@ namespace EvteRia.ViewModel
                                 ChartData_Legacy2600_LampTemperature.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.Lamp_Temperature_Celsius,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_Legacy2600_LampTemperature && this.YScaleAutoScaling)
                                 {
@@ -1789,7 +1789,7 @@ namespace EvteRia.ViewModel
                                 ChartData_Legacy2600_LampIntensity.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.Lamp_Intensity_Volts,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_Legacy2600_LampIntensity && this.YScaleAutoScaling)
                                 {
@@ -1805,7 +1805,7 @@ namespace EvteRia.ViewModel
                                 ChartData_Legacy2600_LampDriveVoltage.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.Lamp_DriveVoltage_Volts,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_Legacy2600_LampDriveVoltage && this.YScaleAutoScaling)
                                 {
@@ -1823,7 +1823,7 @@ namespace EvteRia.ViewModel
                                 ChartData_Legacy2600_TheLastAD24ReadingVoltage.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = theLastAD24ReadingValue,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_Legacy2600_TheLastAD24ReadingVoltage && this.YScaleAutoScaling)
                                 {
@@ -1881,14 +1881,14 @@ namespace EvteRia.ViewModel
                 int countBefore = list.Count;
 
                 #region 选择出最新的一笔绘图数据
-                StatusPanelPollingChartData? ptr = list[list.Count - 1];
+                StatusPanelPollingChartData? latestChartData = list[list.Count - 1];
                 {
                     #region 绘图data集合能够增加一笔数据，依赖于期间的结果判断，外面由 poling环节触发调用
 
                     #region 根据传入的AD12的结果，将传入的值应用到对应的绘图队列上
-                    if (ptr != null)
+                    if (latestChartData != null)
                     {
-                        StatusReturn2700_20_AD12ReturnAllProcessValue? currentValue = ptr.AD12_2700;
+                        StatusReturn2700_20_AD12ReturnAllProcessValue? currentValue = latestChartData.AD12_2700;
                         if (currentValue != null)
                         {
                             #region PMTSignal
@@ -1896,7 +1896,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_PMTSignal.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.PMTSignal,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_PMTSignal)
                                 {
@@ -1915,7 +1915,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_TrapHeater.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.TrapHeaterTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_TrapHeater)
                                 {
@@ -1934,7 +1934,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_GCOven.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.GCOvenHeaterTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_GCOven)
                                 {
@@ -1953,7 +1953,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_Pyrolyzer.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.PyroHeaterTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_Pyrolyzer)
                                 {
@@ -1972,7 +1972,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_HeatedPlate.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.HotPlateTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_HeatedPlate)
                                 {
@@ -1991,7 +1991,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_FlapAngle.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.FlapAngle,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_FlapAngle)
                                 {
@@ -2010,7 +2010,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_LampDriveVoltage.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.LampDriveVoltage,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_LampDriveVoltage)
                                 {
@@ -2029,7 +2029,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_LampCurrent.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.LampCurrent,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_LampCurrent)
                                 {
@@ -2048,7 +2048,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_LampBlockTemperature.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.LampBlockTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_LampBlockTemperature)
                                 {
@@ -2069,7 +2069,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_PG1_TenaxPressure.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.PG1Pressure,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_PG1_TenaxPressure)
                                 {
@@ -2085,7 +2085,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_PG2_GCPressure.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.PG2Pressure,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_PG2_GCPressure)
                                 {
@@ -2104,7 +2104,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_PG3_InletPressure.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.PG3Pressure,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_PG3_InletPressure)
                                 {
@@ -2123,7 +2123,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_WaterDetectVoltage.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.WaterDetectVoltage,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_WaterDetectVoltage)
                                 {
@@ -2142,7 +2142,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_ACVoltage.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.ACVoltage,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_ACVoltage)
                                 {
@@ -2161,7 +2161,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_ColdJunctionTemperature.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.ColdJunctionTemperature,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_ColdJunctionTemperature)
                                 {
@@ -2180,7 +2180,7 @@ namespace EvteRia.ViewModel
                                 this.ChartData_2700_WaterDetectChangeValue.Add(new DateTimeBasedDataPoint()
                                 {
                                     YValue = currentValue.WaterDetectChangeValue,
-                                    XValue_DateTimeOffset = ptr.PollingDateTime
+                                    XValue_DateTimeOffset = latestChartData.PollingDateTime
                                 });
                                 if (this.HideShowSettings.Visible_2700_WaterDetectChangeValue)
                                 {
