@@ -2278,7 +2278,7 @@ namespace EvteRia.ViewModel
                     {
                         // Each valve cell is 10 characters wide, and the number is left out of the
                         // text.
-                        valvesStateString.Append(($"{valveState.ValveOutputString(i, usingShortValveName: false, 10)}"));
+                        valvesStateString.Append(($"{valveState.ValveOutputString(i, usingShortValveName: false, this.TextInformation_Valve_2700_PadLength)}"));
                     }
                 }              
             }
