@@ -2269,12 +2269,12 @@ namespace EvteRia.ViewModel
             #region 增加valve的状态
             if (valveState != null)
             {
-                int length = StatusReturn2700_26_ValveState.NumberOfValves;
+                int valveCount = StatusReturn2700_26_ValveState.NumberOfValves;
                 // Valve numbers are 1-based, from 1 to NumberOfValves inclusive.
-                for (int i = 1; i <= length; i++)
+                for (int i = 1; i <= valveCount; i++)
                 {
-                    bool check = this.HideShowSettings.GetVisible_2700_Valve(i);
-                    if (check)
+                    bool isValveVisible = this.HideShowSettings.GetVisible_2700_Valve(i);
+                    if (isValveVisible)
                     {
                         // Each valve cell is 10 characters wide, and the number is left out of the
                         // text.
