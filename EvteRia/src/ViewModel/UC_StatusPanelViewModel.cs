@@ -2241,13 +2241,13 @@ namespace EvteRia.ViewModel
                 // earlier in this same poll, on a new line after it.
                 if (textInformationString.Length > 0)
                 {
-                    StringBuilder joingResult = new StringBuilder();
+                    StringBuilder joinedText = new StringBuilder();
                     if (this.TextInformation_2700.Length > 0)
                     {
-                        joingResult.AppendLine(this.TextInformation_2700);
+                        joinedText.AppendLine(this.TextInformation_2700);
                     }
-                    joingResult.Append(textInformationString);
-                    this.TextInformation_2700 = joingResult.ToString();
+                    joinedText.Append(textInformationString);
+                    this.TextInformation_2700 = joinedText.ToString();
                 }
                 this.Notify_2700_ChartDataChanged();
             }
