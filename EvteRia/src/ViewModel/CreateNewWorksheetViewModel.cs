@@ -32,13 +32,13 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
 
     public bool IsCreatedWorksheet { get; set; }
 
-    int ky;
+    int _CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet;
     public int CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet
     {
-        get { return ky; }
+        get { return _CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet; }
         set
         {
-            ky = value;
+            _CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet = value;
             OnPropertyChanged(nameof(CurrentDeviceTypeIdentity_Index_ForCreatingWorksheet));
             OnPropertyChanged(nameof(EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet));
             OnPropertyChanged(nameof(EPA_MethodFriendlyNameListByDeviceTypeIdentity_ForCreatingWorksheet));
@@ -67,13 +67,13 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     }
 
 
-    int kz;
+    int _CurrentEPA_Method_Index_ForCreatingWorksheet;
     public int CurrentEPA_Method_Index_ForCreatingWorksheet
     {
-        get { return kz; }
+        get { return _CurrentEPA_Method_Index_ForCreatingWorksheet; }
         set
         {
-            kz = value;
+            _CurrentEPA_Method_Index_ForCreatingWorksheet = value;
             OnPropertyChanged(nameof(CurrentEPA_Method_Index_ForCreatingWorksheet));
             OnPropertyChanged(nameof(CurrentEPA_Method_ForCreatingWorksheet));
         }
@@ -83,15 +83,15 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     {
         get
         {
-            var a = EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet;
+            var methods = EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet;
 
             // Returns null for an empty list or an index out of range, for example index 3 when
             // only two methods match the chosen type.
-            if (a.Count > 0
+            if (methods.Count > 0
                 && CurrentEPA_Method_Index_ForCreatingWorksheet >= 0
-                && CurrentEPA_Method_Index_ForCreatingWorksheet < a.Count)
+                && CurrentEPA_Method_Index_ForCreatingWorksheet < methods.Count)
             {
-                return a[CurrentEPA_Method_Index_ForCreatingWorksheet];
+                return methods[CurrentEPA_Method_Index_ForCreatingWorksheet];
             }
 
             // No methods found, thus return with null
@@ -137,14 +137,14 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     {
         get
         {
-            var ob = new ObservableCollection<string>();
+            var friendlyNames = new ObservableCollection<string>();
 
-            foreach (var a in DeviceTypeIdentityFriendlyNameForEvteRia_EnumList)
+            foreach (var friendlyName in DeviceTypeIdentityFriendlyNameForEvteRia_EnumList)
             {
-                ob.Add(a);
+                friendlyNames.Add(friendlyName);
             }
 
-            return ob;
+            return friendlyNames;
         }
     }
 
@@ -153,16 +153,16 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     {
         get
         {
-            var ob = new ObservableCollection<string>();
+            var friendlyNames = new ObservableCollection<string>();
 
-            foreach (var a in EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet)
+            foreach (var method in EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet)
             {
                 // Display text is the unique name and the friendly name joined by " - ", e.g. "X1
                 // - Mercury"; its order matches the filtered method list, so the index lines up.
-                ob.Add(a.FriendlyAndUniqueName + " - " + a.FriendlyName);
+                friendlyNames.Add(method.FriendlyAndUniqueName + " - " + method.FriendlyName);
             }
 
-            return ob;
+            return friendlyNames;
         }
     }
      
@@ -171,14 +171,14 @@ public partial class CreateNewWorksheetViewModel : BaseViewModel
     {
         get
         {
-            var ob = new ObservableCollection<string>();
+            var uniqueNames = new ObservableCollection<string>();
 
-            foreach (var a in EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet)
+            foreach (var method in EPA_MethodListByDeviceTypeIdentity_ForCreatingWorksheet)
             {
-                ob.Add(a.UniqueName);
+                uniqueNames.Add(method.UniqueName);
             }
 
-            return ob;
+            return uniqueNames;
         }
     }
 
