@@ -144,18 +144,18 @@ namespace EvteRia.ViewModel
             get
             {
 
-                MainWindowViewModel CurrentMainWindowViewModel = base.CurrentMainWindowViewModel;
-                if (CurrentMainWindowViewModel != null)
+                MainWindowViewModel mainWindowViewModel = base.CurrentMainWindowViewModel;
+                if (mainWindowViewModel != null)
                 {
-                    SyrelorWorksheet frontWorksheet = CurrentMainWindowViewModel.CurrentFrontWorksheet;
+                    SyrelorWorksheet frontWorksheet = mainWindowViewModel.CurrentFrontWorksheet;
                     if (frontWorksheet != null)
                     {
-                        ObservableCollection<string> ListOfStrings = frontWorksheet.IndexAndNameListPfWorksheetItems;
+                        ObservableCollection<string> itemNames = frontWorksheet.IndexAndNameListPfWorksheetItems;
                         // Reading the list resets the range end to the last row, for example 4 for
                         // five rows, and 0 for an empty worksheet, so rebinding the list discards
                         // any end index the operator chose earlier.
-                        LastIndexOfListOfWorksheetItems = ListOfStrings.Count > 0 ? ListOfStrings.Count - 1 : 0;
-                        return ListOfStrings;
+                        LastIndexOfListOfWorksheetItems = itemNames.Count > 0 ? itemNames.Count - 1 : 0;
+                        return itemNames;
                     }
                 }
                 // With no main window or no front worksheet the caller gets a fresh empty list,
@@ -239,12 +239,12 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                ObservableCollection<string> filerList = new ObservableCollection<string>();
+                ObservableCollection<string> fileList = new ObservableCollection<string>();
 
-                MainWindowViewModel CurrentMainWindowViewModel = base.CurrentMainWindowViewModel;
-                if (CurrentMainWindowViewModel != null)
+                MainWindowViewModel mainWindowViewModel = base.CurrentMainWindowViewModel;
+                if (mainWindowViewModel != null)
                 {
-                    SyrelorWorksheet frontWorksheet = CurrentMainWindowViewModel.CurrentFrontWorksheet;
+                    SyrelorWorksheet frontWorksheet = mainWindowViewModel.CurrentFrontWorksheet;
                     if (frontWorksheet != null)
                     {
                         // A null result gives an empty list rather than an error, so the combo box
@@ -254,7 +254,7 @@ namespace EvteRia.ViewModel
                         {
                             foreach (string file in result)
                             {
-                                filerList.Add(file);
+                                fileList.Add(file);
                             }
                         }
                         // Reading this list also preselects the per-sample-type files, so the
@@ -274,7 +274,7 @@ namespace EvteRia.ViewModel
                     }
                 }
 
-                return filerList;
+                return fileList;
             }
         }
     }
