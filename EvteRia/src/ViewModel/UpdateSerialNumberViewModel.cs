@@ -33,7 +33,7 @@ namespace EvteRia.ViewModel
 
             if (CurrentDevice != null)
             {
-                var device = CurrentDevice as Device26002700;
+                var device = CurrentDevice;
 
                 // Only a serial number that passes the device's validation is written; anything
                 // else falls through to the warning below.
