@@ -103,7 +103,7 @@ namespace EvteRia
             string strFullErrorMsg = e.Exception.ToString();
 
             // This is null when the view model cannot be resolved, and it is passed on as null.
-            string? projectGUID = GetService<MainWindowViewModel>()?.GetInstrumentInformation();
+            string? instrumentInformation = GetService<MainWindowViewModel>()?.GetInstrumentInformation();
 
             string message = "===================================\n" +
                              "A fatal exception just occurred:\n" +
@@ -117,7 +117,7 @@ namespace EvteRia
             Clipboard.SetText(strFullErrorMsg);
             // The clipboard copy and report are done before the modal box, so they are not held up
             // until the user clicks OK.
-            AppTools.SendEmailToTechSupport(projectGUID, strFullErrorMsg);
+            AppTools.SendEmailToTechSupport(instrumentInformation, strFullErrorMsg);
 
             MessageBox.Show(message, "Fatal Exception", MessageBoxButton.OK, MessageBoxImage.Error);
         }
@@ -238,8 +238,8 @@ namespace EvteRia
             foreach (Type viewModelType in App.ReusableViewModelList)
                 services.AddSingleton(viewModelType, viewModelType);
 
-            Device26002700 device2600c = new Device26002700();
-            services.AddSingleton(device2600c);
+            Device26002700 device26002700 = new Device26002700();
+            services.AddSingleton(device26002700);
 
             // The logger is created first because the data context takes a logger from it.
             WelmeTia.Logging.WelmeTiaLogger welmeTiaLogger =
