@@ -144,23 +144,23 @@ namespace EvteRia.ViewModel
 
                     // Keyed by UniqueName, which this command never changes, so the same stored
                     // record is overwritten.
-                    var waiter1 = evteRiaDataContext.UpdateMethodByMethodNameAsync(method.UniqueName, method, DatabaseAccessTimeout);
+                    var updateTask = evteRiaDataContext.UpdateMethodByMethodNameAsync(method.UniqueName, method, DatabaseAccessTimeout);
                     try
                     {
-                        await waiter1;
-                        var res = waiter1.Result;
-                        if (res.IsSuccess)
+                        await updateTask;
+                        var updateResult = updateTask.Result;
+                        if (updateResult.IsSuccess)
                         {
                             // The index is captured before the refresh so the same method stays
                             // selected after the list is re-read.
-                            int li = epaSettingsViewModel.CurrentChosenEPA_Method_Index;
-                            epaSettingsViewModel.RefreshEPA_MethodSettingsComboBox(li);
+                            int selectedIndex = epaSettingsViewModel.CurrentChosenEPA_Method_Index;
+                            epaSettingsViewModel.RefreshEPA_MethodSettingsComboBox(selectedIndex);
 
-                            if (CurrentMainWindow is Views.MainWindow ptrMainWindow)
+                            if (CurrentMainWindow is Views.MainWindow mainWindow)
                             {
                                 // The worksheet tab is found by unique name, and only its header
                                 // text follows the possibly edited friendly name.
-                                ptrMainWindow.ChangeWorksheetListTabPageHeader(method.UniqueName, method.FriendlyName);
+                                mainWindow.ChangeWorksheetListTabPageHeader(method.UniqueName, method.FriendlyName);
                             }
 
                             content = $"Succeeded to update method ID: '" + method.FriendlyAndUniqueName + "'.";
@@ -170,7 +170,7 @@ namespace EvteRia.ViewModel
                         {
 #pragma warning disable CS8604 // Possible null reference argument.
                             content = $"Failed to update method ID: '{method.FriendlyAndUniqueName}'." + "\n\n" +
-                                         $"Information: {res.ErrorMessage}";
+                                         $"Information: {updateResult.ErrorMessage}";
 #pragma warning restore CS8604 // Possible null reference argument.
                             MessageBox.Show(epaSettingsWindow, content, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
@@ -233,8 +233,8 @@ namespace EvteRia.ViewModel
                           $"ID:{method.FriendlyAndUniqueName} - {method.FriendlyName}" + "\n\n" +
                           $" as a new custom method?";
                 // The default button is No, so pressing Enter does not create a method.
-                var rt = MessageBox.Show(epaSettingsWindow, content, "Save As Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
-                if (rt == MessageBoxResult.No)
+                var answer = MessageBox.Show(epaSettingsWindow, content, "Save As Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+                if (answer == MessageBoxResult.No)
                 {
                     return;
                 }
@@ -253,26 +253,26 @@ namespace EvteRia.ViewModel
                 method.MethodReleaseDate = DateTimeOffset.Now;
 
                 // Create method.
-                var waiter1 = context.CreateConfigurationAsync(method.MethodType, method, DatabaseAccessTimeout);
+                var createTask = context.CreateConfigurationAsync(method.MethodType, method, DatabaseAccessTimeout);
                 try
                 {
-                    await waiter1;
-                    if (waiter1.Result.IsSuccess)
+                    await createTask;
+                    if (createTask.Result.IsSuccess)
                     {
                         // Copy Files from old method to new method.
-                        var waiter2 = context.Copy_CustomETF_ETFX_Files_BetweenMethodsAsync(oldUniqueMethodName, newUniqueMethodName, DatabaseAccessTimeout);
+                        var copyFilesTask = context.Copy_CustomETF_ETFX_Files_BetweenMethodsAsync(oldUniqueMethodName, newUniqueMethodName, DatabaseAccessTimeout);
                         try
                         {
-                            await waiter2;
-                            int li = epaSettingsViewModel.CurrentChosenEPA_Method_Index;
+                            await copyFilesTask;
+                            int selectedIndex = epaSettingsViewModel.CurrentChosenEPA_Method_Index;
                             // Re-reads the list so the newly created method appears in the combo
                             // box.
-                            epaSettingsViewModel.RefreshEPA_MethodSettingsComboBox(li);
+                            epaSettingsViewModel.RefreshEPA_MethodSettingsComboBox(selectedIndex);
 
-                            if (CurrentMainWindow is Views.MainWindow ptrMainWindow)
+                            if (CurrentMainWindow is Views.MainWindow mainWindow)
                             {
                                 // A new worksheet tab is opened for the new unique name.
-                                ptrMainWindow.AddWorksheetListTabPage(method, newUniqueMethodName);
+                                mainWindow.AddWorksheetListTabPage(method, newUniqueMethodName);
                             }
 
                             content = $"Succeeded to create method ID:'" + method.FriendlyAndUniqueName + "'.";
@@ -363,8 +363,8 @@ namespace EvteRia.ViewModel
                                   "\n\n" +
                                   $"This operation is NOT reversible !";
                         // The default is No because the deletion cannot be undone.
-                        var rt = MessageBox.Show(epaSettingsWindow, content, "Delete Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
-                        if (rt == MessageBoxResult.Yes && !string.IsNullOrWhiteSpace(targetMethodName))
+                        var answer = MessageBox.Show(epaSettingsWindow, content, "Delete Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+                        if (answer == MessageBoxResult.Yes && !string.IsNullOrWhiteSpace(targetMethodName))
                         {
                             // Worksheets are moved first, so a method whose worksheets could not
                             // be moved is never deleted and its files are not left without an
@@ -373,8 +373,8 @@ namespace EvteRia.ViewModel
                             try
                             {
                                 await waiterMoveWorksheets;
-                                var rtMove = waiterMoveWorksheets.Result;
-                                if (rtMove.IsSuccess)
+                                var moveResult = waiterMoveWorksheets.Result;
+                                if (moveResult.IsSuccess)
                                 {
                                     // Runs only when the move reported success. If this delete
                                     // then fails, the worksheets already sit under the target
@@ -383,15 +383,15 @@ namespace EvteRia.ViewModel
                                     try
                                     {
                                         await waiterDeleteConfig;
-                                        var rtDelete = waiterDeleteConfig.Result;
-                                        if (rtDelete.IsSuccess)
+                                        var deleteResult = waiterDeleteConfig.Result;
+                                        if (deleteResult.IsSuccess)
                                         {
-                                            if (CurrentMainWindow is Views.MainWindow ptrMainWindow)
+                                            if (CurrentMainWindow is Views.MainWindow mainWindow)
                                             {
                                                 // The tab of the deleted method is removed before
                                                 // the target tab is refreshed, so the moved
                                                 // worksheets show under the target.
-                                                ptrMainWindow.RemoveWorksheetListTabPage(deletedMethodName);
+                                                mainWindow.RemoveWorksheetListTabPage(deletedMethodName);
 
                                                 MessageBox.Show(epaSettingsWindow,
                                                 "Succeeded to delete method ID:" + deletedMethodName + " and " +
@@ -400,14 +400,14 @@ namespace EvteRia.ViewModel
                                                 $"to method ID: {targetMethodName}.",
                                                 "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
 
-                                                ptrMainWindow.RefreshWorksheetListTabPage(targetMethodName);
+                                                mainWindow.RefreshWorksheetListTabPage(targetMethodName);
                                             }
 
                                         }
                                         else
                                         {
                                             content = $"Failed to delete method ID: {deletedMethodName}. Please check logs for more details." + "\n\n" +
-                                                      $"Information: {rtDelete.ErrorMessage}";
+                                                      $"Information: {deleteResult.ErrorMessage}";
                                             MessageBox.Show(epaSettingsWindow, content, "Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
                                         }
                                     }
@@ -423,7 +423,7 @@ namespace EvteRia.ViewModel
                                     content = $"Failed to move worksheets from method ID: {deletedMethodName} to method ID: {targetMethodName}. " +
 #pragma warning disable CS8604 // Possible null reference argument.
                                               $"Please check logs for more details." + "\n\n" +
-                                              $"Information: {rtMove.ErrorMessage}";
+                                              $"Information: {moveResult.ErrorMessage}";
 #pragma warning restore CS8604 // Possible null reference argument.
                                     MessageBox.Show(epaSettingsWindow, content, "Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
                                 }
@@ -513,9 +513,9 @@ namespace EvteRia.ViewModel
                     if (waiter.Result.IsSuccess)
                     {
                         // Re-trigger.
-                        int li = CurrentChosenSamplePattern_Index;
+                        int selectedIndex = CurrentChosenSamplePattern_Index;
                         OnPropertyChanged(nameof(CurrentCustomSamplePatternList));
-                        CurrentChosenSamplePattern_Index = li;
+                        CurrentChosenSamplePattern_Index = selectedIndex;
 
                         content = $"Succeeded to update sample pattern.";
                         MessageBox.Show(epaSettingsWindow, content, "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -556,8 +556,8 @@ namespace EvteRia.ViewModel
                        $"This operation is not reversible.";
 
             // The default button here is Yes, unlike the method deletion prompts.
-            var rtCaption = MessageBox.Show(epaSettingsWindow, content, "Delete", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes);
-            if (context != null && epaSettingsWindow != null && rtCaption == MessageBoxResult.Yes)
+            var answer = MessageBox.Show(epaSettingsWindow, content, "Delete", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes);
+            if (context != null && epaSettingsWindow != null && answer == MessageBoxResult.Yes)
             {
                 SetEPA_MethodSettingsBusyStatus(true);
 
@@ -591,7 +591,7 @@ namespace EvteRia.ViewModel
 
                 SetEPA_MethodSettingsBusyStatus(false);
             }
-            else if (rtCaption != MessageBoxResult.No && context == null)
+            else if (answer != MessageBoxResult.No && context == null)
             {
                 content = "Failed to access database.";
                 MessageBox.Show(epaSettingsWindow, content, "Failed", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -613,9 +613,9 @@ namespace EvteRia.ViewModel
             {
                 SetEPA_MethodSettingsBusyStatus(true);
 
-                var ptr = SamplePattern.Create();
+                var newSamplePattern = SamplePattern.Create();
 
-                var waiter = context.AddASamplePatternAsync(ptr, DatabaseAccessTimeout);
+                var waiter = context.AddASamplePatternAsync(newSamplePattern, DatabaseAccessTimeout);
                 try
                 {
                     await waiter;
@@ -663,15 +663,15 @@ namespace EvteRia.ViewModel
             string content;
             var context = CurrentEvteRiaDataContext;
 
-            if (context != null && epaSettingsWindow is Views.EPA_MethodSettingsView ptrEPA && CurrentEditingSamplePattern != null)
+            if (context != null && epaSettingsWindow is Views.EPA_MethodSettingsView epaSettingsView && CurrentEditingSamplePattern != null)
             {
                 // Checked before busy is set, so returning here keeps the buttons enabled.
                 if (string.IsNullOrWhiteSpace(CurrentSaveAsSamplePatternName))
                 {
                     content = $"Sample Pattern name to save as cannot be empty or whitespaces.";
-                    MessageBox.Show(ptrEPA, content, "Empty Sample Pattern Name to Save As", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(epaSettingsView, content, "Empty Sample Pattern Name to Save As", MessageBoxButton.OK, MessageBoxImage.Error);
 
-                    ptrEPA.TextBox_SaveAsSamplePatternName.Focus();
+                    epaSettingsView.TextBox_SaveAsSamplePatternName.Focus();
 
                     return;
                 }
@@ -691,9 +691,9 @@ namespace EvteRia.ViewModel
                     if (waiter.Result.IsSuccess)
                     {
                         // The count is read before the list is re-raised.
-                        int li = CurrentCustomSamplePatternList.Count;
+                        int patternCount = CurrentCustomSamplePatternList.Count;
                         OnPropertyChanged(nameof(CurrentCustomSamplePatternList));
-                        CurrentChosenSamplePattern_Index = li - 1;
+                        CurrentChosenSamplePattern_Index = patternCount - 1;
 
                         content = $"Succeeded to save as sample pattern.";
                         MessageBox.Show(epaSettingsWindow, content, "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
