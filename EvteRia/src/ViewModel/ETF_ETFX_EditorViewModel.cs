@@ -113,24 +113,24 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                var list = new ObservableCollection<string>();
-                var m = CurrentChosenEPA_Method_ForEditingETF;
-                if(m is not null)
+                var fileList = new ObservableCollection<string>();
+                var method = CurrentChosenEPA_Method_ForEditingETF;
+                if(method is not null)
                 {
-                    var r = m.ETF_ETFX_Resources;
-                    if (r is not null)
+                    var resources = method.ETF_ETFX_Resources;
+                    if (resources is not null)
                     {
-                        var l = r.GetListOf_ETF_ETFX_Files(m.MethodType, CurrentChosenCustomEPA_MethodName);
-                        if(l is not null && l.Count> 0)
+                        var fileNames = resources.GetListOf_ETF_ETFX_Files(method.MethodType, CurrentChosenCustomEPA_MethodName);
+                        if(fileNames is not null && fileNames.Count> 0)
                         {
-                            foreach (var f in l)
+                            foreach (var fileName in fileNames)
                             {
-                                list.Add(f);
+                                fileList.Add(fileName);
                             }
                         }
                     }
                 }
-                return list;
+                return fileList;
             }
         }
 
@@ -229,12 +229,12 @@ namespace EvteRia.ViewModel
             {
                 _CurrentUsingETF_ETFX_FileName = value;
 
-                var cm = CurrentChosenEPA_Method_ForEditingETF;
-                if(cm is not null && cm.ETF_ETFX_Resources is not null)
+                var chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
+                if(chosenMethod is not null && chosenMethod.ETF_ETFX_Resources is not null)
                 {
                     // The text is only replaced when a method with resources is chosen; otherwise
                     // the previous text and sequence stay in place.
-                    CurrentChosenETF_ETFX_FileText = cm.ETF_ETFX_Resources.GetTextOf_ETF_ETFX_File(cm.MethodType, CurrentChosenCustomEPA_MethodName, value);
+                    CurrentChosenETF_ETFX_FileText = chosenMethod.ETF_ETFX_Resources.GetTextOf_ETF_ETFX_File(chosenMethod.MethodType, CurrentChosenCustomEPA_MethodName, value);
                 }
 
                 OnPropertyChanged(nameof(CurrentUsingETF_ETFX_FileName));
@@ -311,8 +311,8 @@ namespace EvteRia.ViewModel
         {
             get
             {
-                var cm = CurrentChosenEPA_Method_ForEditingETF;
-                return cm is not null && cm.IsCustomMethod;
+                var chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
+                return chosenMethod is not null && chosenMethod.IsCustomMethod;
             }
         }
 
@@ -371,12 +371,12 @@ namespace EvteRia.ViewModel
 
             string info;
 
-            var cm = CurrentChosenEPA_Method_ForEditingETF;
+            var chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
 
-            if(cm is not null)
+            if(chosenMethod is not null)
             {
                 // Built-in files are never overwritten; the user is sent to Save As instead.
-                if(!cm.MethodType.IsOriginal_EFT_ETFX_File(CurrentUsingETF_ETFX_FileName))
+                if(!chosenMethod.MethodType.IsOriginal_EFT_ETFX_File(CurrentUsingETF_ETFX_FileName))
                 {
                     if (CurrentRunSequence is not null)
                     {
@@ -393,7 +393,7 @@ namespace EvteRia.ViewModel
 
                             // The timeout argument is 3600000, which is one hour if read as
                             // milliseconds.
-                            waiter = db.Update_CustomETF_ETFX_FileByUpdatingTextAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
+                            waiter = db.Update_CustomETF_ETFX_FileByUpdatingTextAsync(chosenMethod.UniqueName, CurrentUsingETF_ETFX_FileName, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
 
                             //Final workaround for huge sequence text, i.e., huge custom ETF/ETFX file.
                             try
@@ -467,11 +467,11 @@ namespace EvteRia.ViewModel
 
             string info;
 
-            var cm = CurrentChosenEPA_Method_ForEditingETF;
+            var chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
 
-            if (cm is not null)
+            if (chosenMethod is not null)
             {
-                if (!cm.MethodType.IsOriginal_EFT_ETFX_File(CurrentUsingETF_ETFX_FileName))
+                if (!chosenMethod.MethodType.IsOriginal_EFT_ETFX_File(CurrentUsingETF_ETFX_FileName))
                 {
                     if (CurrentRunSequence is not null)
                     {
@@ -480,18 +480,18 @@ namespace EvteRia.ViewModel
                         {
                             info = $"Are you sure to delete " + $"\n\n" +
                                 $"ETF/ETFX file:'{CurrentUsingETF_ETFX_FileName} " + $"\n\n" +
-                                $"in method: {cm.FriendlyName}' ?" + $"\n\n" +
+                                $"in method: {chosenMethod.FriendlyName}' ?" + $"\n\n" +
                                 $"This operation is NOT reversible !";
 
-                            var res = MessageBox.Show(parentWindow, info, "Delete Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+                            var answer = MessageBox.Show(parentWindow, info, "Delete Method", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
 
-                            if (res is MessageBoxResult.Yes)
+                            if (answer is MessageBoxResult.Yes)
                             {
                                 logger?.INFO("Deleting ETF/ETFX file: " + CurrentUsingETF_ETFX_FileName + " ...");
 
                                 Task<DbOpsReturnValue> waiter;
 
-                                waiter = db.Delete_CustomETF_ETFX_FileAsync(cm.UniqueName, CurrentUsingETF_ETFX_FileName, DatabaseAccessTimeout);
+                                waiter = db.Delete_CustomETF_ETFX_FileAsync(chosenMethod.UniqueName, CurrentUsingETF_ETFX_FileName, DatabaseAccessTimeout);
 
                                 try
                                 {
@@ -596,30 +596,30 @@ namespace EvteRia.ViewModel
 
             string? etf_etfxFileTextInEditor = currentRunSequence.ETF_ETFX_Text;
 
-            var saveFileDialog1 = new SaveFileDialog
+            var saveFileDialog = new SaveFileDialog
             {
                 Filter = GetETFExtFilterForOpenSaveDialogs(currentRunSequence.CurrentDeviceTypeIdentity)
             };
 
             // The dialog result is ignored; a cancel leaves FileName empty, which the check below
             // treats as nothing to do.
-            saveFileDialog1.ShowDialog();
+            saveFileDialog.ShowDialog();
 
             try
             {
-                if (!string.IsNullOrWhiteSpace(saveFileDialog1.FileName))
+                if (!string.IsNullOrWhiteSpace(saveFileDialog.FileName))
                 {
                     // The write is awaited for at most 3600000 ms (one hour); if the wait times
                     // out, that is reported like any other failure.
-                    await File.WriteAllTextAsync(saveFileDialog1.FileName, etf_etfxFileTextInEditor, Encoding.UTF8).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
+                    await File.WriteAllTextAsync(saveFileDialog.FileName, etf_etfxFileTextInEditor, Encoding.UTF8).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
 
-                    MessageBox.Show(parentWindow, "Succeeded to export current ETF/ETFX file to '" + Path.GetFileName(saveFileDialog1.FileName) + "'.", "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
-                    CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))?.INFO("Succeeded to export current ETF/ETFX file to '" + saveFileDialog1.FileName + "'.");
+                    MessageBox.Show(parentWindow, "Succeeded to export current ETF/ETFX file to '" + Path.GetFileName(saveFileDialog.FileName) + "'.", "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
+                    CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))?.INFO("Succeeded to export current ETF/ETFX file to '" + saveFileDialog.FileName + "'.");
                 }
             }
             catch (Exception ex)
             {
-                string info = $"Failed to export current ETF/ETFX file to '" + Path.GetFileName(saveFileDialog1.FileName) + "'." + $"\n\n" +
+                string info = $"Failed to export current ETF/ETFX file to '" + Path.GetFileName(saveFileDialog.FileName) + "'." + $"\n\n" +
                     $"Information: {ex.Message}";
                 MessageBox.Show(parentWindow, info, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -634,9 +634,9 @@ namespace EvteRia.ViewModel
         {
             this.SetETF_ETFX_EditorBusyStatus(true);
 
-            EPA_Method? cm = CurrentChosenEPA_Method_ForEditingETF;
+            EPA_Method? chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
             RunSequence? currentRunSequence = CurrentRunSequence;
-            if(cm is null || currentRunSequence is null)
+            if(chosenMethod is null || currentRunSequence is null)
             {
                 this.SetETF_ETFX_EditorBusyStatus(false);
                 return;
@@ -644,15 +644,15 @@ namespace EvteRia.ViewModel
 
             Window? parentWindow = FindWindowByViewModel(this);
 
-            var openFileDialog1 = new OpenFileDialog
+            var openFileDialog = new OpenFileDialog
             {
                 Filter = GetETFExtFilterForOpenSaveDialogs(currentRunSequence.CurrentDeviceTypeIdentity),
                 Multiselect = false
             };
 
-            openFileDialog1.ShowDialog();
+            openFileDialog.ShowDialog();
 
-            if (string.IsNullOrWhiteSpace(openFileDialog1.FileName))
+            if (string.IsNullOrWhiteSpace(openFileDialog.FileName))
             {
                 this.SetETF_ETFX_EditorBusyStatus(false);
                 return;
@@ -660,28 +660,28 @@ namespace EvteRia.ViewModel
 
             try
             {
-                string saveFn = Path.GetFileName(openFileDialog1.FileName).Trim();
+                string saveFileName = Path.GetFileName(openFileDialog.FileName).Trim();
                 /**Be ware of lost of data !
                  * ETF/ETFX_Text property of current run sequence will be overridden with new text.
                  * Only save the file to database, the ETF/ETFX files can be saved.
                  */
 
-                var text = await File.ReadAllTextAsync(openFileDialog1.FileName).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
+                var text = await File.ReadAllTextAsync(openFileDialog.FileName).WaitAsync(new TimeSpan(0, 0, 0, 0, FileStorageAccessTimeout));
 
                 // The name is checked against the current method's list without regard to case, so
                 // "A.etf" clashes with "a.etf".
-                bool isFileNameOfGlobalFile = this.AllETF_ETFX_FileListForCurrentMethod.Contains(saveFn, StringComparer.OrdinalIgnoreCase);
+                bool isFileNameOfGlobalFile = this.AllETF_ETFX_FileListForCurrentMethod.Contains(saveFileName, StringComparer.OrdinalIgnoreCase);
 
                 if (isFileNameOfGlobalFile)
                 {
                     //But now we need to import it as a current run sequence.
                     this.CurrentUsingETF_ETFX_FileName = string.Empty;
-                    this.CurrentCustomETF_ETFX_SaveAsFileName = saveFn;
+                    this.CurrentCustomETF_ETFX_SaveAsFileName = saveFileName;
 
-                    RunSequence? importSequence = RunSequence.Create(this.CurrentDevice, cm.MethodType.GetSupportedDeviceTypeIdentity(), this.IgnoreAutoSampler, this.CurrentDevice.AutoSamplerDevice, this.SamplePositionForTestRun, this.SamplePositionForTestRun);
+                    RunSequence? importSequence = RunSequence.Create(this.CurrentDevice, chosenMethod.MethodType.GetSupportedDeviceTypeIdentity(), this.IgnoreAutoSampler, this.CurrentDevice.AutoSamplerDevice, this.SamplePositionForTestRun, this.SamplePositionForTestRun);
                     // The method's supported device type is used here, not the type of the
                     // sequence that was replaced.
-                    importSequence?.Import_ETF_ETFX_File(text, cm.SupportedDeviceTypeIdentity);
+                    importSequence?.Import_ETF_ETFX_File(text, chosenMethod.SupportedDeviceTypeIdentity);
 
                     importSequence?.Sort();
 
@@ -690,7 +690,7 @@ namespace EvteRia.ViewModel
                         this.CurrentRunSequence = importSequence;
                     }
 
-                    string info = $"The filename of the imported file '{saveFn}'" +
+                    string info = $"The filename of the imported file '{saveFileName}'" +
                         $" already exists.\n\n" +
                         $"Please input a different filename and manually save it as a new custom ETF/ETFX file.";
                     // This box has no owner window, unlike the others in this method.
@@ -709,29 +709,29 @@ namespace EvteRia.ViewModel
                     }
 
                     /*If add is failed, the old file will be retained.*/
-                    Task<DbOpsReturnValue> waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(cm.UniqueName, saveFn, text, DatabaseAccessTimeout);
+                    Task<DbOpsReturnValue> waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(chosenMethod.UniqueName, saveFileName, text, DatabaseAccessTimeout);
                     await waiter;
 
-                    DbOpsReturnValue addRes = waiter.Result;
+                    DbOpsReturnValue addResult = waiter.Result;
 
                     string info = string.Empty;
 
-                    if (addRes.IsSuccess)
+                    if (addResult.IsSuccess)
                     {
                         // The new file is assumed to be last in the refreshed list, so the last
                         // index is selected.
                         this.RefreshETF_ETFX_FileComboBox(this.AllETF_ETFX_FileListForCurrentMethod.Count - 1);
 
-                        info = $"Succeeded to import ETF/ETFX file '{saveFn}' " +
-                            $"to method: '{cm.FriendlyAndUniqueName}'.";
+                        info = $"Succeeded to import ETF/ETFX file '{saveFileName}' " +
+                            $"to method: '{chosenMethod.FriendlyAndUniqueName}'.";
                         MessageBox.Show(parentWindow, info, "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
 
                         CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))?.INFO(info);
                     }
                     else
                     {
-                        info = $"Failed to import ETF/ETFX file '{saveFn}' " +
-                                $"to method: '{cm.FriendlyAndUniqueName}'." + $"\n\n" +
+                        info = $"Failed to import ETF/ETFX file '{saveFileName}' " +
+                                $"to method: '{chosenMethod.FriendlyAndUniqueName}'." + $"\n\n" +
                                 $"Please check logs for more details.";
                         MessageBox.Show(parentWindow, info, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -741,7 +741,7 @@ namespace EvteRia.ViewModel
             }
             catch (Exception ex)
             {
-                string info = $"Failed to import ETF/ETFX file '{Path.GetFileName(openFileDialog1.FileName).Trim()}'." + $"\n\n" +
+                string info = $"Failed to import ETF/ETFX file '{Path.GetFileName(openFileDialog.FileName).Trim()}'." + $"\n\n" +
                     $"Information: {ex.Message}";
 
                 MessageBox.Show(parentWindow, info, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -757,16 +757,16 @@ namespace EvteRia.ViewModel
         {
             this.SetETF_ETFX_EditorBusyStatus(true);
 
-            EPA_Method? cm = CurrentChosenEPA_Method_ForEditingETF;
+            EPA_Method? chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
             Window? parentWindow = FindWindowByViewModel(this);
 
-            if (cm is not null && parentWindow is not null)
+            if (chosenMethod is not null && parentWindow is not null)
             {
                 // Clearing the file name first makes the display show the new-file watermark; the
                 // blank sequence is assigned afterwards so it is not replaced by one rebuilt from
                 // the text.
                 this.CurrentUsingETF_ETFX_FileName = "";
-                this.CurrentRunSequence = RunSequence.Create(this.CurrentDevice, cm.MethodType.GetSupportedDeviceTypeIdentity(), this.IgnoreAutoSampler, this.CurrentDevice.AutoSamplerDevice, this.SamplePositionForTestRun, this.SamplePositionForTestRun);
+                this.CurrentRunSequence = RunSequence.Create(this.CurrentDevice, chosenMethod.MethodType.GetSupportedDeviceTypeIdentity(), this.IgnoreAutoSampler, this.CurrentDevice.AutoSamplerDevice, this.SamplePositionForTestRun, this.SamplePositionForTestRun);
                 MessageBox.Show("A new blank event table (ETF/ETFX) has been initialized, but it has NOT yet been saved.\n\n" +
                     "Please save it as a custom ETF/ETFX file if you would like to keep it.", "New Event Table", MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -779,28 +779,28 @@ namespace EvteRia.ViewModel
         {
             this.SetETF_ETFX_EditorBusyStatus(true);
 
-            EPA_Method? cm = CurrentChosenEPA_Method_ForEditingETF;
+            EPA_Method? chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
             ILogger<WelmeTiaLogger> logger = this.CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))!;
 
-            if (cm is not null)
+            if (chosenMethod is not null)
             {
                 Window? parentWindow = FindWindowByViewModel(this);
 
-                EPA_Method? scm = CurrentChosenEPA_Method_ForEditingETF;
-                if (scm is not null)
+                EPA_Method? methodToSaveTo = CurrentChosenEPA_Method_ForEditingETF;
+                if (methodToSaveTo is not null)
                 {
                     // Any extension the user typed is replaced with the method type's own, so
                     // "run.txt" becomes "run" plus that extension before the name checks.
-                    string s1 = Path.GetFileNameWithoutExtension(CurrentCustomETF_ETFX_SaveAsFileName.Trim());
-                    var saveFn = Path.ChangeExtension(s1, scm.MethodType.Get_ETF_ETFX_FileExtension());
+                    string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(CurrentCustomETF_ETFX_SaveAsFileName.Trim());
+                    var saveFileName = Path.ChangeExtension(fileNameWithoutExtension, methodToSaveTo.MethodType.Get_ETF_ETFX_FileExtension());
 
                     // An empty name and an existing name, matched without regard to case, are both
                     // rejected, and focus goes back to the save-as box.
-                    if (!string.IsNullOrWhiteSpace(s1) && !AllETF_ETFX_FileListForCurrentMethod.Contains(saveFn, StringComparer.OrdinalIgnoreCase))
+                    if (!string.IsNullOrWhiteSpace(fileNameWithoutExtension) && !AllETF_ETFX_FileListForCurrentMethod.Contains(saveFileName, StringComparer.OrdinalIgnoreCase))
                     {
                         // The names of built-in files are reserved even when they are not in the
                         // method's list.
-                        if (!scm.MethodType.IsOriginal_EFT_ETFX_File(saveFn))
+                        if (!methodToSaveTo.MethodType.IsOriginal_EFT_ETFX_File(saveFileName))
                         {
                             if (CurrentRunSequence is not null)
                             {
@@ -811,11 +811,11 @@ namespace EvteRia.ViewModel
 
                                 if (db is not null)
                                 {
-                                    logger?.INFO("Saving ETF/ETFX file: " + saveFn + " ...");
+                                    logger?.INFO("Saving ETF/ETFX file: " + saveFileName + " ...");
 
                                     Task<DbOpsReturnValue> waiter;
 
-                                    waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(scm.UniqueName, saveFn, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
+                                    waiter = db.Add_CustomETF_ETFX_FileByUploadingTextAsync(methodToSaveTo.UniqueName, saveFileName, CurrentRunSequence.ETF_ETFX_Text, DatabaseAccessTimeout);
 
                                     //Final workaround for huge sequence text, i.e., huge custom ETF/ETFX file.
                                     try
@@ -825,7 +825,7 @@ namespace EvteRia.ViewModel
                         
                                         if (waiter.Result.IsSuccess)
                                         {
-                                            string info = "Succeeded to save ETF/ETFX file: '" + saveFn + "'.";
+                                            string info = "Succeeded to save ETF/ETFX file: '" + saveFileName + "'.";
 
                                             MessageBox.Show(parentWindow, info, "Succeeded", MessageBoxButton.OK, MessageBoxImage.Information);
 
@@ -835,7 +835,7 @@ namespace EvteRia.ViewModel
                                         }
                                         else
                                         {
-                                            string info = $"Failed to save ETF/ETFX file: '{saveFn}'." + $"\n\n" +
+                                            string info = $"Failed to save ETF/ETFX file: '{saveFileName}'." + $"\n\n" +
                                                 $"Please check logs to get more details.";
 
                                             MessageBox.Show(parentWindow, info, "Failed", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -843,7 +843,7 @@ namespace EvteRia.ViewModel
                                     }
                                     catch (Exception ex)
                                     {
-                                        string info = $"Failed to save '{saveFn}'.\n\n" +
+                                        string info = $"Failed to save '{saveFileName}'.\n\n" +
                                             $"Information: {ex.Message}";
 
                                         CurrentLogger?.GetLogger(typeof(ETF_ETFX_EditorViewModel))?.ERROR(info);
@@ -868,15 +868,15 @@ namespace EvteRia.ViewModel
                         else
                         {
                             string info;
-                            info = "'" + saveFn + "' is a file name of original ETF/ETFX file, " +
+                            info = "'" + saveFileName + "' is a file name of original ETF/ETFX file, " +
                                 "it cannot be used for a custom ETF/ETFX file.\n\n" +
                                  "Please input a different current file name.";
                             MessageBox.Show(parentWindow, info, "Cannot Proceed", MessageBoxButton.OK, MessageBoxImage.Error);
 
-                            var tt = parentWindow as Views.ETF_ETFX_EditorView;
-                            if (tt is not null)
+                            var editorView = parentWindow as Views.ETF_ETFX_EditorView;
+                            if (editorView is not null)
                             {
-                                tt.TextBox_SaveAsFileName.Focus();
+                                editorView.TextBox_SaveAsFileName.Focus();
                             }
                         }
                     }
@@ -884,21 +884,21 @@ namespace EvteRia.ViewModel
                     {
                         string info;
 
-                        if (string.IsNullOrWhiteSpace(s1))
+                        if (string.IsNullOrWhiteSpace(fileNameWithoutExtension))
                         {
                             info = "Please input a file name for saving current ETF/ETFX file as a custom ETF/ETFX file.";
                             MessageBox.Show(parentWindow, info, "Cannot Proceed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         else
                         {
-                            info = "ETF/ETFX filename '" + saveFn + "' already exists. Please input a different name.";
+                            info = "ETF/ETFX filename '" + saveFileName + "' already exists. Please input a different name.";
                             MessageBox.Show(parentWindow, info, "Cannot Proceed", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
 
-                        var tt = parentWindow as Views.ETF_ETFX_EditorView;
-                        if (tt is not null)
+                        var editorView = parentWindow as Views.ETF_ETFX_EditorView;
+                        if (editorView is not null)
                         {
-                            tt.TextBox_SaveAsFileName.Focus();
+                            editorView.TextBox_SaveAsFileName.Focus();
                         }
                     }
                 }
@@ -932,27 +932,27 @@ namespace EvteRia.ViewModel
         {
             // This command does not set the busy status; the buttons are locked through
             // IsTestingETF_ETFX_File instead, which the enable getters check.
-            EPA_Method? cm = CurrentChosenEPA_Method_ForEditingETF;
-            if (cm is null)
+            EPA_Method? chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
+            if (chosenMethod is null)
             {
                 return;
             }
 
-            ETF_ETFX_Resources? r = cm.ETF_ETFX_Resources;
-            if (r is null)
+            ETF_ETFX_Resources? resources = chosenMethod.ETF_ETFX_Resources;
+            if (resources is null)
             {
                 return;
             }
 
-            RunSequence? cro = CurrentRunSequence;
-            if (cro is null)
+            RunSequence? runSequence = CurrentRunSequence;
+            if (runSequence is null)
             {
                 return;
             }
 
             // A method type with no original file list is not tested at all, and this returns
             // without any message.
-            var originalList = cm.MethodType.GetOriginal_ETF_ETFX_FileList();
+            var originalList = chosenMethod.MethodType.GetOriginal_ETF_ETFX_FileList();
             if (originalList == null || originalList.Count < 1)
             {
                 return;
@@ -964,9 +964,9 @@ namespace EvteRia.ViewModel
                 {
                     // The test runs only when the connected instrument's device type matches the
                     // method's supported type.
-                    if (cm.SupportedDeviceTypeIdentity == CurrentDevice.CurrentDeviceTypeIdentity)
+                    if (chosenMethod.SupportedDeviceTypeIdentity == CurrentDevice.CurrentDeviceTypeIdentity)
                     {
-                        bool isOriginalTextUsed = cm.MethodType.IsOriginal_EFT_ETFX_File(CurrentChosenETF_ETFX_FileNameFromList);
+                        bool isOriginalTextUsed = chosenMethod.MethodType.IsOriginal_EFT_ETFX_File(CurrentChosenETF_ETFX_FileNameFromList);
                         if (isOriginalTextUsed)
                         {
                             var parentWindow = FindWindowByViewModel(this);
@@ -975,8 +975,8 @@ namespace EvteRia.ViewModel
                                 "If you want to test a custom ETF/ETFX file, you can use 'New', 'Save As' or 'Import' to create a new file.\n\n" +
                                 "Do you want to continue with the original built-in ETF/ETFX file?";
 
-                            var res1 = MessageBox.Show(parentWindow, info, "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning);
-                            if (res1 != MessageBoxResult.Yes)
+                            var answer = MessageBox.Show(parentWindow, info, "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+                            if (answer != MessageBoxResult.Yes)
                             {
                                 return;
                             }
@@ -985,13 +985,13 @@ namespace EvteRia.ViewModel
                         // A built-in file is always run from its original text from the resources,
                         // so edits in the editor are dropped; a custom file runs the editor's
                         // current sequence text, with null taken as empty.
-                        string res = !isOriginalTextUsed ? cro.ETF_ETFX_Text ?? string.Empty : r.GetOriginalTextOf_ETF_ETFX(cm.MethodType, CurrentChosenETF_ETFX_FileNameFromList);
+                        string sequenceText = !isOriginalTextUsed ? runSequence.ETF_ETFX_Text ?? string.Empty : resources.GetOriginalTextOf_ETF_ETFX(chosenMethod.MethodType, CurrentChosenETF_ETFX_FileNameFromList);
                         
                         // Only a built-in file is re-imported into the current sequence; this
                         // overwrites whatever the editor held for that sequence.
                         if (isOriginalTextUsed)
                         {
-                            cro.Import_ETF_ETFX_File(res, cm.SupportedDeviceTypeIdentity);
+                            runSequence.Import_ETF_ETFX_File(sequenceText, chosenMethod.SupportedDeviceTypeIdentity);
                         }
 
                         // The testing flag follows the start result, so a failed start leaves the
@@ -1116,16 +1116,16 @@ namespace EvteRia.ViewModel
 
         bool StartTestRun()
         {
-            RunSequence? cro = CurrentRunSequence;
+            RunSequence? runSequence = CurrentRunSequence;
 
-            if (cro is null)
+            if (runSequence is null)
             {
                 return false;
             }
 
-            EPA_Method? cm = CurrentChosenEPA_Method_ForEditingETF;
+            EPA_Method? chosenMethod = CurrentChosenEPA_Method_ForEditingETF;
 
-            if (cm is null)
+            if (chosenMethod is null)
             {
                 return false;
             }
@@ -1140,7 +1140,7 @@ namespace EvteRia.ViewModel
             // is no longer running.
             runTestETF_ETFX_File_timer.Start();
             runTestETF_ETFX_File_CancellationTokenSource = new CancellationTokenSource();
-            cro.StartSequence(out _, isIgnoredDoneCommand: false, IgnoreAutoSampler, cm.MethodType, runTestETF_ETFX_File_CancellationTokenSource.Token);
+            runSequence.StartSequence(out _, isIgnoredDoneCommand: false, IgnoreAutoSampler, chosenMethod.MethodType, runTestETF_ETFX_File_CancellationTokenSource.Token);
 
             return true;
         }
