@@ -14,19 +14,19 @@ namespace EvteRia.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Anything other than a RoutedUICommand leaves the target unchanged.
-            if (value is RoutedUICommand ruic)
+            if (value is RoutedUICommand routedUICommand)
             {
-                var gestureCollection = ruic.InputGestures;
+                var gestureCollection = routedUICommand.InputGestures;
                 
                 // Only the first gesture is shown, and only when it is a KeyGesture; mouse
                 // gestures produce no text.
                 if (gestureCollection is not null &&
                     gestureCollection.Count > 0 &&
-                    gestureCollection[0] is KeyGesture kg)
+                    gestureCollection[0] is KeyGesture keyGesture)
                 {
                     // Uses the thread culture, not the converter's culture argument, so the text
                     // follows the live language switch.
-                    return kg.GetDisplayStringForCulture(System.Globalization.CultureInfo.CurrentCulture);
+                    return keyGesture.GetDisplayStringForCulture(System.Globalization.CultureInfo.CurrentCulture);
                 }
             }
 
