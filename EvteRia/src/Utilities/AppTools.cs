@@ -119,8 +119,7 @@ namespace EvteRia.Utilities
         {
             try
             {
-                var success = await HttpTools.DownloadExecutableFileAsync(new HttpClient(), downloadUrl, DownloadedInstallationSaveFilePath, true, cancellationToken);
-                return success;
+                return await HttpTools.DownloadExecutableFileAsync(new HttpClient(), downloadUrl, DownloadedInstallationSaveFilePath, true, cancellationToken);
             }
             catch (Exception e)
             {
@@ -155,7 +154,7 @@ namespace EvteRia.Utilities
         public static string AutosamplerRegSubkey => $@"{GlobalRegSubDir}\Autosampler";
 
         public static string NeedleDownHeightFor_3X7_3X8_RegularRacksBuiltInAS_RegKey => "NeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS";
-        public static int FirstNeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS => 150;
+        public static int FirstNeedleDownHeightFor_3X7_3X8_RegularRacks_BuiltInAS => AS_AIM3000SeriesOrIEHSeries.AIM_AS_DefaultNeedleDown_Z_For_3X7_3X8_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -168,9 +167,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 155)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown)
             {
-                return 155;
+                return AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown;
             }
 
             return height;
@@ -180,7 +179,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteIntToRegistry(AutosamplerRegSubkey, NeedleDownHeightFor_3X7_3X8_RegularRacksBuiltInAS_RegKey, height);
 
         public static string NeedleDownHeightFor_3X5_IrregularRackBuiltInAS_RegKey => "NeedleDownHeightFor_3X5_IrregularRack_BuiltInAS";
-        public static int FirstNeedleDownHeightFor_3X5_IrregularRack_BuiltInAS => 142;
+        public static int FirstNeedleDownHeightFor_3X5_IrregularRack_BuiltInAS => AS_AIM3000SeriesOrIEHSeries.AIM_AS_DefaultNeedleDown_Z_For_3X5_4X6_IrregularRack;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -193,9 +192,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 155)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown)
             {
-                return 155;
+                return AS_AIM3000SeriesOrIEHSeries.MaxAIM_AS_NeedleDown;
             }
 
             return height;
@@ -205,7 +204,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteIntToRegistry(AutosamplerRegSubkey, NeedleDownHeightFor_3X5_IrregularRackBuiltInAS_RegKey, height);
 
         public static string NeedleDownHeightFor_3X8_RegularRackExternalAS_RegKey => "NeedleDownHeightFor_3X8_RegularRack_ExternalAS";
-        public static int FirstNeedleDownHeightFor_3X8_RegularRack_ExternalAS => 142;
+        public static int FirstNeedleDownHeightFor_3X8_RegularRack_ExternalAS => AS_AIM3000SeriesOrIEHSeries.IEH_AS_DefaultNeedleDown_Z_For_3X8_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -218,9 +217,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 150)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown)
             {
-                return 150;
+                return AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown;
             }
 
             return height;
@@ -231,7 +230,7 @@ namespace EvteRia.Utilities
 
 
         public static string NeedleDownHeightFor_4X6_RegularRackExternalAS_RegKey => "NeedleDownHeightFor_4X6_RegularRack_ExternalAS";
-        public static int FirstNeedleDownHeightFor_4X6_RegularRack_ExternalAS => 134;
+        public static int FirstNeedleDownHeightFor_4X6_RegularRack_ExternalAS => AS_AIM3000SeriesOrIEHSeries.IEH_AS_DefaultNeedleDown_Z_For_4X6_RegularRacks;
 
         /// <summary>
         /// Read the value stored in Windows Registry from last time use, limited to the allowed range of needle down height of AS
@@ -244,9 +243,9 @@ namespace EvteRia.Utilities
                 return 0;
             }
 
-            if (height > 150)
+            if (height > AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown)
             {
-                return 150;
+                return AS_AIM3000SeriesOrIEHSeries.MaxIEH_AS_NeedleDown;
             }
 
             return height;
@@ -260,7 +259,7 @@ namespace EvteRia.Utilities
         #region 1st Dead Air Volume Position
 
         public static string X_Position_A1For4X6_AIM_RegKey => "TopLeft_X";//xPos of position A1, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A1For4X6_AIM_RegKey => 22.41;
+        public static double FirstX_Position_A1For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A1;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -280,7 +279,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A1For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A1For4X6_AIM_RegKey => "TopLeft_Y";//yPos of position A1, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A1For4X6_AIM_RegKey => 10.98;
+        public static double FirstY_Position_A1For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A1;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -304,7 +303,7 @@ namespace EvteRia.Utilities
         #region 4th Dead Air Volume Position
 
         public static string X_Position_A4For4X6_AIM_RegKey => "TopRight_X";//xPos of position A4, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A4For4X6_AIM_RegKey => 18.44;
+        public static double FirstX_Position_A4For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A4;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -324,7 +323,7 @@ namespace EvteRia.Utilities
              SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A4For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A4For4X6_AIM_RegKey => "TopRight_Y";//yPos of position A4, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A4For4X6_AIM_RegKey => 213.42;
+        public static double FirstY_Position_A4For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A4;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -348,7 +347,7 @@ namespace EvteRia.Utilities
         #region 21st Dead Air Volume Position
 
         public static string X_Position_A21For4X6_AIM_RegKey => "BottomLeft_X";//xPos of position A21, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A21For4X6_AIM_RegKey => 366.25;
+        public static double FirstX_Position_A21For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A21;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -368,7 +367,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A21For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A21For4X6_AIM_RegKey => "BottomLeft_Y";//yPos of position A21, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A21For4X6_AIM_RegKey => 12.35;
+        public static double FirstY_Position_A21For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A21;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -392,7 +391,7 @@ namespace EvteRia.Utilities
         #region 24th Dead Air Volume Position
 
         public static string X_Position_A24For4X6_AIM_RegKey => "BottomRight_X";//xPos of position A24, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstX_Position_A24For4X6_AIM_RegKey => 362.64;
+        public static double FirstX_Position_A24For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_X_Position_AIM_4X6_A24;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -412,7 +411,7 @@ namespace EvteRia.Utilities
             SystemTools.WriteStringToRegistry(AutosamplerRegSubkey + "\\" + sysId, X_Position_A24For4X6_AIM_RegKey, xPos.ToString("F2", System.Globalization.CultureInfo.InvariantCulture));
 
         public static string Y_Position_A24For4X6_AIM_RegKey => "BottomRight_Y";//yPos of position A24, for 4X6_AIM Rack(first dead air volume position)
-        public static double FirstY_Position_A24For4X6_AIM_RegKey => 214.97;
+        public static double FirstY_Position_A24For4X6_AIM_RegKey => AS_AIM3000SeriesOrIEHSeries.Default_Y_Position_AIM_4X6_A24;
 
         /// <summary>
         /// Check if there are values stored in Windows Registry from last time use. If not, uses default values for needle down height of AS
@@ -460,12 +459,12 @@ namespace EvteRia.Utilities
             };
 
             // Read and split
-            var strArray = SystemTools.ReadStringFromRegistry(AutosamplerRegSubkey, key).Split('|', StringSplitOptions.RemoveEmptyEntries);
+            var rackTypeTexts = SystemTools.ReadStringFromRegistry(AutosamplerRegSubkey, key).Split('|', StringSplitOptions.RemoveEmptyEntries);
 
             var result = new List<AutoSamplerRackType>();
-            for (var i = 0; i < strArray.Length; i++)
+            for (var i = 0; i < rackTypeTexts.Length; i++)
             {
-                if (Enum.TryParse(strArray[i], out AutoSamplerRackType rackType))
+                if (Enum.TryParse(rackTypeTexts[i], out AutoSamplerRackType rackType))
                 {
                     result.Add(rackType);
                 }
@@ -503,8 +502,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string GetUIThemeNameFromRegistry()
         {
-            var themeName = SystemTools.ReadStringFromRegistry(UIRegSubkey, ThemeNameRegKey);
-            return themeName;
+            return SystemTools.ReadStringFromRegistry(UIRegSubkey, ThemeNameRegKey);
         }
 
         public static bool SaveUIThemeNameToRegistry(string themeName) =>
@@ -518,8 +516,7 @@ namespace EvteRia.Utilities
         /// </summary>
         public static string GetUILanguageFromRegistry()
         {
-            var language = SystemTools.ReadStringFromRegistry(UIRegSubkey, LanguageRegKey);
-            return language;
+            return SystemTools.ReadStringFromRegistry(UIRegSubkey, LanguageRegKey);
         }
 
         public static bool SaveUILanguageToRegistry(string language) =>
@@ -719,10 +716,10 @@ namespace EvteRia.Utilities
         /// </summary>
         public static StatusPanelItemsHideShowSettings GetStatusPanelItemsHideShowSettingsFromRegistry()
         {
-            var legacy2600Setttings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_Legacy2600RegKey);
-            var setting2700Settings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2700RegKey);
-            var setting2600HSettings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2600HRegKey);
-            return new StatusPanelItemsHideShowSettings(legacy2600Setttings, setting2700Settings, setting2600HSettings);
+            var legacy2600Settings = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_Legacy2600RegKey);
+            var settings2700 = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2700RegKey);
+            var settings2600H = SystemTools.ReadStringFromRegistry(StatusPanelSubKey, StatusPanelItemsHideShowSettings_2600HRegKey);
+            return new StatusPanelItemsHideShowSettings(legacy2600Settings, settings2700, settings2600H);
         }
 
         public static bool SaveStatusPanelItemsHideShowSettingsToRegistry(StatusPanelItemsHideShowSettings settings)
@@ -985,8 +982,7 @@ namespace EvteRia.Utilities
             {
                 return [];
             }
-            var splitValue = value.Split('|', StringSplitOptions.RemoveEmptyEntries);
-            return splitValue.ToList();
+            return value.Split('|', StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
         public static bool SavePinnedTabsSettingsToRegistry(List<string> pinnedTabs)

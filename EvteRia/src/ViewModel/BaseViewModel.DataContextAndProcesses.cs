@@ -29,39 +29,39 @@ namespace EvteRia.ViewModel
         public static int MaxWidth { get { return UIConstants.MaxWidth; } }
         // Min height: 1366*768
         public static int MaxHeight { get { return UIConstants.MaxHeight; } }
-        public static string UserManualName { get { return (string)"UserManual.pdf"; } }
-        public static string UserManualRelativePath { get { return (string)"Help"; } }
-        public static string AdobeReaderDownloadURL { get { return (string)"https://get.adobe.com/reader/"; } }
-        public static string AdobeReaderName { get { return (string)"Adobe Acrobat Reader"; } }
+        public static string UserManualName { get { return "UserManual.pdf"; } }
+        public static string UserManualRelativePath { get { return "Help"; } }
+        public static string AdobeReaderDownloadURL { get { return "https://get.adobe.com/reader/"; } }
+        public static string AdobeReaderName { get { return "Adobe Acrobat Reader"; } }
 
         /// <summary>
         /// Lamp and detector are polled once per second.
         /// </summary>
-        public static double PollingIntervalSecondsForLampAndDetector { get { return (double)1; } }
+        public static double PollingIntervalSecondsForLampAndDetector { get { return 1; } }
 
         /// <summary>
         /// Polling interval for the status panel, in seconds, allowed from 1 to 10.
         /// </summary>
-        public static int DefaultPollingIntervalSecondsForSystemStatusPanel { get { return (int)1; } }
-        public static int MinPollingIntervalSecondsForSystemStatusPanel { get { return (int)1; } }
-        public static int MaxPollingIntervalSecondsForSystemStatusPanel { get { return (int)10; } }
+        public static int DefaultPollingIntervalSecondsForSystemStatusPanel { get { return 1; } }
+        public static int MinPollingIntervalSecondsForSystemStatusPanel { get { return 1; } }
+        public static int MaxPollingIntervalSecondsForSystemStatusPanel { get { return 10; } }
         /// <summary>
         /// Shown time span of the status panel, in minutes, allowed from 1 to 10.
         /// </summary>
-        public static int DefaultShowingDataRangeMinutesForSystemStatusPanel { get { return (int)1; } }
-        public static int MinShowingDataRangeMinutesForSystemStatusPanel { get { return (int)1; } }
-        public static int MaxShowingDataRangeMinutesForSystemStatusPanel { get { return (int)10; } }
+        public static int DefaultShowingDataRangeMinutesForSystemStatusPanel { get { return 1; } }
+        public static int MinShowingDataRangeMinutesForSystemStatusPanel { get { return 1; } }
+        public static int MaxShowingDataRangeMinutesForSystemStatusPanel { get { return 10; } }
         /// <summary>
         /// The lower Y bound may be 0 to 999 and the upper 0.1 to 1000; auto scaling is on by
         /// default.
         /// </summary>
-        public static int DefaultYScaleRange_Low_ForSystemStatusPanel { get { return (int)0; } }
-        public static int MinYScaleRange_Low_ForSystemStatusPanel { get { return (int)0; } }
-        public static int MaxYScaleRange_Low_ForSystemStatusPanel { get { return (int)999; } }
-        public static int DefaultYScaleRange_High_ForSystemStatusPanel { get { return (int)500; } }
-        public static double MintYScaleRange_High_ForSystemStatusPanel { get { return (double)0.1; } }
-        public static double MaxYScaleRange_High_ForSystemStatusPanel { get { return (double)1000; } }
-        public static bool DefaultStatusPanelYScaleAutoScaling { get { return (bool)true; } }
+        public static int DefaultYScaleRange_Low_ForSystemStatusPanel { get { return 0; } }
+        public static int MinYScaleRange_Low_ForSystemStatusPanel { get { return 0; } }
+        public static int MaxYScaleRange_Low_ForSystemStatusPanel { get { return 999; } }
+        public static int DefaultYScaleRange_High_ForSystemStatusPanel { get { return 500; } }
+        public static double MintYScaleRange_High_ForSystemStatusPanel { get { return 0.1; } }
+        public static double MaxYScaleRange_High_ForSystemStatusPanel { get { return 1000; } }
+        public static bool DefaultStatusPanelYScaleAutoScaling { get { return true; } }
 
         #endregion . View Constants .
 
@@ -146,7 +146,7 @@ namespace EvteRia.ViewModel
             if (CurrentEvteRiaDataContext != null)
             {
                 // Waits up to 3600000 ms, one hour, for the method store.
-                Task<ReadOnlyDictionary<string, EPA_Method>> waiter = CurrentEvteRiaDataContext.GetAllMethodsAsync(3600000);
+                Task<ReadOnlyDictionary<string, EPA_Method>> waiter = CurrentEvteRiaDataContext.GetAllMethodsAsync(DatabaseAccessTimeout);
                 try {
                     await waiter;
                     foreach (KeyValuePair<string, EPA_Method> kvp in waiter.Result.Where(x => x.Value != null))
@@ -241,10 +241,10 @@ namespace EvteRia.ViewModel
                         // so at most one of the setters below runs.
                         if (ret) {
                             if (idleStateLegacyX != null) {
-                                SetCurrentIdleState2600((StatusReturn2600_08_IdleState)idleStateLegacyX);
+                                SetCurrentIdleState2600(idleStateLegacyX);
                             }
                             if (idleStateX != null) {
-                                SetCurrentIdleState2700((StatusReturn2700_08_IdleState)idleStateX);
+                                SetCurrentIdleState2700(idleStateX);
                             }
                             CurrentLogger?.GetLogger(typeof(Device26002700))?.INFO("Succeeded to read Idle Settings of the current instrument.");
 
