@@ -205,7 +205,7 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 			List<EvteRia.Model.PeakDetailsForSampleRowDetail> result = new List<EvteRia.Model.PeakDetailsForSampleRowDetail>();
 			if (CurrentWorksheet != null && CurrentWorksheet.ParametersDetectPeak != null && CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline != null)
 			{
-				List<SyrelorWorksheetItem> list = new List<SyrelorWorksheetItem>();
+				List<SyrelorWorksheetItem> syrelorWorksheetItems = new List<SyrelorWorksheetItem>();
 				// With a selection, its rows are used; with no selection, the current pager row is
 				// used.
 				if (CurrentSelectedItems != null)
@@ -214,17 +214,17 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 					{
 						if (CurrentSelectedItems[i] is SyrelorWorksheetItem syrelorWorksheetItem)
 						{
-							list.Add(syrelorWorksheetItem);
+							syrelorWorksheetItems.Add(syrelorWorksheetItem);
 						}
 					}
 				}
 				else if (CurrentSelectedWorksheetItem != null)
 				{
-					list.Add(CurrentSelectedWorksheetItem);
+					syrelorWorksheetItems.Add(CurrentSelectedWorksheetItem);
 				}
-				for (int num = 0; num < list.Count; num++)
+				for (int itemIndex = 0; itemIndex < syrelorWorksheetItems.Count; itemIndex++)
 				{
-					DataPoints? processedReadings = list[num].ProcessedReadings;
+					DataPoints? processedReadings = syrelorWorksheetItems[itemIndex].ProcessedReadings;
 					if (processedReadings == null || processedReadings.RetentionPeakAreas == null)
 					{
 						continue;
@@ -233,16 +233,16 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 					{
 						// The primary species is marked with [*] only when a row has more than one
 						// peak.
-						string text = ((processedReadings.RetentionPeakAreas.Count > 1 && j == CurrentWorksheet.PeakIndexOfPrimarySpecie) ? "[*]" : string.Empty);
-						string text2 = processedReadings.RetentionPeakAreas[j].PeakAreaName;
-						if (string.IsNullOrWhiteSpace(text2))
+						string primarySpeciesMarker = ((processedReadings.RetentionPeakAreas.Count > 1 && j == CurrentWorksheet.PeakIndexOfPrimarySpecie) ? "[*]" : string.Empty);
+						string peakName = processedReadings.RetentionPeakAreas[j].PeakAreaName;
+						if (string.IsNullOrWhiteSpace(peakName))
 						{
 							// Unnamed peaks get a one-based label, such as Peak 1 for index 0.
-							text2 = $"Peak {j + 1}";
+							peakName = $"Peak {j + 1}";
 						}
 						// The last argument is true when the baseline is shared, not unique per
 						// peak.
-						EvteRia.Model.PeakDetailsForSampleRowDetail peakDetailsForSampleRowDetail = new EvteRia.Model.PeakDetailsForSampleRowDetail(processedReadings.GetSamplePeakClone(j), list[num].SampleName + " - " + text + text2, j, !CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline.UniqueBaselinePerPeak);
+						EvteRia.Model.PeakDetailsForSampleRowDetail peakDetailsForSampleRowDetail = new EvteRia.Model.PeakDetailsForSampleRowDetail(processedReadings.GetSamplePeakClone(j), syrelorWorksheetItems[itemIndex].SampleName + " - " + primarySpeciesMarker + peakName, j, !CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline.UniqueBaselinePerPeak);
 						result.Add(peakDetailsForSampleRowDetail);
 					}
 				}
@@ -273,11 +273,11 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	public void ShowPeaks(string currentTheme, SyrelorWorksheet? syrelorWorksheet, int selectedItemIndex, ObservableCollection<object>? selectedItems)
 	{
-		bool flag = !CurrentTheme.Equals(currentTheme);
+		bool isThemeChanged = !CurrentTheme.Equals(currentTheme);
 		CurrentTheme = currentTheme;
 		// A theme change is applied now only if the window is already loaded; otherwise OnLoaded
 		// applies CurrentTheme.
-		if (base.IsLoaded && flag)
+		if (base.IsLoaded && isThemeChanged)
 		{
 			SwitchTheme(CurrentTheme);
 		}
@@ -328,31 +328,31 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 	{
 		ClearMarkers(chart);
 		MarkedArea markedArea = new MarkedArea();
-		List<string> list = new List<string>();
+		List<string> stripNames = new List<string>();
 		if (presetPeakAreas != null)
 		{
 			chart.AddBaselineInterpolations(presetPeakAreas);
 			for (int i = 0; i < presetPeakAreas.Count; i++)
 			{
-				string item = (string.IsNullOrWhiteSpace(presetPeakAreas[i].PeakAreaName) ? $"Peak {i + 1}" : presetPeakAreas[i].PeakAreaName);
-				list.Add(item);
+				string stripName = (string.IsNullOrWhiteSpace(presetPeakAreas[i].PeakAreaName) ? $"Peak {i + 1}" : presetPeakAreas[i].PeakAreaName);
+				stripNames.Add(stripName);
 			}
 		}
-		chart.CustomizedStripNames(list);
+		chart.CustomizedStripNames(stripNames);
 		if (samplePeaks != null && presetPeakAreas != null)
 		{
 			for (int j = 0; j < presetPeakAreas.Count; j++)
 			{
 				// Point indexes are divided by points per second, so the strip offset and width
 				// are in seconds on the time axis.
-				double num = presetPeakAreas[j].PeakIndexBegin / ForInstrumentsTester.NumberOfPointsPerSecondFor26002700;
+				double stripOffset = presetPeakAreas[j].PeakIndexBegin / ForInstrumentsTester.NumberOfPointsPerSecondFor26002700;
 				double stripWidth = presetPeakAreas[j].PeakWidth() / ForInstrumentsTester.NumberOfPointsPerSecondFor26002700;
 				StripLineOfCurve stripLineOfCurve = new StripLineOfCurve
 				{
 					BeginPosAsDataPointIndex = presetPeakAreas[j].PeakIndexBegin,
 					EndPosAsDataPointIndex = presetPeakAreas[j].PeakIndexEnd,
 					Interval = 1.0,
-					IntervalOffset = num,
+					IntervalOffset = stripOffset,
 					IntervalOffsetType = System.Windows.Forms.DataVisualization.Charting.DateTimeIntervalType.Seconds,
 					StripWidth = stripWidth,
 					StripWidthType = System.Windows.Forms.DataVisualization.Charting.DateTimeIntervalType.Seconds,
@@ -422,56 +422,56 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	protected void AddMultiplePeaksToChart(PMTChart chart, ObservableCollection<object>? selectedItems, bool isProcessedPeak)
 	{
-		List<DataPoints> list = new List<DataPoints>();
-		List<string> list2 = new List<string>();
+		List<DataPoints> readingsList = new List<DataPoints>();
+		List<string> sampleNames = new List<string>();
 		for (int i = 0; i < selectedItems.Count; i++)
 		{
 			if (selectedItems[i] is SyrelorWorksheetItem syrelorWorksheetItem)
 			{
-				list2.Add(syrelorWorksheetItem.SampleName);
+				sampleNames.Add(syrelorWorksheetItem.SampleName);
 				if (isProcessedPeak)
 				{
-					list.Add((DataPoints)syrelorWorksheetItem.ProcessedReadings.Clone());
+					readingsList.Add((DataPoints)syrelorWorksheetItem.ProcessedReadings.Clone());
 				}
 				else
 				{
-					list.Add((DataPoints)syrelorWorksheetItem.OriginalReadings.Clone());
+					readingsList.Add((DataPoints)syrelorWorksheetItem.OriginalReadings.Clone());
 				}
 			}
 		}
 		List<List<PresetPeakAreaPosition>> presetPeakAreaPositions = new List<List<PresetPeakAreaPosition>>();
-		List<List<StripLineOfCurveStyle>> list3 = new List<List<StripLineOfCurveStyle>>();
-		for (int j = 0; j < list.Count; j++)
+		List<List<StripLineOfCurveStyle>> stripLineStyles = new List<List<StripLineOfCurveStyle>>();
+		for (int j = 0; j < readingsList.Count; j++)
 		{
-			DataPoints dataPoints = list[j];
-			if (dataPoints != null && list2.Count == list.Count)
+			DataPoints dataPoints = readingsList[j];
+			if (dataPoints != null && sampleNames.Count == readingsList.Count)
 			{
-				List<PresetPeakAreaPosition> list4 = new List<PresetPeakAreaPosition>();
-				List<StripLineOfCurveStyle> list5 = new List<StripLineOfCurveStyle>();
-				List<PresetPeakAreaPosition> list6 = new List<PresetPeakAreaPosition>();
+				List<PresetPeakAreaPosition> peakAreasOfRow = new List<PresetPeakAreaPosition>();
+				List<StripLineOfCurveStyle> stripStylesOfRow = new List<StripLineOfCurveStyle>();
+				List<PresetPeakAreaPosition> labelledPeakAreas = new List<PresetPeakAreaPosition>();
 				for (int k = 0; k < dataPoints.RetentionPeakAreas.Count; k++)
 				{
 					PresetPeakAreaPosition presetPeakAreaPosition = dataPoints.RetentionPeakAreas[k];
 					if (presetPeakAreaPosition != null)
 					{
-						PresetPeakAreaPosition presetPeakAreaPosition2 = (PresetPeakAreaPosition)presetPeakAreaPosition.Clone();
-						if (string.IsNullOrWhiteSpace(presetPeakAreaPosition2.PeakAreaName))
+						PresetPeakAreaPosition labelledPeakArea = (PresetPeakAreaPosition)presetPeakAreaPosition.Clone();
+						if (string.IsNullOrWhiteSpace(labelledPeakArea.PeakAreaName))
 						{
 							// Sample names are added as a first line so strips from different rows
 							// can be told apart.
-							presetPeakAreaPosition2.PeakAreaName = (string)($"{list2[j]}\nPeak {k + 1}");
+							labelledPeakArea.PeakAreaName = (string)($"{sampleNames[j]}\nPeak {k + 1}");
 						}
 						else
 						{
-							presetPeakAreaPosition2.PeakAreaName = list2[j] + "\n" + presetPeakAreaPosition.PeakAreaName;
+							labelledPeakArea.PeakAreaName = sampleNames[j] + "\n" + presetPeakAreaPosition.PeakAreaName;
 						}
 						// An end index past the data is clamped to the last point, so the area
 						// stays inside the curve.
-						if (presetPeakAreaPosition2.PeakIndexEnd >= dataPoints.Count)
+						if (labelledPeakArea.PeakIndexEnd >= dataPoints.Count)
 						{
-							presetPeakAreaPosition2.PeakIndexEnd = dataPoints.Count - 1;
+							labelledPeakArea.PeakIndexEnd = dataPoints.Count - 1;
 						}
-						list6.Add(presetPeakAreaPosition2);
+						labelledPeakAreas.Add(labelledPeakArea);
 					}
 					StripLineOfCurveStyle stripLineOfCurveStyle = new StripLineOfCurveStyle();
 					if (dataPoints.RetentionPeakAreas.Count > 1)
@@ -479,20 +479,20 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 						stripLineOfCurveStyle.BackColor = pmtChart1.GetStripColor(k);
 						stripLineOfCurveStyle.BorderColor = pmtChart1.StripBorderColor;
 					}
-					list5.Add(stripLineOfCurveStyle);
+					stripStylesOfRow.Add(stripLineOfCurveStyle);
 				}
-				list4.AddRange(list6);
-				presetPeakAreaPositions.Add(list4);
-				list3.Add(list5);
+				peakAreasOfRow.AddRange(labelledPeakAreas);
+				presetPeakAreaPositions.Add(peakAreasOfRow);
+				stripLineStyles.Add(stripStylesOfRow);
 			}
 			else
 			{
 				// Null entries keep the area and style lists aligned by index with the data list.
 				presetPeakAreaPositions.Add(null);
-				list3.Add(null);
+				stripLineStyles.Add(null);
 			}
 		}
-		chart.AddMultiHistoricalDataFromDataPoints(list, presetPeakAreaPositions, list3, true, false, true);
+		chart.AddMultiHistoricalDataFromDataPoints(readingsList, presetPeakAreaPositions, stripLineStyles, true, false, true);
 	}
 
 	private void SetChart()
@@ -687,8 +687,8 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 		object newValue = e.NewValue;
 		if (newValue is int)
 		{
-			int num = (int)newValue;
-			if (num == 1)
+			int newTabIndex = (int)newValue;
+			if (newTabIndex == 1)
 			{
 				selectedTabPageIndex = 1;
 				return;
@@ -699,8 +699,8 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 		{
 			return;
 		}
-		int num2 = (int)newValue;
-		if (num2 == 0)
+		int recheckedTabIndex = (int)newValue;
+		if (recheckedTabIndex == 0)
 		{
 			selectedTabPageIndex = 0;
 		}
