@@ -459,7 +459,7 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 						{
 							// Sample names are added as a first line so strips from different rows
 							// can be told apart.
-							labelledPeakArea.PeakAreaName = (string)($"{sampleNames[j]}\nPeak {k + 1}");
+							labelledPeakArea.PeakAreaName = $"{sampleNames[j]}\nPeak {k + 1}";
 						}
 						else
 						{
@@ -514,11 +514,11 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	private void HideChartToolTips()
 	{
-		((DispatcherObject)System.Windows.Application.Current).Dispatcher.Invoke(delegate
+		System.Windows.Application.Current.Dispatcher.Invoke(delegate
 		{
 			pmtChart1.HideChartToolTip();
 		});
-		((DispatcherObject)System.Windows.Application.Current).Dispatcher.Invoke(delegate
+		System.Windows.Application.Current.Dispatcher.Invoke(delegate
 		{
 			pmtChart2.HideChartToolTip();
 		});
@@ -763,7 +763,7 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 	{
 		if (IsShowingRunningChart)
 		{
-			((DispatcherObject)System.Windows.Application.Current).Dispatcher.Invoke((Action)ProcessRunningPeakChart);
+			System.Windows.Application.Current.Dispatcher.Invoke(ProcessRunningPeakChart);
 			// Stays true while the row runs, so the tick after it finishes can tell that a live
 			// run just ended.
 			wasShowingRunningChart = IsShowingRunningChart || IsCurrentSampleRowNotStarted;
