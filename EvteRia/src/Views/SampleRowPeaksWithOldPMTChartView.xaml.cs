@@ -446,7 +446,6 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 			DataPoints dataPoints = readingsList[j];
 			if (dataPoints != null && sampleNames.Count == readingsList.Count)
 			{
-				List<PresetPeakAreaPosition> peakAreasOfRow = new List<PresetPeakAreaPosition>();
 				List<StripLineOfCurveStyle> stripStylesOfRow = new List<StripLineOfCurveStyle>();
 				List<PresetPeakAreaPosition> labelledPeakAreas = new List<PresetPeakAreaPosition>();
 				for (int k = 0; k < dataPoints.RetentionPeakAreas.Count; k++)
@@ -481,8 +480,7 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 					}
 					stripStylesOfRow.Add(stripLineOfCurveStyle);
 				}
-				peakAreasOfRow.AddRange(labelledPeakAreas);
-				presetPeakAreaPositions.Add(peakAreasOfRow);
+				presetPeakAreaPositions.Add(labelledPeakAreas);
 				stripLineStyles.Add(stripStylesOfRow);
 			}
 			else
@@ -615,8 +613,7 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	private void dataPager_PageIndexChanged(object sender, Syncfusion.UI.Xaml.Controls.DataPager.PageIndexChangedEventArgs e)
 	{
-		int newPageIndex = e.NewPageIndex;
-		SelectedItemChanged(newPageIndex);
+		SelectedItemChanged(e.NewPageIndex);
 		// The timer is restarted so the running state of the newly paged row is picked up.
 		if (IsShowingRunningChart)
 		{
