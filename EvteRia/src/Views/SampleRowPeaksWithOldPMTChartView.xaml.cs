@@ -33,9 +33,9 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	private bool DoNotRefreshWindow { get; set; } = true;
 
-	private bool IsTheFirstTimeToRun_ForCustomPeak { get; set; } = true;
-
 	private bool IsTheFirstTimeToRun_ForOriginalPeak { get; set; } = true;
+
+	private bool IsTheFirstTimeToRun_ForProcessedPeak { get; set; } = true;
 
 	/// <summary>
 	/// This is worked out once from a 530-point size and used as the smallest live page size.
@@ -662,9 +662,9 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 	private void pmtChart2_WindowsFormsHost_Loaded(object sender, RoutedEventArgs e)
 	{
 		// The chart is refreshed once when this host first loads while its tab is selected.
-		if (IsTheFirstTimeToRun_ForCustomPeak && selectedTabPageIndex == 1)
+		if (IsTheFirstTimeToRun_ForOriginalPeak && selectedTabPageIndex == 1)
 		{
-			IsTheFirstTimeToRun_ForCustomPeak = false;
+			IsTheFirstTimeToRun_ForOriginalPeak = false;
 			RefreshView();
 		}
 	}
@@ -672,9 +672,9 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 	private void pmtChart1_WindowsFormsHost_Loaded(object sender, RoutedEventArgs e)
 	{
 		// The chart is refreshed once when this host first loads while its tab is selected.
-		if (IsTheFirstTimeToRun_ForOriginalPeak && selectedTabPageIndex == 0)
+		if (IsTheFirstTimeToRun_ForProcessedPeak && selectedTabPageIndex == 0)
 		{
-			IsTheFirstTimeToRun_ForOriginalPeak = false;
+			IsTheFirstTimeToRun_ForProcessedPeak = false;
 			RefreshView();
 		}
 	}
