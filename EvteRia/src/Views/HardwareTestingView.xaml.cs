@@ -461,10 +461,10 @@ namespace EvteRia.Views
             {
                 ObservableCollection<string> result = [];
 
-                var list = Types.GetSequenceOf2600_2700FriendlyCommandNameList(CurrentDeviceTypeIdentity);
-                if (list != null)
+                var commandList = Types.GetSequenceOf2600_2700FriendlyCommandNameList(CurrentDeviceTypeIdentity);
+                if (commandList != null)
                 {
-                    foreach (var item in list)
+                    foreach (var item in commandList)
                     {
                         result.Add(item);
                     }

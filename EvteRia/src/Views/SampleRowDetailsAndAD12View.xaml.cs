@@ -109,10 +109,10 @@ public partial class SampleRowDetailsAndAD12View
             {
                 var scans = CurrentWorksheetItem.AD12ScanResults.Where(a => a.ScanResult is not null);
 
-                foreach (var ow in scans)
+                foreach (var scan in scans)
                 {
-                    var owD = new AD12DetailsForSampleRowDetail(ow);
-                    results.Add(owD);
+                    var scanDetails = new AD12DetailsForSampleRowDetail(scan);
+                    results.Add(scanDetails);
                 }
             }
 

@@ -123,7 +123,7 @@ namespace EvteRia.Views
         {
             get
             {
-                List<PeakDetailsForSampleRowDetail> list = new List<PeakDetailsForSampleRowDetail>();
+                List<PeakDetailsForSampleRowDetail> peaksDetails = new List<PeakDetailsForSampleRowDetail>();
                 if ((CurrentWorksheet != null) && (CurrentWorksheet.ParametersDetectPeak != null) && (CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline != null))
                 {
                     List<SyrelorWorksheetItem> syrelorWorksheetItems = new List<SyrelorWorksheetItem>();
@@ -133,9 +133,9 @@ namespace EvteRia.Views
                     {
                         for (int i = 0; i < CurrentSelectedItems.Count; i++)
                         {
-                            if (CurrentSelectedItems[i] is SyrelorWorksheetItem twi)
+                            if (CurrentSelectedItems[i] is SyrelorWorksheetItem worksheetItem)
                             {
-                                syrelorWorksheetItems.Add(twi);
+                                syrelorWorksheetItems.Add(worksheetItem);
                             }
                         }
                     }
@@ -146,30 +146,30 @@ namespace EvteRia.Views
                     for (int j = 0; j < syrelorWorksheetItems.Count; j++)
                     {
                         SyrelorWorksheetItem item = syrelorWorksheetItems[j];
-                        DataPoints? sr = item.ProcessedReadings;
-                        if ((sr != null) && (sr.RetentionPeakAreas != null))
+                        DataPoints? processedReadings = item.ProcessedReadings;
+                        if ((processedReadings != null) && (processedReadings.RetentionPeakAreas != null))
                         {
-                            for (int p = 0; p < sr.RetentionPeakAreas.Count; p++)
+                            for (int p = 0; p < processedReadings.RetentionPeakAreas.Count; p++)
                             {
                                 // The "[*]" marker for the primary species is added only when a
                                 // row has more than one peak, since a single peak needs no marker.
-                                string sIndicator = ((sr.RetentionPeakAreas.Count > 1) && (p == CurrentWorksheet.PeakIndexOfPrimarySpecie)) ? "[*]" : string.Empty;
-                                string sPeakName = sr.RetentionPeakAreas[p].PeakAreaName;
-                                if (string.IsNullOrWhiteSpace(sPeakName))
+                                string primarySpeciesMarker = ((processedReadings.RetentionPeakAreas.Count > 1) && (p == CurrentWorksheet.PeakIndexOfPrimarySpecie)) ? "[*]" : string.Empty;
+                                string peakName = processedReadings.RetentionPeakAreas[p].PeakAreaName;
+                                if (string.IsNullOrWhiteSpace(peakName))
                                 {
                                     // Unnamed peaks get a one-based label, so index 0 is shown as
                                     // "Peak 1".
-                                    sPeakName = $"Peak {p + 1}";
+                                    peakName = $"Peak {p + 1}";
                                 }
                                 // The last argument is true when all peaks share one baseline,
                                 // that is when UniqueBaselinePerPeak is off.
-                                PeakDetailsForSampleRowDetail peakDetailsForMeasurement = new PeakDetailsForSampleRowDetail(sr.GetSamplePeakClone(p), item.SampleName + " - " + sIndicator + sPeakName, p, !CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline.UniqueBaselinePerPeak);
-                                list.Add(peakDetailsForMeasurement);
+                                PeakDetailsForSampleRowDetail peakDetailsForMeasurement = new PeakDetailsForSampleRowDetail(processedReadings.GetSamplePeakClone(p), item.SampleName + " - " + primarySpeciesMarker + peakName, p, !CurrentWorksheet.ParametersDetectPeak.ParametersStandardBaseline.UniqueBaselinePerPeak);
+                                peaksDetails.Add(peakDetailsForMeasurement);
                             }
                         }
                     }
                 }
-                return list;
+                return peaksDetails;
             }
         }
 
@@ -408,15 +408,15 @@ namespace EvteRia.Views
             // nothing.
             if ((CurrentSelectedItems != null) && (CurrentSelectedItems.Count == 1))
             {
-                if (CurrentSelectedItems[0] is SyrelorWorksheetItem twi)
+                if (CurrentSelectedItems[0] is SyrelorWorksheetItem worksheetItem)
                 {
-                    if (twi.IsRunning)
+                    if (worksheetItem.IsRunning)
                     {
                         MessageBox.Show(this, "Cannot reset peak while the sample row is running.", "Cannot Reset Peak", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     else
                     {
-                        twi.ProcessedReadings.ResetCustomizedPeak(zeroBasedPeakIndex);
+                        worksheetItem.ProcessedReadings.ResetCustomizedPeak(zeroBasedPeakIndex);
                         // The view is refreshed before recalculating, so the chart shows the
                         // changed peak first; the editor is refreshed in
                         // ReCalculateCurrentWorksheet.
@@ -433,16 +433,16 @@ namespace EvteRia.Views
         {
             if ((CurrentSelectedItems != null) && (CurrentSelectedItems.Count == 1))
             {
-                if (CurrentSelectedItems[0] is SyrelorWorksheetItem twi)
+                if (CurrentSelectedItems[0] is SyrelorWorksheetItem worksheetItem)
                 {
-                    if (twi.IsRunning)
+                    if (worksheetItem.IsRunning)
                     {
                         MessageBox.Show(this, "Cannot add peak while the sample row is running.", "Cannot Add Peak", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     else
                     {
                         // The new peak is added with 10 and 10 as its two size arguments.
-                        twi.ProcessedReadings.AddACustomizedPeak(zeroBasedPeakIndex, 10, 10);
+                        worksheetItem.ProcessedReadings.AddACustomizedPeak(zeroBasedPeakIndex, 10, 10);
                         RefreshView();
                         ReCalculateCurrentWorksheet();
                     }
@@ -496,15 +496,15 @@ namespace EvteRia.Views
         {
             if (e != null)
             {
-                var twi = CurrentSelectedWorksheetItem;
-                if (twi != null)
+                var worksheetItem = CurrentSelectedWorksheetItem;
+                if (worksheetItem != null)
                 {
-                    var sr = twi.ProcessedReadings;
+                    var processedReadings = worksheetItem.ProcessedReadings;
                     // The retention window index from the chart is mapped to a peak index; drags
                     // on a window that has no peak are ignored.
-                    if ((sr != null) && sr.IsPeakExisted(e.ZeroBasedRetentionWindowIndex, out var zeroBasedPeakIndex))
+                    if ((processedReadings != null) && processedReadings.IsPeakExisted(e.ZeroBasedRetentionWindowIndex, out var zeroBasedPeakIndex))
                     {
-                        var peak = twi.ProcessedReadings.Peaks[zeroBasedPeakIndex];
+                        var peak = worksheetItem.ProcessedReadings.Peaks[zeroBasedPeakIndex];
                         // The event moves only one edge, the beginning or the end, so the other
                         // customized edge is kept.
                         if (e.IsUpdatedTheFirstPoint)
@@ -517,7 +517,7 @@ namespace EvteRia.Views
                         }
                         // The peak results are calculated before the worksheet so that the
                         // recalculation uses the new bounds.
-                        twi.ProcessedReadings.CalculateCustomizedResultsOfPeak();
+                        worksheetItem.ProcessedReadings.CalculateCustomizedResultsOfPeak();
                         ReCalculateCurrentWorksheet();
                         RefreshView();
                     }

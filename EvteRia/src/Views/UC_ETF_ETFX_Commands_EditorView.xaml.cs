@@ -76,16 +76,16 @@ public partial class UC_ETF_ETFX_Commands_EditorView : BaseUserControl
     {
         get
         {
-            ObservableCollection<string> list = new();
+            ObservableCollection<string> result = new();
             var commandList = WelmeTia.Devices.Types.GetSequenceOf2600_2700FriendlyCommandNameList(CurrentDeviceTypeIdentity);
             if (commandList is not null)
             {
                 foreach (var item in commandList)
                 {
-                    list.Add(item);
+                    result.Add(item);
                 }
             }
-            return list;
+            return result;
         }
     }
 

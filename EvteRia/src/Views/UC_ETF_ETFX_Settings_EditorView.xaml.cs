@@ -56,12 +56,12 @@ public partial class UC_ETF_ETFX_Settings_EditorView : BaseUserControl
     /// </summary>
     private static void OnCurrentCurrenEPA_MethodPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (d is not UC_ETF_ETFX_Settings_EditorView obj)
+        if (d is not UC_ETF_ETFX_Settings_EditorView editor)
             return;
 
         if (e.NewValue is EPA_Method)
         {
-            obj?.SafeRefresh();
+            editor?.SafeRefresh();
         }
     }
 

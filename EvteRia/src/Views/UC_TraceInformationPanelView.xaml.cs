@@ -42,8 +42,8 @@ namespace EvteRia.Views
         }
         private void ProcessComingLogA(LoggingEventArgs<WelmeTiaLogger> e)
         {
-            var lglv = e.LoggingEvent;
-            if (lglv != null)
+            var loggingEvent = e.LoggingEvent;
+            if (loggingEvent != null)
             {
                 UC_TraceInformationPanelViewModel? vm = this.DataContext as UC_TraceInformationPanelViewModel;
                 if (vm != null)
@@ -53,8 +53,8 @@ namespace EvteRia.Views
                     int paragraphMargin = Convert.ToInt32(BaseViewModel.TraceInformationParagraphMargin);
                     int maxRecordLines = Convert.ToInt32(BaseViewModel.TraceInformationMaxLines);
 
-                    LogLevel logLevel = (LogLevel)lglv.Level;
-                    string fullLog = lglv.ToString();
+                    LogLevel logLevel = (LogLevel)loggingEvent.Level;
+                    string fullLog = loggingEvent.ToString();
 
                     vm.LastTraceInformation = fullLog;
                     vm.GlobalOnPropertyChanged(nameof(vm.LastTraceInformation));

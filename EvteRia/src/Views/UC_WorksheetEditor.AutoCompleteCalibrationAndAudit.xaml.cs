@@ -146,8 +146,8 @@ namespace EvteRia.Views
         {
             // Assumes the Loaded event comes from an SfTextBoxExt; any other source throws an
             // invalid cast.
-            var o = (SfTextBoxExt)parameter.OriginalSource;
-            o.SelectAll();
+            var textBox = (SfTextBoxExt)parameter.OriginalSource;
+            textBox.SelectAll();
         }
 
         // The sample name editor of the grid raises these two events into the commands above.
