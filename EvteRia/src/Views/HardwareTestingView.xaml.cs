@@ -41,10 +41,10 @@ namespace EvteRia.Views
         /// <summary>
         /// Reference size for the column width ratios below; changing it rescales every column.
         /// </summary>
-        public int DefaultWindowWidth { get; } = (int)(800 * 1.0);
-        public int DefaultWindowHeight { get; } = (int)(630 * 1.0);
-        public int MinWindowWidth { get; } = (int)(600 * 1.0);
-        public int MinWindowHeight { get; } = (int)(450 * 1.0);
+        public int DefaultWindowWidth { get; } = 800;
+        public int DefaultWindowHeight { get; } = 630;
+        public int MinWindowWidth { get; } = 600;
+        public int MinWindowHeight { get; } = 450;
 
         public HardwareTestingView(HardwareTestingViewModel viewModel)
         {

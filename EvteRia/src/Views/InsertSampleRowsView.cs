@@ -73,8 +73,8 @@ namespace EvteRia.Views
 
             // The aqueous layout is taller to make room for the extra input line in the first grid
             // row; other method types collapse that row to zero height.
-            this.Width = (double)(DevicesTypes.IsAqueousMethod(methodType) ? Width_For_AqueousMethod : Width_For_GaseousMethod);
-            this.Height = (double)(DevicesTypes.IsAqueousMethod(methodType) ? Height_For_AqueousMethod : Height_For_GaseousMethod);
+            this.Width = DevicesTypes.IsAqueousMethod(methodType) ? Width_For_AqueousMethod : Width_For_GaseousMethod;
+            this.Height = DevicesTypes.IsAqueousMethod(methodType) ? Height_For_AqueousMethod : Height_For_GaseousMethod;
             this.rowDefinitionLine1.Height = DevicesTypes.IsAqueousMethod(methodType) ? new GridLength(AqueousMethodViewExtraHeight) : new GridLength(0.0);
 
             this.original_aliquot_Aqueous = aliquot_Aqueous;

@@ -218,7 +218,7 @@ namespace EvteRia.Views
                 // SelectedItemChanged cannot overwrite the selection before CurrentSelectedItems
                 // is set below.
                 DoNotRefreshWindow = true;
-                dataPager.Source = (System.Collections.IEnumerable)WorksheetItems;
+                dataPager.Source = WorksheetItems;
                 DoNotRefreshWindow = false;
                 SelectedMultipleSampleRows = (selectedItems.Count > 1);
                 CurrentSelectedItems = selectedItems;

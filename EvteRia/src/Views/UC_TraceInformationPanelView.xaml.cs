@@ -48,10 +48,10 @@ namespace EvteRia.Views
                 UC_TraceInformationPanelViewModel? vm = this.DataContext as UC_TraceInformationPanelViewModel;
                 if (vm != null)
                 {
-                    // Both settings are converted on every entry, so changes to them apply to the
+                    // Both settings are read on every entry, so changes to them apply to the
                     // next line.
-                    int paragraphMargin = Convert.ToInt32(BaseViewModel.TraceInformationParagraphMargin);
-                    int maxRecordLines = Convert.ToInt32(BaseViewModel.TraceInformationMaxLines);
+                    int paragraphMargin = BaseViewModel.TraceInformationParagraphMargin;
+                    int maxRecordLines = BaseViewModel.TraceInformationMaxLines;
 
                     LogLevel logLevel = (LogLevel)loggingEvent.Level;
                     string fullLog = loggingEvent.ToString();

@@ -86,7 +86,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
             double totalWidth = UC_WorksheetEditor.WidthOfLinearProgressBarAboveTheWorksheet;
             // The runner icon is offset by the progress share of the 300-unit bar, plus 5. For
             // example, 40% gives 0.4 * 300 + 5 = 125.
-            double marginLeft = ((double)this.SequenceCountingProgressInteger / 100d) * totalWidth;
+            double marginLeft = (this.SequenceCountingProgressInteger / 100d) * totalWidth;
             return new System.Windows.Thickness(marginLeft + 5d, 0, 0, 0);
         }
     }
@@ -105,7 +105,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
                     // Only the space inside the in-cell bar's left and right margins counts as the
                     // track. The left margin is added back, so 0% sits at the bar's start.
                     double totalWidth = isRunningColumn.ActualWidth - (DefaultMarginForInCellProgressBar.Left + DefaultMarginForInCellProgressBar.Right);
-                    leftMargin = ((double)this.SequenceCountingProgressInteger / 100d) * totalWidth + DefaultMarginForInCellProgressBar.Left;
+                    leftMargin = (this.SequenceCountingProgressInteger / 100d) * totalWidth + DefaultMarginForInCellProgressBar.Left;
                 }
             }
             return new System.Windows.Thickness(leftMargin, 0, 0, 0);
