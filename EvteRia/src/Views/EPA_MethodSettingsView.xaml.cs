@@ -249,8 +249,7 @@ namespace EvteRia.Views
             var filterText = parameter.Text.Trim();
             if (!string.IsNullOrWhiteSpace(filterText))
             {
-                var autoCompleteItems = GetSampleNameByFilter(filterText);
-                AutoCompleteEntries = autoCompleteItems;
+                AutoCompleteEntries = GetSampleNameByFilter(filterText);
             }
         }
 

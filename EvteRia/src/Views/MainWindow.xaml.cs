@@ -803,8 +803,7 @@ namespace EvteRia.Views
         #region Events Handling for Key Down Events
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var key = e.Key;
-            if (key == Key.System && e.SystemKey == Key.F4)
+            if (e.Key == Key.System && e.SystemKey == Key.F4)
             {
                 e.Handled = true;
                 Close();
@@ -927,8 +926,7 @@ namespace EvteRia.Views
                     if (currentItem != null)
                     {
                         // save the pinned methods
-                        var newTabItem = currentItem;
-                        if (newTabItem.Tag is string methodUniqueName)
+                        if (currentItem.Tag is string methodUniqueName)
                         {
                             if (methodUniqueName.Equals(firstTabPageMethodUniqueName))
                             {

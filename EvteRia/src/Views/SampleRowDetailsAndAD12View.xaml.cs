@@ -111,8 +111,7 @@ public partial class SampleRowDetailsAndAD12View
 
                 foreach (var scan in scans)
                 {
-                    var scanDetails = new AD12DetailsForSampleRowDetail(scan);
-                    results.Add(scanDetails);
+                    results.Add(new AD12DetailsForSampleRowDetail(scan));
                 }
             }
 

@@ -484,8 +484,7 @@ namespace EvteRia.Views
 
         private void dataPager_PageIndexChanged(object sender, Syncfusion.UI.Xaml.Controls.DataPager.PageIndexChangedEventArgs e)
         {
-            var newIndex = e.NewPageIndex;
-            SelectedItemChanged(newIndex);
+            SelectedItemChanged(e.NewPageIndex);
         }
 
         private void sfDataGridPeakDetails_ItemsSourceChanged(object sender, GridItemsSourceChangedEventArgs e)

@@ -122,8 +122,7 @@ namespace EvteRia.Views
             // them.
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                var values = GetSampleNameByFilter(filter);
-                AutoCompleteEntries = values;
+                AutoCompleteEntries = GetSampleNameByFilter(filter);
             }
         }
 
@@ -137,9 +136,7 @@ namespace EvteRia.Views
 
             // Case-insensitive substring match, so "cal" matches both "CalBlank" and "Recal"; the
             // result is a new collection each time.
-            var result = dataContext.AutocompleteEntries.Where(x => x.Entry.ToLowerInvariant().Contains(filter.ToLowerInvariant())).ToObservableCollection();
-
-            return result;
+            return dataContext.AutocompleteEntries.Where(x => x.Entry.ToLowerInvariant().Contains(filter.ToLowerInvariant())).ToObservableCollection();
         }
 
         private void LoadedExecute(RoutedEventArgs parameter)

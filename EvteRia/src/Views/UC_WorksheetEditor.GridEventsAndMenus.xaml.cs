@@ -676,7 +676,6 @@ namespace EvteRia.Views
             if (!CheckAvailableOfSampleRowsForAutoFillSamplePosition(list))
                 return;
 
-            List<string> positionList = positions;
             if (currentMat == null)
                 return;
 
@@ -685,9 +684,9 @@ namespace EvteRia.Views
             {
                 if (list[i] is SyrelorWorksheetItem item)
                 {
-                    if (positionList.Count > i)
+                    if (positions.Count > i)
                     {
-                        lastSamplePosition = SamplePosition.GetSamplePositionByPositionName(positionList[i]);
+                        lastSamplePosition = SamplePosition.GetSamplePositionByPositionName(positions[i]);
 
                         if (lastSamplePosition != null)
                         {

@@ -818,8 +818,7 @@ public partial class UC_WorksheetEditor : BaseUserControl, IDisposable
             // EstimatedWorksheetEndTimeString is re-notified.
             DateTime result = DateTime.Now;
             result = result.AddSeconds(this.EstimatedRemainingTimeInSeconds);
-            string text = result.ToString("F", System.Globalization.CultureInfo.CurrentCulture);
-            return text;
+            return result.ToString("F", System.Globalization.CultureInfo.CurrentCulture);
         }
     }
 
