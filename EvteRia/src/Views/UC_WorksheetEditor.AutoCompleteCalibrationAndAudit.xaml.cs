@@ -214,7 +214,7 @@ namespace EvteRia.Views
                         // retrieve the selected SampleNameInfo from SuggestionBox
                         var sNB = FindChild<SuggestionBox>(autoCompletePopup.Child, "PART_SuggestionBox");
 
-                        if (((sNB as Selector)?.SelectedItem is AutoCompleteEntry ae))
+                        if (sNB?.SelectedItem is AutoCompleteEntry ae)
                         {
                             // The text box is cleared and the popup closed only when the store
                             // reports the entry was removed; a failed delete leaves both as they
