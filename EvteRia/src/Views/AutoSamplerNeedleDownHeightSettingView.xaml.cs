@@ -27,9 +27,9 @@ public partial class AutoSamplerNeedleDownHeightSettingView : BaseView
     /// </summary>
     public void ShowAndSetNeedleDownHeight(string currentTheme)
     {
-        bool isChangeTheme = !CurrentTheme.Equals(currentTheme);
+        bool themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
-        if (IsLoaded && isChangeTheme) SwitchTheme(CurrentTheme);
+        if (IsLoaded && themeChanged) SwitchTheme(CurrentTheme);
 
         // Fields are refilled from the shared static values on every call, so edits left from a
         // cancelled session are discarded.

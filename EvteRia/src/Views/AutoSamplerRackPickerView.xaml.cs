@@ -72,9 +72,9 @@ public partial class AutoSamplerRackPickerView : BaseView
             currentMat = (Mat)matSettings.Clone();
 
 
-            bool isChangeTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
-            if (IsLoaded && isChangeTheme) SwitchTheme(CurrentTheme);
+            if (IsLoaded && themeChanged) SwitchTheme(CurrentTheme);
 
             PreSelectedStatus = preSelectedStatus;
             if(preSelectedStatus!= null)

@@ -172,9 +172,9 @@ public partial class AutoSamplerRackPickerWPFView : BaseView
         GenerateUI(preSelectedStatus);
 
         // When the view is not loaded yet, OnLoaded applies the theme instead.
-        var needChangeTheme = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
-        if (IsLoaded & needChangeTheme) SwitchTheme(CurrentTheme);
+        if (IsLoaded & themeChanged) SwitchTheme(CurrentTheme);
 
         // tbColor is read after the theme switch so the brushes pick up the theme's foreground
         // colour.

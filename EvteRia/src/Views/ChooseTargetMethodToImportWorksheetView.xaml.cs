@@ -57,11 +57,11 @@ public partial class ChooseTargetMethodToImportWorksheetView : BaseView
         this.MethodList = methodList;
         //----------------------------------------------
         // Theme
-        bool bChanged = !this.CurrentTheme.Equals(currentTheme);
+        bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
         this.CurrentTheme = currentTheme;
         // Before the first load, OnLoaded applies the theme, so switching here only matters for a
         // window that was already shown once.
-        if (this.IsLoaded && bChanged)
+        if (this.IsLoaded && themeChanged)
         {
             this.SwitchTheme(this.CurrentTheme);
         }

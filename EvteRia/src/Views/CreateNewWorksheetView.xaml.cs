@@ -71,9 +71,9 @@ public partial class CreateNewWorksheetView : BaseView
                 }
             }
 
-            bool bChanged = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
             this.CurrentTheme = currentTheme;
-            if (this.IsLoaded && bChanged)
+            if (this.IsLoaded && themeChanged)
             {
                 this.SwitchTheme(this.CurrentTheme);
             }

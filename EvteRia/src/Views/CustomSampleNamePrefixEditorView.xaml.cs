@@ -146,9 +146,9 @@ public partial class CustomSampleNamePrefixEditorView : BaseView
         }
         //-------------------------------------------------
         // Theme
-        bool bChanged = !this.CurrentTheme.Equals(currentTheme);
+        bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
         this.CurrentTheme = currentTheme;
-        if(this.IsLoaded && bChanged)
+        if(this.IsLoaded && themeChanged)
         {
             this.SwitchTheme(this.CurrentTheme);
         }

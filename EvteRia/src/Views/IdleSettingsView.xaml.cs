@@ -65,12 +65,12 @@ public partial class IdleSettingsView : BaseView
             }
 
             //无论在哪里调用此方法都要开始确认主题颜色是否改变，如果改变则更新界面的背景
-            var needToUpdateTheme = !CurrentTheme.Equals(currentTheme);
+            var themeChanged = !CurrentTheme.Equals(currentTheme);
             // Stored before any theme switch so OnLoaded, which runs on the first show, applies
             // the new theme too.
             CurrentTheme = currentTheme;
             //view显示出来时（执行OnLoad方法）需要调用一次SwitchTheme方法才能正确显示已选择的主题颜色
-            if (IsLoaded && needToUpdateTheme) SwitchTheme(CurrentTheme);
+            if (IsLoaded && themeChanged) SwitchTheme(CurrentTheme);
 
             // The window is reused for other devices, so every bound state and visibility property
             // is re-raised before showing, otherwise the grids could keep the previous device's

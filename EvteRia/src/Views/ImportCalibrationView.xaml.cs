@@ -90,10 +90,10 @@ public partial class ImportCalibrationView : BaseView
         MethodUniqueName = methodUniqueName;
 
         //无论在哪里调用此方法都要开始确认主题颜色是否改变，如果改变则更新界面的背景
-        var needToUpdateTheme = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
         //view显示出来时（执行OnLoad方法）需要调用一次SwitchTheme方法才能正确显示已选择的主题颜色
-        if (IsLoaded && needToUpdateTheme) SwitchTheme(CurrentTheme);
+        if (IsLoaded && themeChanged) SwitchTheme(CurrentTheme);
 
         RefreshAll();
 

@@ -226,7 +226,7 @@ namespace EvteRia.Views
         /// </summary>
         public void ShowAndSetupDetectorAndLamp(string currentTheme, Device26002700 currentDevice, object deviceAccessLockObject)
         {
-            bool isThemeChanged = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
             InstrumentAccessLockForProcessFunctions = deviceAccessLockObject;
             CurrentDevice = currentDevice;
@@ -235,7 +235,7 @@ namespace EvteRia.Views
             AllowChangePMTHVSettings = false;
             // Before the first load, OnLoaded applies the theme, so only an already loaded window
             // needs switching here.
-            if (IsLoaded && isThemeChanged)
+            if (IsLoaded && themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

@@ -37,10 +37,10 @@ public partial class RenameWorksheetView
         // means.
         IsChangedName = false;
 
-        var needNotify = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
 
-        if (IsLoaded && needNotify)
+        if (IsLoaded && themeChanged)
         {
             SwitchTheme(CurrentTheme);
         }

@@ -175,10 +175,10 @@ public partial class SampleRowDetailsAndAD12View
     #region Pubic methods
     public void ShowSampleRowDetails(string currentTheme, SyrelorWorksheet? syrelorWorksheet, int selectedItemIndex)
     {
-        var needNotify = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
 
-        if (IsLoaded && needNotify)
+        if (IsLoaded && themeChanged)
         {
             SwitchTheme(CurrentTheme);
         }

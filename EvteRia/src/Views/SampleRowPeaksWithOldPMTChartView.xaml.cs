@@ -273,11 +273,11 @@ public partial class SampleRowPeaksWithOldPMTChartView : BaseView
 
 	public void ShowPeaks(string currentTheme, SyrelorWorksheet? syrelorWorksheet, int selectedItemIndex, ObservableCollection<object>? selectedItems)
 	{
-		bool isThemeChanged = !CurrentTheme.Equals(currentTheme);
+		bool themeChanged = !CurrentTheme.Equals(currentTheme);
 		CurrentTheme = currentTheme;
 		// A theme change is applied now only if the window is already loaded; otherwise OnLoaded
 		// applies CurrentTheme.
-		if (base.IsLoaded && isThemeChanged)
+		if (base.IsLoaded && themeChanged)
 		{
 			SwitchTheme(CurrentTheme);
 		}

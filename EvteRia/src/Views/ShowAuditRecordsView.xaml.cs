@@ -77,11 +77,11 @@ namespace EvteRia.Views
 
         public void ShowAuditRecords(string currentTheme, SyrelorWorksheet worksheet, List<SyrelorWorksheetItem> selectedWorksheetItems)
         {
-            bool isSwitchedTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
             // Before the first load the theme is applied by OnLoaded instead, so only a change on
             // an already loaded window is switched here.
-            if (IsLoaded && isSwitchedTheme)
+            if (IsLoaded && themeChanged)
                 SwitchTheme(CurrentTheme);
             ClearView();
             GenerateDataSource(worksheet, selectedWorksheetItems);

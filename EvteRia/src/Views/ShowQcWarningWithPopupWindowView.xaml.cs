@@ -70,10 +70,10 @@ namespace EvteRia.Views
 
             if (string.IsNullOrWhiteSpace(qcWarningWithPopupWindow))
                 qcWarningWithPopupWindow = "QC Warning";
-            bool isSwitchedTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
 
-            if (IsLoaded && isSwitchedTheme)
+            if (IsLoaded && themeChanged)
                 SwitchTheme(CurrentTheme);
 
             // The blank check above already replaced a null title, so Trim never runs on null

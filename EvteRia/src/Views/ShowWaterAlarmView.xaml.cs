@@ -36,10 +36,10 @@ public partial class ShowWaterAlarmView : BaseView
 
         // An unchanged theme is not reapplied; before the window is loaded, OnLoaded applies
         // whatever theme is stored here.
-        var isNewTheme = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
 
         CurrentTheme = currentTheme;
-        if (IsLoaded && isNewTheme)
+        if (IsLoaded && themeChanged)
             SwitchTheme(CurrentTheme);
 
         // A null or empty message falls back to the default text; a whitespace-only message is

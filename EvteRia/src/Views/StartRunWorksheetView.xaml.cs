@@ -51,10 +51,10 @@ public partial class StartRunWorksheetView : BaseView
         // previous OK must not carry over.
         IsGoingToStarted = false;
 
-        var isNewTheme = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
 
         CurrentTheme = currentTheme;
-        if (IsLoaded && isNewTheme)
+        if (IsLoaded && themeChanged)
             SwitchTheme(CurrentTheme);
 
         viewModel.NotifyPropertyChangedFromView(nameof(viewModel.ListOfWorksheetItems));

@@ -37,9 +37,9 @@ namespace EvteRia.Views
             }
             this.UpdatingParameters = (OldQC_SystemFlushSettings)currentPara.Clone();
 
-            bool switchTheme = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
             this.CurrentTheme = currentTheme;
-            if (this.IsLoaded && switchTheme)
+            if (this.IsLoaded && themeChanged)
             {
                 this.SwitchTheme(this.CurrentTheme);
             }

@@ -34,9 +34,9 @@ namespace EvteRia.Views
             this.CurrentDevice = device26002700;
             if (this.CurrentDevice != null && this.CurrentDevice.IsInstrumentConnected())
             {
-                bool switchTheme = !this.CurrentTheme.Equals(currentTheme);
+                bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
                 this.CurrentTheme = currentTheme;
-                if (this.IsLoaded && switchTheme)
+                if (this.IsLoaded && themeChanged)
                 {
                     this.SwitchTheme(this.CurrentTheme);
                 }
