@@ -212,14 +212,14 @@ namespace EvteRia.Views
                     Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
                     {
                         // retrieve the selected SampleNameInfo from SuggestionBox
-                        var sNB = FindChild<SuggestionBox>(autoCompletePopup.Child, "PART_SuggestionBox");
+                        var suggestionBox = FindChild<SuggestionBox>(autoCompletePopup.Child, "PART_SuggestionBox");
 
-                        if (sNB?.SelectedItem is AutoCompleteEntry ae)
+                        if (suggestionBox?.SelectedItem is AutoCompleteEntry entry)
                         {
                             // The text box is cleared and the popup closed only when the store
                             // reports the entry was removed; a failed delete leaves both as they
                             // were.
-                            if (DeleteAutoCompleteEntry(ae.Entry))
+                            if (DeleteAutoCompleteEntry(entry.Entry))
                             {
                                 // after call back I can free last popup
                                 textBox.Text = string.Empty;
