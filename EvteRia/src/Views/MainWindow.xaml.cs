@@ -93,10 +93,10 @@ namespace EvteRia.Views
             if (DataContext is MainWindowViewModel viewModel)
             {
                 // ~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~ Built-In AS ~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~ //
-                var lastInstraumentAndBuiltInAS_COMPort = AppTools.GetLastConnectedInstrumentAndBuiltAS_COMPortFromRegistry();
+                var lastInstrumentAndBuiltInAS_COMPort = AppTools.GetLastConnectedInstrumentAndBuiltAS_COMPortFromRegistry();
                 // get the current list of COM Ports full name that identified as Syrelor Instruments
                 var listOfComPortsFullName = viewModel.ComPortsFullNameList.ToList();
-                var indexOfFoundCOMPort = listOfComPortsFullName.FindIndex(a => a.StartsWith(lastInstraumentAndBuiltInAS_COMPort, StringComparison.OrdinalIgnoreCase));
+                var indexOfFoundCOMPort = listOfComPortsFullName.FindIndex(a => a.StartsWith(lastInstrumentAndBuiltInAS_COMPort, StringComparison.OrdinalIgnoreCase));
                 // if the found index of the Syrelor Instrument COM port is not positive nor zero, and there is at least one Syrelor COM port
                 if (indexOfFoundCOMPort < 0 && listOfComPortsFullName.Count > 0)
                 {
@@ -922,7 +922,7 @@ namespace EvteRia.Views
                 
                 foreach (var item in viewModel.MethodListTabControlItems)
                 {
-                    var currentItem = PopulateUC_WorksheetListDatGrid(item);
+                    var currentItem = PopulateUC_WorksheetListDataGrid(item);
                     if (currentItem != null)
                     {
                         // save the pinned methods
@@ -1066,7 +1066,7 @@ namespace EvteRia.Views
                 };
 
                 // Add It to the List Control 
-                PopulateUC_WorksheetListDatGrid(item);
+                PopulateUC_WorksheetListDataGrid(item);
             }
         }
 
@@ -1124,7 +1124,7 @@ namespace EvteRia.Views
             }
         }
 
-        private TabItemExt PopulateUC_WorksheetListDatGrid(MethodListTabControlItem item)
+        private TabItemExt PopulateUC_WorksheetListDataGrid(MethodListTabControlItem item)
         {
             if (item != null && DataContextEvteRia != null)
             {

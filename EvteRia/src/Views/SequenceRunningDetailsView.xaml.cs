@@ -41,14 +41,14 @@ namespace EvteRia.Views
         {
             // Shows a one-based row number and elapsed whole seconds over the sequence done start
             // time, e.g. "Sample Row: 3 - A at 12 / 60 seconds".
-            get => $"Sample Row: {CurrentSampleZeroBasedIndex + 1} - {CurrentSampleName}  at  {CurrentCountingInteger} / {CurrenSequenceDoneStartTime} seconds";
+            get => $"Sample Row: {CurrentSampleZeroBasedIndex + 1} - {CurrentSampleName}  at  {CurrentCountingInteger} / {CurrentSequenceDoneStartTime} seconds";
         }
 
         protected RunSequence? CurrentRunSequence { get; private set; } = null;
 
         protected int CurrentCountingInteger { get; private set; }
 
-        protected int CurrenSequenceDoneStartTime { get; private set; }
+        protected int CurrentSequenceDoneStartTime { get; private set; }
 
         protected int CurrentSampleZeroBasedIndex { get; set; }
 
@@ -154,7 +154,7 @@ namespace EvteRia.Views
                 // Clones keep later changes to the running sequence and its time spans out of the
                 // shown rows.
                 CurrentRunSequence = (RunSequence)newSequence.Clone();
-                CurrenSequenceDoneStartTime = (int)CurrentRunSequence.SequenceDoneStartTime;
+                CurrentSequenceDoneStartTime = (int)CurrentRunSequence.SequenceDoneStartTime;
                 CurrentRunningDetails.Clear();
                 for (int i = 0; i < CurrentRunSequence.CommandList.Count; i++)
                 {

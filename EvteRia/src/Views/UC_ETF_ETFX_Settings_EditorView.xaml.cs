@@ -25,7 +25,7 @@ public partial class UC_ETF_ETFX_Settings_EditorView : BaseUserControl
         DependencyProperty.Register(nameof(CurrentEPA_Method), typeof(EPA_Method), typeof(UC_ETF_ETFX_Settings_EditorView),
                                     new FrameworkPropertyMetadata(null,
                                     FrameworkPropertyMetadataOptions.Inherits,
-                                    OnCurrentCurrenEPA_MethodPropertyChanged));
+                                    OnCurrentEPA_MethodPropertyChanged));
 
     /// <summary>
     /// A setting that to decide whether the ETF/ETFX of samples and flush can be edited.
@@ -54,7 +54,7 @@ public partial class UC_ETF_ETFX_Settings_EditorView : BaseUserControl
     /// Only a non-null new method triggers a refresh; setting it to null leaves the displayed
     /// values unchanged.
     /// </summary>
-    private static void OnCurrentCurrenEPA_MethodPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnCurrentEPA_MethodPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (d is not UC_ETF_ETFX_Settings_EditorView editor)
             return;
