@@ -135,7 +135,7 @@ namespace EvteRia.Views
             }
 
             // The comparison must run before CurrentTheme is overwritten on the next line.
-            var T_IsThemeChanged = !CurrentTheme.Equals(currentTheme);
+            var themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
             if (BaseViewModel.CheckIfThemeIsLight(CurrentTheme))
             {
@@ -147,7 +147,7 @@ namespace EvteRia.Views
             }
             // Before the first load, OnLoaded applies the theme instead, so it is switched here
             // only for a window already shown once.
-            if (IsLoaded && T_IsThemeChanged)
+            if (IsLoaded && themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

@@ -44,12 +44,12 @@ namespace EvteRia.Views
 
             // Compared before CurrentTheme is overwritten, so a repeat call with the same theme
             // skips the switch.
-            var needSwitchTheme = !this.CurrentTheme.Equals(currentTheme);
+            var themeChanged = !this.CurrentTheme.Equals(currentTheme);
 
             this.CurrentTheme = currentTheme;
 
             // To avoid Syncfusion Bugs:  https://www.syncfusion.com/forums/161994/custom-theme-of-syncfusion-controls-still-cannot-work-in-wpf
-            if (this.IsLoaded && needSwitchTheme)
+            if (this.IsLoaded && themeChanged)
             {
                 SwitchTheme(this.CurrentTheme);
             }

@@ -30,7 +30,7 @@ namespace EvteRia.Views
 
             currentDevice =   device26002700;
 
-            bool changeTheme = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
 
             this.CurrentTheme = currentTheme;
 
@@ -39,7 +39,7 @@ namespace EvteRia.Views
             if (this.IsLoaded)
             {
                 //Load Content
-                if (changeTheme)
+                if (themeChanged)
                 {
                     this.SwitchTheme(this.CurrentTheme);
                 }

@@ -28,14 +28,14 @@ namespace EvteRia.Views
             // after a later close with the window button.
             IsChanged = false;
 
-            bool changeTheme = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
 
             this.CurrentTheme = currentTheme;
 
             //Load Content
             if (this.IsLoaded)
             {
-                if (changeTheme)
+                if (themeChanged)
                 {
                     this.SwitchTheme(this.CurrentTheme);
                 }

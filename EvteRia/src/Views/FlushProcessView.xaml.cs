@@ -94,7 +94,7 @@ namespace EvteRia.Views
             // decide whether to hide.
             this.IsClosedByWindowCloseButton = true;
 
-            bool changeTheme = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
             this.CurrentTheme = currentTheme;
 
             this.FlushCancellationToken = cancellationToken;
@@ -102,7 +102,7 @@ namespace EvteRia.Views
             //Load Content
             if (this.IsLoaded)
             {
-                if (changeTheme)
+                if (themeChanged)
                 {
                     this.SwitchTheme(this.CurrentTheme);
                 }

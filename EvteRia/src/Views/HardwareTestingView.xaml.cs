@@ -499,11 +499,11 @@ namespace EvteRia.Views
         {
             if (CurrentDevice == null) return;
 
-            bool needSwitchTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
 
             // Before loading, OnLoaded applies the theme instead.
-            if (IsLoaded & needSwitchTheme)
+            if (IsLoaded & themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

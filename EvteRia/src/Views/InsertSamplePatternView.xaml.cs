@@ -242,14 +242,14 @@ namespace EvteRia.Views
             CurrentMethodType = methodType;
             // The theme is switched here only if the window was already loaded and the theme
             // changed. On first show, OnLoaded applies it.
-            var isDifferent = !CurrentTheme.Equals(currentTheme);
+            var themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
             IsWithPosition = withPosition;
             // Reset every call, because the hidden window is reused and an earlier OK would
             // otherwise carry over.
             IsClickedOk = false;
             DataContextEvteRia = dataContextEvteRia;
-            if (IsLoaded & isDifferent)
+            if (IsLoaded & themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

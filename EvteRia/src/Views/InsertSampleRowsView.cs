@@ -93,7 +93,7 @@ namespace EvteRia.Views
             // use the default round-trip formatting.
             this.textBoxSampleBrClLevel.Text = brClLevelPercent_Aqueous.ToString("F3");
 
-            bool changeTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
 
             this.IsClickedOk = false;
@@ -107,7 +107,7 @@ namespace EvteRia.Views
 
             // Before the first load OnLoaded applies the theme, so switching here is needed only
             // for a window that is already loaded and has been reused with a different theme.
-            if (this.IsLoaded && changeTheme)
+            if (this.IsLoaded && themeChanged)
                 this.SwitchTheme(CurrentTheme);
 
             // The window is hidden rather than closed (see OnClosing), so this instance can be

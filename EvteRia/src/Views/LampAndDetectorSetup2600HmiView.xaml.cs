@@ -136,7 +136,7 @@ namespace EvteRia.Views
         /// </summary>
         public void ShowAndSetupDetectorAndLamp(string currentTheme, WelmeTia.Devices.Device26002700 currentDevice, object deviceAccessLockObject)
         {
-            var needUpdateTheme = CurrentTheme.Equals(currentTheme) == false;
+            var themeChanged = CurrentTheme.Equals(currentTheme) == false;
             CurrentTheme = currentTheme;
 
             this.InstrumentAccessLockForProcessFunctions = deviceAccessLockObject;
@@ -145,7 +145,7 @@ namespace EvteRia.Views
 
             // Before the first load, OnLoaded applies the theme, so it is switched here only for
             // an already loaded window whose theme changed.
-            if (this.IsLoaded && needUpdateTheme)
+            if (this.IsLoaded && themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

@@ -123,13 +123,13 @@ namespace EvteRia.Views
 		{
 			// True when the theme differs from the one last used; the switch is only applied here
 			// if the window is already loaded, otherwise OnLoaded applies it.
-			bool prevTheme = !CurrentTheme.Equals(currentTheme);
+			bool themeChanged = !CurrentTheme.Equals(currentTheme);
 			CurrentTheme = currentTheme;
 			// The caller's lock object replaces the default one so that polling shares
 			// serialisation with the caller's other instrument commands.
 			InstrumentAccessLockForProcessFunctions = deviceAccessLockObject;
 			CurrentDevice = currentDevice;
-			if (IsLoaded && prevTheme)
+			if (IsLoaded && themeChanged)
 			{
 				SwitchTheme(CurrentTheme);
 			}

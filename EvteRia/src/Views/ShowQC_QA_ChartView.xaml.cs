@@ -334,11 +334,11 @@ namespace EvteRia.Views
 
 		public void ShowAndProcessQCChart(string currentTheme)
 		{
-			var changeTheme = !CurrentTheme.Equals(currentTheme);
+			var themeChanged = !CurrentTheme.Equals(currentTheme);
 			CurrentTheme = currentTheme;
 			// The theme is applied here only for an already loaded window. Otherwise OnLoaded
 			// applies it.
-			if (IsLoaded & changeTheme)
+			if (IsLoaded & themeChanged)
 				SwitchTheme(CurrentTheme);
 
 			InitComboBox();

@@ -51,11 +51,11 @@ namespace EvteRia.Views {
         }
         public void ShowSequenceStringOut(string currentTheme, string sequenceStringOut, int stayFrontTimeSeconds = DefaultStayFrontTimeSeconds) {
 
-            var changed = !CurrentTheme.Equals(currentTheme);
+            var themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
             // SwitchTheme runs here only after the first load; before that, OnLoaded applies
             // CurrentTheme.
-            if (IsLoaded & changed) { //IsLoad = true; 表示IsMe已实例化，此时切换主题才有意义
+            if (IsLoaded & themeChanged) { //IsLoad = true; 表示IsMe已实例化，此时切换主题才有意义
                 SwitchTheme(CurrentTheme);
             }
             // Blank or whitespace-only text leaves the window hidden and the timer untouched.

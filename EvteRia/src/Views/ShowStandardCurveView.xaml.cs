@@ -705,11 +705,11 @@ namespace EvteRia.Views
         {
             // The theme is reapplied here only when the window is already loaded. Otherwise
             // OnLoaded applies it.
-            bool isChangedTheme = !this.CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !this.CurrentTheme.Equals(currentTheme);
 
             this.CurrentTheme = currentTheme;
 
-            if (this.IsLoaded && isChangedTheme)
+            if (this.IsLoaded && themeChanged)
             {
                 this.SwitchTheme(this.CurrentTheme);
             }
