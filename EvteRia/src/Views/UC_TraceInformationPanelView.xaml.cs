@@ -38,9 +38,9 @@ namespace EvteRia.Views
         /// </summary>
         private void WelmeTiaLogger_OnNewLogComing(object sender, LoggingEventArgs<WelmeTiaLogger> e)
         {
-            flowDocTraceInformation.Dispatcher.BeginInvoke(new Action<LoggingEventArgs<WelmeTiaLogger>>(ProcessComingLogA), e);
+            flowDocTraceInformation.Dispatcher.BeginInvoke(new Action<LoggingEventArgs<WelmeTiaLogger>>(ProcessComingLog), e);
         }
-        private void ProcessComingLogA(LoggingEventArgs<WelmeTiaLogger> e)
+        private void ProcessComingLog(LoggingEventArgs<WelmeTiaLogger> e)
         {
             var loggingEvent = e.LoggingEvent;
             if (loggingEvent != null)
