@@ -1030,12 +1030,12 @@ namespace EvteRia.Views
                     {
                         FlowDocument result = new FlowDocument();
 
-                        Table table0 = new Table()
+                        Table chartTable = new Table()
                         {
                             Margin = cellMargin
                         };
 
-                        TableRowGroup trg0 = new TableRowGroup();
+                        TableRowGroup chartRowGroup = new TableRowGroup();
 
                         // The stream is rewound, because exporting left its position at the end.
                         chartBmpStream.Position = 0;
@@ -1062,12 +1062,12 @@ namespace EvteRia.Views
                             TableRow tableRow = new TableRow();
                             TableCell cell = new TableCell(blockUIContainer);
                             tableRow.Cells.Add(cell);
-                            trg0.Rows.Add(tableRow);
+                            chartRowGroup.Rows.Add(tableRow);
                         }
 
-                        table0.RowGroups.Add(trg0);
+                        chartTable.RowGroups.Add(chartRowGroup);
 
-                        result.Blocks.Add(table0);
+                        result.Blocks.Add(chartTable);
 
 
                         Paragraph paragraphForCalibrationInfo = new Paragraph(new Run(CalibrationInfoForPrint))

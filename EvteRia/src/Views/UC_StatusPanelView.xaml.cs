@@ -165,7 +165,7 @@ namespace EvteRia.Views
                         {
                             // The Y range slider moves in steps of 1 but draws a tick only every
                             // 200 units. A tick every unit would crowd the 300-pixel-wide track.
-                            double tick2 = 200;
+                            double yScaleRangeTick = 200;
 
                             sfRangeSliderYAxisScaleRange_Legacy2600 = new SfRangeSlider
                             {
@@ -178,7 +178,7 @@ namespace EvteRia.Views
                                 ShowRange = true,
                                 ShowValueLabels = true,
                                 StepFrequency = step,
-                                TickFrequency = tick2,
+                                TickFrequency = yScaleRangeTick,
                                 SnapsTo = SliderSnapsTo.StepValues,
                                 TickPlacement = TickPlacement.BottomRight,
                                 ValuePlacement = ValuePlacement.BottomRight,
@@ -348,7 +348,7 @@ namespace EvteRia.Views
 
                         if (sfRangeSliderYAxisScaleRange_2600H is null)
                         {
-                            double tick2 = 200;
+                            double yScaleRangeTick = 200;
 
                             sfRangeSliderYAxisScaleRange_2600H = new SfRangeSlider
                             {
@@ -361,7 +361,7 @@ namespace EvteRia.Views
                                 ShowRange = true,
                                 ShowValueLabels = true,
                                 StepFrequency = step,
-                                TickFrequency = tick2,
+                                TickFrequency = yScaleRangeTick,
                                 SnapsTo = SliderSnapsTo.StepValues,
                                 TickPlacement = TickPlacement.BottomRight,
                                 ValuePlacement = ValuePlacement.BottomRight,
@@ -520,7 +520,7 @@ namespace EvteRia.Views
 
                         if (sfRangeSliderYAxisScaleRange_2700 is null)
                         {
-                            double tick2 = 200;
+                            double yScaleRangeTick = 200;
 
                             sfRangeSliderYAxisScaleRange_2700 = new SfRangeSlider
                             {
@@ -533,7 +533,7 @@ namespace EvteRia.Views
                                 ShowRange = true,
                                 ShowValueLabels = true,
                                 StepFrequency = step,
-                                TickFrequency = tick2,
+                                TickFrequency = yScaleRangeTick,
                                 SnapsTo = SliderSnapsTo.StepValues,
                                 TickPlacement = TickPlacement.BottomRight,
                                 ValuePlacement = ValuePlacement.BottomRight,
