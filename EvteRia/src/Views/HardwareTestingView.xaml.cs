@@ -41,10 +41,10 @@ namespace EvteRia.Views
         /// <summary>
         /// Reference size for the column width ratios below; changing it rescales every column.
         /// </summary>
-        public int DefaultWindowWidth { get; } = (int)(800 * 1.0);
-        public int DefaultWindowHeight { get; } = (int)(630 * 1.0);
-        public int MinWindowWidth { get; } = (int)(600 * 1.0);
-        public int MinWindowHeight { get; } = (int)(450 * 1.0);
+        public int DefaultWindowWidth { get; } = 800;
+        public int DefaultWindowHeight { get; } = 630;
+        public int MinWindowWidth { get; } = 600;
+        public int MinWindowHeight { get; } = 450;
 
         public HardwareTestingView(HardwareTestingViewModel viewModel)
         {
@@ -461,10 +461,10 @@ namespace EvteRia.Views
             {
                 ObservableCollection<string> result = [];
 
-                var list = Types.GetSequenceOf2600_2700FriendlyCommandNameList(CurrentDeviceTypeIdentity);
-                if (list != null)
+                var commandList = Types.GetSequenceOf2600_2700FriendlyCommandNameList(CurrentDeviceTypeIdentity);
+                if (commandList != null)
                 {
-                    foreach (var item in list)
+                    foreach (var item in commandList)
                     {
                         result.Add(item);
                     }
@@ -499,11 +499,11 @@ namespace EvteRia.Views
         {
             if (CurrentDevice == null) return;
 
-            bool needSwitchTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
 
             // Before loading, OnLoaded applies the theme instead.
-            if (IsLoaded & needSwitchTheme)
+            if (IsLoaded & themeChanged)
             {
                 SwitchTheme(CurrentTheme);
             }

@@ -73,8 +73,8 @@ namespace EvteRia.Views
 
             // The aqueous layout is taller to make room for the extra input line in the first grid
             // row; other method types collapse that row to zero height.
-            this.Width = (double)(DevicesTypes.IsAqueousMethod(methodType) ? Width_For_AqueousMethod : Width_For_GaseousMethod);
-            this.Height = (double)(DevicesTypes.IsAqueousMethod(methodType) ? Height_For_AqueousMethod : Height_For_GaseousMethod);
+            this.Width = DevicesTypes.IsAqueousMethod(methodType) ? Width_For_AqueousMethod : Width_For_GaseousMethod;
+            this.Height = DevicesTypes.IsAqueousMethod(methodType) ? Height_For_AqueousMethod : Height_For_GaseousMethod;
             this.rowDefinitionLine1.Height = DevicesTypes.IsAqueousMethod(methodType) ? new GridLength(AqueousMethodViewExtraHeight) : new GridLength(0.0);
 
             this.original_aliquot_Aqueous = aliquot_Aqueous;
@@ -93,7 +93,7 @@ namespace EvteRia.Views
             // use the default round-trip formatting.
             this.textBoxSampleBrClLevel.Text = brClLevelPercent_Aqueous.ToString("F3");
 
-            bool changeTheme = !CurrentTheme.Equals(currentTheme);
+            bool themeChanged = !CurrentTheme.Equals(currentTheme);
             CurrentTheme = currentTheme;
 
             this.IsClickedOk = false;
@@ -107,7 +107,7 @@ namespace EvteRia.Views
 
             // Before the first load OnLoaded applies the theme, so switching here is needed only
             // for a window that is already loaded and has been reused with a different theme.
-            if (this.IsLoaded && changeTheme)
+            if (this.IsLoaded && themeChanged)
                 this.SwitchTheme(CurrentTheme);
 
             // The window is hidden rather than closed (see OnClosing), so this instance can be

@@ -109,10 +109,9 @@ public partial class SampleRowDetailsAndAD12View
             {
                 var scans = CurrentWorksheetItem.AD12ScanResults.Where(a => a.ScanResult is not null);
 
-                foreach (var ow in scans)
+                foreach (var scan in scans)
                 {
-                    var owD = new AD12DetailsForSampleRowDetail(ow);
-                    results.Add(owD);
+                    results.Add(new AD12DetailsForSampleRowDetail(scan));
                 }
             }
 
@@ -176,10 +175,10 @@ public partial class SampleRowDetailsAndAD12View
     #region Pubic methods
     public void ShowSampleRowDetails(string currentTheme, SyrelorWorksheet? syrelorWorksheet, int selectedItemIndex)
     {
-        var needNotify = !CurrentTheme.Equals(currentTheme);
+        var themeChanged = !CurrentTheme.Equals(currentTheme);
         CurrentTheme = currentTheme;
 
-        if (IsLoaded && needNotify)
+        if (IsLoaded && themeChanged)
         {
             SwitchTheme(CurrentTheme);
         }

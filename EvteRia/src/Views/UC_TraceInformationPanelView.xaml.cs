@@ -38,23 +38,23 @@ namespace EvteRia.Views
         /// </summary>
         private void WelmeTiaLogger_OnNewLogComing(object sender, LoggingEventArgs<WelmeTiaLogger> e)
         {
-            flowDocTraceInformation.Dispatcher.BeginInvoke(new Action<LoggingEventArgs<WelmeTiaLogger>>(ProcessComingLogA), e);
+            flowDocTraceInformation.Dispatcher.BeginInvoke(new Action<LoggingEventArgs<WelmeTiaLogger>>(ProcessComingLog), e);
         }
-        private void ProcessComingLogA(LoggingEventArgs<WelmeTiaLogger> e)
+        private void ProcessComingLog(LoggingEventArgs<WelmeTiaLogger> e)
         {
-            var lglv = e.LoggingEvent;
-            if (lglv != null)
+            var loggingEvent = e.LoggingEvent;
+            if (loggingEvent != null)
             {
                 UC_TraceInformationPanelViewModel? vm = this.DataContext as UC_TraceInformationPanelViewModel;
                 if (vm != null)
                 {
-                    // Both settings are converted on every entry, so changes to them apply to the
+                    // Both settings are read on every entry, so changes to them apply to the
                     // next line.
-                    int paragraphMargin = Convert.ToInt32(BaseViewModel.TraceInformationParagraphMargin);
-                    int maxRecordLines = Convert.ToInt32(BaseViewModel.TraceInformationMaxLines);
+                    int paragraphMargin = BaseViewModel.TraceInformationParagraphMargin;
+                    int maxRecordLines = BaseViewModel.TraceInformationMaxLines;
 
-                    LogLevel logLevel = (LogLevel)lglv.Level;
-                    string fullLog = lglv.ToString();
+                    LogLevel logLevel = (LogLevel)loggingEvent.Level;
+                    string fullLog = loggingEvent.ToString();
 
                     vm.LastTraceInformation = fullLog;
                     vm.GlobalOnPropertyChanged(nameof(vm.LastTraceInformation));

@@ -122,8 +122,7 @@ namespace EvteRia.Views
             // them.
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                var values = GetSampleNameByFilter(filter);
-                AutoCompleteEntries = values;
+                AutoCompleteEntries = GetSampleNameByFilter(filter);
             }
         }
 
@@ -137,17 +136,15 @@ namespace EvteRia.Views
 
             // Case-insensitive substring match, so "cal" matches both "CalBlank" and "Recal"; the
             // result is a new collection each time.
-            var result = dataContext.AutocompleteEntries.Where(x => x.Entry.ToLowerInvariant().Contains(filter.ToLowerInvariant())).ToObservableCollection();
-
-            return result;
+            return dataContext.AutocompleteEntries.Where(x => x.Entry.ToLowerInvariant().Contains(filter.ToLowerInvariant())).ToObservableCollection();
         }
 
         private void LoadedExecute(RoutedEventArgs parameter)
         {
             // Assumes the Loaded event comes from an SfTextBoxExt; any other source throws an
             // invalid cast.
-            var o = (SfTextBoxExt)parameter.OriginalSource;
-            o.SelectAll();
+            var textBox = (SfTextBoxExt)parameter.OriginalSource;
+            textBox.SelectAll();
         }
 
         // The sample name editor of the grid raises these two events into the commands above.
@@ -215,14 +212,14 @@ namespace EvteRia.Views
                     Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() =>
                     {
                         // retrieve the selected SampleNameInfo from SuggestionBox
-                        var sNB = FindChild<SuggestionBox>(autoCompletePopup.Child, "PART_SuggestionBox");
+                        var suggestionBox = FindChild<SuggestionBox>(autoCompletePopup.Child, "PART_SuggestionBox");
 
-                        if (((sNB as Selector)?.SelectedItem is AutoCompleteEntry ae))
+                        if (suggestionBox?.SelectedItem is AutoCompleteEntry entry)
                         {
                             // The text box is cleared and the popup closed only when the store
                             // reports the entry was removed; a failed delete leaves both as they
                             // were.
-                            if (DeleteAutoCompleteEntry(ae.Entry))
+                            if (DeleteAutoCompleteEntry(entry.Entry))
                             {
                                 // after call back I can free last popup
                                 textBox.Text = string.Empty;
