@@ -707,7 +707,7 @@ namespace WelmeTia.Devices
             // compared at [50], last byte at [51]. Progress across calls lives in
             // FlagOfReadingsOf2700Board, not in this buffer, so a frame split over two calls loses
             // the bytes held by the previous buffer.
-            byte[] readBuffer = new byte[52];
+            byte[] readBuffer = new byte[ReadFrameOf2700Board.LengthOfDataFrameOf2700Board];
 
             if (dtReadings != null)
             {
@@ -718,7 +718,7 @@ namespace WelmeTia.Devices
 
                 // Frames are scanned only once at least one full 52-byte frame is queued; smaller
                 // reads just accumulate.
-                if (ReadingsOf2700BoardQueue.Count >= 52)
+                if (ReadingsOf2700BoardQueue.Count >= ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                 {
                     try
                     {
@@ -743,7 +743,7 @@ namespace WelmeTia.Devices
                                         // scanning stops; the header byte is left in the queue
                                         // and the flag goes back to 0, so the next call reads the
                                         // frame from its header.
-                                        if (ReadingsOf2700BoardQueue.Count < 52)
+                                        if (ReadingsOf2700BoardQueue.Count < ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                                         {
                                             //节省队伍扫描的时间
                                             FlagOfReadingsOf2700Board = 0;
@@ -780,7 +780,7 @@ namespace WelmeTia.Devices
                                                 // If fewer than 52 bytes remain after this one, the
                                                 // loop stops after dequeuing the current byte and
                                                 // leaves the tail for the next call.
-                                                if ((k - 1) - j < 52)
+                                                if ((k - 1) - j < ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                                                 {
                                                     isStillValid = false;//退出外方式
                                                 }
