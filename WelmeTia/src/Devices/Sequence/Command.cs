@@ -351,11 +351,11 @@ namespace WelmeTia.Devices.Sequence
                 return 1;
             }
 
-            int check1 = Convert.ToInt32(Math.Floor(cmd.CommandStartTime + 0.5));
-            int check2 = Convert.ToInt32(Math.Floor(this.CommandStartTime + 0.5));
+            int otherIntCommandStartTime = Convert.ToInt32(Math.Floor(cmd.CommandStartTime + 0.5));
+            int thisIntCommandStartTime = Convert.ToInt32(Math.Floor(this.CommandStartTime + 0.5));
             // Same rounded second: the smaller command type sorts first, so steps at one time keep
             // a fixed order.
-            if (check1 == check2)//Eşitlik durumu
+            if (otherIntCommandStartTime == thisIntCommandStartTime)//Eşitlik durumu
             {
                 if (cmd.SequenceCommandType < this.SequenceCommandType)
                 {
