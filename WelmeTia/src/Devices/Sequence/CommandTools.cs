@@ -185,11 +185,11 @@ namespace WelmeTia.Devices.Sequence
                         case (int)Sequence2600CommandType.Reset:
                         case (int)Sequence2600CommandType.AD12_ProcessValueScan:
                         case (int)Sequence2600CommandType.Done:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.AD24Start:
-                            retDescription += "from " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "from " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.FanA:
@@ -204,58 +204,58 @@ namespace WelmeTia.Devices.Sequence
                             // Only the exact string "1" reads as ON; any other value, including
                             // "1.0", shows OFF.
                             friendlyValueOutput = (cmdETFValue == "1") ? "ON" : "OFF";
-                            retDescription += (friendlyValueOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.");
+                            retDescription += (friendlyValueOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.");
                             break;
 
                         case (int)Sequence2600CommandType.HeaterA:
                         case (int)Sequence2600CommandType.HeaterB:
                             // Values that round to zero or below are shown unconverted. The device
                             // scale 0..254 maps to 0..100 %, so 127 shows 50.0%.
-                            if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
+                            if (Convert.ToInt32(Math.Floor(tempD + 0.5)) > 0)
                             {
                                 tempD = (tempD / 254) * 100;
                             }
                             friendlyValueOutput = tempD.ToString("F1");
                             valueUnitOutput = "%";
-                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.MFC:
-                            if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
+                            if (Convert.ToInt32(Math.Floor(tempD + 0.5)) > 0)
                             {
                                 // Flow is converted only when positive; otherwise the raw value is
                                 // shown.
                                 tempD = DeviceTools.ETF_MFC_Value_To_FriendlyValue(tempD);
                             }
                             friendlyValueOutput = tempD.ToString("F1"); valueUnitOutput = "ml/min";
-                            retDescription += "at " + friendlyValueOutput + " " + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + friendlyValueOutput + " " + valueUnitOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.Pump:
-                            if (Convert.ToInt32(Math.Floor(Convert.ToDouble(tempD + 0.5))) > 0)
+                            if (Convert.ToInt32(Math.Floor(tempD + 0.5)) > 0)
                             {
                                 // The device scale 0..4095 maps to 0..100 %, so 2048 shows 50.0%.
                                 tempD = ((tempD / 4095) * 100);
                             }
                             friendlyValueOutput = tempD.ToString("F1"); valueUnitOutput = "%";
-                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.AD24Stop:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.AS_UP:
                         case (int)Sequence2600CommandType.AS_Reset:
                         case (int)Sequence2600CommandType.AS_Down:
                         case (int)Sequence2600CommandType.AS_Move:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2600CommandType.ScreenStringOut:
                             // This case starts with a space, so the text has a double space after
                             // the opening parenthesis.
-                            retDescription += " at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += " at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         default:
@@ -269,45 +269,45 @@ namespace WelmeTia.Devices.Sequence
                     switch (cmdType)
                     {
                         case (int)Sequence2700CommandType.AD24Start:
-                            retDescription += "from " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "from " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.ScreenStringOut:
-                            retDescription += " at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += " at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.SystemReset:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.Input4:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.Input5:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.AutoSamplerUp:
                         case (int)Sequence2700CommandType.AutoSamplerDown:
                         case (int)Sequence2700CommandType.AutoSamplerWashPump:
                         case (int)Sequence2700CommandType.AutoSamplerMove:
-                            retDescription += "at " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " sec.";
+                            retDescription += "at " + Math.Floor(cmdStartTime + 0.5) + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.AD24Stop:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.DDECapture:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.Done:
                         case (int)Sequence2700CommandType.AD12_ProcessValueScan:
                         case (int)Sequence2700CommandType.ValveStateScan:
                         case (int)Sequence2700CommandType.StatusBits:
-                            retDescription += "at " + (Math.Floor(Convert.ToDouble(cmdStartTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + (Math.Floor(cmdStartTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.TrapOvenTemp:
@@ -318,7 +318,7 @@ namespace WelmeTia.Devices.Sequence
                             // no scaling is applied.
                             friendlyValueOutput = tempD.ToString("F1");
                             valueUnitOutput = "°C";
-                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         case (int)Sequence2700CommandType.V01:
@@ -338,7 +338,7 @@ namespace WelmeTia.Devices.Sequence
                         case (int)Sequence2700CommandType.UserOut3:
                         case (int)Sequence2700CommandType.UserOut4:
                         case (int)Sequence2700CommandType.UserOut5:
-                            friendlyValueOutput = (cmdETFValue == "1") ? "ON" : "OFF"; retDescription += friendlyValueOutput + " from " + Math.Floor(Convert.ToDouble(cmdStartTime + 0.5)) + " to " + (Math.Floor(Convert.ToDouble(cmdEndTime + 0.5))).ToString() + " sec.";
+                            friendlyValueOutput = (cmdETFValue == "1") ? "ON" : "OFF"; retDescription += friendlyValueOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
                             break;
 
                         default:

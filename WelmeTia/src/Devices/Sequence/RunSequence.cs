@@ -1340,10 +1340,10 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                 // Time and duration are rounded half up to whole seconds. For example, a start of
                 // 2.5 becomes 3, and a span of 1.4 becomes 1.
                 result.Append(GenerateETFFileBlock(
-                    Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandStartTime + 0.5)))).ToString(),
+                    Convert.ToInt32(Math.Floor(item.CommandStartTime + 0.5)).ToString(),
                     item.SequenceCommandType.ToString(),
                     item.CommandETFValue!,
-                    Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandEndTime - item.CommandStartTime + 0.5)))).ToString(),
+                    Convert.ToInt32(Math.Floor(item.CommandEndTime - item.CommandStartTime + 0.5)).ToString(),
                     item.CommandNote!,
                     i));
             }
@@ -1605,7 +1605,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         var result = new StringBuilder();
 
         result.Append("[Step " + stepIndex.ToString() + "]" + Environment.NewLine);
-        result.Append("start=" + Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandStartTime + 0.5)))).ToString() + Environment.NewLine);
+        result.Append("start=" + Convert.ToInt32(Math.Floor(item.CommandStartTime + 0.5)).ToString() + Environment.NewLine);
         result.Append("channel=" + item.SequenceCommandType.ToString() + Environment.NewLine);
 
         string valueToOutput = "";
@@ -1650,7 +1650,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
         // Duration is rounded half up the same way as start. For example, start 10 and end 12.6
         // give a duration of 3.
-        result.Append("duration=" + Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandEndTime - item.CommandStartTime + 0.5)))).ToString() + Environment.NewLine);
+        result.Append("duration=" + Convert.ToInt32(Math.Floor(item.CommandEndTime - item.CommandStartTime + 0.5)).ToString() + Environment.NewLine);
         result.Append("notes=" + item.CommandNote + Environment.NewLine + Environment.NewLine);
 
         return result.ToString();
