@@ -40,8 +40,8 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
 
 
 
-            double labelValue = (double)syrelorWorksheetItem.LabeledValue * (syrelorWorksheetItem.IsAqueousMethod ? 1d : Calculations.Coefficient_LabeledUnit_To_FinalUnit_Gaseous);
-            double shift = (double)(finalResult / labelValue);
+            double labelValue = syrelorWorksheetItem.LabeledValue * (syrelorWorksheetItem.IsAqueousMethod ? 1d : Calculations.Coefficient_LabeledUnit_To_FinalUnit_Gaseous);
+            double shift = finalResult / labelValue;
 
             bool result = IsWithinFloatingValueRange(shift);
             return result;
