@@ -412,8 +412,7 @@ public class SampleType_ETF_ETFX_Settings : ICloneable
 
     public static SampleType_ETF_ETFX_Settings Create(Types.MethodType methodType, string methodName, ETF_ETFX_Resources eTF_ETFX_Resources)
     {
-        var new_SampleType_ETF_ETFX_Settings = new SampleType_ETF_ETFX_Settings(methodType, methodName, eTF_ETFX_Resources);
-        return new_SampleType_ETF_ETFX_Settings;
+        return new SampleType_ETF_ETFX_Settings(methodType, methodName, eTF_ETFX_Resources);
     }
 
     private static Dictionary<int, string> Clone_SampleType_ETF_ETFX_Settings(Dictionary<int, string> settings)

@@ -253,8 +253,7 @@ static class BuiltInSamplePatterns
             // Hands back a clone rather than the shared instance, because the list is static and
             // lives for the whole process. Returning the stored object would let a caller's edits
             // to names or items alter the built-in pattern for every later caller.
-            SamplePattern pattern_ = (SamplePattern)pattern.Clone();
-            return pattern_;
+            return (SamplePattern)pattern.Clone();
         }
 
         return null;

@@ -30,9 +30,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
 
             // Equal to the top standard, within 1e-12, still passes. Only values strictly above it
             // fail.
-            bool result = NumericTools.DblEqualOrLower(peakConcentration, standardPointConcentration, 1e-12);
-
-            return result;
+            return NumericTools.DblEqualOrLower(peakConcentration, standardPointConcentration, 1e-12);
         }
 
         public override string GetDescription()

@@ -87,8 +87,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
             double labelValue = syrelorWorksheetItem.LabeledValue * (syrelorWorksheetItem.IsAqueousMethod ? 1d : Calculations.Coefficient_LabeledUnit_To_FinalUnit_Gaseous);
             double shift = finalResult / labelValue;
 
-            bool result = IsWithinFloatingValueRange(shift);
-            return result;
+            return IsWithinFloatingValueRange(shift);
         }
 
         public override string GetDescription()
