@@ -391,13 +391,13 @@ namespace WelmeTia.Devices.Sequence
                         case (int)Sequence2600CommandType.HeaterB:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..254 with half-up rounding, so 50 becomes 127.
-                            retVal = (Math.Floor((double)(tempD / 100) * 254 + 0.5)).ToString();
+                            retVal = (Math.Floor((tempD / 100) * 254 + 0.5)).ToString();
                             break;
 
                         case (int)Sequence2600CommandType.Pump:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..4095, so 50 becomes 2048 (2047.5 rounded up).
-                            retVal = (Math.Floor((double)(tempD / 100) * 4095 + 0.5)).ToString();
+                            retVal = (Math.Floor((tempD / 100) * 4095 + 0.5)).ToString();
                             break;
 
                         case (int)Sequence2600CommandType.MFC:

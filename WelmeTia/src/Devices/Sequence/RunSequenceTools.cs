@@ -133,7 +133,7 @@ public static class RunSequenceTools
     {
         if (NumericTools.DblEqualOrLower(cmd.CommandStartTime, cmd.CommandEndTime, 0.1))
         {
-            var SequenceCommandTypeInt = Convert.ToInt32(cmd.SequenceCommandType);
+            var SequenceCommandTypeInt = cmd.SequenceCommandType;
 
             if (cmd.DeviceTypeIdentity == WelmeTia.Devices.Types.DeviceTypeIdentity.Instrument2600Legacy)
             {

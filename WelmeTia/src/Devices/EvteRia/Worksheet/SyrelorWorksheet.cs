@@ -94,13 +94,13 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             {
                 // Blank or whitespace input never stores an empty name. It reverts to the method's
                 // default name.
-                if (string.IsNullOrWhiteSpace((string?)value))
+                if (string.IsNullOrWhiteSpace(value))
                 {
                     _MethodName = Types.GetMethodName(MethodType);
                 }
                 else
                 {
-                    _MethodName = ((string)value).Trim();
+                    _MethodName = value.Trim();
                 }
 
                 // Each assignment rewrites MethodName on every row, including finished ones.
@@ -144,7 +144,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             }
             set
             {
-                if (string.IsNullOrWhiteSpace((string?)value))
+                if (string.IsNullOrWhiteSpace(value))
                 {
                     _Current_ETF_ETFX_Filename_Of_FlushSequence = Types.GetDefault_Flush_Filename(MethodType);
                     return;
