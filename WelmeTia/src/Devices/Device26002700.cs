@@ -2843,8 +2843,8 @@ namespace WelmeTia.Devices
             {
                 if (duration >= 1 && duration <= 7200)
                 {
-                    string ChannelNumberStr = Convert.ToInt32(valveChannelNumber).ToString();
-                    string ValueValueStr = (value == true ? "1" : "0").ToString();
+                    string ChannelNumberStr = valveChannelNumber.ToString();
+                    string ValueValueStr = (value == true ? "1" : "0");
                     string ActivationDurationStr = duration.ToString();
 
                     SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
@@ -2864,7 +2864,7 @@ namespace WelmeTia.Devices
                 if (duration >= 1 && duration <= 7200)
                 {
                     string ChannelNumberStr = Convert.ToInt32(userOutIndex).ToString();
-                    string ValueValueStr = (value == true ? "1" : "0").ToString();
+                    string ValueValueStr = (value == true ? "1" : "0");
                     string ActivationDurationStr = duration.ToString();
 
                     SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
