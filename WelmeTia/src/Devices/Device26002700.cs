@@ -2877,7 +2877,7 @@ namespace WelmeTia.Devices
 
         public byte[] GenerateActivate2700Heater1To4Command(byte[] DevId, Types.ActivateChannelListOf2700 heaterIndex, double value, int duration, out byte[] commandWithoutHeader)
         {
-            string ValueStr = Convert.ToInt32(heaterIndex).ToString();
+            string ChannelNumberStr = Convert.ToInt32(heaterIndex).ToString();
             string InputValueStr = value.ToString("F1", CultureInfo.InvariantCulture);
             string ActivationDurationStr = duration.ToString();
 
@@ -2886,19 +2886,19 @@ namespace WelmeTia.Devices
             // 60; any other heater or value gives null.
             if (heaterIndex == Types.ActivateChannelListOf2700.TrapHeater && (value >= 0 && value <= 250) && duration >= 1 && duration <= 7200)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
             else if (heaterIndex == Types.ActivateChannelListOf2700.GCOvenHeater && (value >= 0 && value <= 300) && duration >= 1 && duration <= 7200)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
             else if (heaterIndex == Types.ActivateChannelListOf2700.PyroHeater && (value >= 0 && value <= 990) && duration >= 1 && duration <= 7200)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
             else if (heaterIndex == Types.ActivateChannelListOf2700.HotPlateHeater && (value >= 0 && value <= 60) && duration >= 1 && duration <= 7200)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
 
             return null;
