@@ -614,13 +614,13 @@ namespace WelmeTia.Devices
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2600:
                     // 26-bit full scale mapped to 5.0: 67108864 = 2^26, so a raw 33554432 converts
                     // to 2.5.
-                    mAReading = intReading * 5.0 / 67108864.0;
+                    mAReading = intReading * 5.0 / Constants.VoltCalcDenominatorFor2600;
                     break;
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700:
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700_2537Detector:
                 case Types.LegacyInstrumentTypeOf26002700.InstrumentUDMDetector:
                     // Raw 7864320 converts to 4.095 exactly; raw 3932160 converts to 2.0475.
-                    mAReading = intReading * 4.095 / 7864320.0;
+                    mAReading = intReading * 4.095 / Constants.VoltCalcDenominatorFor2700;
                     break;
             }
 

@@ -265,7 +265,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         {
             // Converts 24-bit counts to volts with count × 4.096 / 7864320. For example, 1966080
             // counts give 1.024 V.
-            return DetectorSignalUInteger * 4.096 / 7864320d;
+            return DetectorSignalUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string DetectorSignalDoubleString
@@ -422,7 +422,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         {
             // Uses the same 24-bit volt scaling, multiplied by 255. For example, 7864320 counts
             // give 1044.48.
-            return PmtHvActualUInteger * 4.096 * 255 / 7864320d;
+            return PmtHvActualUInteger * 4.096 * 255 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string PmtHvActualDoubleString
@@ -454,7 +454,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         get
         {
-            return LampDoutUInteger * 4.096 / 7864320d;
+            return LampDoutUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string LampDoutDoubleString
@@ -643,7 +643,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         get
         {
-            return LampDoutSetUInteger * 4.096 / 7864320d;
+            return LampDoutSetUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string LampDoutSetDoubleString
@@ -679,7 +679,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
                 // On Old boards the 24-bit reading is scaled by 31.01612 and offset by -0.90692.
                 // Other boards derive the current from LampDoutDouble / 100 and ignore bytes
                 // 43-45.
-                return LampCurrentUInteger * 4.096 * 31.01612 / 7864320d - 0.90692;
+                return LampCurrentUInteger * 4.096 * 31.01612 / Constants.VoltCalcDenominatorFor2700 - 0.90692;
             }
             else
             {

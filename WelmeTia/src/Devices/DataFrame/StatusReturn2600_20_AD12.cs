@@ -543,7 +543,7 @@ public class StatusReturn2600_20_AD12 : StatusReturn
                 LampCurrent_mA = v / 1000.0;  // Syrelor gives value in thousandths; scaled here.
 
             if (ResponseParameters[9].TryParseDoubleWithOrWithoutCulture(out v))
-                BaselineVoltage_Volts = v * 5.0 / 67108864.0; // 2^26 full scale
+                BaselineVoltage_Volts = v * 5.0 / Constants.VoltCalcDenominatorFor2600; // 2^26 full scale
 
 
 

@@ -215,13 +215,13 @@ namespace WelmeTia.Devices.DataFrame
             get
             {
                 // 7864320 counts equal 4.096, so 1.0 converts to 1920000 counts.
-                return (SetLampDoutUInteger * 4.096 / 7864320);
+                return (SetLampDoutUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700);
             }
             set
             {
                 // The value is rounded to the nearest count. A negative result throws
                 // OverflowException.
-                SetLampDoutUInteger = Convert.ToUInt32(value * 7864320 / 4.096);
+                SetLampDoutUInteger = Convert.ToUInt32(value * Constants.VoltCalcDenominatorFor2700 / 4.096);
             }
         }
 
