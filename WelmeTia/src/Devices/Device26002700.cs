@@ -271,7 +271,7 @@ namespace WelmeTia.Devices
                 string instrumentAndBuiltInAS_COMPortName,
                 string externalAS_COMPortName, bool isChosenToUseExternalAS,
                 int ExtraReadDelay = 0,
-                         int bRate = 19200,
+                         int bRate = Constants.InstrumentBaudRate,
                                    Parity cParity = Parity.None,
                                             StopBits cStopBits = StopBits.One,
                                                     Handshake cHandshake = Handshake.None,
@@ -288,7 +288,7 @@ namespace WelmeTia.Devices
             // 2) If an additional extenal auto sampler is selected, open the corresponding COM port for injection:
             //    When built-in autosampler is in use, external autosmapler COM port has to be null:
             if (isChosenToUseExternalAS == true && done == true)
-                OpenExternalAS_COMPort(externalAS_COMPortName, 0, 9600, Parity.None, StopBits.One, Handshake.None, 8, 10);
+                OpenExternalAS_COMPort(externalAS_COMPortName, 0, Constants.AutoSamplerBaudRate, Parity.None, StopBits.One, Handshake.None, 8, 10);
 
             return done;
         }
@@ -297,7 +297,7 @@ namespace WelmeTia.Devices
 
         protected bool OpenInstrumentAndBuiltInAS_COMPort(string COMPortName,
             int ExtraReadDelay = 0,
-            int bRate = 19200,
+            int bRate = Constants.InstrumentBaudRate,
                       Parity cParity = Parity.None,
                                StopBits cStopBits = StopBits.One,
                                        Handshake cHandshake = Handshake.None,
@@ -328,7 +328,7 @@ namespace WelmeTia.Devices
 
         protected bool OpenExternalAS_COMPort(string COMPortName,
             int ExtraReadDelay = 0,
-            int bRate = 9600,
+            int bRate = Constants.AutoSamplerBaudRate,
                       Parity cParity = Parity.None,
                                StopBits cStopBits = StopBits.One,
                                        Handshake cHandshake = Handshake.None,
@@ -662,7 +662,7 @@ namespace WelmeTia.Devices
 
             // Waits up to 10 s for the instrument port; on timeout nothing is read and false is
             // returned.
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 try
                 {
@@ -1198,12 +1198,12 @@ namespace WelmeTia.Devices
                 {
                     // Timeouts: 3 s normal, 6 s for long moves or any external sampler, 25 s for
                     // reset, which overrides both.
-                    int timeout = isLongWaitCommand == true ? 6000 : 3000;
+                    int timeout = isLongWaitCommand == true ? Constants.AutoSamplerLongMaxWaitingTime : Constants.AutoSamplerShortMaxWaitingTime;
 
-                    timeout = IsUsingExternalAutoSampler == true ? 6000 : timeout;
+                    timeout = IsUsingExternalAutoSampler == true ? Constants.AutoSamplerLongMaxWaitingTime : timeout;
 
 
-                    timeout = isThisResetCommand == true ? 25_000 : timeout;
+                    timeout = isThisResetCommand == true ? Constants.AutoSamplerResetCommandMaxWaitingTime : timeout;
 
                     // attempts counts retries: the loop runs attempts + 1 times, that is one first
                     // try and one retry.
@@ -1300,7 +1300,7 @@ namespace WelmeTia.Devices
             oginalResponse = string.Empty;
 
             bool done = false;
-            int timeout = isLongWaitCommand == true ? 6000 : 3000;
+            int timeout = isLongWaitCommand == true ? Constants.AutoSamplerLongMaxWaitingTime : Constants.AutoSamplerShortMaxWaitingTime;
 
             const int attempts = 1;
 
@@ -1754,7 +1754,7 @@ namespace WelmeTia.Devices
         {
             bool done = false;
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 try
                 {
@@ -1788,7 +1788,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateParameterSetCommand(DevId, ParaNumber, ParaValue, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Setting device status: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ParameterSetCommand, false, false, true);
 
@@ -1869,7 +1869,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateStatusReturnCommand(DevId, paraNumber, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Request device status: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.StatusReturnCommand, false, false, recommendedToBeRecorded);
 
@@ -1959,7 +1959,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateDoneCommand(DevId, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Initializing device: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.DoneCommand, false, false, recommendedToBeRecorded);
 
@@ -2070,7 +2070,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateGoCommand(DevId, out TxCommandBytesWithoutHeader, NumberOfLine);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 if (NumberOfLine == 0)
                 {
@@ -2181,7 +2181,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateReadADDataCommand(DevId, NumberOfReadingLine, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Requesting data: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ReadADDataCommand, false, false, recommendedToBeRecorded);
 
@@ -2312,7 +2312,7 @@ namespace WelmeTia.Devices
         {
             bool done = false;
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Sending Activate command: " + StringTools.ByteArrayToString(commandWithoutHeader, true), Types.CommandTypeOf26002700.ActivateCommand, false, false, true);
 
@@ -2388,7 +2388,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateResetSyrelorInstrumentCommand(DevId, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Reset Syrelor device: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ResetSyrelorInstrumentCommand, false, false, true);
 
