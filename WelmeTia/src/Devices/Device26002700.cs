@@ -2659,7 +2659,7 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = fanChannelNumber.ToString();
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2680,13 +2680,13 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = Convert.ToInt32(Types.ActivateChannelListOf2600.BeginFlag).ToString();
             }
 
-            if (value >= 0 && value <= 254)
+            if (value >= 0 && value <= Constants.MaxSetting2600HeaterValue)
             {
                 if (duration != 0)
                 {
                     if (DevId != null)
                     {
-                        if (duration > 0 && duration <= 3000)
+                        if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                         {
                             SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, value.ToString(), duration.ToString(), out commandWithoutHeader);
                         }
@@ -2711,12 +2711,12 @@ namespace WelmeTia.Devices
             // Valve channels follow Fan2: valve n is Fan2 + n, with n in 1..4.
             string ChannelNumberStr = (valveIndex + Convert.ToInt32(Types.ActivateChannelListOf2600.Fan2)).ToString();
 
-            if (valveIndex > 0 && valveIndex <= 4)
+            if (valveIndex > 0 && valveIndex <= Constants.MaxSetting2600NumberOfValves)
             {
                 if (DevId != null)
                 {
                     // Valves accept duration 0, unlike fans and heaters.
-                    if (duration >= 0 && duration <= 3000)
+                    if (duration >= 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2753,7 +2753,7 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = exOptoChannelNumber.ToString();
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2774,13 +2774,13 @@ namespace WelmeTia.Devices
             }
 
             // DAC value 0..4095 (12 bits).
-            if (value >= 0 && value <= 4095)
+            if (value >= 0 && value <= Constants.MaxSetting26002700DACValue)
             {
                 if (duration != 0)
                 {
                     if (DevId != null)
                     {
-                        if (duration > 0 && duration <= 3000)
+                        if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                         {
                             SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, value.ToString(), duration.ToString(), out commandWithoutHeader);
                         }
@@ -2815,11 +2815,11 @@ namespace WelmeTia.Devices
             {
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         //Pulsed for this parameter
-                        if (duration < 2)
-                            duration = 2;
+                        if (duration < Constants.MinDurationFor_2600H_BuzzCommand)
+                            duration = Constants.MinDurationFor_2600H_BuzzCommand;
 
                         SendingCommand = GenerateActivateCommand(DevId, Buzzer, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -3413,7 +3413,7 @@ namespace WelmeTia.Devices
 
         public bool SetCarrierGas2600Legacy(int duration)
         {
-            if (duration < 0 || duration > 3000)
+            if (duration < 0 || duration > Constants.MaxSetting2600DurationTime)
                 return false;
 
             // Duration 0 sends the valve off with a 10 s command duration, since the generator
@@ -3426,7 +3426,7 @@ namespace WelmeTia.Devices
 
         public bool SetCarrierGas2600Hmi(int duration)
         {
-            if (duration < 0 || duration > 3000)
+            if (duration < 0 || duration > Constants.MaxSetting2600DurationTime)
                 return false;
 
             byte[] SendingCommand = GenerateActivate2600Valve1to4Command(CurrentDevId, duration > 0, duration > 0 ? duration : 10, out byte[] TxCommandBytesWithoutHeader, FlushCarrierGasValveIndex2600);
