@@ -2841,7 +2841,7 @@ namespace WelmeTia.Devices
             // Duration 1..7200.
             if (valveChannelNumber >= (int)Types.ActivateChannelListOf2700.Valve1 && valveChannelNumber <= (int)Types.ActivateChannelListOf2700.Valve11)
             {
-                if (duration >= 1 && duration <= 7200)
+                if (duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
                 {
                     string ChannelNumberStr = valveChannelNumber.ToString();
                     string ValueValueStr = (value == true ? "1" : "0");
@@ -2861,7 +2861,7 @@ namespace WelmeTia.Devices
 
             if (userOutIndex >= Types.ActivateChannelListOf2700.UserOut0 && userOutIndex <= Types.ActivateChannelListOf2700.UserOut5)
             {
-                if (duration >= 1 && duration <= 7200)
+                if (duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
                 {
                     string ChannelNumberStr = Convert.ToInt32(userOutIndex).ToString();
                     string ValueValueStr = (value == true ? "1" : "0");
@@ -2884,19 +2884,19 @@ namespace WelmeTia.Devices
             commandWithoutHeader = null;
             // Each heater has its own upper set value: trap 250, GC oven 300, pyro 990, hot plate
             // 60; any other heater or value gives null.
-            if (heaterIndex == Types.ActivateChannelListOf2700.TrapHeater && (value >= 0 && value <= 250) && duration >= 1 && duration <= 7200)
+            if (heaterIndex == Types.ActivateChannelListOf2700.TrapHeater && (value >= 0 && value <= 250) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.GCOvenHeater && (value >= 0 && value <= 300) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.GCOvenHeater && (value >= 0 && value <= 300) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.PyroHeater && (value >= 0 && value <= 990) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.PyroHeater && (value >= 0 && value <= 990) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.HotPlateHeater && (value >= 0 && value <= 60) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.HotPlateHeater && (value >= 0 && value <= 60) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
@@ -2916,7 +2916,7 @@ namespace WelmeTia.Devices
 
             if ((value >= 600 && value <= 3600
                 || value <= -600 && value >= -3600)
-                && duration >= 1 && duration <= 7200)
+                && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
