@@ -327,7 +327,7 @@ namespace WelmeTia.Devices.DataFrame
             // The converted count is clamped to the 12-bit DAC range 0-4095 before it is stored.
             // The clamped value is returned, so callers see what will actually be sent.
             if (t < 0) t = 0;
-            if (t > 4095) t = 4095;
+            if (t > Constants.MaxSetting26002700DACValue) t = Constants.MaxSetting26002700DACValue;
 
             this.DAC2_Mfc_DeviceActual = t;
 

@@ -209,9 +209,9 @@ namespace WelmeTia.Devices.Sequence
                     deviceETFValue = (int)((deviceETFValue * 0.4) + 0.5);
                 }
 
-                if (deviceETFValue > 4095)
+                if (deviceETFValue > Constants.MaxSetting26002700DACValue)
                 {
-                    deviceETFValue = 4095;
+                    deviceETFValue = Constants.MaxSetting26002700DACValue;
                 }
                 else if (deviceETFValue < 0)
                 {

@@ -213,7 +213,7 @@ namespace WelmeTia.Devices.Sequence
                             // scale 0..254 maps to 0..100 %, so 127 shows 50.0%.
                             if (Convert.ToInt32(Math.Floor(tempD + 0.5)) > 0)
                             {
-                                tempD = (tempD / 254) * 100;
+                                tempD = (tempD / Constants.MaxSetting2600HeaterValue) * 100;
                             }
                             friendlyValueOutput = tempD.ToString("F1");
                             valueUnitOutput = "%";
@@ -235,7 +235,7 @@ namespace WelmeTia.Devices.Sequence
                             if (Convert.ToInt32(Math.Floor(tempD + 0.5)) > 0)
                             {
                                 // The device scale 0..4095 maps to 0..100 %, so 2048 shows 50.0%.
-                                tempD = ((tempD / 4095) * 100);
+                                tempD = ((tempD / Constants.MaxSetting26002700DACValue) * 100);
                             }
                             friendlyValueOutput = tempD.ToString("F1"); valueUnitOutput = "%";
                             retDescription += "at " + friendlyValueOutput + valueUnitOutput + " from " + Math.Floor(cmdStartTime + 0.5) + " to " + (Math.Floor(cmdEndTime + 0.5)).ToString() + " sec.";
@@ -391,13 +391,13 @@ namespace WelmeTia.Devices.Sequence
                         case (int)Sequence2600CommandType.HeaterB:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..254 with half-up rounding, so 50 becomes 127.
-                            retVal = (Math.Floor((tempD / 100) * 254 + 0.5)).ToString();
+                            retVal = (Math.Floor((tempD / 100) * Constants.MaxSetting2600HeaterValue + 0.5)).ToString();
                             break;
 
                         case (int)Sequence2600CommandType.Pump:
                             if (tempD > 100) { tempD = 100; }
                             // 0..100 % maps to 0..4095, so 50 becomes 2048 (2047.5 rounded up).
-                            retVal = (Math.Floor((tempD / 100) * 4095 + 0.5)).ToString();
+                            retVal = (Math.Floor((tempD / 100) * Constants.MaxSetting26002700DACValue + 0.5)).ToString();
                             break;
 
                         case (int)Sequence2600CommandType.MFC:
