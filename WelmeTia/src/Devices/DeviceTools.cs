@@ -22,7 +22,7 @@ public static class DeviceTools
     {
         // Rounds half up to the nearest count; with MFC500, 250 gives 2048. Input is not clamped,
         // so values past full scale exceed 4095.
-        return (int)Floor(((double)friendlyValue / (int)mFCType * Constants.MaxSetting26002700DACValue) + 0.5);
+        return (int)Floor((friendlyValue / (int)mFCType * Constants.MaxSetting26002700DACValue) + 0.5);
     }
 
     public static double ETF_MFC_Value_To_FriendlyValue(int ETF_MFC_int)
@@ -37,7 +37,7 @@ public static class DeviceTools
     {
         // Event-table values use 200 as the full-scale unit for 4095 counts, so 4095 gives 200 and
         // 10237 gives about 499.98.
-        return (double)(ETF_MFC_double / Constants.MaxSetting26002700DACValue * 200);
+        return (ETF_MFC_double / Constants.MaxSetting26002700DACValue * 200);
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ public static class DeviceTools
         if (friendlyValue > 500) friendlyValue = 500;
 
         // Rounds half up; 500 gives 10238 before the clamp below lowers it to 10237.
-        double ETF_MFC_double = (Floor((double)friendlyValue / 200 * Constants.MaxSetting26002700DACValue + 0.5));
+        double ETF_MFC_double = (Floor(friendlyValue / 200 * Constants.MaxSetting26002700DACValue + 0.5));
 
         if (ETF_MFC_double < 0)
         {
