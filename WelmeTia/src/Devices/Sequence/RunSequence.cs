@@ -468,9 +468,9 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         }
 
         NeedToBeReset = false;
-        var num = CommandList.Count;
+        var commandCount = CommandList.Count;
         CurrentTimeCounter = 0;
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < commandCount; i++)
         {
             CommandList[i].CommandRestartTime = -1;
             CommandList[i].HasBeenExecuted = false;
@@ -1333,8 +1333,8 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         {
             // Nothing is written for an empty command list, not even a header.
             result.Append(GenerateETFFileBlock(string.Empty, string.Empty, Description!, ModifiedDate!, RevWho!, CommandList.Count, true));
-            var num = CommandList.Count;
-            for (int i = 0; i < num; i++)
+            var commandCount = CommandList.Count;
+            for (int i = 0; i < commandCount; i++)
             {
                 Command item = CommandList[i];
                 // Time and duration are rounded half up to whole seconds. For example, a start of
@@ -1351,7 +1351,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             // The file is padded to MaxAmountOfETFBlocks + 1 step blocks in total, using time 9999
             // and channel 0. For example, 3 commands give steps 0–2 plus filler steps 3–50. When
             // there are more commands than this, no padding is written.
-            for (int i = num; i <= MaxAmountOfETFBlocks; i++)
+            for (int i = commandCount; i <= MaxAmountOfETFBlocks; i++)
             {
                 result.Append(GenerateETFFileBlock("9999", "0", "0", "0", string.Empty, i));
             }
@@ -1590,8 +1590,8 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             result.Append("LEVEL=" + LevelNameFor2700ETFX + Environment.NewLine);
             result.Append("INSTRUMENT=" + InstrumentNameFor2700ETFX + Environment.NewLine);
             result.Append("METHOD=" + MethodNameFor2700ETFX + Environment.NewLine + Environment.NewLine);
-            int num = CommandList.Count;
-            for (int i = 0; i < num; i++)
+            int commandCount = CommandList.Count;
+            for (int i = 0; i < commandCount; i++)
             {
                 result.Append(GenerateETFXFileBlock(i, CommandList[i]));
             }
