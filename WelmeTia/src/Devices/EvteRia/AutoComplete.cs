@@ -106,12 +106,12 @@ namespace WelmeTia.Devices.EvteRia
 
             // Stored entries are matched exactly and case-sensitively, so names differing only in
             // case are kept as separate entries.
-            AutoCompleteEntry? currentList = _AutoCompleteEntries.Find(a => a.Entry.Equals(entryString));
+            AutoCompleteEntry? existingEntry = _AutoCompleteEntries.Find(a => a.Entry.Equals(entryString));
 
             // A repeated entry only refreshes its last-use time, so the count does not grow.
-            if (currentList != null)
+            if (existingEntry != null)
             {
-                currentList.SetLastUsedDateTime(DateTimeOffset.Now);
+                existingEntry.SetLastUsedDateTime(DateTimeOffset.Now);
                 return;
             }
 
@@ -121,15 +121,15 @@ namespace WelmeTia.Devices.EvteRia
             // add. With 2000 stored, cleanTo is 0 and one oldest entry is removed, leaving 2000
             // after the add. With 1999 or fewer stored, cleanTo is negative and nothing is
             // removed.
-            for (int num = -1; num < cleanTo; num++)
+            for (int i = -1; i < cleanTo; i++)
             {
                 // Oldest by last use goes first. When last-use times tie, MinBy takes the earliest
                 // entry in list order.
-                AutoCompleteEntry? x = _AutoCompleteEntries.MinBy(a => a.LastUsedDateTime);
+                AutoCompleteEntry? oldestEntry = _AutoCompleteEntries.MinBy(a => a.LastUsedDateTime);
 
-                if (x != null)
+                if (oldestEntry != null)
                 {
-                    _ = _AutoCompleteEntries.Remove(x);
+                    _ = _AutoCompleteEntries.Remove(oldestEntry);
                 }
             }
 
@@ -147,11 +147,11 @@ namespace WelmeTia.Devices.EvteRia
 
             entryString = entryString.Trim();
 
-            AutoCompleteEntry? currentList = _AutoCompleteEntries.Find(a => a.Entry.Equals(entryString));
+            AutoCompleteEntry? existingEntry = _AutoCompleteEntries.Find(a => a.Entry.Equals(entryString));
 
-            if (currentList != null)
+            if (existingEntry != null)
             {
-                _ = _AutoCompleteEntries.Remove(currentList);
+                _ = _AutoCompleteEntries.Remove(existingEntry);
 
                 return true;
             }
