@@ -554,8 +554,8 @@ public class StatusReturn2700_24_CurrentStatus : StatusReturn
 
         // The parameter is read as a hexadecimal unsigned integer; a non-hex text, a sign or a value above
         // FFFFFFFF fails TryParse and leaves the previous bitmap in place.
-        bool suc2 = uint.TryParse(ResponseParameters[0], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint value);
-        if (!suc2)
+        bool parsed = uint.TryParse(ResponseParameters[0], NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint value);
+        if (!parsed)
             return false;
         else
         {
