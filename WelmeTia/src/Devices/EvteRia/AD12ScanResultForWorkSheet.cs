@@ -26,13 +26,13 @@ public class AD12ScanResultForWorkSheet : ICloneable
     /// </summary>
     public void SetScanResult(StatusReturn statusReturn)
     {
-        if (statusReturn is StatusReturn2700_20_AD12ReturnAllProcessValue value0)
+        if (statusReturn is StatusReturn2700_20_AD12ReturnAllProcessValue ad12Of2700)
         {
-            _ScanResult = (StatusReturn2700_20_AD12ReturnAllProcessValue)value0.Clone();
+            _ScanResult = (StatusReturn2700_20_AD12ReturnAllProcessValue)ad12Of2700.Clone();
         }
-        else if (statusReturn is StatusReturn2600_20_AD12 value)
+        else if (statusReturn is StatusReturn2600_20_AD12 ad12Of2600)
         {
-            _ScanResult = (StatusReturn2600_20_AD12)value.Clone();
+            _ScanResult = (StatusReturn2600_20_AD12)ad12Of2600.Clone();
         }
         else
         {
