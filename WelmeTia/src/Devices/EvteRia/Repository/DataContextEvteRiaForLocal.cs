@@ -558,13 +558,13 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
             File.Copy(sourceDbUriPath, configurationFilePath);
 
             // The copy is opened normally, which registers it and creates its worksheet folder.
-            OpenConfiguration(configurationFilePath, out var errInfo2, out EPA_Method method2, isOpenForChecking: false);
-            if (method2 == null)
+            OpenConfiguration(configurationFilePath, out var errInfo2, out EPA_Method copiedMethod, isOpenForChecking: false);
+            if (copiedMethod == null)
             {
                 return new(false, errInfo2, null, string.Empty);
             }
 
-            return new(true, string.Empty, method2, uniqueMethodName);
+            return new(true, string.Empty, copiedMethod, uniqueMethodName);
         }
         catch (Exception ex)
         {
@@ -3507,19 +3507,19 @@ public class DataContextEvteRiaForLocal : IDisposable, IDataContextEvteRia
                                 // already been disposed. We can't change the data context state
                                 // at this time. The worksheet needs to be loaded for the next
                                 // file operation or closed.
-                                var ret = OpenWorksheetInternal(dbUriPath, out errInfo);
+                                var reopenedWorksheet = OpenWorksheetInternal(dbUriPath, out errInfo);
                                 // Success needs all three: a committed update, a closed file and a
                                 // reopened worksheet. The reopened entry holds a new worksheet
                                 // object, while the caller's object is only re-attached to this
                                 // context.
-                                bool ret2 = success && isClosed && ret != null;
+                                bool isSavedAndReopened = success && isClosed && reopenedWorksheet != null;
 
-                                if (ret2)
+                                if (isSavedAndReopened)
                                 {
                                     worksheet.SetDataContext(this);
                                 }
 
-                                return new(ret2, errInfo);
+                                return new(isSavedAndReopened, errInfo);
                             }
                         }
                         else
