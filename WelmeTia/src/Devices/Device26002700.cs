@@ -2232,12 +2232,12 @@ namespace WelmeTia.Devices
                                                 // every match once.
                                                 for (iCounter = 0; iCounter <= matches.Count - 2; iCounter++)
                                                 {
-                                                    long.TryParse(matches[iCounter].Value.ToString(), out readingLong);
+                                                    long.TryParse(matches[iCounter].Value, out readingLong);
                                                     readingDouble = BaseLineConversion(readingLong, CurrentLegacyInstrumentType);
                                                     dataList.Add(readingDouble);
                                                 }
 
-                                                long.TryParse(matches[iCounter].Value.ToString(), out readingLong);
+                                                long.TryParse(matches[iCounter].Value, out readingLong);
                                                 readingDouble = BaseLineConversion(readingLong, CurrentLegacyInstrumentType);
                                                 dataList.Add(readingDouble);
 

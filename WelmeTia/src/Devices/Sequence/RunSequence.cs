@@ -1476,7 +1476,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
                 for (int i = 0; i < contentLength; i++)
                 {
-                    var lineStr = matches[i].Value.ToString().Trim();
+                    var lineStr = matches[i].Value.Trim();
                     if (lineStr == ETFHeaderQuotation)
                     {
                         if (isHeaderCanBeModified)
@@ -1489,9 +1489,9 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         // "[Header]". This works because every "descriptionN=" line sits between
                         // the values and blank lines are not matched. A second "[Header]" aborts
                         // the import.
-                        Description = matches[i + 6].Value.ToString().Trim().Replace("value3,0=", "");
-                        ModifiedDate = matches[i + 8].Value.ToString().Trim().Replace("value4,0=", "");
-                        RevWho = matches[i + 10].Value.ToString().Trim().Replace("value5,0=", "");
+                        Description = matches[i + 6].Value.Trim().Replace("value3,0=", "");
+                        ModifiedDate = matches[i + 8].Value.Trim().Replace("value4,0=", "");
+                        RevWho = matches[i + 10].Value.Trim().Replace("value5,0=", "");
                         continue;
                     }
 
@@ -1500,8 +1500,8 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                     // description line must stay in place. A step whose channel or duration does
                     // not parse is skipped without failing the import.
                     if (lineStr.StartsWith('[') && lineStr.EndsWith(']') &&
-                        int.TryParse(matches[i + 4].Value.ToString().Trim().Replace("value2,0=", ""), out int cType) &&
-                        StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 8].Value.ToString().Trim().Replace("value4,0=", ""), out double duration))
+                        int.TryParse(matches[i + 4].Value.Trim().Replace("value2,0=", ""), out int cType) &&
+                        StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 8].Value.Trim().Replace("value4,0=", ""), out double duration))
                     {
                         if (duration < 0)
                         {
@@ -1515,15 +1515,15 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         {
                             // double.Parse throws on a malformed time. The catch below turns that
                             // into a failed import.
-                            double startTime = double.Parse(matches[i + 2].Value.ToString().Trim().Replace("value1,0=", ""), StringTools.GetInvariantCulture());
+                            double startTime = double.Parse(matches[i + 2].Value.Trim().Replace("value1,0=", ""), StringTools.GetInvariantCulture());
                             var command = new Command
                             {
                                 CommandStartTime = startTime,
                                 SequenceCommandType = cType,
                                 DeviceTypeIdentity = CurrentDeviceTypeIdentity,
-                                CommandETFValue = matches[i + 6].Value.ToString().Trim().Replace("value3,0=", ""),
+                                CommandETFValue = matches[i + 6].Value.Trim().Replace("value3,0=", ""),
                                 CommandEndTime = startTime + duration,
-                                CommandNote = matches[i + 10].Value.ToString().Trim().Replace("value5,0=", "")
+                                CommandNote = matches[i + 10].Value.Trim().Replace("value5,0=", "")
                             };
 
                             if (!RunSequenceTools.IsValidCommandItem(this, command))
@@ -1681,17 +1681,17 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             {
                 // The header values are taken by position (matches 1–6), not by key. A missing or
                 // reordered header line shifts every field.
-                Description = matches[1].Value.ToString().Trim().Replace("DESCRIPTION=", "");
-                ModifiedDate = matches[2].Value.ToString().Trim().Replace("DATE=", "");
-                RevWho = matches[3].Value.ToString().Trim().Replace("REV=", "");
-                LevelNameFor2700ETFX = matches[4].Value.ToString().Trim().Replace("LEVEL=", "");
-                InstrumentNameFor2700ETFX = matches[5].Value.ToString().Trim().Replace("INSTRUMENT=", "");
-                MethodNameFor2700ETFX = matches[6].Value.ToString().Trim().Replace("METHOD=", "");
+                Description = matches[1].Value.Trim().Replace("DESCRIPTION=", "");
+                ModifiedDate = matches[2].Value.Trim().Replace("DATE=", "");
+                RevWho = matches[3].Value.Trim().Replace("REV=", "");
+                LevelNameFor2700ETFX = matches[4].Value.Trim().Replace("LEVEL=", "");
+                InstrumentNameFor2700ETFX = matches[5].Value.Trim().Replace("INSTRUMENT=", "");
+                MethodNameFor2700ETFX = matches[6].Value.Trim().Replace("METHOD=", "");
                 double duration = 0;
                 result = true;
                 for (int i = 7; i < matches.Count; i++)
                 {
-                    var lineStr = matches[i].Value.ToString().Trim();
+                    var lineStr = matches[i].Value.Trim();
                     if (lineStr.StartsWith('[') && lineStr.EndsWith(']'))
                     {
                         var command = new Command();
@@ -1705,7 +1705,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         // eguvalue lines.
                         if (i + 6 < matches.Count)
                         {
-                            str = matches[i + 6].Value.ToString().Trim();
+                            str = matches[i + 6].Value.Trim();
                         }
 
                         if (!str.StartsWith("duration="))
@@ -1717,14 +1717,14 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         var cType = 0;
                         // A step whose start or channel does not parse is skipped silently and
                         // does not fail the import.
-                        if (StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 1].Value.ToString().Trim().Replace("start=", ""), out double startTime) &&
-                            int.TryParse(matches[i + 2].Value.ToString().Trim().Replace("channel=", ""), out cType))
+                        if (StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 1].Value.Trim().Replace("start=", ""), out double startTime) &&
+                            int.TryParse(matches[i + 2].Value.Trim().Replace("channel=", ""), out cType))
                         {
                             command.CommandStartTime = startTime;
                             command.SequenceCommandType = cType;
                             if (isCase3Object)
                             {
-                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 6 - step].Value.ToString().Trim().Replace("duration=", ""), out duration))
+                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 6 - step].Value.Trim().Replace("duration=", ""), out duration))
                                 {
                                     // A duration that cannot be parsed defaults to 1 second. A
                                     // negative duration is clamped to 0.
@@ -1740,7 +1740,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                 // "0".
                                 command.CommandETFValue = "0";
                                 command.CommandEndTime = command.CommandStartTime + duration;
-                                command.CommandNote = matches[i + 7 - step].Value.ToString().Trim().Replace("notes=", "");
+                                command.CommandNote = matches[i + 7 - step].Value.Trim().Replace("notes=", "");
                             }
                             else
                             {
@@ -1756,9 +1756,9 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
                                 // The import takes the engineering value (eguvalue), not "value=".
                                 // On export, "value=" is left blank for OFF switches.
-                                command.CommandETFValue = matches[i + 4].Value.ToString().Trim().Replace("eguvalue=", "");
+                                command.CommandETFValue = matches[i + 4].Value.Trim().Replace("eguvalue=", "");
                                 command.CommandEndTime = command.CommandStartTime + duration;
-                                command.CommandNote = matches[i + 7].Value.ToString().Trim().Replace("notes=", "");
+                                command.CommandNote = matches[i + 7].Value.Trim().Replace("notes=", "");
                             }
 
                             // One invalid command fails the whole import, and nothing already
