@@ -1459,7 +1459,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         // The pattern matches every run of text that ends in a character that is not whitespace,
         // '*', CR or LF, so blank lines yield no match. The fixed offsets used below count
         // non-blank lines only.
-        var matches = MyRegex().Matches(fileContent);
+        var matches = NonBlankLineRegex().Matches(fileContent);
         var commandList = new List<Command>();
         // An ETF block is 11 non-blank lines (the bracket line plus five description/value pairs).
         // A header plus at least one more line is needed before parsing starts.
@@ -1669,7 +1669,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         }
 
         bool result = false;
-        var matches = MyRegex().Matches(fileContent);
+        var matches = NonBlankLineRegex().Matches(fileContent);
         var commandList = new List<Command>();
         // The ETFX header is 7 non-blank lines and each step is 8 (bracket, start, channel, value,
         // eguvalue, rawvalue, duration, notes). So at least 15 matches are needed for one step.
@@ -1790,6 +1790,6 @@ public partial class RunSequence : BaseRunSequence, ICloneable
     }
 
     [GeneratedRegex(@".*[^\s*\r\n]")]
-    private static partial Regex MyRegex();
+    private static partial Regex NonBlankLineRegex();
     #endregion
 }
