@@ -1695,22 +1695,22 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                     if (lineStr.StartsWith('[') && lineStr.EndsWith(']'))
                     {
                         var command = new Command();
-                        bool isCase3Object = false;
+                        bool isShortFormStep = false;
                         // In the short form, duration and notes sit two lines earlier than in the
                         // full form (i+4 and i+5 instead of i+6 and i+7).
                         int step = 2;
-                        var str = "";
+                        var durationLine = "";
                         // In a full step, "duration=" sits 6 lines after the bracket. If it is not
                         // there, the step is treated as the shorter form that lacks value and
                         // eguvalue lines.
                         if (i + 6 < matches.Count)
                         {
-                            str = matches[i + 6].Value.Trim();
+                            durationLine = matches[i + 6].Value.Trim();
                         }
 
-                        if (!str.StartsWith("duration="))
+                        if (!durationLine.StartsWith("duration="))
                         {
-                            isCase3Object = true;
+                            isShortFormStep = true;
                         }
 
                         command.DeviceTypeIdentity = Types.DeviceTypeIdentity.Instrument2700Legacy;
@@ -1722,7 +1722,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         {
                             command.CommandStartTime = startTime;
                             command.SequenceCommandType = cType;
-                            if (isCase3Object)
+                            if (isShortFormStep)
                             {
                                 if (!StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 6 - step].Value.Trim().Replace("duration=", ""), out duration))
                                 {
@@ -1744,7 +1744,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                             }
                             else
                             {
-                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(str.Replace("duration=", ""), out duration))
+                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(durationLine.Replace("duration=", ""), out duration))
                                 {
                                     duration = 1;
                                 }
