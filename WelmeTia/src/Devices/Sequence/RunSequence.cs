@@ -1471,7 +1471,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
             try
             {
-                bool isHeaderCanBeModified = false;
+                bool isHeaderRead = false;
                 var contentLength = matches.Count;
 
                 for (int i = 0; i < contentLength; i++)
@@ -1479,12 +1479,12 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                     var lineStr = matches[i].Value.Trim();
                     if (lineStr == ETFHeaderQuotation)
                     {
-                        if (isHeaderCanBeModified)
+                        if (isHeaderRead)
                         {
                             result = false;
                             break;
                         }
-                        isHeaderCanBeModified = true;
+                        isHeaderRead = true;
                         // The header fields are read at fixed offsets (+6, +8, +10) from
                         // "[Header]". This works because every "descriptionN=" line sits between
                         // the values and blank lines are not matched. A second "[Header]" aborts
@@ -1543,7 +1543,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                 }
 
                 // A file with no "[Header]" line is rejected even if it contains parsable steps.
-                if (!isHeaderCanBeModified)
+                if (!isHeaderRead)
                 {
                     result = false;
                 }
