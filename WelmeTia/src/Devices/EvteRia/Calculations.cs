@@ -158,8 +158,8 @@ namespace WelmeTia.Devices.EvteRia
         {
             var cr = CalibrationResult.Create(methodType);
             double calFactorAvg = 0;
-            double calFactorStdDev = 0;
-            double labeledLow = 0;
+            double calibrationSlope = 0;
+            double yIntercept = 0;
             double calBlankArea = 0;
             double sdOfCalBlank = 0;
             double rsd = 0;
@@ -183,12 +183,11 @@ namespace WelmeTia.Devices.EvteRia
 
                 // Runs after CalcStandard_CalibrationFactor because the fit rescales X in place;
                 // reversing the two would scale X twice in the calibration factors.
-                if (inputOfStandards.LinearLeastSquares(methodType, addingZeroZeroPoint, out var lLQyIntInterceptt, out var llQSlope))
+                if (inputOfStandards.LinearLeastSquares(methodType, addingZeroZeroPoint, out var fitYIntercept, out var fitSlope))
                 {
-                    // The fit's y-intercept is stored in labeledLow and the slope in
-                    // calFactorStdDev; they are passed to SetCalibrationResult in that order.
-                    labeledLow = lLQyIntInterceptt;
-                    calFactorStdDev = llQSlope;
+                    // The fit's y-intercept and slope are passed on to SetCalibrationResult.
+                    yIntercept = fitYIntercept;
+                    calibrationSlope = fitSlope;
                 }
                 else
                 {
@@ -206,7 +205,7 @@ namespace WelmeTia.Devices.EvteRia
             // without any values set.
             if (isValid)
             {
-                cr.SetCalibrationResult(calFactorAvg, calFactorStdDev, labeledLow,
+                cr.SetCalibrationResult(calFactorAvg, calibrationSlope, yIntercept,
                            calBlankArea, sdOfCalBlank, rsd, r2,
                            stdDevOfCalFactor, RSDValue, isValid);
             }
