@@ -48,7 +48,7 @@ namespace WelmeTia.Devices.EvteRia
         {
             get
             {
-                AutoCompleteEntry? some = null;
+                AutoCompleteEntry? nullEntry = null;
                 ObservableCollection<AutoCompleteEntry> oFinalList = [];
 
                 // The standard names always come first, ahead of user entries, in their declared
@@ -64,7 +64,7 @@ namespace WelmeTia.Devices.EvteRia
                 {
                     if (item.Entry == null)
                     {
-                        some = item;
+                        nullEntry = item;
                     }
                     else
                     {
@@ -74,9 +74,9 @@ namespace WelmeTia.Devices.EvteRia
 
                 // Only the last null entry found is purged, and it is purged from the stored list,
                 // so reading this property changes state.
-                if (some != null)
+                if (nullEntry != null)
                 {
-                    _AutoCompleteEntries.Remove(some);
+                    _AutoCompleteEntries.Remove(nullEntry);
                 }
 
                 return oFinalList;
