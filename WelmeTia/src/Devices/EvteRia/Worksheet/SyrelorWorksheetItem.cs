@@ -1740,10 +1740,8 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         protected virtual Types.SampleTypeOf26002700 GetSampleTypeFromSampleName(string sampleName, Types.MethodType methodType)
         {
-            var rslt = this.ParseSampleName(sampleName, methodType, out Types.SampleTypeOf26002700 sampleType,
+            return this.ParseSampleName(sampleName, methodType, out Types.SampleTypeOf26002700 sampleType,
                                    out double rawLabeledValue, out Types.SampleUnitForCalibrationAndQC originalSampleUnit, out string spikedOrDuplicatedSampleName);
-
-            return rslt;
         }
 
         public virtual string GetRegularSampleNamePrefixFromSpikedOrDuplicated(string sampleNameofMD_MS_MSD, Types.MethodType methodType)
