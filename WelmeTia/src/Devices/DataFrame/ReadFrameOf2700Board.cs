@@ -1181,14 +1181,14 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
 
     public object Clone()
     {
-        ReadFrameOf2700Board _tmpobj = new(BoardADCType);
+        ReadFrameOf2700Board clone = new(BoardADCType);
 
         // The copy goes back through the checksum, so a frame that has never been filled (all
         // zeros, which passes the checksum) still clones, while one holding a bad checksum clones
         // as zeros.
-        _tmpobj.InputRawData(_rawData);
+        clone.InputRawData(_rawData);
 
-        return _tmpobj;
+        return clone;
     }
 
 }
