@@ -2674,11 +2674,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         public void CalculateAndSet_OldQcResultToAllItems()
         {
-            ReadOnlyCollection<SyrelorWorksheetItem> finisheds = this.FinishedItems;
+            ReadOnlyCollection<SyrelorWorksheetItem> finishedItems = this.FinishedItems;
             // Computed once, so every row sees the same flag for this pass.
             bool isAnyFinishedStandardRow = this.IsAnyFinishedStandardRow;
 
-            foreach (var item in finisheds)
+            foreach (var item in finishedItems)
             {
                 CalculateAndSet_OldQCResultToItem(item, isAnyFinishedStandardRow);
             }
