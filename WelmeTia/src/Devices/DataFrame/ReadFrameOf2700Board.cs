@@ -148,9 +148,9 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
 
         if (CheckSum(data))
         {
-            // Rref_old (10000) is used here as a 10-second timeout in milliseconds. When the wait
+            // MutexWaitingTime (10000) is a 10-second timeout in milliseconds. When the wait
             // times out, the frame is not stored and the method returns false.
-            if (_accessMutex.WaitOne(Rref_old))
+            if (_accessMutex.WaitOne(Constants.MutexWaitingTime))
             {
                 try
                 {
@@ -220,7 +220,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         byte[] dataBuffer = new byte[LengthOfDataFrameOf2700Board];
 
-        if (_accessMutex.WaitOne(Rref_old))
+        if (_accessMutex.WaitOne(Constants.MutexWaitingTime))
         {
             try
             {
