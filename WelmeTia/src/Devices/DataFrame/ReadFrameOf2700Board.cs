@@ -1083,10 +1083,8 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         double TempVoltageOfThermistor
             = (input * F_old - Vref_old) * R_old / Vref_old;
 
-        // This formula uses Ro_UDM as the reference resistance; it has the same value as Rref_old
-        // (10000).
         return Beta_old * Tref_old /
-            (Beta_old + Tref_old * (Math.Log(TempVoltageOfThermistor) - Math.Log(Ro_UDM)))
+            (Beta_old + Tref_old * (Math.Log(TempVoltageOfThermistor) - Math.Log(Rref_old)))
             - Tk_old;
     }
     /// <summary>
@@ -1098,7 +1096,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     public static uint LampTemperatureDoubleToInt_old(double input)
     {
         return Convert.ToUInt32(
-            (Ro_UDM * Math.Pow(Math.E, Beta_old * (1 / (input + Tk_old) - 1 / Tref_old))
+            (Rref_old * Math.Pow(Math.E, Beta_old * (1 / (input + Tk_old) - 1 / Tref_old))
             * Vref_old / R_old + Vref_old
             )
             / F_old);
