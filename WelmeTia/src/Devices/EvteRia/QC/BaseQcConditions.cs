@@ -11,14 +11,14 @@ namespace WelmeTia.Devices.EvteRia.QC
     {
         public virtual void AddCondition(
             IQcCondition condition,
-            bool isAdded2FirstPriority = true)
+            bool isCloning = true)
         {
             if (condition == null)
                 return;
 
             // Cloning by default keeps callers from sharing one mutable condition object between
             // several condition sets.
-            if (isAdded2FirstPriority)
+            if (isCloning)
             {
                 Conditions.Add((IQcCondition)condition.Clone());
                 return;
@@ -235,7 +235,7 @@ namespace WelmeTia.Devices.EvteRia.QC
             {
                 conditions.AddCondition(
                     condition,
-                    isAdded2FirstPriority: true);
+                    isCloning: true);
             }
 
             return conditions;

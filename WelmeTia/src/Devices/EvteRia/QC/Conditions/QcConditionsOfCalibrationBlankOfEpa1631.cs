@@ -9,9 +9,9 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
     {
         public QcConditionsOfCalibrationBlankOfEpa1631() : base()
         {
-            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_01_Concentration(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_02_MeanConcentration(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_03_SdOfConcentration(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_01_Concentration(), isCloning: true);
+            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_02_MeanConcentration(), isCloning: true);
+            this.AddCondition(new QcConditionOfCalibrationBlankOfEpa1631_03_SdOfConcentration(), isCloning: true);
         }
     }
 }

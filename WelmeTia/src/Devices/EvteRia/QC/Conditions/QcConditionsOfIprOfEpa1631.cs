@@ -9,7 +9,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
     {
         public QcConditionsOfIprOfEpa1631()
         {
-            this.AddCondition(new QcConditionOfIprOfEpa1631_01_RecoveryRange(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfIprOfEpa1631_01_RecoveryRange(), isCloning: true);
         }
     }
 }

@@ -9,8 +9,8 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
     {
         public QcConditionsOfMethodLevelOfEpa1631() : base()
         {
-            this.AddCondition(new QcConditionOfMethodLevelOfEpa1631_01_OverLoadPeak(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfMethodLevelOfEpa1631_02_PeakOutsideOfCalibrationRange(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfMethodLevelOfEpa1631_01_OverLoadPeak(), isCloning: true);
+            this.AddCondition(new QcConditionOfMethodLevelOfEpa1631_02_PeakOutsideOfCalibrationRange(), isCloning: true);
         }
     }
 }

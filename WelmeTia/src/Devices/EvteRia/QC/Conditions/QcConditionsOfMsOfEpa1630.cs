@@ -7,7 +7,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
     {
         public QcConditionsOfMsOfEpa1630() : base()
         {
-            this.AddCondition(new QcConditionOfMsOfEpa1630_01_RecoveryRange(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfMsOfEpa1630_01_RecoveryRange(), isCloning: true);
         }
     }
 }

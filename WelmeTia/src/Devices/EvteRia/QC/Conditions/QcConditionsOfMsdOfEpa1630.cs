@@ -9,8 +9,8 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
         {
             // Both conditions use the 1630 subclasses, so the 1630 limits apply rather than the
             // 1631 ones.
-            this.AddCondition(new QcConditionOfMsdOfEpa1630_01_RPD(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfMsdOfEpa1630_02_RecoveryRange(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfMsdOfEpa1630_01_RPD(), isCloning: true);
+            this.AddCondition(new QcConditionOfMsdOfEpa1630_02_RecoveryRange(), isCloning: true);
         }
     }
 }

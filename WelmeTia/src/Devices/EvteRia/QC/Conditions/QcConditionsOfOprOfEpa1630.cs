@@ -7,7 +7,7 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
     {
         public QcConditionsOfOprOfEpa1630() : base()
         {
-            this.AddCondition(new QcConditionOfOprOfEpa1630_01_RecoveryRange(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfOprOfEpa1630_01_RecoveryRange(), isCloning: true);
         }
     }
 }

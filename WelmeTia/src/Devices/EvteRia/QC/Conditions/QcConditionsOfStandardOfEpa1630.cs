@@ -11,11 +11,11 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
         {
             // These are added in the order 01, 03, 04, 05, 02 rather than in numeric order. Each
             // one requests first priority.
-            this.AddCondition(new QcConditionOfStandardOfEpa1630_01_5NonZeroStandardPointsForStart(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfStandardOfEpa1630_03_RecoveryRange(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfStandardOfEpa1630_04_RSD(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfStandardOfEpa1630_05_CoefficientOfDetermination(), isAdded2FirstPriority: true);
-            this.AddCondition(new QcConditionOfStandardOfEpa1630_02_5NonZeroStandardPointsForCalculate(), isAdded2FirstPriority: true);
+            this.AddCondition(new QcConditionOfStandardOfEpa1630_01_5NonZeroStandardPointsForStart(), isCloning: true);
+            this.AddCondition(new QcConditionOfStandardOfEpa1630_03_RecoveryRange(), isCloning: true);
+            this.AddCondition(new QcConditionOfStandardOfEpa1630_04_RSD(), isCloning: true);
+            this.AddCondition(new QcConditionOfStandardOfEpa1630_05_CoefficientOfDetermination(), isCloning: true);
+            this.AddCondition(new QcConditionOfStandardOfEpa1630_02_5NonZeroStandardPointsForCalculate(), isCloning: true);
         }
     }
 }
