@@ -37,9 +37,8 @@ public class QcConditionOfStandardOfEpa1631_04_RSD : AbstractQcCondition
             return true;
         }
 
-        var _rsd = syrelorWorksheetItem.RSD;
         // With IsIncludingFloatingValue set, an RSD of exactly 0.15 passes.
-        return IsBelowFloatingValue(_rsd);
+        return IsBelowFloatingValue(syrelorWorksheetItem.RSD);
     }
 
     public override string GetDescription()
