@@ -1018,7 +1018,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 }
             }
 
-            if (!string.IsNullOrWhiteSpace((string?)peakAreaName))
+            if (!string.IsNullOrWhiteSpace(peakAreaName))
             {
                 return (zeroBasedIndex == this.PeakIndexOfPrimarySpecies ? DefaultPrimarySpeciesTitleMark : string.Empty) + "Peak Area " + peakAreaName;
             }
@@ -3278,7 +3278,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         public static bool IsWorksheetAuditColumn(string columnName)
         {
             // Blank names are never audit columns. Matching is exact and case-sensitive.
-            if (string.IsNullOrWhiteSpace((string?)columnName))
+            if (string.IsNullOrWhiteSpace(columnName))
             {
                 return false;
             }
@@ -3456,7 +3456,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             OldQC_Settings? qC_Settings)
         {
             // A blank name becomes the worksheet default. For this class that is a single space.
-            if (string.IsNullOrWhiteSpace((string?)sampleName))
+            if (string.IsNullOrWhiteSpace(sampleName))
             {
                 sampleName = this.GetDefaultSampleName();
             }
@@ -4015,7 +4015,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
             try
             {
-                if (!string.IsNullOrWhiteSpace((string?)targetFilePath))
+                if (!string.IsNullOrWhiteSpace(targetFilePath))
                 {
                     if (CreateASpreadSheetDocument(out DocumentFormat.OpenXml.Packaging.SpreadsheetDocument? document, targetFilePath, out errorInfo) && document is not null)
                     {
