@@ -36,7 +36,7 @@ namespace WelmeTia.Devices.DataFrame
                 // Out-of-range input is clamped, not rejected, so the editor silently shows the
                 // corrected value.
                 if (value < 1) value = 1;
-                if (value > 25) value = 25;
+                if (value > MaxPWMLevelForHeaterA) value = MaxPWMLevelForHeaterA;
 
                 PWM1 = (int)value;
             }
@@ -52,7 +52,7 @@ namespace WelmeTia.Devices.DataFrame
             set
             {
                 if (value < 1) value = 1;
-                if (value > 25) value = 25;
+                if (value > MaxPWMLevelForHeaterB) value = MaxPWMLevelForHeaterB;
 
                 PWM2 = (int)value;
             }
