@@ -2942,13 +2942,13 @@ namespace WelmeTia.Devices
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2600:
                     // The first comma follows the prefix plus device id: 5 + 2 = 7 for a 2600, 4 +
                     // 2 = 6 for a 2700.
-                    responsePosAdj = 5 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2600Response + CurrentDevId.Length;
                     break;
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700:
-                    responsePosAdj = 4 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2700Response + CurrentDevId.Length;
                     break;
                 default:
-                    responsePosAdj = 5 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2600Response + CurrentDevId.Length;
                     break;
             }
 
