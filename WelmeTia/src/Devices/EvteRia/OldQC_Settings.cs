@@ -19,7 +19,7 @@ public class OldQC_Settings : ICloneable
     public Customized_List_Double_BlankSamplesReadingsThreshold BlankReadingThresholdList { get; protected set; } = new Customized_List_Double_BlankSamplesReadingsThreshold();
 
     [Display(Name = "      Threshold (Peak Area Unit)", Description = "Threshold of Peak Area (Peak Area Unit)")]
-    public double PeakAreaThreshold { get; set; } = 60000;
+    public double PeakAreaThreshold { get; set; } = Default_System_Flush_PeakArea_Triger_Threshold;
     [Browsable(false)]
     public Types.QC_Action_Type PeakArea_TakeActionType { get; set; } = Types.QC_Action_Type.Flush;
 

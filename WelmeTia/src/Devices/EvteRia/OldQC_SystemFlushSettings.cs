@@ -14,9 +14,9 @@ public class OldQC_SystemFlushSettings : ICloneable
     /// <summary>
     /// Defaults are 6 flush cycles, flush triggered at a peak area of 60000 and stopped at 50.
     /// </summary>
-    private        int    _FlushTimes                  = 6;
-    private        double _TriggeredThresholdOfPeakArea { get; set; } = 60000.0;
-    private        double _StopThresholdOfPeakArea { get; set; } = 50.0;
+    private        int    _FlushTimes                  = OldQC_Settings.Default_Flush_Time;
+    private        double _TriggeredThresholdOfPeakArea { get; set; } = OldQC_Settings.Default_System_Flush_PeakArea_Triger_Threshold;
+    private        double _StopThresholdOfPeakArea { get; set; } = OldQC_Settings.Default_System_Flush_PeakArea_Stop_Threshold;
 
     public const   int    MinimumFlushTimes            = 1;
     public const   int    MaximumFlushTimes            = 10;
@@ -75,7 +75,7 @@ public class OldQC_SystemFlushSettings : ICloneable
             }
             else
             {
-                _TriggeredThresholdOfPeakArea = 60000.0;
+                _TriggeredThresholdOfPeakArea = OldQC_Settings.Default_System_Flush_PeakArea_Triger_Threshold;
             }
         }
     }
@@ -103,7 +103,7 @@ public class OldQC_SystemFlushSettings : ICloneable
             }
             else
             {
-                _StopThresholdOfPeakArea = 50.0;
+                _StopThresholdOfPeakArea = OldQC_Settings.Default_System_Flush_PeakArea_Stop_Threshold;
             }
         }
     }
@@ -159,9 +159,9 @@ public class OldQC_SystemFlushSettings : ICloneable
     {
         return new OldQC_SystemFlushSettings
         {
-            FlushTimes                = flushTimes > 0                ? flushTimes                : 6,
-            TriggeredThresholdOfPeakArea              = triggeredThresholdOfPeakArea > 0.0              ? triggeredThresholdOfPeakArea              : 60000.0,
-            StopThresholdOfPeakArea   = stopThresholdOfPeakArea > 0.0 ? stopThresholdOfPeakArea : 50.0,
+            FlushTimes                = flushTimes > 0                ? flushTimes                : OldQC_Settings.Default_Flush_Time,
+            TriggeredThresholdOfPeakArea              = triggeredThresholdOfPeakArea > 0.0              ? triggeredThresholdOfPeakArea              : OldQC_Settings.Default_System_Flush_PeakArea_Triger_Threshold,
+            StopThresholdOfPeakArea   = stopThresholdOfPeakArea > 0.0 ? stopThresholdOfPeakArea : OldQC_Settings.Default_System_Flush_PeakArea_Stop_Threshold,
         };
     }
 
