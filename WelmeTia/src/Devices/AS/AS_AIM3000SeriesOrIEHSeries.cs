@@ -294,9 +294,9 @@ namespace WelmeTia.Devices.AS
         {
             if (IsAIM_AutoSampler)
             {
-                if (regularHeight_BuiltIn < 0 || regularHeight_BuiltIn > MaxAIM_AS_NeedleDown)
+                if (regularHeight_BuiltIn < MaxNeedleUp || regularHeight_BuiltIn > MaxAIM_AS_NeedleDown)
                 { regularHeight_BuiltIn = AIM_AS_DefaultNeedleDown_Z_For_3X7_3X8_RegularRacks; }
-                if (irregularHeight_BuiltIn < 0 || irregularHeight_BuiltIn > MaxAIM_AS_NeedleDown)
+                if (irregularHeight_BuiltIn < MaxNeedleUp || irregularHeight_BuiltIn > MaxAIM_AS_NeedleDown)
                 { irregularHeight_BuiltIn = AIM_AS_DefaultNeedleDown_Z_For_3X5_4X6_IrregularRack; }
 
                 AIM_AS_CustomizedNeedleDown_Z_For_3X7_3X8_RegularRacks = regularHeight_BuiltIn;
@@ -304,9 +304,9 @@ namespace WelmeTia.Devices.AS
             }
             else
             {
-                if (regularHeight_3X8_External < 0 || regularHeight_3X8_External > MaxIEH_AS_NeedleDown)
+                if (regularHeight_3X8_External < MaxNeedleUp || regularHeight_3X8_External > MaxIEH_AS_NeedleDown)
                 { regularHeight_3X8_External = IEH_AS_DefaultNeedleDown_Z_For_3X8_RegularRacks; }
-                if (regularHeight_4X6_External < 0 || regularHeight_4X6_External > MaxIEH_AS_NeedleDown)
+                if (regularHeight_4X6_External < MaxNeedleUp || regularHeight_4X6_External > MaxIEH_AS_NeedleDown)
                 { regularHeight_4X6_External = IEH_AS_DefaultNeedleDown_Z_For_4X6_RegularRacks; }
 
                 IEH_AS_CustomizedNeedleDown_Z_For_3X8_RegularRacks = regularHeight_3X8_External;
