@@ -1911,11 +1911,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             if (samples.Length == 3 || samples.Length == 4) //{PCB_MSD} {PCB} {Std} {MS} {MD} {MSD} {Clean Methanol}
             {
                 sampleType = Types.GetSampleTypeFromString(samples[0], this.CustomNamePrefixList);
-                var ST2 = Types.GetSampleTypeFromString(samples[1], this.CustomNamePrefixList);
+                var secondTokenSampleType = Types.GetSampleTypeFromString(samples[1], this.CustomNamePrefixList);
 
-                if (sampleType != Types.SampleTypeOf26002700.MatrixSpike && ST2 == Types.SampleTypeOf26002700.MatrixSpike)
+                if (sampleType != Types.SampleTypeOf26002700.MatrixSpike && secondTokenSampleType == Types.SampleTypeOf26002700.MatrixSpike)
                 {
-                    sampleType = ST2;
+                    sampleType = secondTokenSampleType;
                     isABBSpikedAndDuplicated = true;
                 }
 
@@ -1953,15 +1953,15 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 if (sampleType == Types.SampleTypeOf26002700.RegularSample)
                 {
                     sampleType = Types.GetSampleTypeFromString(samples[0], this.CustomNamePrefixList);
-                    var ST2 = Types.GetSampleTypeFromString(samples[1], this.CustomNamePrefixList);
+                    var secondTokenSampleType = Types.GetSampleTypeFromString(samples[1], this.CustomNamePrefixList);
 
                     // The duplicate marker may come either first or second. "MD PCB" and "PCB MD"
                     // both give MatrixDuplicates, with "PCB" as the regular sample prefix.
                     if (sampleType != Types.SampleTypeOf26002700.MatrixSpikeDuplicates && sampleType != Types.SampleTypeOf26002700.MatrixDuplicates)
                     {
-                        if (ST2 == Types.SampleTypeOf26002700.MatrixSpikeDuplicates || ST2 == Types.SampleTypeOf26002700.MatrixDuplicates)
+                        if (secondTokenSampleType == Types.SampleTypeOf26002700.MatrixSpikeDuplicates || secondTokenSampleType == Types.SampleTypeOf26002700.MatrixDuplicates)
                         {
-                            sampleType = ST2;
+                            sampleType = secondTokenSampleType;
                             isABBSpikedAndDuplicated = true;
                         }
                     }
