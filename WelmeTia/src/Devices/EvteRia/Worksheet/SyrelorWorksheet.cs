@@ -2467,11 +2467,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
                     if (method is not null)
                     {
-                        var temp = method.ParametersDetectPeak;
+                        var methodParametersDetectPeak = method.ParametersDetectPeak;
 
-                        if (temp is not null)
+                        if (methodParametersDetectPeak is not null)
                         {
-                            this.ParametersDetectPeak = (ParametersForDetectPeak)temp.Clone();
+                            this.ParametersDetectPeak = (ParametersForDetectPeak)methodParametersDetectPeak.Clone();
                         }
                     }
                 }
