@@ -271,7 +271,7 @@ namespace WelmeTia.Devices
                 string instrumentAndBuiltInAS_COMPortName,
                 string externalAS_COMPortName, bool isChosenToUseExternalAS,
                 int ExtraReadDelay = 0,
-                         int bRate = 19200,
+                         int bRate = Constants.InstrumentBaudRate,
                                    Parity cParity = Parity.None,
                                             StopBits cStopBits = StopBits.One,
                                                     Handshake cHandshake = Handshake.None,
@@ -288,7 +288,7 @@ namespace WelmeTia.Devices
             // 2) If an additional extenal auto sampler is selected, open the corresponding COM port for injection:
             //    When built-in autosampler is in use, external autosmapler COM port has to be null:
             if (isChosenToUseExternalAS == true && done == true)
-                OpenExternalAS_COMPort(externalAS_COMPortName, 0, 9600, Parity.None, StopBits.One, Handshake.None, 8, 10);
+                OpenExternalAS_COMPort(externalAS_COMPortName, 0, Constants.AutoSamplerBaudRate, Parity.None, StopBits.One, Handshake.None, 8, 10);
 
             return done;
         }
@@ -297,7 +297,7 @@ namespace WelmeTia.Devices
 
         protected bool OpenInstrumentAndBuiltInAS_COMPort(string COMPortName,
             int ExtraReadDelay = 0,
-            int bRate = 19200,
+            int bRate = Constants.InstrumentBaudRate,
                       Parity cParity = Parity.None,
                                StopBits cStopBits = StopBits.One,
                                        Handshake cHandshake = Handshake.None,
@@ -328,7 +328,7 @@ namespace WelmeTia.Devices
 
         protected bool OpenExternalAS_COMPort(string COMPortName,
             int ExtraReadDelay = 0,
-            int bRate = 9600,
+            int bRate = Constants.AutoSamplerBaudRate,
                       Parity cParity = Parity.None,
                                StopBits cStopBits = StopBits.One,
                                        Handshake cHandshake = Handshake.None,
@@ -614,13 +614,13 @@ namespace WelmeTia.Devices
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2600:
                     // 26-bit full scale mapped to 5.0: 67108864 = 2^26, so a raw 33554432 converts
                     // to 2.5.
-                    mAReading = intReading * 5.0 / 67108864.0;
+                    mAReading = intReading * 5.0 / Constants.VoltCalcDenominatorFor2600;
                     break;
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700:
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700_2537Detector:
                 case Types.LegacyInstrumentTypeOf26002700.InstrumentUDMDetector:
                     // Raw 7864320 converts to 4.095 exactly; raw 3932160 converts to 2.0475.
-                    mAReading = intReading * 4.095 / 7864320.0;
+                    mAReading = intReading * 4.095 / Constants.VoltCalcDenominatorFor2700;
                     break;
             }
 
@@ -662,7 +662,7 @@ namespace WelmeTia.Devices
 
             // Waits up to 10 s for the instrument port; on timeout nothing is read and false is
             // returned.
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 try
                 {
@@ -707,7 +707,7 @@ namespace WelmeTia.Devices
             // compared at [50], last byte at [51]. Progress across calls lives in
             // FlagOfReadingsOf2700Board, not in this buffer, so a frame split over two calls loses
             // the bytes held by the previous buffer.
-            byte[] readBuffer = new byte[52];
+            byte[] readBuffer = new byte[ReadFrameOf2700Board.LengthOfDataFrameOf2700Board];
 
             if (dtReadings != null)
             {
@@ -718,7 +718,7 @@ namespace WelmeTia.Devices
 
                 // Frames are scanned only once at least one full 52-byte frame is queued; smaller
                 // reads just accumulate.
-                if (ReadingsOf2700BoardQueue.Count >= 52)
+                if (ReadingsOf2700BoardQueue.Count >= ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                 {
                     try
                     {
@@ -743,7 +743,7 @@ namespace WelmeTia.Devices
                                         // scanning stops; the header byte is left in the queue
                                         // and the flag goes back to 0, so the next call reads the
                                         // frame from its header.
-                                        if (ReadingsOf2700BoardQueue.Count < 52)
+                                        if (ReadingsOf2700BoardQueue.Count < ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                                         {
                                             //节省队伍扫描的时间
                                             FlagOfReadingsOf2700Board = 0;
@@ -780,7 +780,7 @@ namespace WelmeTia.Devices
                                                 // If fewer than 52 bytes remain after this one, the
                                                 // loop stops after dequeuing the current byte and
                                                 // leaves the tail for the next call.
-                                                if ((k - 1) - j < 52)
+                                                if ((k - 1) - j < ReadFrameOf2700Board.LengthOfDataFrameOf2700Board)
                                                 {
                                                     isStillValid = false;//退出外方式
                                                 }
@@ -1198,12 +1198,12 @@ namespace WelmeTia.Devices
                 {
                     // Timeouts: 3 s normal, 6 s for long moves or any external sampler, 25 s for
                     // reset, which overrides both.
-                    int timeout = isLongWaitCommand == true ? 6000 : 3000;
+                    int timeout = isLongWaitCommand == true ? Constants.AutoSamplerLongMaxWaitingTime : Constants.AutoSamplerShortMaxWaitingTime;
 
-                    timeout = IsUsingExternalAutoSampler == true ? 6000 : timeout;
+                    timeout = IsUsingExternalAutoSampler == true ? Constants.AutoSamplerLongMaxWaitingTime : timeout;
 
 
-                    timeout = isThisResetCommand == true ? 25_000 : timeout;
+                    timeout = isThisResetCommand == true ? Constants.AutoSamplerResetCommandMaxWaitingTime : timeout;
 
                     // attempts counts retries: the loop runs attempts + 1 times, that is one first
                     // try and one retry.
@@ -1300,7 +1300,7 @@ namespace WelmeTia.Devices
             oginalResponse = string.Empty;
 
             bool done = false;
-            int timeout = isLongWaitCommand == true ? 6000 : 3000;
+            int timeout = isLongWaitCommand == true ? Constants.AutoSamplerLongMaxWaitingTime : Constants.AutoSamplerShortMaxWaitingTime;
 
             const int attempts = 1;
 
@@ -1754,7 +1754,7 @@ namespace WelmeTia.Devices
         {
             bool done = false;
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 try
                 {
@@ -1788,7 +1788,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateParameterSetCommand(DevId, ParaNumber, ParaValue, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Setting device status: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ParameterSetCommand, false, false, true);
 
@@ -1869,7 +1869,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateStatusReturnCommand(DevId, paraNumber, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Request device status: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.StatusReturnCommand, false, false, recommendedToBeRecorded);
 
@@ -1959,7 +1959,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateDoneCommand(DevId, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Initializing device: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.DoneCommand, false, false, recommendedToBeRecorded);
 
@@ -2070,7 +2070,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateGoCommand(DevId, out TxCommandBytesWithoutHeader, NumberOfLine);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 if (NumberOfLine == 0)
                 {
@@ -2181,7 +2181,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateReadADDataCommand(DevId, NumberOfReadingLine, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Requesting data: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ReadADDataCommand, false, false, recommendedToBeRecorded);
 
@@ -2232,12 +2232,12 @@ namespace WelmeTia.Devices
                                                 // every match once.
                                                 for (iCounter = 0; iCounter <= matches.Count - 2; iCounter++)
                                                 {
-                                                    long.TryParse(matches[iCounter].Value.ToString(), out readingLong);
+                                                    long.TryParse(matches[iCounter].Value, out readingLong);
                                                     readingDouble = BaseLineConversion(readingLong, CurrentLegacyInstrumentType);
                                                     dataList.Add(readingDouble);
                                                 }
 
-                                                long.TryParse(matches[iCounter].Value.ToString(), out readingLong);
+                                                long.TryParse(matches[iCounter].Value, out readingLong);
                                                 readingDouble = BaseLineConversion(readingLong, CurrentLegacyInstrumentType);
                                                 dataList.Add(readingDouble);
 
@@ -2312,7 +2312,7 @@ namespace WelmeTia.Devices
         {
             bool done = false;
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Sending Activate command: " + StringTools.ByteArrayToString(commandWithoutHeader, true), Types.CommandTypeOf26002700.ActivateCommand, false, false, true);
 
@@ -2388,7 +2388,7 @@ namespace WelmeTia.Devices
             byte[] SendingCommand, TxCommandBytesWithoutHeader;
             SendingCommand = GenerateResetSyrelorInstrumentCommand(DevId, out TxCommandBytesWithoutHeader);
 
-            if (InstrumentCOMPortAccessMutex.WaitOne(10000) == true)
+            if (InstrumentCOMPortAccessMutex.WaitOne(Constants.MutexWaitingTime) == true)
             {
                 RaiseInfoEvent("Reset Syrelor device: " + StringTools.ByteArrayToString(TxCommandBytesWithoutHeader, true), Types.CommandTypeOf26002700.ResetSyrelorInstrumentCommand, false, false, true);
 
@@ -2659,7 +2659,7 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = fanChannelNumber.ToString();
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2680,13 +2680,13 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = Convert.ToInt32(Types.ActivateChannelListOf2600.BeginFlag).ToString();
             }
 
-            if (value >= 0 && value <= 254)
+            if (value >= 0 && value <= Constants.MaxSetting2600HeaterValue)
             {
                 if (duration != 0)
                 {
                     if (DevId != null)
                     {
-                        if (duration > 0 && duration <= 3000)
+                        if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                         {
                             SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, value.ToString(), duration.ToString(), out commandWithoutHeader);
                         }
@@ -2711,12 +2711,12 @@ namespace WelmeTia.Devices
             // Valve channels follow Fan2: valve n is Fan2 + n, with n in 1..4.
             string ChannelNumberStr = (valveIndex + Convert.ToInt32(Types.ActivateChannelListOf2600.Fan2)).ToString();
 
-            if (valveIndex > 0 && valveIndex <= 4)
+            if (valveIndex > 0 && valveIndex <= Constants.MaxSetting2600NumberOfValves)
             {
                 if (DevId != null)
                 {
                     // Valves accept duration 0, unlike fans and heaters.
-                    if (duration >= 0 && duration <= 3000)
+                    if (duration >= 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2753,7 +2753,7 @@ namespace WelmeTia.Devices
                 ChannelNumberStr = exOptoChannelNumber.ToString();
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2774,13 +2774,13 @@ namespace WelmeTia.Devices
             }
 
             // DAC value 0..4095 (12 bits).
-            if (value >= 0 && value <= 4095)
+            if (value >= 0 && value <= Constants.MaxSetting26002700DACValue)
             {
                 if (duration != 0)
                 {
                     if (DevId != null)
                     {
-                        if (duration > 0 && duration <= 3000)
+                        if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                         {
                             SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, value.ToString(), duration.ToString(), out commandWithoutHeader);
                         }
@@ -2815,11 +2815,11 @@ namespace WelmeTia.Devices
             {
                 if (DevId != null)
                 {
-                    if (duration > 0 && duration <= 3000)
+                    if (duration > 0 && duration <= Constants.MaxSetting2600DurationTime)
                     {
                         //Pulsed for this parameter
-                        if (duration < 2)
-                            duration = 2;
+                        if (duration < Constants.MinDurationFor_2600H_BuzzCommand)
+                            duration = Constants.MinDurationFor_2600H_BuzzCommand;
 
                         SendingCommand = GenerateActivateCommand(DevId, Buzzer, ValueValueStr, duration.ToString(), out commandWithoutHeader);
                     }
@@ -2841,10 +2841,10 @@ namespace WelmeTia.Devices
             // Duration 1..7200.
             if (valveChannelNumber >= (int)Types.ActivateChannelListOf2700.Valve1 && valveChannelNumber <= (int)Types.ActivateChannelListOf2700.Valve11)
             {
-                if (duration >= 1 && duration <= 7200)
+                if (duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
                 {
-                    string ChannelNumberStr = Convert.ToInt32(valveChannelNumber).ToString();
-                    string ValueValueStr = (value == true ? "1" : "0").ToString();
+                    string ChannelNumberStr = valveChannelNumber.ToString();
+                    string ValueValueStr = (value == true ? "1" : "0");
                     string ActivationDurationStr = duration.ToString();
 
                     SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
@@ -2861,10 +2861,10 @@ namespace WelmeTia.Devices
 
             if (userOutIndex >= Types.ActivateChannelListOf2700.UserOut0 && userOutIndex <= Types.ActivateChannelListOf2700.UserOut5)
             {
-                if (duration >= 1 && duration <= 7200)
+                if (duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
                 {
                     string ChannelNumberStr = Convert.ToInt32(userOutIndex).ToString();
-                    string ValueValueStr = (value == true ? "1" : "0").ToString();
+                    string ValueValueStr = (value == true ? "1" : "0");
                     string ActivationDurationStr = duration.ToString();
 
                     SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
@@ -2877,28 +2877,28 @@ namespace WelmeTia.Devices
 
         public byte[] GenerateActivate2700Heater1To4Command(byte[] DevId, Types.ActivateChannelListOf2700 heaterIndex, double value, int duration, out byte[] commandWithoutHeader)
         {
-            string ValueStr = Convert.ToInt32(heaterIndex).ToString();
+            string ChannelNumberStr = Convert.ToInt32(heaterIndex).ToString();
             string InputValueStr = value.ToString("F1", CultureInfo.InvariantCulture);
             string ActivationDurationStr = duration.ToString();
 
             commandWithoutHeader = null;
             // Each heater has its own upper set value: trap 250, GC oven 300, pyro 990, hot plate
             // 60; any other heater or value gives null.
-            if (heaterIndex == Types.ActivateChannelListOf2700.TrapHeater && (value >= 0 && value <= 250) && duration >= 1 && duration <= 7200)
+            if (heaterIndex == Types.ActivateChannelListOf2700.TrapHeater && (value >= 0 && value <= 250) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.GCOvenHeater && (value >= 0 && value <= 300) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.GCOvenHeater && (value >= 0 && value <= 300) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.PyroHeater && (value >= 0 && value <= 990) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.PyroHeater && (value >= 0 && value <= 990) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
-            else if (heaterIndex == Types.ActivateChannelListOf2700.HotPlateHeater && (value >= 0 && value <= 60) && duration >= 1 && duration <= 7200)
+            else if (heaterIndex == Types.ActivateChannelListOf2700.HotPlateHeater && (value >= 0 && value <= 60) && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
-                return GenerateActivateCommand(DevId, ValueStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
+                return GenerateActivateCommand(DevId, ChannelNumberStr, InputValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
 
             return null;
@@ -2916,7 +2916,7 @@ namespace WelmeTia.Devices
 
             if ((value >= 600 && value <= 3600
                 || value <= -600 && value >= -3600)
-                && duration >= 1 && duration <= 7200)
+                && duration >= Constants.MinimumActivateDurationOf2700 && duration <= Constants.MaximumActivateDurationOf2700)
             {
                 SendingCommand = GenerateActivateCommand(DevId, ChannelNumberStr, ValueValueStr, ActivationDurationStr, out commandWithoutHeader);
             }
@@ -2942,13 +2942,13 @@ namespace WelmeTia.Devices
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2600:
                     // The first comma follows the prefix plus device id: 5 + 2 = 7 for a 2600, 4 +
                     // 2 = 6 for a 2700.
-                    responsePosAdj = 5 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2600Response + CurrentDevId.Length;
                     break;
                 case Types.LegacyInstrumentTypeOf26002700.Instrument2700:
-                    responsePosAdj = 4 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2700Response + CurrentDevId.Length;
                     break;
                 default:
-                    responsePosAdj = 5 + CurrentDevId.Length;
+                    responsePosAdj = FirstComaIndexOf2600Response + CurrentDevId.Length;
                     break;
             }
 
@@ -3413,7 +3413,7 @@ namespace WelmeTia.Devices
 
         public bool SetCarrierGas2600Legacy(int duration)
         {
-            if (duration < 0 || duration > 3000)
+            if (duration < 0 || duration > Constants.MaxSetting2600DurationTime)
                 return false;
 
             // Duration 0 sends the valve off with a 10 s command duration, since the generator
@@ -3426,7 +3426,7 @@ namespace WelmeTia.Devices
 
         public bool SetCarrierGas2600Hmi(int duration)
         {
-            if (duration < 0 || duration > 3000)
+            if (duration < 0 || duration > Constants.MaxSetting2600DurationTime)
                 return false;
 
             byte[] SendingCommand = GenerateActivate2600Valve1to4Command(CurrentDevId, duration > 0, duration > 0 ? duration : 10, out byte[] TxCommandBytesWithoutHeader, FlushCarrierGasValveIndex2600);

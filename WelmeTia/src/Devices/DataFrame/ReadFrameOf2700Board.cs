@@ -148,9 +148,9 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
 
         if (CheckSum(data))
         {
-            // Rref_old (10000) is used here as a 10-second timeout in milliseconds. When the wait
+            // MutexWaitingTime (10000) is a 10-second timeout in milliseconds. When the wait
             // times out, the frame is not stored and the method returns false.
-            if (_accessMutex.WaitOne(Rref_old))
+            if (_accessMutex.WaitOne(Constants.MutexWaitingTime))
             {
                 try
                 {
@@ -220,7 +220,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         byte[] dataBuffer = new byte[LengthOfDataFrameOf2700Board];
 
-        if (_accessMutex.WaitOne(Rref_old))
+        if (_accessMutex.WaitOne(Constants.MutexWaitingTime))
         {
             try
             {
@@ -265,7 +265,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         {
             // Converts 24-bit counts to volts with count × 4.096 / 7864320. For example, 1966080
             // counts give 1.024 V.
-            return DetectorSignalUInteger * 4.096 / 7864320d;
+            return DetectorSignalUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string DetectorSignalDoubleString
@@ -422,7 +422,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         {
             // Uses the same 24-bit volt scaling, multiplied by 255. For example, 7864320 counts
             // give 1044.48.
-            return PmtHvActualUInteger * 4.096 * 255 / 7864320d;
+            return PmtHvActualUInteger * 4.096 * 255 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string PmtHvActualDoubleString
@@ -454,7 +454,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         get
         {
-            return LampDoutUInteger * 4.096 / 7864320d;
+            return LampDoutUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string LampDoutDoubleString
@@ -643,7 +643,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     {
         get
         {
-            return LampDoutSetUInteger * 4.096 / 7864320d;
+            return LampDoutSetUInteger * 4.096 / Constants.VoltCalcDenominatorFor2700;
         }
     }
     public virtual string LampDoutSetDoubleString
@@ -679,7 +679,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
                 // On Old boards the 24-bit reading is scaled by 31.01612 and offset by -0.90692.
                 // Other boards derive the current from LampDoutDouble / 100 and ignore bytes
                 // 43-45.
-                return LampCurrentUInteger * 4.096 * 31.01612 / 7864320d - 0.90692;
+                return LampCurrentUInteger * 4.096 * 31.01612 / Constants.VoltCalcDenominatorFor2700 - 0.90692;
             }
             else
             {
@@ -1083,10 +1083,8 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
         double TempVoltageOfThermistor
             = (input * F_old - Vref_old) * R_old / Vref_old;
 
-        // This formula uses Ro_UDM as the reference resistance; it has the same value as Rref_old
-        // (10000).
         return Beta_old * Tref_old /
-            (Beta_old + Tref_old * (Math.Log(TempVoltageOfThermistor) - Math.Log(Ro_UDM)))
+            (Beta_old + Tref_old * (Math.Log(TempVoltageOfThermistor) - Math.Log(Rref_old)))
             - Tk_old;
     }
     /// <summary>
@@ -1098,7 +1096,7 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
     public static uint LampTemperatureDoubleToInt_old(double input)
     {
         return Convert.ToUInt32(
-            (Ro_UDM * Math.Pow(Math.E, Beta_old * (1 / (input + Tk_old) - 1 / Tref_old))
+            (Rref_old * Math.Pow(Math.E, Beta_old * (1 / (input + Tk_old) - 1 / Tref_old))
             * Vref_old / R_old + Vref_old
             )
             / F_old);
@@ -1181,14 +1179,14 @@ public class ReadFrameOf2700Board : BaseDataFrame, ICloneable
 
     public object Clone()
     {
-        ReadFrameOf2700Board _tmpobj = new(BoardADCType);
+        ReadFrameOf2700Board clone = new(BoardADCType);
 
         // The copy goes back through the checksum, so a frame that has never been filled (all
         // zeros, which passes the checksum) still clones, while one holding a bad checksum clones
         // as zeros.
-        _tmpobj.InputRawData(_rawData);
+        clone.InputRawData(_rawData);
 
-        return _tmpobj;
+        return clone;
     }
 
 }

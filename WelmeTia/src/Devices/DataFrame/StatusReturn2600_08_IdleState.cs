@@ -36,7 +36,7 @@ namespace WelmeTia.Devices.DataFrame
                 // Out-of-range input is clamped, not rejected, so the editor silently shows the
                 // corrected value.
                 if (value < 1) value = 1;
-                if (value > 25) value = 25;
+                if (value > MaxPWMLevelForHeaterA) value = MaxPWMLevelForHeaterA;
 
                 PWM1 = (int)value;
             }
@@ -52,7 +52,7 @@ namespace WelmeTia.Devices.DataFrame
             set
             {
                 if (value < 1) value = 1;
-                if (value > 25) value = 25;
+                if (value > MaxPWMLevelForHeaterB) value = MaxPWMLevelForHeaterB;
 
                 PWM2 = (int)value;
             }
@@ -327,7 +327,7 @@ namespace WelmeTia.Devices.DataFrame
             // The converted count is clamped to the 12-bit DAC range 0-4095 before it is stored.
             // The clamped value is returned, so callers see what will actually be sent.
             if (t < 0) t = 0;
-            if (t > 4095) t = 4095;
+            if (t > Constants.MaxSetting26002700DACValue) t = Constants.MaxSetting26002700DACValue;
 
             this.DAC2_Mfc_DeviceActual = t;
 

@@ -468,9 +468,9 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         }
 
         NeedToBeReset = false;
-        var num = CommandList.Count;
+        var commandCount = CommandList.Count;
         CurrentTimeCounter = 0;
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < commandCount; i++)
         {
             CommandList[i].CommandRestartTime = -1;
             CommandList[i].HasBeenExecuted = false;
@@ -1333,17 +1333,17 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         {
             // Nothing is written for an empty command list, not even a header.
             result.Append(GenerateETFFileBlock(string.Empty, string.Empty, Description!, ModifiedDate!, RevWho!, CommandList.Count, true));
-            var num = CommandList.Count;
-            for (int i = 0; i < num; i++)
+            var commandCount = CommandList.Count;
+            for (int i = 0; i < commandCount; i++)
             {
                 Command item = CommandList[i];
                 // Time and duration are rounded half up to whole seconds. For example, a start of
                 // 2.5 becomes 3, and a span of 1.4 becomes 1.
                 result.Append(GenerateETFFileBlock(
-                    Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandStartTime + 0.5)))).ToString(),
+                    Convert.ToInt32(Math.Floor(item.CommandStartTime + 0.5)).ToString(),
                     item.SequenceCommandType.ToString(),
                     item.CommandETFValue!,
-                    Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandEndTime - item.CommandStartTime + 0.5)))).ToString(),
+                    Convert.ToInt32(Math.Floor(item.CommandEndTime - item.CommandStartTime + 0.5)).ToString(),
                     item.CommandNote!,
                     i));
             }
@@ -1351,7 +1351,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             // The file is padded to MaxAmountOfETFBlocks + 1 step blocks in total, using time 9999
             // and channel 0. For example, 3 commands give steps 0–2 plus filler steps 3–50. When
             // there are more commands than this, no padding is written.
-            for (int i = num; i <= MaxAmountOfETFBlocks; i++)
+            for (int i = commandCount; i <= MaxAmountOfETFBlocks; i++)
             {
                 result.Append(GenerateETFFileBlock("9999", "0", "0", "0", string.Empty, i));
             }
@@ -1459,7 +1459,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         // The pattern matches every run of text that ends in a character that is not whitespace,
         // '*', CR or LF, so blank lines yield no match. The fixed offsets used below count
         // non-blank lines only.
-        var matches = MyRegex().Matches(fileContent);
+        var matches = NonBlankLineRegex().Matches(fileContent);
         var commandList = new List<Command>();
         // An ETF block is 11 non-blank lines (the bracket line plus five description/value pairs).
         // A header plus at least one more line is needed before parsing starts.
@@ -1471,27 +1471,27 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
             try
             {
-                bool isHeaderCanBeModified = false;
+                bool isHeaderRead = false;
                 var contentLength = matches.Count;
 
                 for (int i = 0; i < contentLength; i++)
                 {
-                    var lineStr = matches[i].Value.ToString().Trim();
+                    var lineStr = matches[i].Value.Trim();
                     if (lineStr == ETFHeaderQuotation)
                     {
-                        if (isHeaderCanBeModified)
+                        if (isHeaderRead)
                         {
                             result = false;
                             break;
                         }
-                        isHeaderCanBeModified = true;
+                        isHeaderRead = true;
                         // The header fields are read at fixed offsets (+6, +8, +10) from
                         // "[Header]". This works because every "descriptionN=" line sits between
                         // the values and blank lines are not matched. A second "[Header]" aborts
                         // the import.
-                        Description = matches[i + 6].Value.ToString().Trim().Replace("value3,0=", "");
-                        ModifiedDate = matches[i + 8].Value.ToString().Trim().Replace("value4,0=", "");
-                        RevWho = matches[i + 10].Value.ToString().Trim().Replace("value5,0=", "");
+                        Description = matches[i + 6].Value.Trim().Replace("value3,0=", "");
+                        ModifiedDate = matches[i + 8].Value.Trim().Replace("value4,0=", "");
+                        RevWho = matches[i + 10].Value.Trim().Replace("value5,0=", "");
                         continue;
                     }
 
@@ -1500,8 +1500,8 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                     // description line must stay in place. A step whose channel or duration does
                     // not parse is skipped without failing the import.
                     if (lineStr.StartsWith('[') && lineStr.EndsWith(']') &&
-                        int.TryParse(matches[i + 4].Value.ToString().Trim().Replace("value2,0=", ""), out int cType) &&
-                        StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 8].Value.ToString().Trim().Replace("value4,0=", ""), out double duration))
+                        int.TryParse(matches[i + 4].Value.Trim().Replace("value2,0=", ""), out int cType) &&
+                        StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 8].Value.Trim().Replace("value4,0=", ""), out double duration))
                     {
                         if (duration < 0)
                         {
@@ -1515,15 +1515,15 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                         {
                             // double.Parse throws on a malformed time. The catch below turns that
                             // into a failed import.
-                            double startTime = double.Parse(matches[i + 2].Value.ToString().Trim().Replace("value1,0=", ""), StringTools.GetInvariantCulture());
+                            double startTime = double.Parse(matches[i + 2].Value.Trim().Replace("value1,0=", ""), StringTools.GetInvariantCulture());
                             var command = new Command
                             {
                                 CommandStartTime = startTime,
                                 SequenceCommandType = cType,
                                 DeviceTypeIdentity = CurrentDeviceTypeIdentity,
-                                CommandETFValue = matches[i + 6].Value.ToString().Trim().Replace("value3,0=", ""),
+                                CommandETFValue = matches[i + 6].Value.Trim().Replace("value3,0=", ""),
                                 CommandEndTime = startTime + duration,
-                                CommandNote = matches[i + 10].Value.ToString().Trim().Replace("value5,0=", "")
+                                CommandNote = matches[i + 10].Value.Trim().Replace("value5,0=", "")
                             };
 
                             if (!RunSequenceTools.IsValidCommandItem(this, command))
@@ -1543,7 +1543,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                 }
 
                 // A file with no "[Header]" line is rejected even if it contains parsable steps.
-                if (!isHeaderCanBeModified)
+                if (!isHeaderRead)
                 {
                     result = false;
                 }
@@ -1590,8 +1590,8 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             result.Append("LEVEL=" + LevelNameFor2700ETFX + Environment.NewLine);
             result.Append("INSTRUMENT=" + InstrumentNameFor2700ETFX + Environment.NewLine);
             result.Append("METHOD=" + MethodNameFor2700ETFX + Environment.NewLine + Environment.NewLine);
-            int num = CommandList.Count;
-            for (int i = 0; i < num; i++)
+            int commandCount = CommandList.Count;
+            for (int i = 0; i < commandCount; i++)
             {
                 result.Append(GenerateETFXFileBlock(i, CommandList[i]));
             }
@@ -1605,7 +1605,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         var result = new StringBuilder();
 
         result.Append("[Step " + stepIndex.ToString() + "]" + Environment.NewLine);
-        result.Append("start=" + Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandStartTime + 0.5)))).ToString() + Environment.NewLine);
+        result.Append("start=" + Convert.ToInt32(Math.Floor(item.CommandStartTime + 0.5)).ToString() + Environment.NewLine);
         result.Append("channel=" + item.SequenceCommandType.ToString() + Environment.NewLine);
 
         string valueToOutput = "";
@@ -1650,7 +1650,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
         // Duration is rounded half up the same way as start. For example, start 10 and end 12.6
         // give a duration of 3.
-        result.Append("duration=" + Convert.ToInt32(Math.Floor(Convert.ToDouble((item.CommandEndTime - item.CommandStartTime + 0.5)))).ToString() + Environment.NewLine);
+        result.Append("duration=" + Convert.ToInt32(Math.Floor(item.CommandEndTime - item.CommandStartTime + 0.5)).ToString() + Environment.NewLine);
         result.Append("notes=" + item.CommandNote + Environment.NewLine + Environment.NewLine);
 
         return result.ToString();
@@ -1669,7 +1669,7 @@ public partial class RunSequence : BaseRunSequence, ICloneable
         }
 
         bool result = false;
-        var matches = MyRegex().Matches(fileContent);
+        var matches = NonBlankLineRegex().Matches(fileContent);
         var commandList = new List<Command>();
         // The ETFX header is 7 non-blank lines and each step is 8 (bracket, start, channel, value,
         // eguvalue, rawvalue, duration, notes). So at least 15 matches are needed for one step.
@@ -1681,50 +1681,50 @@ public partial class RunSequence : BaseRunSequence, ICloneable
             {
                 // The header values are taken by position (matches 1–6), not by key. A missing or
                 // reordered header line shifts every field.
-                Description = matches[1].Value.ToString().Trim().Replace("DESCRIPTION=", "");
-                ModifiedDate = matches[2].Value.ToString().Trim().Replace("DATE=", "");
-                RevWho = matches[3].Value.ToString().Trim().Replace("REV=", "");
-                LevelNameFor2700ETFX = matches[4].Value.ToString().Trim().Replace("LEVEL=", "");
-                InstrumentNameFor2700ETFX = matches[5].Value.ToString().Trim().Replace("INSTRUMENT=", "");
-                MethodNameFor2700ETFX = matches[6].Value.ToString().Trim().Replace("METHOD=", "");
+                Description = matches[1].Value.Trim().Replace("DESCRIPTION=", "");
+                ModifiedDate = matches[2].Value.Trim().Replace("DATE=", "");
+                RevWho = matches[3].Value.Trim().Replace("REV=", "");
+                LevelNameFor2700ETFX = matches[4].Value.Trim().Replace("LEVEL=", "");
+                InstrumentNameFor2700ETFX = matches[5].Value.Trim().Replace("INSTRUMENT=", "");
+                MethodNameFor2700ETFX = matches[6].Value.Trim().Replace("METHOD=", "");
                 double duration = 0;
                 result = true;
                 for (int i = 7; i < matches.Count; i++)
                 {
-                    var lineStr = matches[i].Value.ToString().Trim();
+                    var lineStr = matches[i].Value.Trim();
                     if (lineStr.StartsWith('[') && lineStr.EndsWith(']'))
                     {
                         var command = new Command();
-                        bool isCase3Object = false;
+                        bool isShortFormStep = false;
                         // In the short form, duration and notes sit two lines earlier than in the
                         // full form (i+4 and i+5 instead of i+6 and i+7).
                         int step = 2;
-                        var str = "";
+                        var durationLine = "";
                         // In a full step, "duration=" sits 6 lines after the bracket. If it is not
                         // there, the step is treated as the shorter form that lacks value and
                         // eguvalue lines.
                         if (i + 6 < matches.Count)
                         {
-                            str = matches[i + 6].Value.ToString().Trim();
+                            durationLine = matches[i + 6].Value.Trim();
                         }
 
-                        if (!str.StartsWith("duration="))
+                        if (!durationLine.StartsWith("duration="))
                         {
-                            isCase3Object = true;
+                            isShortFormStep = true;
                         }
 
                         command.DeviceTypeIdentity = Types.DeviceTypeIdentity.Instrument2700Legacy;
                         var cType = 0;
                         // A step whose start or channel does not parse is skipped silently and
                         // does not fail the import.
-                        if (StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 1].Value.ToString().Trim().Replace("start=", ""), out double startTime) &&
-                            int.TryParse(matches[i + 2].Value.ToString().Trim().Replace("channel=", ""), out cType))
+                        if (StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 1].Value.Trim().Replace("start=", ""), out double startTime) &&
+                            int.TryParse(matches[i + 2].Value.Trim().Replace("channel=", ""), out cType))
                         {
                             command.CommandStartTime = startTime;
                             command.SequenceCommandType = cType;
-                            if (isCase3Object)
+                            if (isShortFormStep)
                             {
-                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 6 - step].Value.ToString().Trim().Replace("duration=", ""), out duration))
+                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(matches[i + 6 - step].Value.Trim().Replace("duration=", ""), out duration))
                                 {
                                     // A duration that cannot be parsed defaults to 1 second. A
                                     // negative duration is clamped to 0.
@@ -1740,11 +1740,11 @@ public partial class RunSequence : BaseRunSequence, ICloneable
                                 // "0".
                                 command.CommandETFValue = "0";
                                 command.CommandEndTime = command.CommandStartTime + duration;
-                                command.CommandNote = matches[i + 7 - step].Value.ToString().Trim().Replace("notes=", "");
+                                command.CommandNote = matches[i + 7 - step].Value.Trim().Replace("notes=", "");
                             }
                             else
                             {
-                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(str.Replace("duration=", ""), out duration))
+                                if (!StringTools.TryParseDoubleWithOrWithoutCulture(durationLine.Replace("duration=", ""), out duration))
                                 {
                                     duration = 1;
                                 }
@@ -1756,9 +1756,9 @@ public partial class RunSequence : BaseRunSequence, ICloneable
 
                                 // The import takes the engineering value (eguvalue), not "value=".
                                 // On export, "value=" is left blank for OFF switches.
-                                command.CommandETFValue = matches[i + 4].Value.ToString().Trim().Replace("eguvalue=", "");
+                                command.CommandETFValue = matches[i + 4].Value.Trim().Replace("eguvalue=", "");
                                 command.CommandEndTime = command.CommandStartTime + duration;
-                                command.CommandNote = matches[i + 7].Value.ToString().Trim().Replace("notes=", "");
+                                command.CommandNote = matches[i + 7].Value.Trim().Replace("notes=", "");
                             }
 
                             // One invalid command fails the whole import, and nothing already
@@ -1790,6 +1790,6 @@ public partial class RunSequence : BaseRunSequence, ICloneable
     }
 
     [GeneratedRegex(@".*[^\s*\r\n]")]
-    private static partial Regex MyRegex();
+    private static partial Regex NonBlankLineRegex();
     #endregion
 }

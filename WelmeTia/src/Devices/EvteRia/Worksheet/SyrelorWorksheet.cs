@@ -94,13 +94,13 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             {
                 // Blank or whitespace input never stores an empty name. It reverts to the method's
                 // default name.
-                if (string.IsNullOrWhiteSpace((string?)value))
+                if (string.IsNullOrWhiteSpace(value))
                 {
                     _MethodName = Types.GetMethodName(MethodType);
                 }
                 else
                 {
-                    _MethodName = ((string)value).Trim();
+                    _MethodName = value.Trim();
                 }
 
                 // Each assignment rewrites MethodName on every row, including finished ones.
@@ -144,7 +144,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             }
             set
             {
-                if (string.IsNullOrWhiteSpace((string?)value))
+                if (string.IsNullOrWhiteSpace(value))
                 {
                     _Current_ETF_ETFX_Filename_Of_FlushSequence = Types.GetDefault_Flush_Filename(MethodType);
                     return;
@@ -1018,7 +1018,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
                 }
             }
 
-            if (!string.IsNullOrWhiteSpace((string?)peakAreaName))
+            if (!string.IsNullOrWhiteSpace(peakAreaName))
             {
                 return (zeroBasedIndex == this.PeakIndexOfPrimarySpecies ? DefaultPrimarySpeciesTitleMark : string.Empty) + "Peak Area " + peakAreaName;
             }
@@ -2467,11 +2467,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
                     if (method is not null)
                     {
-                        var temp = method.ParametersDetectPeak;
+                        var methodParametersDetectPeak = method.ParametersDetectPeak;
 
-                        if (temp is not null)
+                        if (methodParametersDetectPeak is not null)
                         {
-                            this.ParametersDetectPeak = (ParametersForDetectPeak)temp.Clone();
+                            this.ParametersDetectPeak = (ParametersForDetectPeak)methodParametersDetectPeak.Clone();
                         }
                     }
                 }
@@ -2674,11 +2674,11 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
         public void CalculateAndSet_OldQcResultToAllItems()
         {
-            ReadOnlyCollection<SyrelorWorksheetItem> finisheds = this.FinishedItems;
+            ReadOnlyCollection<SyrelorWorksheetItem> finishedItems = this.FinishedItems;
             // Computed once, so every row sees the same flag for this pass.
             bool isAnyFinishedStandardRow = this.IsAnyFinishedStandardRow;
 
-            foreach (var item in finisheds)
+            foreach (var item in finishedItems)
             {
                 CalculateAndSet_OldQCResultToItem(item, isAnyFinishedStandardRow);
             }
@@ -3278,7 +3278,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
         public static bool IsWorksheetAuditColumn(string columnName)
         {
             // Blank names are never audit columns. Matching is exact and case-sensitive.
-            if (string.IsNullOrWhiteSpace((string?)columnName))
+            if (string.IsNullOrWhiteSpace(columnName))
             {
                 return false;
             }
@@ -3456,7 +3456,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
             OldQC_Settings? qC_Settings)
         {
             // A blank name becomes the worksheet default. For this class that is a single space.
-            if (string.IsNullOrWhiteSpace((string?)sampleName))
+            if (string.IsNullOrWhiteSpace(sampleName))
             {
                 sampleName = this.GetDefaultSampleName();
             }
@@ -4015,7 +4015,7 @@ namespace WelmeTia.Devices.EvteRia.Worksheet
 
             try
             {
-                if (!string.IsNullOrWhiteSpace((string?)targetFilePath))
+                if (!string.IsNullOrWhiteSpace(targetFilePath))
                 {
                     if (CreateASpreadSheetDocument(out DocumentFormat.OpenXml.Packaging.SpreadsheetDocument? document, targetFilePath, out errorInfo) && document is not null)
                     {
