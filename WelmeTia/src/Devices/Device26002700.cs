@@ -704,9 +704,8 @@ namespace WelmeTia.Devices
         public void Process2700BoardFrame(byte[] dtReadings, bool isBoardReading)
         {
             // A fresh 52-byte buffer per call: header at [0], the length byte at [1], the checksum
-            // compared at [50], last byte at [51]. Progress across calls lives in
-            // FlagOfReadingsOf2700Board, not in this buffer, so a frame split over two calls loses
-            // the bytes held by the previous buffer.
+            // compared at [50], last byte at [51]. A header found with less than a frame queued is
+            // left in the queue, so a frame split over two calls is read whole on the later one.
             byte[] readBuffer = new byte[ReadFrameOf2700Board.LengthOfDataFrameOf2700Board];
 
             if (dtReadings != null)
