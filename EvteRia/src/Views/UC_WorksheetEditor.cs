@@ -358,7 +358,7 @@ namespace EvteRia.Views
                 if (selectedSamplePattern != null && dbContext != null)
                 {
                     // The database call is given a 3,600,000 ms timeout, which is one hour.
-                    Task<DbOpsReturnValue> taskObject = dbContext.AddASamplePatternAsync(selectedSamplePattern, 3600000);
+                    Task<DbOpsReturnValue> taskObject = dbContext.AddASamplePatternAsync(selectedSamplePattern, BaseViewModel.DatabaseAccessTimeout);
                     try
                     {
                         // An exception thrown by the add is reported in the message box instead of
