@@ -331,11 +331,8 @@ namespace WelmeTia.Devices.Sequence
             {
                 return 1;
             }
-            bool specCaseControl1 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600Legacy) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
-            bool specCaseControl2 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2600HMI) && (cmd.SequenceCommandType == (int)Sequence2600CommandType.Done);
-            bool specCaseControl3 = (cmd.DeviceTypeIdentity == DeviceTypeIdentity.Instrument2700Legacy) && (cmd.SequenceCommandType == (int)Sequence2700CommandType.Done);
             bool thisIsDone = IsDoneStep(this);
-            if (specCaseControl1 || specCaseControl2 || specCaseControl3)
+            if (IsDoneStep(cmd))
             {
                 return thisIsDone ? 0 : -1;
             }
