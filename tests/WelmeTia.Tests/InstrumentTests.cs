@@ -102,6 +102,16 @@ public sealed class InstrumentTests : IDisposable
         Assert.True(alarmed && device.IsWaterSensorAlarmActivated);
     }
 
+    /// <summary>A water alarm on a 2600 HMI, as the run's alarm handler passes it on: acquisition stops and valve 4 opens for 300 s.</summary>
+    [Fact]
+    public async Task AWaterAlarmOnA2600HStopsAndOpensItsValve()
+    {
+        Analyser26002700 analyser = await Connect(AnalyserModel.Model2600H, VidPid.PID_2600H);
+        int before = analyser.Received.Length;
+        device.ProceedWhenWaterAlarmReceived(false);
+        Assert.Equal(new[] { "D", "A8,1,300" }, analyser.Received[before..]);
+    }
+
     /// <summary>
     /// A regular sample row of an EPA 1631 worksheet runs its default built-in table as a run does:
     /// it loads, heats and reads in order, and the readings added to the row give it a peak area.

@@ -1684,7 +1684,7 @@ namespace EvteRia.Model
                 Device_OnOnWaterDetectedAlarmEventProcess(e);
             });
         }
-        long _previousTickCountWhenProcessWaterAlarm = 0;
+        long _previousTickCountWhenProcessWaterAlarm = -305_000L;
         private void Device_OnOnWaterDetectedAlarmEventProcess(WelmeTia.Devices.EventArgs.WaterDetectedAlarmEventArgs e)
         {
             if (this.RunningSequence is not null && this.RunningSequence.IsFlushSequence)
@@ -1703,7 +1703,8 @@ namespace EvteRia.Model
             }
 
             // Stopping the run is done on every alarm. Logging, the device response and the popup
-            // are limited to once every 305,000 ms, which is about 5 minutes.
+            // are limited to once every 305,000 ms, which is about 5 minutes; the first alarm is
+            // handled at any time after start-up.
             if (SystemTools.IsEnvironmentTickCountTimeout(_previousTickCountWhenProcessWaterAlarm, 305_000L) == false)
             {
                 return;

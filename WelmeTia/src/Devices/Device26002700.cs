@@ -3483,14 +3483,14 @@ namespace WelmeTia.Devices
             return SetParameter2600H_13_HMIFlowDiagram(CurrentDevId, Types.GetHMIFlowDiagramSelectIndex(methodType));
         }
 
-        long _previousTickCountWhenProcessWaterAlarm = 0;
+        long _previousTickCountWhenProcessWaterAlarm = -MaxWaterAlarmProcessDurationInSecond * 1000;
         public const int MaxWaterAlarmProcessDurationInSecond = 305;
         Lock _waterAlarmProcessLock = new Lock();
         const int WaterAlarmValveOnDurationInSecond = 300;
         public void ProceedWhenWaterAlarmReceived(bool needsToLiftAutoSamplerNeedle)
         {
-            // Alarms are handled at most once per 305 s; the timestamp is updated before the lock,
-            // so a concurrent caller also returns early.
+            // Alarms are handled at most once per 305 s, the first one at any time after start-up;
+            // the timestamp is updated before the lock, so a concurrent caller also returns early.
             if (SystemTools.IsEnvironmentTickCountTimeout(_previousTickCountWhenProcessWaterAlarm, MaxWaterAlarmProcessDurationInSecond * 1000) == false)
                 return;
 
@@ -3515,7 +3515,7 @@ namespace WelmeTia.Devices
                     }
                     else if (CurrentDeviceTypeIdentity == Types.DeviceTypeIdentity.Instrument2600HMI)
                     {
-                        byte[] SendingCommand = GenerateActivate2600Valve1to4Command(CurrentDevId, true, WaterAlarmValveOnDurationInSecond, out byte[] TxCommandBytesWithoutHeader, 8);
+                        byte[] SendingCommand = GenerateActivate2600Valve1to4Command(CurrentDevId, true, WaterAlarmValveOnDurationInSecond, out byte[] TxCommandBytesWithoutHeader, 4);
                         bool sent = SendActivateCommand(SendingCommand, TxCommandBytesWithoutHeader, CurrentDeviceTypeIdentity);
                     }
                 }
