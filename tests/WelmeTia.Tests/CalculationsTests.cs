@@ -1,3 +1,4 @@
+using WelmeTia.Devices.EvteRia;
 using WelmeTia.Devices.EvteRia.Repository;
 using WelmeTia.Devices.EvteRia.Worksheet;
 using Xunit;
@@ -42,6 +43,11 @@ public class CalculationsTests
         Assert.Equal((sample.PeakAreaForPrimarySpeciesVolt - meanBlank) / cf * 1000, sample.FinalResult_AqueousDefaultNanoGramPerLiter, 6);
         Assert.InRange(sample.FinalResult_AqueousDefaultNanoGramPerLiter, 9, 11);   // a 2 V peak reads about 10 ng/L
         Assert.All(stds, a => Assert.InRange(a.Recovery, 0.9, 1.1));
+
+        // The curve computed twice from the same points is the same curve.
+        var points = ws.InputOfFinishedValidStandards;
+        points.CalcCalibrationResult(ws.AddingZeroZeroPoint, ws.PeakAreasOfSystemBlanks, ws.MethodType);
+        Assert.Equal(curve.CalibrationSlope, points.CalcCalibrationResult(ws.AddingZeroZeroPoint, ws.PeakAreasOfSystemBlanks, ws.MethodType).CalibrationSlope, 6);
 
         // Ignoring the lowest standard, as the editor's invalidate command does, changes the curve.
         stds[0].SetInvalidatedStatus(true);

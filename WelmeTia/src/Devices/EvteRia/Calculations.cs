@@ -181,8 +181,6 @@ namespace WelmeTia.Devices.EvteRia
                 // gives 0.05 (not a percentage).
                 RSDValue = stdDevOfCalFactor / calFactorAvg;
 
-                // Runs after CalcStandard_CalibrationFactor because the fit rescales X in place;
-                // reversing the two would scale X twice in the calibration factors.
                 if (inputOfStandards.LinearLeastSquares(methodType, addingZeroZeroPoint, out var fitYIntercept, out var fitSlope))
                 {
                     // The fit's y-intercept and slope are passed on to SetCalibrationResult.
@@ -193,8 +191,7 @@ namespace WelmeTia.Devices.EvteRia
                 {
                     isValid = false;
                 }
-                // R² is computed after the fit, so it uses the X values already rescaled by
-                // LinearLeastSquares.
+                // R² is taken on the labeled values; scaling X does not change it.
                 r2 = inputOfStandards.CalcStandard_R2_Aqueous();
             }
             else
@@ -242,11 +239,10 @@ namespace WelmeTia.Devices.EvteRia
             // Aqueous standards are labelled in a unit 1000 times larger than the final unit, so X
             // is scaled by 0.001 before fitting; gaseous values are used unchanged.
             var coef = Types.IsAqueousMethod(methodType) ? Coefficient_LabeledUnit_To_FinalUnit_Aqueous : 1;
+            // Scales a copy, so the caller's DataPoints keep their labeled values.
+            inputOfStandards = (DataPoints)inputOfStandards.Clone();
             foreach (var item in inputOfStandards.Points)
             {
-                // Multiplies each point's X in place, so the caller's DataPoints are changed; a
-                // second call on the same set scales X again (e.g. 10 becomes 0.01 after two
-                // aqueous calls).
                 item.X_LabeledConcentration *= coef;
             }
 
