@@ -47,6 +47,18 @@ public class QcConditionsTests
         Assert.Equal(failingCondition, Assert.Single(failedInWorksheet.Conditions).GetType().Name);
     }
 
+    /// <summary>An EPA 1630 rule that takes a 1631 rule's check names the limit it checks, in its name and in its actions.</summary>
+    [Fact]
+    public void Epa1630RulesNameTheirOwnLimits()
+    {
+        var msd = new QcConditionOfMsdOfEpa1630_01_RPD();
+        var opr = new QcConditionOfOprOfEpa1630_01_RecoveryRange();
+        Assert.Contains($"{msd.FloatingValue:P2}", msd.Name);
+        Assert.Contains($"{opr.FloatingValueRange.Min:P2}", opr.Name);
+        Assert.All(msd.Actions.ActionList, a => Assert.Equal(msd.Name, a.AdditionalInformation));
+        Assert.All(opr.Actions.ActionList, a => Assert.Equal(opr.Name, a.AdditionalInformation));
+    }
+
     /// <summary>The rule of five non-zero standards for calculating counts finished standards only, not queued ones.</summary>
     [Fact]
     public async Task FiveNonZeroStandardsForCalculatingCountOnlyFinishedStandards()

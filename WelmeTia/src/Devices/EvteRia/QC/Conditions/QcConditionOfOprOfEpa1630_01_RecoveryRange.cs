@@ -11,6 +11,13 @@ namespace WelmeTia.Devices.EvteRia.QC.Conditions
         {
             // The OPR window is 67% to 133%, slightly narrower than the MS/MSD window.
             FloatingValueRange = new DataPoint(67.0e-2, 133.0e-2);
+            // Name and the action texts are built again, as the base built them with its range.
+            Name = $"OPR Recovery Range should be between {FloatingValueRange.Min:P2}  and  {FloatingValueRange.Max:P2} ";
+            Actions = new BaseQcActions(
+            [
+                new BaseQcAction(Types.QC_Action_Type.Default, Name),
+                new BaseQcAction(Types.QC_Action_Type.WarningWithPopupWindow, Name)
+            ]);
         }
     }
 }
