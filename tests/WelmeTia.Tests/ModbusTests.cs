@@ -135,5 +135,7 @@ public sealed class ModbusTests : IDisposable
         Assert.Equal([4, 0x22, 0x11, 0x44, 0x33], Parse(request, ModbusMessage.ModbusMessageType.Request).Message.SendingMessage[12..]);
         byte[] reply = [0, 1, 0, 0, 0, 6, 1, 0x10, 0, 4, 0, 2];
         Assert.Equal(reply, Parse(reply, ModbusMessage.ModbusMessageType.Response).Message.SendingMessage);
+        // Registers read under the same setting take their low byte first, as the frame above does.
+        Assert.Equal([0x2211, 0x4433], Utilities_Modbus.BytesToUShortsForImcompatibleModbus([0x11, 0x22, 0x33, 0x44], littleEndian));
     }
 }

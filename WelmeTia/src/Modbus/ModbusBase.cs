@@ -27,7 +27,8 @@ namespace WelmeTia.Modbus
         public ModbusEndiannessAndAddressOffset SlaveDataTotalNumberEndianness = new();
 
         /// <summary>
-        /// Hands the setting objects to ModbusComm by reference. The two total-number settings are
+        /// Copies the settings into ModbusComm; ModbusViaTCP copies them again before each message,
+        /// so a later change applies from the next message. The two total-number settings are
         /// never passed on here.
         /// </summary>
         public ModbusBase()

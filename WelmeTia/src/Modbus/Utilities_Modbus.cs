@@ -265,13 +265,13 @@ namespace WelmeTia.Modbus
                 // no effect here because every word stands alone.
                 switch (EndiannessAndOffset.Endianness)
                 {
-                    case ModbusEndianness.InsideLittleEndian:
+                    case ModbusEndianness.InsideBigEndian:
                     case ModbusEndianness.BothBigEndian:
                         highByte = AnIn[i * 2];
                         if (i * 2 + 1 < AnIn.Length) lowByte = AnIn[i * 2 + 1];
                         else lowByte = 0;
                         break;
-                    case ModbusEndianness.InsideBigEndian:
+                    case ModbusEndianness.InsideLittleEndian:
                     case ModbusEndianness.BothLittleEndian:
                         lowByte = AnIn[i * 2];
                         if (i * 2 + 1 < AnIn.Length) highByte = AnIn[i * 2 + 1];
