@@ -41,6 +41,8 @@ namespace EvteRia.Views
                 }
             }
 
+            // Each opening starts at 0.
+            this.TextBoxShiftedTime.Text = "0";
             this.ShowDialog();
 
             // ShiftedTime is read here, after ShowDialog returns, so it holds whatever the text
@@ -57,8 +59,6 @@ namespace EvteRia.Views
         }
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            // Clears the text box when the window closes so the next opening starts at 0.
-            this.TextBoxShiftedTime.Text = "0";
             if (!this.IsExitAppClosing)
             {
                 // The close is cancelled and the window hidden so the instance survives for the
