@@ -7,8 +7,8 @@ public class SequenceEndedEventArgs : BaseEventArgs
     public SequenceEndedReason EndedReason { get; set; }
 
     /// <summary>
-    /// Operator stop, end of file and a done command count as expected; any other reason is treated
-    /// as unexpected.
+    /// Operator stop, reaching the sequence's end time and a done command count as expected;
+    /// any other reason is treated as unexpected.
     /// </summary>
     public bool IsEndedAsExpected
     {
